@@ -1,0 +1,35 @@
+using CybeNix.Common;
+
+namespace CybeNix.GUI
+{
+    /// <summary>
+    /// The sbyte storage limits values to -128..127. The negative values sit outside the 0..5 tab
+    /// range.
+    /// </summary>
+    public enum AnalysisPage : sbyte
+    {
+        None = -1,
+        /// <summary>
+        /// RecorderPage is the only page whose file path and duration can be modified.
+        /// </summary>
+        [AnalysisTabPageAttribute(ChCoordsTypes.Matrix, XAxisCommandEnabled = false, YAxisCommandEnabled = true, FilePathModifiable = true, FilePathDoubleClicking = true, DurationModifiable = true, AllowedGraphItemTypes = new GraphItemTypes[] { GraphItemTypes.BarGraph, GraphItemTypes.TimeHistogram, GraphItemTypes.Curve, GraphItemTypes.Raster })]
+        RecorderPage = -2,
+        [AnalysisTabPageAttribute(ChCoordsTypes.Matrix, XAxisCommandEnabled = true, YAxisCommandEnabled = true, FilePathModifiable = false, FilePathDoubleClicking = true, DurationModifiable = false, AllowedGraphItemTypes = new GraphItemTypes[] { GraphItemTypes.BarGraph, GraphItemTypes.TimeHistogram, GraphItemTypes.Curve, GraphItemTypes.Raster })]
+        ReplayViewRawTabPage = 0,
+        /// <summary>
+        /// SpikeStatisticsTabPage and IsiTabPage set no AllowedGraphItemTypes.
+        /// </summary>
+        [AnalysisTabPageAttribute(ChCoordsTypes.Linear, XAxisCommandEnabled = false, YAxisCommandEnabled = false, FilePathModifiable = false, FilePathDoubleClicking = true, DurationModifiable = false)]
+        SpikeStatisticsTabPage = 1,
+        [AnalysisTabPageAttribute(ChCoordsTypes.Linear, XAxisCommandEnabled = true, YAxisCommandEnabled = false, FilePathModifiable = false, FilePathDoubleClicking = true, DurationModifiable = false, AllowedGraphItemTypes = new GraphItemTypes[] { GraphItemTypes.BarGraph , GraphItemTypes.Raster })]
+        RasterTabPage = 2,
+        [AnalysisTabPageAttribute(ChCoordsTypes.Linear, XAxisCommandEnabled = true, YAxisCommandEnabled = false, FilePathModifiable = false, FilePathDoubleClicking = true, DurationModifiable = false, AllowedGraphItemTypes = new GraphItemTypes[] { GraphItemTypes.BarGraph, GraphItemTypes.Raster })]
+        AfrTabPage = 3,
+        [AnalysisTabPageAttribute(ChCoordsTypes.Linear, XAxisCommandEnabled = false, YAxisCommandEnabled = false, FilePathModifiable = false, FilePathDoubleClicking = true, DurationModifiable = false)]
+        IsiTabPage = 4,
+        /// <summary>
+        /// AnyTabPage and None carry no AnalysisTabPageAttribute.
+        /// </summary>
+        AnyTabPage = 5,
+    }
+}

@@ -1,0 +1,31 @@
+using System.Drawing.Imaging;
+using System.Windows.Forms;
+using CybeNix.Common;
+using CybeNix.DataProcessing;
+
+using CybeNix.DataStorage;
+using CybeNix.Devices;
+using System.Xml.Serialization;
+
+using CybeNix.BWIO;
+using NSConversion;
+
+namespace CybeNix.GUI.Forms
+{
+    public enum ResultItem
+    {
+        [ResultAttribute("Spikes Time Stamps", "SpkTs", BaseAnalysis = AnalysesType.ThresholdStdDev)]
+        SpikesTimeStamps, 
+        /// <summary>
+        /// Only SpikesWaveforms sets IsRawNeeded.
+        /// </summary>
+        [ResultAttribute("Spikes Waveforms", "SpkWf", BaseAnalysis = AnalysesType.ThresholdStdDev, IsRawNeeded = true)]
+        SpikesWaveforms,
+        /// <summary>
+        /// none carries no ResultAttribute.
+        /// </summary>
+        none
+
+    }
+    
+}

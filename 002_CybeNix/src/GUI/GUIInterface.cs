@@ -1,0 +1,88 @@
+using ZedGraph;
+
+#pragma warning disable 1591
+
+namespace CybeNix.GUI
+{
+    /// <summary>
+    /// Each check matches exactly one GraphItemTypes value, so an item tagged with any other value
+    /// fails all six.
+    /// </summary>
+    static class GraphItemChecks
+    {
+        public static bool IsItemTypeOne(GraphObj item)
+        {
+            // The is test guards the unboxing cast, so a null Tag or one of another type returns
+            // false instead of throwing InvalidCastException. A null item still throws.
+            if (item.Tag is GraphItemTypes && (GraphItemTypes)item.Tag == GraphItemTypes.Raster)
+                return true;
+            return false;
+        }
+
+        public static bool IsItemTypeTwo(GraphObj item)
+        {
+            if (item.Tag is GraphItemTypes && (GraphItemTypes)item.Tag == GraphItemTypes.Spectrum)
+                return true;
+            return false;
+        }
+
+        public static bool IsItemTypeThree(GraphObj item)
+        {
+            if (item.Tag is GraphItemTypes && (GraphItemTypes)item.Tag == GraphItemTypes.MultitaperSpectrum)
+                return true;
+            return false;
+        }
+
+        public static bool IsItemTypeZero(GraphObj item)
+        {
+            if (item.Tag is GraphItemTypes && (GraphItemTypes)item.Tag == GraphItemTypes.Cohgram)
+                return true;
+            return false;
+        }
+
+        public static bool IsItemTypeFour(GraphObj item)
+        {
+            if (item.Tag is GraphItemTypes && (GraphItemTypes)item.Tag == GraphItemTypes.Plethysmogram)
+                return true;
+            return false;
+        }
+
+        public static bool IsItemTypeSix(GraphObj item)
+        {
+            if (item.Tag is GraphItemTypes && (GraphItemTypes)item.Tag == GraphItemTypes.Ekg)
+                return true;
+            return false;
+        }
+
+        public static bool IsBarItem(CurveItem item)
+        {
+            if (item.IsBar)
+                return true;
+            return false;
+        }
+
+        public static bool IsLineItem(CurveItem item)
+        {
+            if (item.IsLine)
+                return true;
+            return false;
+        }
+    }
+
+    /// <summary>
+    /// Setting IsVisible does not repaint; the graph control must be refreshed for the change to
+    /// show.
+    /// </summary>
+    static class GraphItemVisibility
+    {
+        public static void ShowItem(GraphObj item)
+        {
+            item.IsVisible = true;
+        }
+
+        public static void HideItem(GraphObj item)
+        {
+            item.IsVisible = false;
+        }
+    }
+}

@@ -1,0 +1,37 @@
+using System;
+using System.Windows.Forms;
+
+using ZedGraph;
+
+using CybeNix.Core;
+using CybeNix.Common;
+using CybeNix.AcquisitionDevices;
+using CybeNix.Configurations;
+using CybeNix.DataProcessing;
+using CybeNix.IO.HDF5;
+
+using CybeNix.GUI.MainWindow;
+using CybeNix.GUI.MainWindow.SmartPanels;
+using CybeNix.GUI.UserControls.DataViewers;
+using CybeNix.GUI.UserControls;
+using CybeNix.GUI.Forms;
+
+namespace CybeNix.GUI.UserControls
+{
+    public partial class RecRepControl : AnalysisControlBase, IDisposable
+    {
+        #region Private struct: ChannelData
+        /// <summary>
+        /// Groups per-channel coordinates, indices, samples and raw values. Its fields are arrays,
+        /// so copying the struct shares the same arrays rather than duplicating them.
+        /// </summary>
+        private struct ChannelData
+        {
+            public ChCoord[] channelCoords;
+            public int[] channelIndices;
+            public double[][] samples;
+            public ushort[] rawValues;
+        }
+        #endregion //Private struct: ChannelData
+    }
+}

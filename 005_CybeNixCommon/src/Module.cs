@@ -1,0 +1,7 @@
+internal class Module
+{
+	public static int Identity(int value)
+    {
+        return value;
+    }
+}

@@ -1,0 +1,10 @@
+namespace FwUpgradeRes.Resources
+{
+    public class _ResClass
+    {
+
+        public _ResClass()
+        { 
+        }
+    }
+}
