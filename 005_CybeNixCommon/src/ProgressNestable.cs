@@ -88,14 +88,14 @@ namespace CybeNix.Common
             if (!EqualityComparer<T>.Default.Equals(shareBase, default(T)))
             {
                 if (parent != null)
-                    value = GenericMathExtensions.Scale(value, parent.width);
+                    value = GenericMathExtensions.Multiply(value, parent.width);
                 value = GenericMathExtensions.Add(value, shareBase);
             }
             else if (parent != null)
             {
                 // Without a share, a nested report is mapped into the parent's slot: parent's last
                 // value plus value scaled by the parent's width.
-                value = GenericMathExtensions.Add(parent.lastValue, GenericMathExtensions.Scale(value, parent.width));
+                value = GenericMathExtensions.Add(parent.lastValue, GenericMathExtensions.Multiply(value, parent.width));
             }
             // Stored so later shares and children can build on the last reported position.
             lastValue = value;

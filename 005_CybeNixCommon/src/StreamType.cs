@@ -4,23 +4,6 @@ using System.Reflection;
 
 namespace CybeNix.Common
 {
-	public enum StreamType
-    {
-		[StreamType(RawStream = true)]
-        Raw,
-        [StreamType(MEAstream = true, RawStream = true)]
-        MeaStream,
-        [StreamType(MEAstream = true, SpikeStream = true, DiscontinuousStream = true)]
-        Spike,
-        [StreamType(MEAstream = true, SpikeStream = true)]
-        DecimatedSpike,
-        [StreamType(MEAstream = true, SpikeStream = true, DiscontinuousStream = true)]
-        HighPassFilter,
-        [StreamType(MEAstream = true, SpikeStream = true)]
-        DecimatedHighPassFilter,
-
-    };
-
 	public class StreamTypeAttribute : Attribute
     {
 		bool meaStream = false;

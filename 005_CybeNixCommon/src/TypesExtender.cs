@@ -119,6 +119,7 @@ namespace CybeNix.Common
         [Info("mV", Info = 2)]
         MilliVolt,
         None,
+        Volt,
     }
 
     /// <summary>
