@@ -3,6 +3,7 @@ using System.Linq;
 using System.IO.Compression;
 using System.Xml.Schema;
 using System.Xml.XPath;
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("FwUpgrade")]
 
 namespace FwFTPClient
 {

@@ -48,7 +48,7 @@ namespace FwUpgrade
         private CancellationTokenSource cancelSource = new CancellationTokenSource();
 
         private ResourceManager resMan = new ResourceManager("FwUpgradeRes.SharedResources",
-                                                             Assembly.GetAssembly(typeof(Resources._ResClass)));
+                                                             Assembly.GetAssembly(typeof(FwUpgradeRes.Resources._ResClass)));
 
 
         // Constructors
