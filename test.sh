@@ -6,6 +6,11 @@ if ! command -v mono >/dev/null || ! command -v xvfb-run >/dev/null; then
     export DEBIAN_FRONTEND=noninteractive
     apt-get update -q && apt-get install -y -q mono-complete xvfb xauth || exit 1
 fi
+# The firmware tests start Debian's FTP server (pyftpdlib) on 127.0.0.1.
+if ! /usr/bin/python3 -c "import pyftpdlib" 2>/dev/null; then
+    export DEBIAN_FRONTEND=noninteractive
+    apt-get update -q && apt-get install -y -q python3-pyftpdlib || exit 1
+fi
 dotnet build CybeNix.sln || exit 1
 out=$(mktemp)
 MONO_IOMAP=all xvfb-run -a mono ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe \
