@@ -1,7 +1,5 @@
 // Stand-in for the CyUSB library of Cypress (not served by any registry): only the members that
 // 001_BioCAMUSB calls.
-using System.Collections.Generic;
-
 namespace CyUSB
 {
     /// <summary>
@@ -15,20 +13,11 @@ namespace CyUSB
         public const byte DEVICES_CYUSB = 0x01;
 
         /// <summary>
-        /// Driver interface GUIDs registered per device class GUID.
-        /// </summary>
-        internal static readonly Dictionary<string, string> CustomerGuids = new Dictionary<string, string>();
-
-        /// <summary>
-        /// Registers the interface GUID of a customer driver for a device class, so that the next
-        /// device lists look for devices bound to that driver.
+        /// Registers the interface GUID of a customer driver for a device class. The stand-in has
+        /// no driver to bind, so the registration changes nothing.
         /// </summary>
         public static void SetCustomerGUID(string classGuid, string driverGuid)
         {
-            lock (CustomerGuids)
-            {
-                CustomerGuids[classGuid] = driverGuid;
-            }
         }
     }
 }
