@@ -12,5 +12,14 @@ namespace SoftwareUpdater.Properties {
                 return defaultInstance;
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:8000/")]
+        public string UpdateServiceUrl {
+            get {
+                return ((string)(this["UpdateServiceUrl"]));
+            }
+        }
     }
 }
