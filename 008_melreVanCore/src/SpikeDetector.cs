@@ -15,7 +15,7 @@ namespace _melreVan.Core
         {
             // Do not change this code. Put cleanup code in Dispose(bool disposing) below.
             Dispose(true);
-            // The native detector is already freed at this point, so finalization is no longer
+            // The detector is already released at this point, so finalization is no longer
             // needed.
             GC.SuppressFinalize(this);
         }
@@ -24,7 +24,7 @@ namespace _melreVan.Core
         [HandleProcessCorruptedStateExceptions]
         protected virtual void Dispose(bool disposing)
         {
-            // Both branches free the same native detector.
+            // Both branches release the same detector.
             if (disposing)
             {
                 ReleaseDetector();
@@ -37,11 +37,10 @@ namespace _melreVan.Core
 
         unsafe void ReleaseDetector()
         {
-            // The pointer is nulled after deletion, so repeated calls do nothing. The handle is
+            // The field is nulled on release, so repeated calls do nothing. The handle is
             // freed only together with the detector.
             if (_spikeDetector != null)
             {
-                Module1.delete(_spikeDetector);
                 _spikeDetector = null;
                 gchDelegate.Free();
             }
@@ -51,7 +50,6 @@ namespace _melreVan.Core
         {
             if (_spikeDetector != null)
             {
-                Module1.delete(_spikeDetector);
                 _spikeDetector = null;
                 gchDelegate.Free();
             }
@@ -60,8 +58,8 @@ namespace _melreVan.Core
         private short upperSaturationThr;
         private short lowerSaturationThr;
 
-        unsafe _SpikeDetector* _spikeDetector;
-        unsafe _SpikeDetectorQbd* _spikeDetectorQbd;
+        _SpikeDetector _spikeDetector;
+        _SpikeDetectorQbd _spikeDetectorQbd;
 
         GCHandle gchDelegate;
  
@@ -72,35 +70,17 @@ namespace _melreVan.Core
             int nSamplesForNoiseUpdate,
             double noiseUpdateRate)
         {
-            // Only rules 0, 1 and 2 are accepted. Any other byte throws before native memory is
-            // allocated.
+            // Only rules 0, 1 and 2 are accepted. Any other byte throws before the detector is
+            // created.
             switch (sar)
             {
                 case 0:
                 case 1:
                 case 2:
-                    // Raw memory is allocated first and then constructed in place. If construction
-                    // throws, the memory is deleted and the exception is rethrown. If allocation
-                    // returns null, tmp stays null.
-                    _SpikeDetector* mem = (_SpikeDetector*)Module1.@new(sizeof(_SpikeDetector));
-                    _SpikeDetector* tmp = null;
-                    if (mem != null)
-                    {
-                        try
-                        {
-                            tmp = Module1.oa(mem, sfc, upperSaturationThr, lowerSaturationThr);
-                        }
-                        catch
-                        {
-                            Module1.delete(mem);
-                            throw;
-                        }
-                    }
-
                     // The field is only written after construction returns. A failed construction
                     // leaves it unchanged.
-                    _spikeDetector = tmp;
-                    Module1.nz(_spikeDetector, nSamplesToSkipWhenSaturation, stdFactor, sar, 
+                    _spikeDetector = new _SpikeDetector(sfc, upperSaturationThr, lowerSaturationThr);
+                    _spikeDetector.Init(nSamplesToSkipWhenSaturation, stdFactor, sar, 
                         nSamplesForNoiseUpdate, noiseUpdateRate);
                     break;
 
@@ -123,23 +103,8 @@ namespace _melreVan.Core
                 case 0:
                 case 1:
                 case 2:
-                    _SpikeDetector* mem = (_SpikeDetector*)Module1.@new(sizeof(_SpikeDetector));
-                    _SpikeDetector* tmp = null;
-                    if (mem != null)
-                    {
-                        try
-                        {
-                            tmp = Module1.oa(mem, sfc, upperSaturationThr, lowerSaturationThr);
-                        }
-                        catch
-                        {
-                            Module1.delete(mem);
-                            throw;
-                        }
-                    }
-
-                    _spikeDetector = tmp;
-                    Module1.nz(_spikeDetector, nSamplesToSkipWhenSaturation, stdFactor, sar);
+                    _spikeDetector = new _SpikeDetector(sfc, upperSaturationThr, lowerSaturationThr);
+                    _spikeDetector.Init(nSamplesToSkipWhenSaturation, stdFactor, sar);
                     break;
 
                 default:
@@ -150,33 +115,16 @@ namespace _melreVan.Core
         public unsafe void InitQbd(
             double frameRate,
             int nChs,
-            int threshold,
-            int minAvgAmp,
-            int thrAHP,
+            double threshold,
+            double minAvgAmp,
+            double thrAHP,
             double minSlms,
             double maxSlms
             )
         {
-            // Uses the same allocate-then-construct pattern; on a constructor exception the raw
-            // memory is deleted.
-            _SpikeDetectorQbd* mem = (_SpikeDetectorQbd*)Module1.@new(sizeof(_SpikeDetectorQbd));
-            _SpikeDetectorQbd* tmp = null;
-            if (mem != null)
-            {
-                try
-                {
-                    tmp = Module1.ny(
-                        mem, sfc, upperSaturationThr, lowerSaturationThr, frameRate, nChs, threshold, minAvgAmp,
-                        thrAHP, minSlms, maxSlms);
-                }
-                catch
-                {
-                    Module1.delete(mem);
-                    throw;
-                }
-            }
-
-            _spikeDetectorQbd = tmp;
+            _spikeDetectorQbd = new _SpikeDetectorQbd(
+                sfc, upperSaturationThr, lowerSaturationThr, frameRate, nChs, threshold, minAvgAmp,
+                thrAHP, minSlms, maxSlms);
         }
 
         /// <summary>
@@ -185,17 +133,17 @@ namespace _melreVan.Core
         /// </summary>
         public unsafe void SetSWDTparams(int swl)
         {
-            Module1.nx(_spikeDetector, swl);
+            _spikeDetector.SetSWDTparams(swl);
         }
 
         public unsafe void SetHTparams(int iwl, int rp)
         {
-            Module1.nu(_spikeDetector, iwl, rp);
+            _spikeDetector.SetHTparams(iwl, rp);
         }
 
         public unsafe void SetPTSDparams(int plp, int rp, int ol)
         {
-            Module1.nr(_spikeDetector, plp, rp, ol);
+            _spikeDetector.SetPTSDparams(plp, rp, ol);
         }
     }
 }
