@@ -104,6 +104,7 @@ namespace CybeNix.Common
         YellowRed,
         GreenYellowRed,
         Custom,
+        GrayYellowRed,
     }
 
     /// <summary>
