@@ -116,5 +116,15 @@ namespace CybeNix.DataProcessing
             this.amplitude = amplitude;
         } 
         #endregion
+
+        #region IComparable Members
+        /// <summary>
+        /// Orders bursts by start time.
+        /// </summary>
+        public int CompareTo(object obj)
+        {
+            return this.start.CompareTo(((Burst)obj).start);
+        }
+        #endregion
     }
 }

@@ -78,9 +78,9 @@ namespace CybeNix.DataProcessing
          {
             SCHEDULED = true;
             // Offline and online detection use different algorithms by default.
-            DEFAULT_ALGORITHM_OFFLINE = (byte)SpikesDetectionAlgorithm.DA.dualThr;
-            DEFAULT_ALGORITHM_ONLINE = (byte)SpikesDetectionAlgorithm.DA.precise;
-            ASSIGNMENT_RULE = (byte)SpikeAssignment.SAR.firstComeFirstSeated;
+            DEFAULT_ALGORITHM_OFFLINE = (byte)SpikeDetectionAlgorithm.Swdt;
+            DEFAULT_ALGORITHM_ONLINE = (byte)SpikeDetectionAlgorithm.Ptsd;
+            ASSIGNMENT_RULE = (byte)SpikeAssignmentRule.NegPeak;
             STANDARD_DEVIATION_FACTOR = 8.0f;
             HT_INSPECTION_WINDOW_LENGTH = 0.5f;
             SWDT_SLIDING_WINDOW_LENGTH = 2.0f;
@@ -163,7 +163,7 @@ namespace CybeNix.DataProcessing
             SCHEDULED = true;
             // Stored as a byte and cast back to NetBurstDetectionAlgorithm by the settings
             // constructor.
-            DEFAULT_ALGORITHM = (byte)NetBurstDetectionAlgorithm.maxInterval;
+            DEFAULT_ALGORITHM = (byte)NetBurstDetectionAlgorithm.SpikesSequence;
             ADMIT_RECURSIVENESS = false;
             AUTODET_NETBURST_END = true;
             MINUMUN_ENGAGED_CHANNELS = 50;
@@ -184,6 +184,15 @@ namespace CybeNix.DataProcessing
          public static readonly short MIN_DURATION; //in ms
          public static readonly short WAFR_BIN_SIZE; //in ms
          public static readonly float WAFR_BLANKING_WINDOW; //in ms
+      }
+
+      /// <summary>
+      /// Limits of the digital (12-bit) samples; a channel that reaches them is saturated.
+      /// </summary>
+      public struct MeaRecording
+      {
+         public const short CybeNixMinSignal = 0;
+         public const short CybeNixMaxSignal = 4095;
       }
 
       public struct RawRangeOnSpikesDefault

@@ -3452,19 +3452,19 @@ namespace CybeNix.DataProcessing
                 for (int j = 0; j <= degree; j++)
                     v[i, j] = Math.Pow(x[i], j);
 
-            MathNet.Numerics.LinearAlgebra.Generic.Matrix<double> dataMatrix = new MathNet.Numerics.LinearAlgebra.Double.DenseVector(y).ToColumnMatrix();
+            MathNet.Numerics.LinearAlgebra.Matrix<double> dataMatrix = new MathNet.Numerics.LinearAlgebra.Double.DenseVector(y).ToColumnMatrix();
 
-            MathNet.Numerics.LinearAlgebra.Double.Factorization.QR qr = MathNet.Numerics.LinearAlgebra.Double.ExtensionMethods.QR(v, MathNet.Numerics.LinearAlgebra.Generic.Factorization.QRMethod.Full);
+            MathNet.Numerics.LinearAlgebra.Factorization.QR<double> qr = v.QR(MathNet.Numerics.LinearAlgebra.Factorization.QRMethod.Full);
             // Only the square upper block of R is kept. Its size is (degree+1) by (degree+1), and
             // it must be invertible, which needs at least degree+1 distinct x values.
-            MathNet.Numerics.LinearAlgebra.Generic.Matrix<double> r = qr.R.SubMatrix(0, degree + 1, 0, degree + 1);
+            MathNet.Numerics.LinearAlgebra.Matrix<double> r = qr.R.SubMatrix(0, degree + 1, 0, degree + 1);
 
 
             // The matrix V has entries x_i^j. From the full QR decomposition V = QR, V times R^-1
             // gives the first degree+1 columns of Q. The coefficients are then R^-1 Q1^T y, which
             // is the least-squares solution.
-            MathNet.Numerics.LinearAlgebra.Generic.Matrix<double> vtv = v.Multiply(r.Inverse());
-            MathNet.Numerics.LinearAlgebra.Generic.Matrix<double> powersOfCoefficients = r.Inverse().Multiply(vtv.TransposeThisAndMultiply(dataMatrix));
+            MathNet.Numerics.LinearAlgebra.Matrix<double> vtv = v.Multiply(r.Inverse());
+            MathNet.Numerics.LinearAlgebra.Matrix<double> powersOfCoefficients = r.Inverse().Multiply(vtv.TransposeThisAndMultiply(dataMatrix));
 
             // Coefficients run from the constant term upward. For degree 1 the result is
             // [intercept, slope].

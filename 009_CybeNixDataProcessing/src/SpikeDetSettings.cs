@@ -191,8 +191,8 @@ namespace CybeNix.DataProcessing
 
             public Parameters()
             {
-                algorithm = ConstAlgorithms.SpikeDetDefault.DEFAULT_ALGORITHM_OFFLINE;
-                assignmentRule = ConstAlgorithms.SpikeDetDefault.ASSIGNMENT_RULE;
+                algorithm = (SpikeDetectionAlgorithm)ConstAlgorithms.SpikeDetDefault.DEFAULT_ALGORITHM_OFFLINE;
+                assignmentRule = (SpikeAssignmentRule)ConstAlgorithms.SpikeDetDefault.ASSIGNMENT_RULE;
                 stdDevFactor = ConstAlgorithms.SpikeDetDefault.STANDARD_DEVIATION_FACTOR;
                 htInspectionWindowLength = ConstAlgorithms.SpikeDetDefault.HT_INSPECTION_WINDOW_LENGTH;
                 swdtSlidingWindowLength = ConstAlgorithms.SpikeDetDefault.SWDT_SLIDING_WINDOW_LENGTH;
@@ -215,9 +215,9 @@ namespace CybeNix.DataProcessing
             /// </summary>
             private Parameters(bool a) : this()
             {
-                algorithm = a
+                algorithm = (SpikeDetectionAlgorithm)(a
                                 ? ConstAlgorithms.SpikeDetDefault.DEFAULT_ALGORITHM_OFFLINE
-                                : ConstAlgorithms.SpikeDetDefault.DEFAULT_ALGORITHM_ONLINE;
+                                : ConstAlgorithms.SpikeDetDefault.DEFAULT_ALGORITHM_ONLINE);
             }
 
             // Operator Overload ==
