@@ -2,7 +2,7 @@ using System;
 namespace CybeNix.Devices
 {
     using Common;
-    using Common.Utilities;
+    using static Common.Utilities;
 
     /// <summary>
     /// <para>
@@ -81,7 +81,7 @@ namespace CybeNix.Devices
         /// <summary>Threshold of lower signal saturation.</summary>
         public const short LOWER_SATURATION_THRESHOLD_DIGITAL = 0x0199;
         /// <summary>Channel labelling convention (APS MEA chips only).</summary>
-        public const ChLabelingConventions CH_LABEL_CONV = ChLabelingConventions.ALPHANUM2;
+        public const ChLabelingConventions CH_LABEL_CONV = ChLabelingConventions.Matrix;
         /// <summary>Minimum temperature which can be measured (sensor range).</summary>
         public const double MIN_MEASURABLE_VOLT_TEMP = 0.5;
         /// <summary>Maximum temperature which can be measured (sensor range).</summary>
@@ -104,7 +104,7 @@ namespace CybeNix.Devices
             // exact chip model matters.
             meaSystem = new MeaSystem { Provider = MeaProvider._melreVan, Model = MeaModelBase.Unknown };
             // The label convention is set after the base constructor, which always starts from
-            // ALPHANUM2, so this line is what makes the chip use CH_LABEL_CONV.
+            // Matrix, so this line is what makes the chip use CH_LABEL_CONV.
             chLC = CH_LABEL_CONV;
             // Replaces the empty system channel array set by the base class, so every APS chip
             // streams exactly one system channel by default.
@@ -214,7 +214,7 @@ namespace CybeNix.Devices
         /// </summary>
         public override void ResetChLabels()
         {
-            // Restores the APS convention instead of the base ALPHANUM2 default. Clearing chLabels
+            // Restores the APS convention instead of the base Matrix default. Clearing chLabels
             // makes LayoutChLabels rebuild the labels on the next read.
             chLC = CH_LABEL_CONV;
             chLabels = null;

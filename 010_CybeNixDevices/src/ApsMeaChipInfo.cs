@@ -30,7 +30,7 @@ namespace CybeNix.Devices
 		public const double LOWER_SATURATION_THRESHOLD_ANALOG = -3712.5;
 		public const short UPPER_SATURATION_THRESHOLD_DIGITAL = 3686;
 		public const short LOWER_SATURATION_THRESHOLD_DIGITAL = 409;
-		public const ChLabelingConventions CH_LABEL_CONV = ChLabelingConventions.RowCol;
+		public const ChLabelingConventions CH_LABEL_CONV = ChLabelingConventions.Matrix;
 		public const double MIN_MEASURABLE_VOLT_TEMP = 0.5;
 		public const double MAX_MEASURABLE_VOLT_TEMP = 2d;
 		public const double VOLT_TEMP_STEP = 0.004;

@@ -13,17 +13,17 @@ namespace CybeNix.Devices
     public static class ConstLookUpTables
     {
         /// <summary>
-        /// Stays null until LoadLookUpTables is called with Aps in the array.
+        /// Stays null until LoadLookUpTables is called with Idea in the array.
         /// </summary>
         private static Dictionary<CybeNix.Common.ChCoord, int> ApsLut;
 
         public static Dictionary<CybeNix.Common.ChCoord, int> GetLookUpTable(CybeNix.Common.MeaFamily meaFamily)
         {
-            // Returns null for families without a table, and also for Aps before loading, so
+            // Returns null for families without a table, and also for Idea before loading, so
             // callers must check for null.
             switch (meaFamily)
             {
-                case CybeNix.Common.MeaFamily.Aps:
+                case CybeNix.Common.MeaFamily.Idea:
                     return ApsLut;
                 default:
                     return null;
@@ -40,10 +40,10 @@ namespace CybeNix.Devices
             {
                 switch (meaFamilies[i])
                 {
-                    case CybeNix.Common.MeaFamily.Aps:
+                    case CybeNix.Common.MeaFamily.Idea:
                         // The CSV table is read from an embedded resource, so no file on disk is
                         // needed.
-                        ApsLut = ReadLUTFromCSVFile(new MemoryStream(CybeNix.Devices.Properties.Resources.af));
+                        ApsLut = ReadLUTFromCSVFile(new MemoryStream(CybeNix.Devices.Properties.Resources.idea));
                         break;
                     default:
                         break;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CybeNix.Common;
-using CybeNix.Common.Utilities;
+using static CybeNix.Common.Utilities;
 
 namespace CybeNix.Devices
 {
@@ -57,7 +57,7 @@ namespace CybeNix.Devices
             // shifts the tags of every later cell.
             chTags = ConstructChTags(physicalLayout);
             meaSystem = MeaSystem.Unknown;
-            chLC = ChLabelingConventions.ALPHANUM2;
+            chLC = ChLabelingConventions.Matrix;
             clusters = new Cluster[0];
             // An empty stimulation layout gives zero rows, zero columns and no stimulable
             // channels.
@@ -74,7 +74,7 @@ namespace CybeNix.Devices
             physicalLayout = CreateFullLayout(nRows, nColumns);
             chTags = ConstructChTags(physicalLayout);
             meaSystem = MeaSystem.Unknown;
-            chLC = ChLabelingConventions.ALPHANUM2;
+            chLC = ChLabelingConventions.Matrix;
             clusters = new Cluster[0];
             stimPhysicalLayout = new bool[0][];
         }
@@ -89,7 +89,7 @@ namespace CybeNix.Devices
         public MeaChip(bool[][] physicalLayout, MeaSystem meaSystem, ChLabelingConventions chLC, Cluster[] clusters) :
             this(physicalLayout)
         {
-            // The chLC argument is accepted but never stored, so the labeling stays ALPHANUM2, as
+            // The chLC argument is accepted but never stored, so the labeling stays Matrix, as
             // set by the chained constructor.
             this.meaSystem = meaSystem;
             this.clusters = clusters;
@@ -278,9 +278,9 @@ namespace CybeNix.Devices
             set
             {
                 chLabels = value;
-                // Setting labels switches the convention to CUSTOM; ResetChLabels restores the
+                // Setting labels switches the convention to UserDefined; ResetChLabels restores the
                 // default.
-                chLC = ChLabelingConventions.CUSTOM;
+                chLC = ChLabelingConventions.UserDefined;
             }
         }
 
@@ -587,7 +587,7 @@ namespace CybeNix.Devices
         /// </summary>
         public virtual void ResetChLabels()
         {
-            chLC = ChLabelingConventions.ALPHANUM2;
+            chLC = ChLabelingConventions.Matrix;
             chLabels = null;
         }
 

@@ -17,6 +17,15 @@ namespace CybeNix.Devices
 		public MeaModelBase Model {get { return model;} set { model = value;}}
 		
 		/// <summary>
+		/// _melreVan chips are full grids rebuilt from the system alone; any other layout is stored
+		/// with the chip.
+		/// </summary>
+		public MeaTopography Topography
+		{
+			get { return (Provider == MeaProvider._melreVan) ? MeaTopography.Grid : MeaTopography.Independent; }
+		}
+		
+		/// <summary>
 		/// Rebuilds a system from the packed value: the provider comes from the bits above 16, and
 		/// the model is set only for _melreVan. For any other provider, Model stays unset.
 		/// </summary>
