@@ -45,7 +45,7 @@ namespace CybeNix.Configurations
           }
 
       /// <summary>
-      /// Files lacking colorGradient get one after loading. UserDefined has no scale to derive
+      /// Files lacking colorGradient get one after loading. Custom has no scale to derive
       /// from, so it takes the default gradient; any other scale derives it from colorScale.
       /// </summary>
       [System.Runtime.Serialization.OnDeserialized]
@@ -53,7 +53,7 @@ namespace CybeNix.Configurations
        {
            if (colorGradient == null)
            {
-               if (colorScale == ColorScales.UserDefined)
+               if (colorScale == ColorScales.Custom)
                  colorGradient = ColorGradient.DefaultGradient;
                else
                  colorGradient = ColorGradient.FromColorScale(colorScale);

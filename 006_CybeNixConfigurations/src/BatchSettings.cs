@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using CybeNix.DataOrganization;
 using CybeNix.DataProcessing;
 
 namespace CybeNix.Configurations

@@ -3,8 +3,6 @@ using System.IO;
 using System.Windows.Forms;
 
 using CybeNix.Common;
-using CybeNix.Info;
-using CybeNix.EventMgmt;
 using CybeNix.DataProcessing;
 
 namespace CybeNix.Configurations
@@ -147,7 +145,7 @@ namespace CybeNix.Configurations
         /// </summary>
         public void LoadDefault()
         {           
-            genAnalysisSettings.plotType = PlotType.rasterPlot;
+            genAnalysisSettings.plotType = PlotType.Cumulative;
 
             rrdSettings.recordingDuration = 600;
 
@@ -157,7 +155,7 @@ namespace CybeNix.Configurations
             rrdSettings.rawDisplayedInterval = 500;
             rrdSettings.varianceGain = 3.0f;
             rrdSettings.varianceBin = 3.0f;
-            rrdSettings.displayedValueVoltageUnitMeasure = VoltageUnitMeasures.microV;
+            rrdSettings.displayedValueVoltageUnitMeasure = VoltageUnitMeasures.MicroVolt;
             // In microvolts, per displayedValueVoltageUnitMeasure above. The default range is
             // symmetric around zero.
             rrdSettings.maximumDisplayedVoltage = +600;
@@ -182,7 +180,7 @@ namespace CybeNix.Configurations
 
             // firing rate analysis (fra)
             fraSettings.binSize = 10;
-            fraSettings.binSizeUnitMeasure = TimeUnitMeasures.mSec;
+            fraSettings.binSizeUnitMeasure = TimeUnitMeasures.Milliseconds;
 
             // interspike interval analysis (isi)
             isiSettings.binSize = 2.0f;
@@ -243,11 +241,11 @@ namespace CybeNix.Configurations
 
             exportRawDataSettings.exportRawDataFormat = ExportRawDataFormat.Mat;
 
-            exportRawDataSettings.expMatRawDataOptions.rawDataCodingType = RawDataCodingType.Binary;
+            exportRawDataSettings.expMatRawDataOptions.rawDataCodingType = RawDataCodingType.AdcCounts;
             exportRawDataSettings.expMatRawDataOptions.exportMatRawMethod = ExportMatRawMethod.perChannelArrays;
             exportRawDataSettings.expMatRawDataOptions.groupChannels = true;
 
-            exportRawDataSettings.expVideoOptions.expVideoSize = ExportCamShotSize.M_540p;
+            exportRawDataSettings.expVideoOptions.expVideoSize = ExportCamShotSize.Factor08;
             exportRawDataSettings.expVideoOptions.frameRate = 25;
             exportRawDataSettings.expVideoOptions.videoSpeed = 0;
 
