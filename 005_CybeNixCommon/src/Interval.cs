@@ -54,11 +54,6 @@ namespace CybeNix.Common
             return Begin.GetHashCode() ^ (End.GetHashCode() * 31);
         }
 
-        public override string ToString()
-        {
-            return "[" + Begin + ", " + End + ")";
-        }
-
         #endregion
     }
 

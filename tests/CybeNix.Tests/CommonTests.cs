@@ -1,4 +1,11 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
 using CybeNix.Common;
+using CybeNix.Diagnostic;
 using Xunit;
 
 namespace CybeNix.Tests
@@ -12,6 +19,51 @@ namespace CybeNix.Tests
             Assert.Equal(15d, Utilities.Converters.MsToFrames(1.5, 10000), 6);
             Assert.Equal(0.5d, Utilities.Converters.ConvertTimeValue(30, TimeUnitMeasures.Seconds, TimeUnitMeasures.Minutes, 7000), 9);
             Assert.Equal(250d, Utilities.Converters.ConvertTimeValue(5000, TimeUnitMeasures.Frames, TimeUnitMeasures.Milliseconds, 20000), 9);
+        }
+
+        [Fact]
+        public void AppMessagesManager_RaisesEventsAndExceptionsToSubscribers()
+        {
+            var received = new List<AppMessage>();
+            EventHandler<AppMessagesManager.MessageGeneratedEventArgs> handler = (s, e) => received.Add(e.AppMessage);
+            AppMessagesManager.Instance.MessageGenerated += handler;
+            try
+            {
+                Logger.Log(LoggingEventType.Warning, "low voltage", "AcqBoard");
+                AppMessagesManager.Instance.AddException(new InvalidOperationException("boom"));
+            }
+            finally
+            {
+                AppMessagesManager.Instance.MessageGenerated -= handler;
+            }
+            Assert.Equal(new[] { LoggingEventType.Warning, LoggingEventType.Error }, received.Select(m => m.loggingEventType).ToArray());
+            Assert.Equal(new[] { "low voltage", "boom" }, received.Select(m => m.description).ToArray());
+            Assert.True(LoggingEventType.Warning > LoggingEventType.Information && LoggingEventType.Debug < LoggingEventType.Information);
+        }
+
+        [Fact]
+        public void TimeIntervals_AreEqualByBoundsAndSortByBegin()
+        {
+            var intervals = new List<TimeInterval> { new TimeInterval(50, 60), new TimeInterval(0, 10), new TimeInterval(0, 5) };
+            intervals.Sort();
+            Assert.Equal(new[] { 0L, 0L, 50L }, intervals.Select(i => i.Begin));
+            Assert.Equal(5L, intervals[0].Duration);
+            Assert.Contains(new TimeInterval(50, 60), intervals);
+            Assert.Equal(new[] { new TimeInterval(0, 5) }, intervals.Except(new[] { new TimeInterval(0, 10), new TimeInterval(50, 60) }));
+        }
+
+        [Fact]
+        public void ColorGradient_ReadBackFromAFileStillMatchesItsScale()
+        {
+            var formatter = new BinaryFormatter();
+            var stream = new MemoryStream();
+            formatter.Serialize(stream, ColorGradient.FromColorScale(ColorScales.BlueWhiteRed));
+            stream.Position = 0;
+            var loaded = (ColorGradient)formatter.Deserialize(stream);
+            Assert.True(loaded == ColorGradient.BlueWhiteRed);
+            Assert.Equal(ColorScales.BlueWhiteRed, loaded.ToColorScale());
+            var custom = new ColorGradient(Color.Blue, Color.Red, new List<Color> { Color.Green });
+            Assert.Equal(ColorScales.Custom, custom.ToColorScale());
         }
     }
 }
