@@ -1,5 +1,3 @@
-using System;
-
 namespace CybeNix.Diagnostic
 {
     /// <summary>
@@ -7,14 +5,12 @@ namespace CybeNix.Diagnostic
     /// </summary>
     public class AppMessage
     {
-        public DateTime time;
         public LoggingEventType loggingEventType;
         public string description;
         public string[] details;
 
         public AppMessage(LoggingEventType loggingEventType, string description, string[] details)
         {
-            this.time = DateTime.Now;
             this.loggingEventType = loggingEventType;
             this.description = description;
             this.details = details ?? new string[0];
