@@ -28,7 +28,9 @@ namespace CybeNix.Common
         /// RawRanges is raw data but discontinuous, unlike Raw.
         /// </summary>
         [StreamType(MEAstream = true, RawStream = true, SpikeStream = false, DiscontinuousStream = true)]
-        RawRanges = 4
+        RawRanges = 4,
+        Aggregated = 5,
+        ArtifactRemoved = 6
     }
 
     public enum MeaFamily

@@ -42,7 +42,12 @@ namespace CybeNix.DataProcessing
         /// <summary>
         /// Unknown has no attribute, so code that reads the attribute gets nothing back for it.
         /// </summary>
-        Unknown
+        Unknown,
+        SpikeDetectionConversionFactor,
+        /// <summary>
+        /// The number of analyses before it; keep it last.
+        /// </summary>
+        Size
     }
 
     // Spike Detection

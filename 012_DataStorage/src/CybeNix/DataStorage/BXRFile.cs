@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using System.Drawing;
 
 using CybeNix.Common;
-using CybeNix.Common.Utilities;
+using static CybeNix.Common.Utilities;
 using CybeNix.DataProcessing;
 using CybeNix.Devices;
 using CybeNix.Diagnostic;
@@ -358,7 +358,7 @@ namespace CybeNix.DataStorage
                 if (handler != null)
                 {
                     // Invokes the delegates. 
-                    handler(new FinishedToSaveEventArgs(threadIndex, ProcessResult.Failed));
+                    handler(new FinishedToSaveEventArgs(threadIndex, ProcessResult.UnableToAccomplish));
                 }
             }
         }
@@ -454,16 +454,16 @@ namespace CybeNix.DataStorage
 
             // Optional analyses are written only when performed. On reading, a missing element
             // simply leaves that analysis unloaded.
-            if (devResults[i].IsAnalysisPerformed(AnalysesType.Artifacts))
+            if (devResults[i].IsAnalysisPerformed(AnalysesType.ArtifactDetection))
                 WriteArtifactData(i, writer);
 
-			if (devResults[i].IsAnalysisPerformed(AnalysesType.SpikesDetection))
+			if (devResults[i].IsAnalysisPerformed(AnalysesType.SpikeDetection))
 				WriteSpikeData(i, writer);
 
-			if (devResults[i].IsAnalysisPerformed(AnalysesType.BurstsDetection))
+			if (devResults[i].IsAnalysisPerformed(AnalysesType.BurstDetection))
 				WriteBurstData(i, writer);
 
-			if (devResults[i].IsAnalysisPerformed(AnalysesType.Wavelet))
+			if (devResults[i].IsAnalysisPerformed(AnalysesType.WaveLetDetection))
 				WriteWaveletData(i, writer);
             
             // Write the device DataElement header, now with the completed size
@@ -517,7 +517,7 @@ namespace CybeNix.DataStorage
                         break;
                     case StreamType.Aggregated:
                         break;
-                    case StreamType.Spike:
+                    case StreamType.Spikes:
                         DataStorageSupport.WriteSpikeDetParams(devInfo[i].SpikeDetParams, writer);
                         break;
                     case StreamType.ArtifactRemoved:
@@ -893,7 +893,7 @@ namespace CybeNix.DataStorage
         public ProcessResult ReadExperimentResults()
         {
             if(!canRead)
-                return ProcessResult.Failed;
+                return ProcessResult.UnableToAccomplish;
 
             ProcessResult processResult = ProcessResult.Successful;
             // The arrays are sized from the header's device count. A file with more device
@@ -904,7 +904,7 @@ namespace CybeNix.DataStorage
             if (fileStream == null)
             {
                 AppMessagesManager.Instance.AddException(new NullReferenceException("Object reference not set to an instance of the object."));
-                return ProcessResult.Failed;
+                return ProcessResult.UnableToAccomplish;
             }
 
             try
@@ -921,7 +921,7 @@ namespace CybeNix.DataStorage
             catch (Exception e)
             {
                 AppMessagesManager.Instance.AddException(e);
-                processResult = ProcessResult.Failed;
+                processResult = ProcessResult.UnableToAccomplish;
             }
 
             fileReader.Close();
@@ -1093,7 +1093,7 @@ namespace CybeNix.DataStorage
                                 break;
                             case StreamType.Aggregated:
                                 break;
-                            case StreamType.Spike:
+                            case StreamType.Spikes:
                                 this.devInfo[meaDevNo].SetSpikeStream(DataStorageSupport.ReadChCoords(reader), DataStorageSupport.ReadSpikeDetParamsFromBxr(bxrSDE.Version, reader));
                                 break;
                             case StreamType.ArtifactRemoved:
@@ -1324,7 +1324,7 @@ namespace CybeNix.DataStorage
                     signalStdAndMean[chCoord] = meanAndStd;
                 }
                 this.devResults[meaDevNo].SignalStdAndMean = signalStdAndMean;
-                this.devResults[meaDevNo].AnalysisResultLoaded(AnalysesType.SignalStdAndMean);
+                this.devResults[meaDevNo].AnalysisResultLoaded(AnalysesType.StdAndMean);
             }
 
             if (reader.BaseStream.Position != bxrSDE.Size)
@@ -1366,7 +1366,7 @@ namespace CybeNix.DataStorage
                 this.devResults[meaDevNo].ArtifactTrains = artifactTrains;
                 this.devResults[meaDevNo].ArtifactRegions = Functions.CalcArtifactRegions(artifactTrains);
 
-                this.devResults[meaDevNo].AnalysisResultLoaded(AnalysesType.Artifacts);
+                this.devResults[meaDevNo].AnalysisResultLoaded(AnalysesType.ArtifactDetection);
             }
 
             if (reader.BaseStream.Position != bxrSDE.Size)
@@ -1421,7 +1421,7 @@ namespace CybeNix.DataStorage
                 }
 
                 this.devResults[meaDevNo].SpikeTrains = spikeTrains0;
-                this.devResults[meaDevNo].AnalysisResultLoaded(AnalysesType.SpikesDetection);
+                this.devResults[meaDevNo].AnalysisResultLoaded(AnalysesType.SpikeDetection);
             }
             else if (bxrSDE.Version >= 101)
             {
@@ -1444,7 +1444,7 @@ namespace CybeNix.DataStorage
                 }
 
                 this.devResults[meaDevNo].SpikeTrains = spikeTrains;
-                this.devResults[meaDevNo].AnalysisResultLoaded(AnalysesType.SpikesDetection);
+                this.devResults[meaDevNo].AnalysisResultLoaded(AnalysesType.SpikeDetection);
 
                 // The online flag trails the channels from version 102 on, matching the last write
                 // in WriteSpikeData.
@@ -1500,7 +1500,7 @@ namespace CybeNix.DataStorage
                 }
 
                 this.devResults[meaDevNo].BurstTrains = burstTrains;
-                this.devResults[meaDevNo].AnalysisResultLoaded(AnalysesType.BurstsDetection);
+                this.devResults[meaDevNo].AnalysisResultLoaded(AnalysesType.BurstDetection);
             }
 
 
@@ -1529,7 +1529,7 @@ namespace CybeNix.DataStorage
                     }
 
                     this.devResults[meaDevNo].NetBursts = nbs;
-                    this.devResults[meaDevNo].AnalysisResultLoaded(AnalysesType.NetBurstsDetection);
+                    this.devResults[meaDevNo].AnalysisResultLoaded(AnalysesType.NetBurstDetection);
                     break;
 
                 // Version 111 stores channel indexes only. Version 112 adds a per-channel Int32
@@ -1563,7 +1563,7 @@ namespace CybeNix.DataStorage
                     // the order WriteDeviceData uses.
                     this.ReparseVersion(meaDevNo, 111, 112);
 
-                    this.devResults[meaDevNo].AnalysisResultLoaded(AnalysesType.NetBurstsDetection);
+                    this.devResults[meaDevNo].AnalysisResultLoaded(AnalysesType.NetBurstDetection);
                     break;
 
                 case 112:
@@ -1591,7 +1591,7 @@ namespace CybeNix.DataStorage
                     }
 
                     this.devResults[meaDevNo].NetBursts = nbs3;
-                    this.devResults[meaDevNo].AnalysisResultLoaded(AnalysesType.NetBurstsDetection);
+                    this.devResults[meaDevNo].AnalysisResultLoaded(AnalysesType.NetBurstDetection);
                     break;
             }
 
@@ -1629,7 +1629,7 @@ namespace CybeNix.DataStorage
                 }
 
                 this.devResults[meaDevNo].WaveletTrains = waveletTrains;
-                this.devResults[meaDevNo].AnalysisResultLoaded(AnalysesType.Wavelet);
+                this.devResults[meaDevNo].AnalysisResultLoaded(AnalysesType.WaveLetDetection);
             }
 
             if (reader.BaseStream.Position != bxrSDE.Size)
@@ -1891,7 +1891,7 @@ namespace CybeNix.DataStorage
                         }
                     }
 
-                    this.devResults[meaDevNo].NewAnalysisResults(AnalysesType.NetBurstsDetection);
+                    this.devResults[meaDevNo].NewAnalysisResults(AnalysesType.NetBurstDetection);
                     break;
 
                 case 112:
@@ -1965,7 +1965,7 @@ namespace CybeNix.DataStorage
                         if (devInfoTmp[i].SourceFileHashes[0] == IOUtilities.GetBrwFileHash(filePath[0]))
                         {
                             if (!devInfoTmp[i].UpdateSourceFilePaths(filePath))
-                                returedValue = ProcessResult.Failed;
+                                returedValue = ProcessResult.UnableToAccomplish;
                             else
                                 returedValue = ProcessResult.Successful;
                         }
@@ -1983,11 +1983,11 @@ namespace CybeNix.DataStorage
                             }
 
                             else
-                                return ProcessResult.Failed;
+                                return ProcessResult.UnableToAccomplish;
                         }
                     }
                     else
-                        return ProcessResult.Failed;
+                        return ProcessResult.UnableToAccomplish;
                 }
             }
             return returedValue;

@@ -229,7 +229,7 @@ namespace CybeNix.DataStorage
 				}
 
 				//  Too many recording streams and/or devices?
-				if (_meaRecInfo.NRecStreams != 1 || !_meaRecInfo.ContainStream(StreamType.Analog))
+				if (_meaRecInfo.NRecStreams != 1 || !_meaRecInfo.ContainStream(StreamType.Raw))
 				{
 					throw new ArgumentException("The specified device recording settings cannot be applied for a BRW-file of level 0.");
 				}
@@ -248,8 +248,8 @@ namespace CybeNix.DataStorage
 
 				this.FileHeader.numberOfRows = (short)this.meaRecInfo.MeaChip.LayoutNRows;
 				this.FileHeader.numberOfColumns = (short)this.meaRecInfo.MeaChip.LayoutNCols;
-				this.FileHeader.numberOfRecordedChannels = this.meaRecInfo.GetNRecChs(StreamType.Analog);
-				this.FileHeader.recordedChannelsCoords = this.meaRecInfo.GetRecChs(StreamType.Analog);
+				this.FileHeader.numberOfRecordedChannels = this.meaRecInfo.GetNRecChs(StreamType.Raw);
+				this.FileHeader.recordedChannelsCoords = this.meaRecInfo.GetRecChs(StreamType.Raw);
 				this.FileHeader.channelLabelingConvention = this.meaRecInfo.MeaChip.ChLabelingConvention;
 
 				this.FileHeader.invertedSignal = this.meaRecInfo.InvertedSignal;
@@ -672,6 +672,7 @@ namespace CybeNix.DataStorage
 				tempFooter.clusters = new Cluster[numberOfClusters];
 				for (int i = 0; i < numberOfClusters; i++)
 				{
+					tempFooter.clusters[i] = new Cluster();
 					// Cluster name.
 					tempFooter.clusters[i].Name = ReadString(reader);
 
@@ -1101,7 +1102,7 @@ namespace CybeNix.DataStorage
 		}
 		public StreamType[] StreamTypes
 		{
-			get { return new StreamType[] { StreamType.Analog }; }
+			get { return new StreamType[] { StreamType.Raw }; }
 		}
 
 		public short NMeaDevices
@@ -1142,7 +1143,7 @@ namespace CybeNix.DataStorage
 
 		public bool ExistStream(int meaDevNo, StreamType streamType)
 		{
-			return meaDevNo == 0 && streamType == StreamType.Analog;
+			return meaDevNo == 0 && streamType == StreamType.Raw;
 		}
 
 		public bool ExistRawStream(int meaDevNo)
@@ -1162,7 +1163,7 @@ namespace CybeNix.DataStorage
 
 		public StreamType GetRawStreamType(int meaDevNo)
 		{
-			return StreamType.Analog;
+			return StreamType.Raw;
 		}
 
 		public StreamType GetSpikeStreamType(int meaDevNo)
@@ -1172,7 +1173,7 @@ namespace CybeNix.DataStorage
 
 		public StreamType[] GetStreamTypes(int meaDevNo)
 		{
-			return new StreamType[] { StreamType.Analog };
+			return new StreamType[] { StreamType.Raw };
 		}
 
 		public MeaRecInfo GetMeaRecInfo(int meaDevNo)

@@ -138,7 +138,7 @@ namespace CybeNix.DataStorage
             }
         }
 
-        public static void ReadData(string fileName, int deviceNoOfRows, int deviceNoOfColumns, out ICluster[] clusterList)
+        public static void ReadData(string fileName, int deviceNoOfRows, int deviceNoOfColumns, ref ICluster[] clusterList)
         {
             ICluster[] defaultClusters = new Cluster[0];
             clusterList = defaultClusters;

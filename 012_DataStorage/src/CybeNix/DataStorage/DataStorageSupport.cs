@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using System.IO;
 using System.Windows.Forms;
-using CybeNix.Acq;
 using CybeNix.Common;
 using CybeNix.DataProcessing;
 using CybeNix.Devices;
@@ -141,7 +140,7 @@ namespace CybeNix.DataStorage
             bw.Write((byte)meaChip.ChLabelingConvention);
             // Labels are present only for user-provided labeling; the reader checks the same byte
             // to decide whether to read them.
-            if (meaChip.ChLabelingConvention == ChLabelingConventions.UserProvidedLabels) WriteArray(meaChip.LayoutChLabels, bw);
+            if (meaChip.ChLabelingConvention == ChLabelingConventions.UserDefined) WriteArray(meaChip.LayoutChLabels, bw);
 
             WriteClusters(meaChip.Clusters, bw);
 
@@ -345,7 +344,7 @@ namespace CybeNix.DataStorage
                 case MeaTopography.Independent: layout = Read2LevelsBoolArray(br); break;
             }
             ChLabelingConventions chLabelConvention = (ChLabelingConventions)br.ReadByte();
-            string[][] chLabels = (chLabelConvention == ChLabelingConventions.UserProvidedLabels) ? Read2LevelsStringArray(br) : null;
+            string[][] chLabels = (chLabelConvention == ChLabelingConventions.UserDefined) ? Read2LevelsStringArray(br) : null;
             Cluster[] clusters = ReadClusters(br);
             ChCoord[] sysChs;
             if (meaChipAndSubsectionsVersion >= 101)
@@ -356,7 +355,7 @@ namespace CybeNix.DataStorage
             MeaChip ret = null;
             // Aps chips are built from their clusters alone; the layout and labeling convention
             // read above are not passed to them.
-            if (meaSystem.Provider == MeaProvider.Aps)
+            if (meaSystem.Provider == MeaProvider._melreVan)
                 ret = new ApsMeaChip(clusters);
             else
                 ret = new MeaChip(layout, meaSystem, chLabelConvention, clusters);

@@ -2,11 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using CybeNix.Acq;
 using CybeNix.Common;
-using CybeNix.Common.Utilities;
+using static CybeNix.Common.Utilities;
 using CybeNix.Diagnostic;
-using CybeNix.Config;
 using CybeNix.DataProcessing;
 
 namespace CybeNix.DataStorage
@@ -434,16 +432,16 @@ namespace CybeNix.DataStorage
         {
             switch (analysis)
             {
-                case AnalysesType.Std:
+                case AnalysesType.StdAndMean:
                     // For Std and Artifact, a key on the channel is enough even if its array is
                     // empty. Spikes, bursts and wavelets below need at least one element.
-                    return this.IsAnalysisPerformed(AnalysesType.Std)
+                    return this.IsAnalysisPerformed(AnalysesType.StdAndMean)
                         ? this.signalStdAndMean.ContainsKey(ch)
                         : false;
 
-                case AnalysesType.Artifact:
+                case AnalysesType.ArtifactDetection:
                     bool artifactDetPerformed =
-                        this.IsAnalysisPerformed(AnalysesType.Artifact);
+                        this.IsAnalysisPerformed(AnalysesType.ArtifactDetection);
                     if (!artifactDetPerformed)
                         return false;
 
@@ -462,14 +460,14 @@ namespace CybeNix.DataStorage
                     }
                     return (this.burstTrains[ch].Length > 0);
 
-                case AnalysesType.NetworkBurstDetection:
+                case AnalysesType.NetBurstDetection:
                     // Network bursts are not stored per channel, so this overload rejects them.
                     // Use the overload without a channel instead.
                     throw new ArgumentException(
                         "Network burst detection does not produce channel data specific.");
 
-                case AnalysesType.Wavelet:
-                    if (!this.IsAnalysisPerformed(AnalysesType.Wavelet)
+                case AnalysesType.WaveLetDetection:
+                    if (!this.IsAnalysisPerformed(AnalysesType.WaveLetDetection)
                         || !this.waveletTrains.ContainsKey(ch))
                     {
                         return false;
@@ -491,14 +489,14 @@ namespace CybeNix.DataStorage
         {
             switch (analysis)
             {
-                case AnalysesType.Std:
-                    return this.IsAnalysisPerformed(AnalysesType.Std)
+                case AnalysesType.StdAndMean:
+                    return this.IsAnalysisPerformed(AnalysesType.StdAndMean)
                         ? this.signalStdAndMean.Count > 0
                         : false;
 
-                case AnalysesType.Artifact:
+                case AnalysesType.ArtifactDetection:
                     bool artifactDetPerformed =
-                        this.IsAnalysisPerformed(AnalysesType.Artifact);
+                        this.IsAnalysisPerformed(AnalysesType.ArtifactDetection);
                     if (!artifactDetPerformed)
                         return false;
 
@@ -535,16 +533,16 @@ namespace CybeNix.DataStorage
                     }
                     return false;
 
-                case AnalysesType.NetworkBurstDetection:
+                case AnalysesType.NetBurstDetection:
                     bool networkDetPerformed =
-                        this.IsAnalysisPerformed(AnalysesType.NetworkBurstDetection);
+                        this.IsAnalysisPerformed(AnalysesType.NetBurstDetection);
                     if (!networkDetPerformed)
                         return false;
     
                     return this.netBursts.Length > 0;
 
-                case AnalysesType.Wavelet:
-                    if (!this.IsAnalysisPerformed(AnalysesType.Wavelet))
+                case AnalysesType.WaveLetDetection:
+                    if (!this.IsAnalysisPerformed(AnalysesType.WaveLetDetection))
                     {
                         return false;
                     }
@@ -613,7 +611,7 @@ namespace CybeNix.DataStorage
             // raised here.
             switch (t)
             {
-                case AnalysesType.Std:
+                case AnalysesType.StdAndMean:
                     // Each case assigns a new collection instead of clearing the current one.
                     // Callers still holding the previous dictionary or array keep seeing the old
                     // entries.
@@ -622,7 +620,7 @@ namespace CybeNix.DataStorage
                     this.newResults = true;
                     break;
 
-                case AnalysesType.Artifact:
+                case AnalysesType.ArtifactDetection:
                     this.artifactTrains = new Dictionary<ChCoord, Artifact[]>();
                     this.artifactRegions = new TimeInterval[0];
                     this.performedAnalysis[t] = false;
@@ -641,13 +639,13 @@ namespace CybeNix.DataStorage
                     this.newResults = true;
                     break;
 
-                case AnalysesType.NetworkBurstDetection:
+                case AnalysesType.NetBurstDetection:
                     this.netBursts = new NetBurst[0];
                     this.performedAnalysis[t] = false;
                     this.newResults = true;
                     break;
 
-                case AnalysesType.Wavelet:
+                case AnalysesType.WaveLetDetection:
                     this.waveletTrains = new Dictionary<ChCoord, Wavelet[]>();
                     this.performedAnalysis[t] = false;
                     this.newResults = true;
@@ -669,12 +667,12 @@ namespace CybeNix.DataStorage
             // NetworkBurstDetection.
             switch (t)
             {
-                case AnalysesType.Std:
+                case AnalysesType.StdAndMean:
                     ClearResults(t);
-                    this.ClearResultsAndLinkedResults(AnalysesType.Artifact);
+                    this.ClearResultsAndLinkedResults(AnalysesType.ArtifactDetection);
                     break;
 
-                case AnalysesType.Artifact:
+                case AnalysesType.ArtifactDetection:
                     ClearResults(t);
                     this.ClearResultsAndLinkedResults(AnalysesType.SpikeDetection);
                     break;
@@ -686,14 +684,14 @@ namespace CybeNix.DataStorage
 
                 case AnalysesType.BurstDetection:
                     ClearResults(t);
-                    this.ClearResultsAndLinkedResults(AnalysesType.NetworkBurstDetection);
+                    this.ClearResultsAndLinkedResults(AnalysesType.NetBurstDetection);
                     break;
 
-                case AnalysesType.NetworkBurstDetection:
+                case AnalysesType.NetBurstDetection:
                     ClearResults(t);
                     break;
 
-                case AnalysesType.Wavelet:
+                case AnalysesType.WaveLetDetection:
                     ClearResults(t);
                     break;
             }

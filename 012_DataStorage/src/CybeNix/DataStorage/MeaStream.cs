@@ -1,5 +1,4 @@
 using CybeNix.Common;
-using CybeNix.Acq;
 using CybeNix.Devices;
 
 namespace CybeNix.DataStorage
@@ -7,6 +6,7 @@ namespace CybeNix.DataStorage
     /// <summary>
     /// A MEA stream is a collection of one or more channels sharing the same sampling rate and belonging to the same MEA-chip.
     /// </summary>
+    [System.Serializable]
     public class MeaStream
     {
         /// <summary>
