@@ -109,10 +109,27 @@ namespace CybeNix.Tests
                 Assert.Equal(new[] { Chs[0], Chs[1] }, read.Chs);
             }
 
-            // Level 0 holds one raw stream only.
-            MeaRecInfo twoStreams = NewRecInfo(new ApsMeaChip());
-            twoStreams.SetSpikeStream(Chs, new SpikeDetSettings.Parameters());
-            Assert.Throws<ArgumentException>(() => new BrwFileLevel0(Path.Combine(dir, "two.brw"), twoStreams, NewNotes("", "", "")));
+        }
+
+        [Fact]
+        public void Brw_Level0TakesARecordingOfTheRawStreamOnly()
+        {
+            MeaRecInfo info = NewRecInfo(new ApsMeaChip());
+            info.SetSpikeStream(new[] { Chs[0] }, new SpikeDetSettings.Parameters());
+            ExpNotes notes = NewNotes("", "", "");
+            Assert.Throws<ArgumentException>(() => new BrwFileLevel0(Path.Combine(dir, "both.brw"), info, notes));
+
+            // Recording raw only: the spike stream stays set but is not recorded.
+            info.OnRecordingStreamsEnabledState(RecMode.Raw);
+            Assert.True(info.IsSetSpikeStream);
+            Assert.False(info.IsRecSpikeStream);
+            Assert.Equal(new[] { StreamType.Raw }, info.RecStreamTypes);
+            Assert.Equal(Chs, info.AllRecChs);
+            WriteBrw(Path.Combine(dir, "raw.brw"), info, notes, Frames(2, 0));
+
+            info.OnRecordingStreamsEnabledState(RecMode.Spk);
+            Assert.False(info.IsRecRawStream);
+            Assert.Throws<ArgumentException>(() => new BrwFileLevel0(Path.Combine(dir, "spikes.brw"), info, notes));
         }
 
         [Fact]

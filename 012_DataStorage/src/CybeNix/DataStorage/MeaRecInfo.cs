@@ -213,23 +213,39 @@ namespace CybeNix.DataStorage
         #endregion
 
         #region Streams
+        /// <summary>
+        /// The streams set and enabled for recording (a stream is enabled until the OnRecording
+        /// members disable it).
+        /// </summary>
+        private MeaStream[] RecStreams
+        {
+            get
+            {
+                return streams.Where(s => s.StreamType == StreamType.Raw ? isRawStreamEnabled :
+                    s.StreamType != StreamType.Spikes || isSpikeStreamEnabled).ToArray();
+            }
+        }
+
         public int NRecStreams
         {
-            get { return streams.Count; }
+            get { return RecStreams.Length; }
         }
 
         public StreamType[] RecStreamTypes
         {
-            get { return streams.Select(s => s.StreamType).ToArray(); }
-        }
-
-        public bool ContainStream(StreamType streamType)
-        {
-            return streams.Any(s => s.StreamType == streamType);
+            get { return RecStreams.Select(s => s.StreamType).ToArray(); }
         }
 
         /// <summary>
-        /// The channels of the given stream, none when the stream is not set.
+        /// True when the stream is set and enabled for recording.
+        /// </summary>
+        public bool ContainStream(StreamType streamType)
+        {
+            return RecStreams.Any(s => s.StreamType == streamType);
+        }
+
+        /// <summary>
+        /// The channels of the given stream (enabled or not), none when the stream is not set.
         /// </summary>
         public ChCoord[] GetRecChs(StreamType streamType)
         {
@@ -278,12 +294,12 @@ namespace CybeNix.DataStorage
 
         public bool IsSetRawStream
         {
-            get { return ContainStream(StreamType.Raw); }
+            get { return streams.Any(s => s.StreamType == StreamType.Raw); }
         }
 
         public bool IsSetSpikeStream
         {
-            get { return ContainStream(StreamType.Spikes); }
+            get { return streams.Any(s => s.StreamType == StreamType.Spikes); }
         }
 
         public ChCoord[] RawRecChs
@@ -402,12 +418,12 @@ namespace CybeNix.DataStorage
         /// </summary>
         public bool IsRecRawStream
         {
-            get { return IsSetRawStream && isRawStreamEnabled; }
+            get { return ContainStream(StreamType.Raw); }
         }
 
         public bool IsRecSpikeStream
         {
-            get { return IsSetSpikeStream && isSpikeStreamEnabled; }
+            get { return ContainStream(StreamType.Spikes); }
         }
 
         public void OnRecordingSetNoiseEvaluation(NoiseEvaluation noiseEvaluation, Dictionary<ChCoord, float[]> manualStdMean)
