@@ -1,5 +1,4 @@
 using CybeNix.Common;
-using CybeNix.ConfigFile;
 using System;
 using System.Windows.Forms;
 using System.Drawing.Drawing2D;

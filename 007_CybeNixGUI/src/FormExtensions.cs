@@ -32,7 +32,7 @@ namespace CybeNix.GUI
             while (owner.MdiParent != null)
                 owner = owner.MdiParent;
 
-            var ownerDimForm = new global::DimmingForm();
+            var ownerDimForm = new CybeNix.GUI.Forms.DimmingForm();
             ownerDimForm.Owner = owner;
             ownerDimForm.StartPosition = FormStartPosition.Manual;
             ownerDimForm.Location = owner.Location;

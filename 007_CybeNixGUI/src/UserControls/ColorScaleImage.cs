@@ -430,7 +430,7 @@ namespace CybeNix.GUI.UserControls
         {
             switch (colorScale)
             {
-                case ColorScales.Classis: return Color.DeepSkyBlue;
+                case ColorScales.BlackGreenWhite: return Color.DeepSkyBlue;
                 case ColorScales.BlackRedYellowWhite: return Color.DeepSkyBlue;
                 case ColorScales.BlueGreenYellowRed: return Color.Black;
                 case ColorScales.BlueWhiteRed: return Color.Yellow;
@@ -793,7 +793,7 @@ namespace CybeNix.GUI.UserControls
         private void ColorScaleRepresenter_KeyDown(object sender, KeyEventArgs e)
         {
             if (e.KeyData.ToString() == "M, Control, Alt")
-                ColorScale = ColorScales.Classis;
+                ColorScale = ColorScales.BlackGreenWhite;
         }
 
         private void ColorScaleRepresenter_MouseEnter(object sender, EventArgs e)
