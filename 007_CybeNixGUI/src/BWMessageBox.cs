@@ -25,6 +25,7 @@ namespace CybeNix.GUI
         Tip,
         Warning,
         Exception,
-        FatalError
+        FatalError,
+        Question
     }    
 }

@@ -499,8 +499,8 @@ namespace CybeNix.GUI
         /// <param name="original">The original bitmap</param>
         /// <param name="oldColor">The old color to be changed. This can be Color.Transparent</param>
         /// <param name="newColor">The new color to be assigned. This can be Color.Transparent</param>
-        /// <param name="tollerance">The tollerance of the match, between 0 and 255</param>
-        public static Bitmap ChangeColor(Bitmap original, Color oldColor, Color newColor, int tollerance)
+        /// <param name="tollerance">The tollerance of the match, between 0 and 255; without it only the exact color matches</param>
+        public static Bitmap ChangeColor(Bitmap original, Color oldColor, Color newColor, int tollerance = 0)
         {
             // The work is done on a clone, so the caller's bitmap is never modified.
             var bitmap = (Bitmap)original.Clone();

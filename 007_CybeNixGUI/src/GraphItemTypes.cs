@@ -13,7 +13,8 @@ namespace CybeNix.GUI
         RasterChLabel,
         RasterChRowLabel,
         RasterTics,
-        Cursors
+        Cursors,
+        StimulationSignPointer
     }
 
     [Serializable]

@@ -8,6 +8,10 @@ namespace CybeNix.GUI
     [Serializable]
     public enum InvalidationReason
     {
-        selChsChanged
+        selChsChanged,
+        New,
+        SpikeDetectionAnalysis,
+        TimeAreaChanged,
+        UserRequest
     }
 }

@@ -249,7 +249,7 @@ namespace CybeNix.GUI.Forms
         /// In debug versions a generic Windows MessageBox is used instead to show exception details.
         /// </summary>
         /// <param name="ex">Specifies the exception to report.</param>
-        public static DialogResult Show(string shownMessageHeading, string shownMessageBody, string mailSubject, Exception ex, Bitmap screenshot, ContinuationMode continuationMode)
+        public static DialogResult Show(string shownMessageHeading, string shownMessageBody, string mailSubject, Exception ex, Bitmap screenshot = null, ContinuationMode continuationMode = ContinuationMode.ContinueExecuting)
         {
             // In debug builds a plain message box replaces this form, so mailing is skipped and
             // the continuation mode is ignored.

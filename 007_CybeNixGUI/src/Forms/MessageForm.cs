@@ -58,7 +58,7 @@ namespace CybeNix.GUI.Forms
 
         public MessageForm(string messageBody, 
 			BWMessageIcon icon,
-			BWMessageButtons buttons)
+			BWMessageButtons buttons = BWMessageButtons.OK)
             : this(null,
             messageBody,
             icon,
