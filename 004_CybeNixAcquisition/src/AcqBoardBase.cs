@@ -126,7 +126,7 @@ namespace CybeNix.Acquisition
             bufferCancelSource = new CancellationTokenSource();
             bufferConsumerTask = new Task(RunBufferConsumer, bufferCancelSource.Token);
             // With 10 frames of 8 channels, one chunk is 160 bytes and the buffer is 8000 bytes.
-            buffer = new CBufferSlim<byte>((DataChunkLength * BUFFER_N_CHUNKS), Mode.BLOCK_ON_FULL_COUNTESY_ON_EMPTY, this,
+            buffer = new CBufferSlim<byte>((DataChunkLength * BUFFER_N_CHUNKS), Mode.BlockingAll, new object[] { this },
                 bufferCancelSource.Token);
             buffer.SetDequeueSignal(this, DataChunkLength);
             buffer.EnqueueSignal = DataChunkLength;
@@ -345,7 +345,7 @@ namespace CybeNix.Acquisition
             while (true)
             {
                 cancel.ThrowIfCancellationRequested();
-                var values = this.buffer.DequeueFirstValues(this, this.DataChunkLength, ref isInterruption);
+                var values = this.buffer.DequeueFirstValues(this, this.DataChunkLength, out isInterruption);
                 this.OnDataAcquired(new DataAcquiredEventArgs(values, this.dataChunkCounter++));
             }
         }

@@ -5,7 +5,7 @@ using System.Linq;
 using CybeNix.Common;
 using CybeNix.Diagnostic;
 using CybeNix.Devices;
-using CybeNix.Queues;
+using Queues;
 using CybeNix.DataProcessing;
 using System.Runtime.Serialization;
 using System.Drawing;
@@ -74,7 +74,7 @@ namespace CybeNix.Acquisition
             calibrationInterval = Acquisition.CalibrationInterval.Long;
             systemChOutput = ApsMeaChipInfo.DEFAULT_SYSTEM_CH;
             hpCutOffFrequency = 0.5f;
-            roi = ApsMeaChipInfo.RoiFullArray(RecMode.SpikeAndLfp);
+            roi = ApsMeaChipInfo.RoiFullArray(RecMode.RawSpk);
 
             frameRateDivider = BcFrameRateDivider.Divider1;
             gainAmplifier = BcGainAmplifier.Gain1;
@@ -318,8 +318,8 @@ namespace CybeNix.Acquisition
         /// </summary>
         public bool IsNoiseEvaluationEnabled
         {
-            // Every method other than Off counts as enabled.
-            get { return noiseEvaluation != NoiseEvaluation.Off; }
+            // Every method other than Disabled counts as enabled.
+            get { return noiseEvaluation != NoiseEvaluation.Disabled; }
         }
 
         /// <summary>
@@ -373,9 +373,9 @@ namespace CybeNix.Acquisition
         {
             get
             {
-                // SpikeAndLfp regions appear both here and in SpikeRecChs.
+                // RawSpk regions appear both here and in SpikeRecChs.
                 return Roi.
-                    Where(r => r.UserRecType == RecMode.Raw || r.UserRecType == RecMode.SpikeAndLfp).
+                    Where(r => r.UserRecType == RecMode.Raw || r.UserRecType == RecMode.RawSpk).
                     Select(r=>r.Chs).
                     ToArray();
             }
@@ -390,7 +390,7 @@ namespace CybeNix.Acquisition
             get
             {
                 var chs = Roi.
-                    Where(r => r.UserRecType == RecMode.SpikeOnly || r.UserRecType == RecMode.SpikeAndLfp).
+                    Where(r => r.UserRecType == RecMode.Spk || r.UserRecType == RecMode.RawSpk).
                     Select(r=>r.Chs);
 
                 // Except also removes duplicate channels within a region, not only the system
@@ -441,7 +441,7 @@ namespace CybeNix.Acquisition
             get
             {
                 var n = 0;
-                AcqChs.ForEach(e => n += e.Length);
+                Array.ForEach(AcqChs, e => n += e.Length);
                 return n;
             }
         }
@@ -554,7 +554,7 @@ namespace CybeNix.Acquisition
                 if (calibrationInterval != other.calibrationInterval ||
                     systemChOutput != other.systemChOutput ||
                     hpCutOffFrequency != other.hpCutOffFrequency ||
-                    !roi.SequencesEqual(other.roi) ||
+                    !Utilities.SequencesEqual(roi, other.roi) ||
                     analogIOMode != other.analogIOMode ||
                     (analogIOMode == AnalogIOMode.CalibrationTrigger && analogIOTriggerDelay != other.analogIOTriggerDelay) ||
                     analogIOCh != other.analogIOCh ||

@@ -221,7 +221,7 @@ namespace CybeNix.Acquisition
                     return false;
                 }
             }
-            Logger.Log(LoggingEventType.Info, "Data correctly written to the chip tag.", "ChipTagWriteBytes");
+            Logger.Log(LoggingEventType.Information, "Data correctly written to the chip tag.", "ChipTagWriteBytes");
             return true;
         }
 

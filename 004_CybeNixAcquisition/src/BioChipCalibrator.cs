@@ -135,7 +135,7 @@ namespace CybeNix.Acquisition
 
             // ApplyOffset also sets the frame wait, so the first readings after enabling are
             // skipped.
-            if (_bioCam.DoesSupportFunc(Common.BioCamFunc.ReferenceOffset))
+            if (_bioCam.DoesSupportFunc(Common.BioCamFunc.ProgrammableReferenceOffset))
                 ApplyOffset(_currentOffset == double.MinValue ? START_VALUE : _currentOffset);
 
             _calibratorTask = new Task(Run);
@@ -172,7 +172,7 @@ namespace CybeNix.Acquisition
         {
             if (!_calibrate)
                 return false;
-            if (!_bioCam.DoesSupportFunc(BioCamFunc.ReferenceOffset))
+            if (!_bioCam.DoesSupportFunc(BioCamFunc.ProgrammableReferenceOffset))
                 return false;
 
             lock (_lock)

@@ -104,7 +104,7 @@ internal static class BoardVersionReader
             if (msg_bc[1] != BcConst.Imm_HW_FW_VERSION_HEADER[1])
                 return false;
             version = new Version(msg_bc[2], msg_bc[3]);
-            Logger.Log(LoggingEventType.INFORMATION,
+            Logger.Log(LoggingEventType.Information,
                 "BioCAM Hardware Version: " + version.Major + "." +
                 version.Minor ,
                 "GetHardwareVersion");
@@ -147,7 +147,7 @@ internal static class BoardVersionReader
             int build = msg_bc[6] * 255 + msg_bc[7];
             int revision = msg_bc[8] * 255 + msg_bc[9];
             version = new Version(major, minor, build, revision);
-            Logger.Log(LoggingEventType.INFORMATION,
+            Logger.Log(LoggingEventType.Information,
                 "BioCAM Firmware Version: " + version.Major + "." +
                     version.Minor + "." + version.Build + "." +
                     version.Revision,

@@ -46,6 +46,7 @@ namespace CybeNix.Common
         LineScanAcqMode,
         ClosedLoop,
         ProgrammableReferenceOffset,
+        LegacyNoAckFirmwareTrigger_noAckHardwareV1,
     }
 
     /// <summary>
