@@ -70,6 +70,11 @@ namespace CybeNix.Acquisition
         bool IsMsgLoggingEnabled { get; set; }
 
         /// <summary>
+        /// Gets whether a reference offset calibration is running.
+        /// </summary>
+        bool IsAutocalibrating { get; }
+
+        /// <summary>
         /// Gets the closed loop server status.
         /// </summary>
         /// <value>
