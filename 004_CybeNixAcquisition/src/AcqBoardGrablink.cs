@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
@@ -67,6 +68,21 @@ namespace CybeNix.Acquisition
         protected static readonly object syncRootStatic = new object();
 
         protected string filePathBioCAM_LxxSP, filePathBioCAM_PxxSC;
+
+        #endregion
+
+        #region Constructor
+
+        /// <summary>
+        /// Writes the camera file of the line-scan BioCAM to the temporary folder, from where
+        /// InitAcqCore hands it to MultiCam.
+        /// </summary>
+        public AcqBoardGrablink(int id)
+            : base(id)
+        {
+            filePathBioCAM_LxxSP = Path.Combine(Path.GetTempPath(), "BioCAM_LxxSP.cam");
+            File.WriteAllBytes(filePathBioCAM_LxxSP, Properties.Resources.BioCamLxxSpData);
+        }
 
         #endregion
 
