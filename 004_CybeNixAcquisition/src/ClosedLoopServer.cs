@@ -88,6 +88,7 @@ namespace CybeNix.Acquisition
                 m_memoryMappedFile.Dispose();
                 m_accessor = null;
                 m_memoryMappedFile = null;
+                m_closedLoopStatus.AcqMode = AcqMode.Stopped;
             }
         }
 
@@ -110,6 +111,11 @@ namespace CybeNix.Acquisition
                         m_accessor.WriteArray(start + 8, data, 0, data.Length);
                         // Updates the header
                         m_accessor.Write(4, m_currentBuffer);
+                        m_closedLoopStatus.AcqMode = AcqMode.Running;
+                        m_closedLoopStatus.AcquiredFramesNo += data.Length / (m_ConnectionData.ChannelCount * 2);
+                        // A pass through the ring ends with its last slot.
+                        if (m_currentBuffer == m_ConnectionData.BufferCount - 1)
+                            m_closedLoopStatus.IterationSoFar++;
                         int readSpot;
                         m_accessor.Read<int>(8, out readSpot); // readSpot=-1 for no reader.
                         bool isReaderOn = readSpot != -1;
@@ -150,6 +156,8 @@ namespace CybeNix.Acquisition
             {
                 // Writer index -1 tells the reader that no new buffer is available.
                 m_accessor.Write(4, -1);
+                m_closedLoopStatus.AcqMode = AcqMode.Paused;
+                OnClosedLoopStatusChanged(new ClosedLoopStatusChangedEventArgs(m_closedLoopStatus));
             }
         }
 
@@ -244,11 +252,30 @@ namespace CybeNix.Acquisition
             }
         }
 
+        /// <summary>
+        /// Running while chunks are written to the ring, Paused after <see cref="Pause"/>.
+        /// </summary>
+        public enum AcqMode
+        {
+            Stopped,
+            Running,
+            Paused
+        }
+
         public struct Status
         {
             public bool Enabled;
             public bool IsReaderOn;
             public double BufferLevel;
+            public AcqMode AcqMode;
+            /// <summary>
+            /// Frames written to the ring since it was mounted.
+            /// </summary>
+            public long AcquiredFramesNo;
+            /// <summary>
+            /// Complete passes through the ring since it was mounted.
+            /// </summary>
+            public int IterationSoFar;
 
             public void Set(bool isReaderOn, double bufferLevel)
             {
@@ -264,6 +291,9 @@ namespace CybeNix.Acquisition
                     status.Enabled = false;
                     status.IsReaderOn = false;
                     status.BufferLevel = 0;
+                    status.AcqMode = ClosedLoopServer.AcqMode.Stopped;
+                    status.AcquiredFramesNo = 0;
+                    status.IterationSoFar = 0;
                     return status;
                 }
             }
