@@ -346,6 +346,8 @@ namespace CybeNix.Acquisition
             {
                 cancel.ThrowIfCancellationRequested();
                 var values = this.buffer.DequeueFirstValues(this, this.DataChunkLength, out isInterruption);
+                // A dequeue cut short by the cancellation returns no chunk to hand on.
+                cancel.ThrowIfCancellationRequested();
                 this.OnDataAcquired(new DataAcquiredEventArgs(values, this.dataChunkCounter++));
             }
         }
