@@ -109,6 +109,16 @@ namespace CybeNix.Tests
                 Assert.Equal(new[] { Chs[0], Chs[1] }, read.Chs);
             }
 
+            // A recording of a single channel (e.g. one exported channel).
+            string single = Path.Combine(dir, "single.brw");
+            MeaRecInfo one = NewRecInfo(new ApsMeaChip());
+            one.SetRawStream(new[] { Chs[1] });
+            WriteBrw(single, one, NewNotes("", "", ""), new[] { new short[] { 7 }, new short[] { 2048 } });
+            using (ISrcMeaFile file = IOUtilities.LoadBrwSourceMeaDataFile(single))
+            {
+                Assert.Equal(new short[] { 4095 - 7, 4095 - 2048 }, file.GetRawDigitalData(0, new[] { Chs[1] }, 0, 2)[0]);
+                Assert.Equal(0d, file.GetRawAnalogData(0, new[] { Chs[1] }, 1, 1)[0][0]);
+            }
         }
 
         [Fact]

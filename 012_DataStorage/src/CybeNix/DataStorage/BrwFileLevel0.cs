@@ -95,8 +95,8 @@ namespace CybeNix.DataStorage
 				else if (this.FileHeader.version == 300)
 				{
 					this.invertedSignal = -1;
-					maximumVoltage = 4.125;
-					minimumVoltage = -4.125;
+					maximumVoltage = 4125;
+					minimumVoltage = -4125;
 
 					this.aConvLSB = ((this.invertedSignal) * ((maximumVoltage - minimumVoltage) / this.iSignalLevels));
 					this.aConvOffset = (this.invertedSignal) * (minimumVoltage);
@@ -1339,7 +1339,7 @@ namespace CybeNix.DataStorage
 					// hashtable to quickly jump to the right column
 					int[] positionsChCoords = new int[0];
 
-					if (chCoords.Length != this.FileHeader.recordedChannelsCoords.Length)
+					if (chCoords.Length != this.FileHeader.recordedChannelsCoords.Length || chCoords.Length == 1)
 					{
 						positionsChCoords = FillPositionsChCoord(chCoords);
 					}
@@ -1422,7 +1422,7 @@ namespace CybeNix.DataStorage
 					// hashtable to quickly jump to the right column
 					int[] positionsChCoords = new int[0];
 
-					if (chCoords.Length != this.FileHeader.recordedChannelsCoords.Length)
+					if (chCoords.Length != this.FileHeader.recordedChannelsCoords.Length || chCoords.Length == 1)
 					{
 						positionsChCoords = FillPositionsChCoord(chCoords);
 					}
@@ -1605,7 +1605,7 @@ namespace CybeNix.DataStorage
 
 					int[] positionsChCoords = new int[0];
 
-					if (chCoords.Length != this.FileHeader.recordedChannelsCoords.Length)
+					if (chCoords.Length != this.FileHeader.recordedChannelsCoords.Length || chCoords.Length == 1)
 					{
 						int pos = 0;
 						positionsChCoords = new int[chCoords.Length];
