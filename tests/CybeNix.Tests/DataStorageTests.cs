@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using CybeNix.Acquisition;
 using CybeNix.Common;
 using CybeNix.DataProcessing;
 using CybeNix.DataStorage;
@@ -140,6 +141,48 @@ namespace CybeNix.Tests
             info.OnRecordingStreamsEnabledState(RecMode.Spk);
             Assert.False(info.IsRecRawStream);
             Assert.Throws<ArgumentException>(() => new BrwFileLevel0(Path.Combine(dir, "spikes.brw"), info, notes));
+        }
+
+        [Fact]
+        public void Recording_AcquiredFramesMaskedToTheRawChannels_AreReadBackUnderTheirChannels()
+        {
+            // Frames of two acquired groups: (1,1) (1,2) (1,3) then (2,1) (2,2).
+            ChCoord[][] acqChs =
+            {
+                new[] { new ChCoord(1, 1), new ChCoord(1, 2), new ChCoord(1, 3) },
+                new[] { new ChCoord(2, 1), new ChCoord(2, 2) },
+            };
+            MeaRecInfo info = new MeaRecInfo(0, new ApsMeaChip(), acqChs, null);
+            info.OnRecordingSetDestPath(Path.Combine(dir, "live.brw"));
+            info.OnRecordingSetDuration(2, TimeUnitMeasures.Seconds);
+            AcqSettings settings = new AcqSettings();
+            settings.SetSamplingRate(8000);
+            info.OnRecordingSetAcqBoardSettings(settings);
+            Assert.Equal(16000, info.NRecFrames);
+            Assert.Equal(10, info.OnRecordingGetNBytesPerAcqFrame());
+
+            // Raw channels in another order than acquired.
+            ChCoord[] raw = { new ChCoord(2, 2), new ChCoord(1, 2), new ChCoord(1, 3) };
+            info.SetRawStream(raw);
+            MeaAcqMask mask = info.OnRecordingGetAcqMask(raw);
+            Assert.Equal(1, mask.ChLookup[raw[1]]);
+
+            // Sample value = 10 * frame + position in the acquired frame.
+            short[] acquired = Enumerable.Range(0, 3 * 5).Select(i => (short)(10 * (i / 5) + i % 5)).ToArray();
+            byte[] data = new byte[acquired.Length * 2];
+            Buffer.BlockCopy(acquired, 0, data, 0, data.Length);
+            BrwFileLevel0 file = new BrwFileLevel0(info.SourceFilePaths[0], info, NewNotes("", "", ""));
+            file.InitWriting();
+            file.WriteRawData(0, mask.GetMaskedBytes(data, 0, 3), 3);
+            file.FinishWriting();
+
+            using (ISrcMeaFile read = IOUtilities.LoadBrwSourceMeaDataFile(info.SourceFilePaths[0]))
+            {
+                Assert.Equal(8000d, read.GetSamplingRate(0));
+                short[][] samples = read.GetRawDigitalData(0, new[] { raw[0], raw[2] }, 0, 3);
+                Assert.Equal(new short[] { 4095 - 4, 4095 - 14, 4095 - 24 }, samples[0]);
+                Assert.Equal(new short[] { 4095 - 2, 4095 - 12, 4095 - 22 }, samples[1]);
+            }
         }
 
         [Fact]

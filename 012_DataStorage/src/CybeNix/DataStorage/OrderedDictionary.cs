@@ -6,7 +6,6 @@ namespace CybeNix.DataStorage
     /// <summary>
     /// A dictionary that keeps its entries in insertion order, reachable by key and by position.
     /// </summary>
-    [Serializable]
     public class OrderedDictionary<K, V>
     {
         private List<K> keys = new List<K>();
