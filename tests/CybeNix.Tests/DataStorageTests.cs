@@ -12,6 +12,16 @@ using Xunit;
 
 namespace CybeNix.Tests
 {
+    /// <summary>
+    /// Reading a BRW builds its notes from the user settings, which the settings tests replace:
+    /// run apart from them.
+    /// </summary>
+    [CollectionDefinition("DataStorage", DisableParallelization = true)]
+    public class DataStorageCollection
+    {
+    }
+
+    [Collection("DataStorage")]
     public class DataStorageTests : IDisposable
     {
         static readonly ChCoord[] Chs = { new ChCoord(1, 1), new ChCoord(2, 5), new ChCoord(64, 64) };
@@ -197,7 +207,7 @@ namespace CybeNix.Tests
             using (BrwFileLevel0 file = new BrwFileLevel0(a))
             {
                 Assert.Equal(hash, file.GetMeaRecInfo(0).SourceFileHashes[0]);
-                file.ExpNotes["Comments"] = "edited later";
+                file.StoreAdditionalInformation(NewNotes("x", "", "edited later"), -1, StreamType.Null);
                 file.SaveExperimentNotes();
             }
             Assert.Equal(hash, IOUtilities.GetBrwFileHash(a));
