@@ -7,7 +7,6 @@ using System.IO;
 using CybeNix.Diagnostic;
 using CybeNix.Common;
 using CybeNix.Acquisition;
-using CybeNix.Datasets;
 using System.Windows.Forms;
 
 namespace CybeNix.Configurations

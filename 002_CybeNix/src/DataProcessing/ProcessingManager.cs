@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 
 using CybeNix.Common;
-using CybeNix.Common.Utilities;
+using static CybeNix.Common.Utilities;
 using CybeNix.DataStorage;
 using CybeNix.DataSupport;
 using CybeNix.Diagnostic;

@@ -6,7 +6,7 @@ using CybeNix.Common;
 using CybeNix.Diagnostic;
 using CybeNix.DataProcessing;
 using System.Runtime.InteropServices;
-using CybeNix.Common.Utilities;
+using static CybeNix.Common.Utilities;
 using CybeNix.Configurations;
 using System.Windows.Forms;
 

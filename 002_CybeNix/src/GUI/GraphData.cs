@@ -6,7 +6,7 @@ using ZedGraph;
 using System.Reflection;
 using System.Linq;
 using CybeNix.Common;
-using CybeNix.Common.Utilities;
+using static CybeNix.Common.Utilities;
 using CybeNix.Devices;
 
 namespace CybeNix.GUI

@@ -6,7 +6,7 @@ using System.Drawing;
 using CybeNix.Diagnostic;
 using ZedGraph;
 using CybeNix.Common;
-using CybeNix.Common.Utilities;
+using static CybeNix.Common.Utilities;
 using CybeNix.DataStorage;
 using CybeNix.Configurations;
 using CybeNix.DataProcessing;

@@ -4,10 +4,7 @@ using System.Windows.Forms;
 
 using CybeNix.Acquisition;
 using CybeNix.Common;
-using CybeNix.GUI.Menus;
-using CybeNix.GUI.Panels;
 using CybeNix.GUI.UserControls;
-using CybeNix.Analysis;
 
 namespace CybeNix.GUI
 {

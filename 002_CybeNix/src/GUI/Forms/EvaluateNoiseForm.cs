@@ -8,7 +8,7 @@ using CybeNix.Acquisition;
 using CybeNix.Common;
 using CybeNix.DataStorage;
 using CybeNix.GUI.UserControls;
-using CybeNix.Common.Utilities;
+using static CybeNix.Common.Utilities;
 using CybeNix.DataProcessing.ConstAlgorithms;
 using CybeNix.DataProcessing;
 using CybeNix.GUI.Controls;

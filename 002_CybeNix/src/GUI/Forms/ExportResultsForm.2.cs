@@ -1,14 +1,8 @@
 using CybeNix.Common;
 using CybeNix.DataStorage;
-using CybeNix.DataStorage.LowLevel;
-using CybeNix.GUI.AdvancedControls.ProgressBars;
-using CybeNix.GUI.CommonUserElements;
-using CybeNix.GUI.MeaRecExport;
 using csmatio.io;
 using csmatio.types;
-using Extensions;
 using NeuroExplorer.Data;
-using DaldaRa.GUI;
 using System;
 using System.Collections.Generic;
 using System.Linq;

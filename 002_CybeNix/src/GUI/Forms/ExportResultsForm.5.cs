@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using CybeNix.GUI.Controls;
 using CybeNix.Configurations;
-using CybeNix.GUI.SandDockController;
 using CybeNix.DataProcessing;
 using csmatio.io;
 using csmatio.types;

@@ -7,8 +7,6 @@ using CybeNix.DataStorage;
 using CybeNix.Devices;
 using System.Xml.Serialization;
 
-using CybeNix.BWIO;
-using NSConversion;
 
 namespace CybeNix.GUI.Forms
 {

@@ -6,12 +6,10 @@ using System.Windows.Forms;
 using CybeNix.Diagnostic;
 using ZedGraph;
 using CybeNix.Common;
-using CybeNix.Common.Utilities;
+using static CybeNix.Common.Utilities;
 using CybeNix.DataProcessing;
 using CybeNix.GUI;
-using CybeNix.GUI.Dialogs;
 using System.Drawing.Drawing2D;
-using CybeNix.Controls;
 using System.ComponentModel;
 
 namespace CybeNix.GUI.UserControls

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using CybeNix.DataStorage;
 using CybeNix.Common;
-using CybeNix.Common.Utilities;
+using static CybeNix.Common.Utilities;
 using CybeNix.GUI.Forms;
 using CybeNix.GUI;
 using TD.SandDock;

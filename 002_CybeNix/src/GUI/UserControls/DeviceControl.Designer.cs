@@ -2,12 +2,11 @@ using System;
 using System.Windows.Forms;
 using CybeNix.GUI.UserControls;
 using CybeNix.Common;
-using CybeNix.Common.Utilities;
+using static CybeNix.Common.Utilities;
 using CybeNix.DataStorage;
 using CybeNix.GUI.Forms;
 using CybeNix.GUI;
 using System.Drawing;
-using CybeNix.GUI.ClusteringTableUnfixedWidth;
 using CybeNix.Configurations;
 using CybeNix.Diagnostic;
 

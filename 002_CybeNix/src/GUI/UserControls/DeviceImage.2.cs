@@ -10,9 +10,8 @@ using System.Windows.Forms;
 
 using CybeNix.Configurations;
 using CybeNix.Common;
-using CybeNix.Common.Utilities;
+using static CybeNix.Common.Utilities;
 using CybeNix.Devices;
-using CybeNix.GUI.ChartObjects;
 using CybeNix.GUI;
 #endregion
 

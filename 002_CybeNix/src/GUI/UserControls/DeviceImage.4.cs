@@ -7,7 +7,7 @@ using System.Linq;
 using System.Windows.Forms;
 using System.IO;
 using CybeNix.Common;
-using CybeNix.Common.Utilities;
+using static CybeNix.Common.Utilities;
 using CybeNix.DataProcessing;
 using CybeNix.DataStorage;
 

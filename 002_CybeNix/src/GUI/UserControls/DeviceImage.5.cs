@@ -1,10 +1,3 @@
-using CybeNix.ApplicationManager;
-using CybeNix.BWAcq.Helpers;
-using CybeNix.BWCommon;
-using CybeNix.BWCommon.Channels;
-using CybeNix.BWCore.Helpers;
-using CybeNix.Helpers;
-using CybeNix.ToolsManager;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -13,7 +6,6 @@ using System.Drawing.Imaging;
 using System.Drawing.Drawing2D;
 using System.Threading;
 using System.Windows.Forms;
-using CybeNix.ToolsManager.Classes;
 
 namespace CybeNix.GUI.UserControls
 {

@@ -4,14 +4,12 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using System.Drawing;
-using CybeNix.Utils;
 using Encoder = System.Drawing.Imaging.Encoder;
 using EncoderParameter = System.Drawing.Imaging.EncoderParameter;
 using EncoderParameters = System.Drawing.Imaging.EncoderParameters;
 using ImageCodecInfo = System.Drawing.Imaging.ImageCodecInfo;
 using ImageFormat = System.Drawing.Imaging.ImageFormat;
 using CybeNix.Diagnostic;
-using CybeNix.Config;
 using CybeNix.Common;
 using System.ComponentModel;
 

@@ -7,12 +7,11 @@ using ZedGraph;
 
 using CybeNix.Common;
 using CybeNix.Configurations;
-using CybeNix.Common.Utilities;
+using static CybeNix.Common.Utilities;
 using CybeNix.DataProcessing;
 using CybeNix.DataStorage;
 using CybeNix.Diagnostic;
 using CybeNix.GUI.UserControls;
-using CybeNix.DataProcessing.NullableFunctions;
 
 namespace CybeNix.GUI.UserControls
 {

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using CybeNix.DataStorage;
 using CybeNix.DataProcessing;
-using CybeNix.Core;
 using CybeNix.GUI.Forms;
 
 namespace CybeNix.GUI.UserControls

@@ -9,7 +9,7 @@ using CybeNix.DataProcessing;
 using CybeNix.GUI;
 using CybeNix.Diagnostic;
 using CybeNix.DataStorage;
-using CybeNix.Common.Utilities;
+using static CybeNix.Common.Utilities;
 
 namespace CybeNix.GUI.UserControls
 {

@@ -9,7 +9,7 @@ using CybeNix.Acquisition;
 using CybeNix.GUI;
 using CybeNix.GUI.Forms;
 using CybeNix.Common;
-using CybeNix.Common.Utilities;
+using static CybeNix.Common.Utilities;
 using CybeNix.Configurations;
 using CybeNix.DataProcessing;
 using CybeNix.DataStorage;

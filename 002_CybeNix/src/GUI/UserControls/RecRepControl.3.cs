@@ -14,7 +14,7 @@ using CybeNix.Acquisition;
 using CybeNix.Common;
 using CybeNix.DataStorage;
 using CybeNix.Acquisition.ClosedLoopServer;
-using CybeNix.Common.Utilities;
+using static CybeNix.Common.Utilities;
 
 namespace CybeNix.GUI.UserControls
 {

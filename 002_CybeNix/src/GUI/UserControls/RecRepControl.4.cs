@@ -8,13 +8,10 @@ using System.Reflection;
 using ZedGraph;
 using CybeNix.Common;
 using CybeNix.Configurations;
-using CybeNix.Data;
 using CybeNix.DataProcessing;
 using CybeNix.GUI.Controls;
 using CybeNix.GUI.Forms;
 using CybeNix.Acquisition;
-using CybeNix.Core;
-using CybeNix.GUI.Tools;
 
 namespace CybeNix.GUI.UserControls
 {

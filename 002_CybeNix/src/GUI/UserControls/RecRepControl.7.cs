@@ -9,23 +9,16 @@ using CybeNix.GUI;
 using CybeNix.GUI.Forms;
 using CybeNix.GUI.Controls;
 using CybeNix.Common;
-using CybeNix.ApplicationStructures;
 using CybeNix.Configurations;
 using CybeNix.DataStorage;
 using CybeNix.DataProcessing;
-using CybeNix.DeviceDecode;
 using CybeNix.DataSupport;
-using CybeNix.GUI.Videos;
 using CybeNix;
 using CybeNix.Diagnostic;
-using CybeNix.Common.Plugins;
-using CybeNix.Common.Utilities;
+using static CybeNix.Common.Utilities;
 using CybeNix.Devices;
 using System.Reflection.Emit;
 
-using CybeNix.Configurations.Devices;
-using CybeNix.GUI.Plot;
-using CybeNix.DataAcquisition;
 
 namespace CybeNix.GUI.UserControls
 {

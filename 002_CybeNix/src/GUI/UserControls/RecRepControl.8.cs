@@ -3,16 +3,11 @@ using System.Windows.Forms;
 
 using ZedGraph;
 
-using CybeNix.Core;
 using CybeNix.Common;
-using CybeNix.AcquisitionDevices;
 using CybeNix.Configurations;
 using CybeNix.DataProcessing;
 using CybeNix.IO.HDF5;
 
-using CybeNix.GUI.MainWindow;
-using CybeNix.GUI.MainWindow.SmartPanels;
-using CybeNix.GUI.UserControls.DataViewers;
 using CybeNix.GUI.UserControls;
 using CybeNix.GUI.Forms;
 

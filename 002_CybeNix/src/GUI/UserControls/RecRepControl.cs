@@ -19,7 +19,7 @@ using CybeNix.DataProcessing.Scheduling;
 using CybeNix.Configurations;
 using CybeNix.GUI.Forms;
 using CybeNix.GUI.Controls;
-using CybeNix.Common.Utilities;
+using static CybeNix.Common.Utilities;
 
 namespace CybeNix.GUI.UserControls
 {

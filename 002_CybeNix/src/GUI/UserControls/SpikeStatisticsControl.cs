@@ -10,7 +10,7 @@ using CybeNix.DataStorage;
 using CybeNix.DataProcessing;
 using CybeNix.Diagnostic;
 using ZedGraph;
-using CybeNix.Common.Utilities;
+using static CybeNix.Common.Utilities;
 using System.ComponentModel;
 
 namespace CybeNix.GUI.UserControls
