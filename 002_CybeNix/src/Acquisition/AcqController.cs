@@ -220,11 +220,11 @@ namespace CybeNix.Acquisition {
 			// Does nothing unless stopped; an active stream is left as is.
 			if (acqStatus.IsStopped()) {
 				if (!bioCam.IsConnected)
-					MainForm.Instance.ShowMessageForm("Connection Problem", "The BioCAM does not appear to be connected.", "", BWMessageIcon.Error);
+					MainForm.Instance.ShowMessageForm("Connection Problem", "The BioCAM does not appear to be connected.", "", BWMessageIcon.FatalError);
 				else {
 					PreparePipeline();
 					if(!bioCam.Start())
-						MainForm.Instance.ShowMessageForm("Error", "An error occurred while starting the acquisition.", "", BWMessageIcon.Error);
+						MainForm.Instance.ShowMessageForm("Error", "An error occurred while starting the acquisition.", "", BWMessageIcon.FatalError);
 					else {
 						// Data is routed only after Start succeeds, otherwise the status stays
 						// stopped.
@@ -675,7 +675,7 @@ namespace CybeNix.Acquisition {
 					BottomToolStripManager.Instance.ShowLabel("No valid channels for performing spike detection", true);
 				else
 				if (preferencesForceInvert && AppPreferences.Instance.warningPrompts.informOnFewSuitableChannelsForSpikeDetection && e.BaseStdMean.Count < meaRecInfo.SpikeNRecChs / 2) {
-					MainForm.Instance.ShowMessageForm("Warning", "Few channels are suitable for spike detection", "Only " + e.BaseStdMean.Count + " channels have noise level in a valid range and will be used for spike detection." + Environment.NewLine + "This might indicate a wrongly connected or a faulty chip.", BWMessageIcon.Error, BWMessageButtons.Ok, true, (r) => {
+					MainForm.Instance.ShowMessageForm("Warning", "Few channels are suitable for spike detection", "Only " + e.BaseStdMean.Count + " channels have noise level in a valid range and will be used for spike detection." + Environment.NewLine + "This might indicate a wrongly connected or a faulty chip.", BWMessageIcon.FatalError, BWMessageButtons.OK, true, (r) => {
 						AppPreferences.Instance.warningPrompts.informOnFewSuitableChannelsForSpikeDetection = r.PromptNextTime;
 					});
 					preferencesForceInvert = false;

@@ -150,7 +150,7 @@ namespace CybeNix.DataProcessing.Scheduling
 
         object resourceLock = new object();
 
-        public void PlaceAfter(SWorker leader, SWorker follower, int period)
+        public void PlaceAfter(SWorker leader, SWorker follower, int period = 0)
         {
             lock (resourceLock)
             {
