@@ -687,10 +687,10 @@ class BsrFile
         // This covers both a file that could not be opened and one whose header was rejected.
         if (!_isCorrectlyInitiated)
         {
-            return ProcessResult.processAborted;
+            return ProcessResult.UnableToAccomplish;
         }
 
-        ProcessResult _result = ProcessResult.processFinished;
+        ProcessResult _result = ProcessResult.Successful;
 
         /* Create the array of phase source files */
         _phaseSourceFiles = new PhaseInfo[_storediteFormat.PhaseCount];
@@ -716,7 +716,7 @@ class BsrFile
             catch (Exception ex)
             {
                 AppMessagesManager.Instance.AddException(ex);
-                _result = ProcessResult.processAborted;
+                _result = ProcessResult.UnableToAccomplish;
             }
 
             /* Close the streams */
@@ -726,7 +726,7 @@ class BsrFile
         {
             AppMessagesManager.Instance.AddException(new NullReferenceException("Object reference not set to an instance of the object."));
 
-            return ProcessResult.processAborted;
+            return ProcessResult.UnableToAccomplish;
         }
 
         _fsSessionResults.Close();
@@ -780,7 +780,7 @@ class BsrFile
                             continue;
                         }
 
-                        return ProcessResult.processAborted;
+                        return ProcessResult.UserAborted;
                     }
 
                     // Compute the hash for the read file
@@ -804,7 +804,7 @@ class BsrFile
                             continue;
                         }
 
-                        return ProcessResult.processAborted;
+                        return ProcessResult.UserAborted;
                     }
                     else
                     {
@@ -814,12 +814,12 @@ class BsrFile
                 } // END IF OK PRESSED
                 else // CANCEL PRESSED
                 {
-                    return ProcessResult.processAborted;
+                    return ProcessResult.UserAborted;
                 }
             }
         }
 
-        return ProcessResult.processFinished;
+        return ProcessResult.Successful;
     }
 
 

@@ -213,7 +213,7 @@ namespace CybeNix
 		public static bool InstallComponent(string url, string friendlyName)
 		{
 			MessageForm msgForm = new MessageForm("The current version of this application requires " + friendlyName + ", which is currently missing on this machine." +
-				BWApp.NewLineSpaced + "The component will now be downloaded and installed.", BWMessageIcon.Information);
+				BWApp.NewLineSpaced + "The component will now be downloaded and installed.", BWMessageIcon.Info);
 			msgForm.ShowInTaskbar = true;
 			msgForm.StartPosition = FormStartPosition.CenterScreen;
 			msgForm.ShowDialog();
@@ -238,7 +238,7 @@ namespace CybeNix
 				// Handle the cancel request
 				progForm.ProcessStatusChanged += progFormCb = new ProgressBarForm.ProcessStatusChangedEventHandler((object sender, ProgressBarForm.ProcessStatusChangedEventArgs e) =>
 				{
-					if (e.ProcessStatus == DataProcessing.ProcessStatus.Cancel)
+					if (e.ProcessStatus == DataProcessing.ProcessStatus.Aborted)
 						client.CancelAsync();
 				});
 
@@ -266,7 +266,7 @@ namespace CybeNix
 			// Check if an error occurred
 			if (errorMsg != null)
 			{
-				msgForm = new MessageForm(errorMsg + msgExit, BWMessageIcon.Error);
+				msgForm = new MessageForm(errorMsg + msgExit, BWMessageIcon.FatalError);
 				msgForm.ShowInTaskbar = true;
 				msgForm.StartPosition = FormStartPosition.CenterScreen;
 				msgForm.ShowDialog();
@@ -289,7 +289,7 @@ namespace CybeNix
 			}
 			catch (Exception)
 			{
-				msgForm = new MessageForm("An error occurred while installing the required component. " + msgExit, BWMessageIcon.Error);
+				msgForm = new MessageForm("An error occurred while installing the required component. " + msgExit, BWMessageIcon.FatalError);
 				msgForm.ShowInTaskbar = true;
 				msgForm.StartPosition = FormStartPosition.CenterScreen;
 				msgForm.ShowDialog();
@@ -298,7 +298,7 @@ namespace CybeNix
 			proc.WaitForExit();
 			if (proc.ExitCode != 0)
 			{
-				msgForm = new MessageForm("An error occurred while installing the required component. " + msgExit, BWMessageIcon.Error);
+				msgForm = new MessageForm("An error occurred while installing the required component. " + msgExit, BWMessageIcon.FatalError);
 				msgForm.ShowInTaskbar = true;
 				msgForm.StartPosition = FormStartPosition.CenterScreen;
 				msgForm.ShowDialog();

@@ -44,6 +44,7 @@ namespace CybeNix.DataProcessing
         /// </summary>
         Unknown,
         SpikeDetectionConversionFactor,
+        SpikeSorting,
         /// <summary>
         /// The number of analyses before it; keep it last.
         /// </summary>

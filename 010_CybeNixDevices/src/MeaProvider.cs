@@ -13,5 +13,6 @@ namespace CybeNix.Devices
 		/// </summary>
 		[Description("melreVan")]
 		_melreVan,
+		MultiChannelSystem,
 	}
 }

@@ -226,7 +226,7 @@ namespace CybeNix.DataProcessing
         /// </summary>
         public void MountBuffer(int chQueueSize, CancellationToken token)
         {
-            rawBuffer = new MultiCBufferSlim<short>(chQueueSize, Mode.Many_To_One, meaRecInfo.AllNRecChs, null, token);
+            rawBuffer = new MultiCBufferSlim<short>(chQueueSize, Mode.Growable, meaRecInfo.AllNRecChs, null, token);
             rawBuffer.SizeLimit = Int32.MaxValue;
         }
 

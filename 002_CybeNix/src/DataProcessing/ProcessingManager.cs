@@ -50,7 +50,7 @@ namespace CybeNix.DataProcessing
                 }
 
                 // If new status is Cancelled, then release the paused thread and cancel the analysis
-                if (processStatus == ProcessStatus.Cancelled)
+                if (processStatus == ProcessStatus.Aborted)
                 {
                     pauseSource.UnPause();
                     // cancelSource is never replaced, so once cancelled this instance stays
@@ -360,7 +360,7 @@ namespace CybeNix.DataProcessing
                                 // the run is already cancelled. Listeners then get Cancelled for
                                 // artifact detection twice: here, and from the call below, which
                                 // sees the cancelled token.
-                                if (artifactDetectionStatus == false && skipArtifactErrors == false && processStatus != ProcessStatus.Cancelled)
+                                if (artifactDetectionStatus == false && skipArtifactErrors == false && processStatus != ProcessStatus.Aborted)
                                 {
                                     cancelSource.Cancel();
 
@@ -369,7 +369,7 @@ namespace CybeNix.DataProcessing
                                     if (AnalysisPerformed != null)
                                     {
                                         AnalysisPerformed(new AnalysisPerformedEventArgs((byte)threadIndex, AnalysesType.ArtifactDetection,
-                                            ProcessResult.Cancelled));
+                                            ProcessResult.UserAborted));
                                     }
                                 }
                                 // When a failure is skipped the token is not cancelled, so this
@@ -393,9 +393,9 @@ namespace CybeNix.DataProcessing
                                     SendAnalysisPerformedEvent(AnalysesType.BurstDetection);
                                 }
                                 break;
-                            case AnalysesType.PopBurstDetection:
+                            case AnalysesType.NetBurstDetection:
                                 break;
-                            case AnalysesType.None:
+                            case AnalysesType.Unknown:
                                 break;
                         }
                     }
@@ -413,19 +413,19 @@ namespace CybeNix.DataProcessing
                 if (cancelSource.IsCancellationRequested)
                 {
                     // One closing event, typed Cancelled, after all devices.
-                    SendAnalysisPerformedEvent(AnalysesType.Cancelled);
+                    SendAnalysisPerformedEvent(AnalysesType.Unknown);
                 }
             }
             catch (Exception ex)
             {
                 // Exceptions are logged and reported with type Cancelled and
-                // ProcessResult.Exception, never rethrown.
+                // ProcessResult.UnableToAccomplish, never rethrown.
                 AppMessagesManager.Instance.AddException(ex);
 
                 if (AnalysisPerformed != null)
                 {
-                    AnalysisPerformed(new AnalysisPerformedEventArgs((byte)threadIndex, AnalysesType.Cancelled,
-                        ProcessResult.Exception, ex));
+                    AnalysisPerformed(new AnalysisPerformedEventArgs((byte)threadIndex, AnalysesType.Unknown,
+                        ProcessResult.UnableToAccomplish, ex));
                 }
             }
         }
@@ -505,11 +505,11 @@ namespace CybeNix.DataProcessing
         }
 
         /// <summary>
-        /// Retrieves the type of the next analysis to be performed. Returns AnalysesType.Cancelled when none is left.
+        /// Retrieves the type of the next analysis to be performed. Returns AnalysesType.Unknown when none is left.
         /// </summary>
         internal AnalysesType GetNextAnalysisType()
         {
-            AnalysesType analysesType = AnalysesType.Cancelled;
+            AnalysesType analysesType = AnalysesType.Unknown;
 
             int index;
             int nextIndex = GetNextIndex(out index);
@@ -582,7 +582,7 @@ namespace CybeNix.DataProcessing
                     // One step per channel, matching the ii + 1 progress sent by
                     // ComputeBurstDetection.
                     tasks = scheduledChs[DeviceIndex][AnalysesType.BurstDetection].Length; break;
-                case AnalysesType.PopBurstDetection:
+                case AnalysesType.NetBurstDetection:
                     tasks = 10; break;
             }
             // Types without a case count zero steps.
@@ -599,11 +599,11 @@ namespace CybeNix.DataProcessing
                 {
                     if (cancelSource.IsCancellationRequested)
                     {
-                        AnalysisPerformed(new AnalysisPerformedEventArgs((byte)threadIndex, analysesType, ProcessResult.Cancelled));
+                        AnalysisPerformed(new AnalysisPerformedEventArgs((byte)threadIndex, analysesType, ProcessResult.UserAborted));
                     }
                     else
                     {
-                        AnalysisPerformed(new AnalysisPerformedEventArgs((byte)threadIndex, analysesType, ProcessResult.Successfull));
+                        AnalysisPerformed(new AnalysisPerformedEventArgs((byte)threadIndex, analysesType, ProcessResult.Successful));
                     }
                 }
             }
@@ -625,7 +625,7 @@ namespace CybeNix.DataProcessing
                     pauseSource.WaitUntillPaused();
                     break;
             }
-            if (processStatus == ProcessStatus.Cancelled)
+            if (processStatus == ProcessStatus.Aborted)
             {
                 cancelSource.Cancel();
             }
@@ -841,7 +841,7 @@ namespace CybeNix.DataProcessing
                 {
                     MainForm.Instance.ShowMessageForm("Warning", "Error while evaluating noise",
                         "No channels among the selected ones have been found with right values of noise.\nThe process will be aborted.",
-                        BWMessageIcon.Information);
+                        BWMessageIcon.Info);
                     // Cancelling stops the remaining analyses for every device, yet the noise
                     // results below are still published.
                     cancelSource.Cancel();
@@ -893,7 +893,7 @@ namespace CybeNix.DataProcessing
 
             switch (allProcessingParams[deviceIndex].ArtifactDetParams.Algorithm)
             {
-                case ArtifactDetectionAlgorithm.Calculated:
+                case ArtifactDetectionAlgorithm.Auto:
                     ChCoord[] chCoordsByStd;
 
                     int nOfChsToUse = scheduledChs[deviceIndex][AnalysesType.StdAndMean].Length > 5 ? 5 : scheduledChs[deviceIndex][AnalysesType.StdAndMean].Length;
@@ -958,7 +958,7 @@ namespace CybeNix.DataProcessing
 
             switch (alg)
             {
-                case ArtifactDetectionAlgorithm.Calculated:
+                case ArtifactDetectionAlgorithm.Auto:
                     // The threshold is mean + 70·std per channel: a mean of 2000 and a std of 12
                     // give 2840.
                     Artifact[][] artifacts = new Artifact[takenChCoords.Length][];
@@ -995,7 +995,7 @@ namespace CybeNix.DataProcessing
                         if (skipArtifactErrors == false &&
                             MessageForm.Show("Warning", "Error while searching for artifacts",
                             "No artifacts have been found. Would you like to go on and skip this step?",
-                            BWMessageIcon.Information, BWMessageButtons.YesNo) != System.Windows.Forms.DialogResult.Yes)
+                            BWMessageIcon.Info, BWMessageButtons.YesNo) != System.Windows.Forms.DialogResult.Yes)
                             success = false;
                     }
                     if (success)
@@ -1063,13 +1063,13 @@ namespace CybeNix.DataProcessing
                                 {
                                     MainForm.Instance.ShowMessageForm("Warning", "Error while searching for artifacts",
                                         "No artifacts have been found for chosen reference channel(s).",
-                                        BWMessageIcon.Information);
+                                        BWMessageIcon.Info);
                                     break;
                                 }
                                 System.Windows.Forms.DialogResult buttonYes =
                                     MessageForm.Show("Warning", "Error while searching for artifacts",
                                     "No artifacts have been found for selected channel(s). Would you like to go on and skip this step?",
-                                    BWMessageIcon.Information, BWMessageButtons.YesNo);
+                                    BWMessageIcon.Info, BWMessageButtons.YesNo);
 
                                 // Answering No stops the run, because StartAnalysis then cancels
                                 // the remaining analyses.
@@ -1098,7 +1098,7 @@ namespace CybeNix.DataProcessing
                                 System.Windows.Forms.DialogResult buttonYes =
                                     MessageForm.Show("Warning", "Error while searching for artifacts",
                                     "No artifacts have been found for channel (" + RefCh.Key.ToString(",") + "). Would you like to go on and skip this channel?",
-                                    BWMessageIcon.Information, BWMessageButtons.YesNo);
+                                    BWMessageIcon.Info, BWMessageButtons.YesNo);
 
                                 if (buttonYes == System.Windows.Forms.DialogResult.Yes)
                                 {
@@ -1262,7 +1262,7 @@ namespace CybeNix.DataProcessing
             SpikeDetectionAlgorithm algorithm = allMeaResults[deviceIndex].ProcessingParams.SpikeDetParams.Params.Algorithm;
 
             // Fixed threshold skips the invalid-channel filter.
-            if (algorithm != SpikeDetectionAlgorithm.FixedThreshold)
+            if (algorithm != SpikeDetectionAlgorithm.HardThr)
                 invalidSelectedChs = allMeaResults[deviceIndex].GetInvalidChannels();
 
             Dictionary<ChCoord, Spike[]> spikes = allMeaResults[deviceIndex].SpikeTrains;
@@ -1286,7 +1286,7 @@ namespace CybeNix.DataProcessing
             // One buffer lane per channel. The buffer is mounted before filling starts. Filling
             // and detection share this manager's cancel token, so one cancel stops both.
             Queues.MultiCBufferSlim<short> rawBuffer = new Queues.MultiCBufferSlim<short>
-                (30720, Queues.Mode.RedundantLock, allProcessingParams[deviceIndex].SpikeDetParams.Chs.Length);
+                (30720, Queues.Mode.BlockingAll, allProcessingParams[deviceIndex].SpikeDetParams.Chs.Length);
 
             rawBuffer.MaxDegreeOfParallelism = CybeNix.BWApp.MaxParallelThreads;
 
@@ -1498,13 +1498,13 @@ namespace CybeNix.DataProcessing
                             // index2, and LargestPeak gives index1.
                             switch (sar)
                             {
-                                case SpikeAssignmentRule.FirstPeak:
+                                case SpikeAssignmentRule.NegPeak:
                                     if (maxOrMin1 < maxOrMin2)
                                         spikesTimeIndexArr.Add(new Spike(index1 + relativeIndex));
                                     else
                                         spikesTimeIndexArr.Add(new Spike(index2 + relativeIndex));
                                     break;
-                                case SpikeAssignmentRule.LargestPeak:
+                                case SpikeAssignmentRule.PosPeak:
                                     if (maxOrMin1 > maxOrMin2)
                                         spikesTimeIndexArr.Add(new Spike(index1 + relativeIndex));
                                     else
@@ -1644,13 +1644,13 @@ namespace CybeNix.DataProcessing
                         {
                             switch (sar)
                             {
-                                case SpikeAssignmentRule.FirstPeak:
+                                case SpikeAssignmentRule.NegPeak:
                                     if (maxOrMin1 < maxOrMin2)
                                         spikesTimeIndexArr.Add(new Spike(index1 + relativeIndex));
                                     else
                                         spikesTimeIndexArr.Add(new Spike(index2 + relativeIndex));
                                     break;
-                                case SpikeAssignmentRule.LargestPeak:
+                                case SpikeAssignmentRule.PosPeak:
                                     if (maxOrMin1 > maxOrMin2)
                                         spikesTimeIndexArr.Add(new Spike(index1 + relativeIndex));
                                     else
@@ -1828,13 +1828,13 @@ namespace CybeNix.DataProcessing
                         {
                             switch (sar)
                             {
-                                case SpikeAssignmentRule.FirstPeak:
+                                case SpikeAssignmentRule.NegPeak:
                                     if (maxOrMin1 < maxOrMin2)
                                         spikesTimeIndexArr.Add(new Spike(index1 + relativeIndex));
                                     else
                                         spikesTimeIndexArr.Add(new Spike(index2 + relativeIndex));
                                     break;
-                                case SpikeAssignmentRule.LargestPeak:
+                                case SpikeAssignmentRule.PosPeak:
                                     if (maxOrMin1 > maxOrMin2)
                                         spikesTimeIndexArr.Add(new Spike(index1 + relativeIndex));
                                     else
@@ -1992,13 +1992,13 @@ namespace CybeNix.DataProcessing
                         {
                             switch (sar)
                             {
-                                case SpikeAssignmentRule.FirstPeak:
+                                case SpikeAssignmentRule.NegPeak:
                                     if (maxOrMin1 < maxOrMin2)
                                         spikesTimeIndexArr.Add(new Spike(index1 + relativeIndex));
                                     else
                                         spikesTimeIndexArr.Add(new Spike(index2 + relativeIndex));
                                     break;
-                                case SpikeAssignmentRule.LargestPeak:
+                                case SpikeAssignmentRule.PosPeak:
                                     if (maxOrMin1 > maxOrMin2)
                                         spikesTimeIndexArr.Add(new Spike(index1 + relativeIndex));
                                     else
@@ -2083,10 +2083,10 @@ namespace CybeNix.DataProcessing
                 {
                     switch (sar)
                     {
-                        case SpikeAssignmentRule.FirstPeak:
+                        case SpikeAssignmentRule.NegPeak:
                             spikes.Add(new Spike(minIndex + relativeIndex));
                             break;
-                        case SpikeAssignmentRule.LargestPeak:
+                        case SpikeAssignmentRule.PosPeak:
                             spikes.Add(new Spike(maxIndex + relativeIndex));
                             break;
                         case SpikeAssignmentRule.HigherPeak:
@@ -2139,10 +2139,10 @@ namespace CybeNix.DataProcessing
                 {
                     switch (sar)
                     {
-                        case SpikeAssignmentRule.FirstPeak:
+                        case SpikeAssignmentRule.NegPeak:
                             spikes.Add(new Spike(minIndex + relativeIndex));
                             break;
-                        case SpikeAssignmentRule.LargestPeak:
+                        case SpikeAssignmentRule.PosPeak:
                             spikes.Add(new Spike(maxIndex + relativeIndex));
                             break;
                         case SpikeAssignmentRule.HigherPeak:
@@ -2181,7 +2181,7 @@ namespace CybeNix.DataProcessing
             ArrayList spikes = new ArrayList();
             int peakIndex = 0;
 
-            if (sar == SpikeAssignmentRule.LargestPeak)
+            if (sar == SpikeAssignmentRule.PosPeak)
             {
                 #region maximum
                 for (int jj = 0; jj < numberOfFrames; jj++)
@@ -2247,7 +2247,7 @@ namespace CybeNix.DataProcessing
             ArrayList spikes = new ArrayList();
             int peakIndex = 0;
 
-            if (sar == SpikeAssignmentRule.LargestPeak)
+            if (sar == SpikeAssignmentRule.PosPeak)
             {
                 #region maximum
                 for (int jj = 0; jj < dataChunk.Length; jj++)
@@ -2510,7 +2510,7 @@ namespace CybeNix.DataProcessing
 
         private static void ProcessForm_ProcessStatusChanged(object sender, ProgressBarForm.ProcessStatusChangedEventArgs e)
         {
-            if (e.ProcessStatus == ProcessStatus.Cancelled)
+            if (e.ProcessStatus == ProcessStatus.Aborted)
                 {
                     // Cancel is only a request; the worker stops at its next check between steps.
                     if (peakExtractionBackgroundWorker.IsBusy)
@@ -2600,7 +2600,7 @@ namespace CybeNix.DataProcessing
                 recGUI.MeaResults.ProcessingParams.SpikeDetParams.Params = recGUI.Device.ISourceMea.GetMeaRecInfo(0).SpikeDetParams;
 
                 DeviceControl deviceControl = ((DeviceControl)gui);
-                deviceControl.UpdateChCoordsAndTabs(new ChCoordsTypes[] { ChCoordsTypes.Used });
+                deviceControl.UpdateChCoordsAndTabs(new ChCoordsTypes[] { ChCoordsTypes.PeakDetected });
                 deviceControl.MeaResults.SpikesOnlineComputed = true;
                 deviceControl.MeaResults.NewAnalysisResults(AnalysesType.SpikeDetection);
             }

@@ -102,7 +102,7 @@ namespace CybeNix.DataProcessing
             // noise
             signalAnalysisEnabled = false;
             // Acquisition starts by estimating noise online.
-            noiseEvaluation = NoiseEvaluation.Online;
+            noiseEvaluation = NoiseEvaluation.Auto;
 
             SetSpikeDetectorAndDelegates();
         }
@@ -180,13 +180,13 @@ namespace CybeNix.DataProcessing
             // delegates stay null.
             switch (device.MeaChip.MeaSystem.Provider)
             {
-                case MeaProvider.CybeNix:
+                case MeaProvider._melreVan:
                     {
                         // During acquisition the First rule always applies, whatever the settings
                         // say.
                         SpikeAssignmentRule assignRule = spikeDetSettings.Params.AssignmentRule;
                         if (isAcquisition)
-                            assignRule = SpikeAssignmentRule.First;
+                            assignRule = SpikeAssignmentRule.NegPeak;
 
                         // initialize spike detector
                         spikeDetector = new SpikeDetector(spdelegate, ConstAlgorithms.MeaRecording.CybeNixMaxSignal, ConstAlgorithms.MeaRecording.CybeNixMinSignal);
@@ -225,7 +225,7 @@ namespace CybeNix.DataProcessing
                                 staticDetection = spikeDetector.SWDTstatic;
                                 dynamicDetection = spikeDetector.SWDTdinamic;
                                 break;
-                            case SpikeDetectionAlgorithm.Ht:
+                            case SpikeDetectionAlgorithm.HardThr:
                                 spikeDetector.SetHTparams((int)device.MeaRecInfo.MsToFrames(spikeDetSettings.Params.HtInspectionWindowLength),
                                     (int)device.MeaRecInfo.MsToFrames(spikeDetSettings.Params.RefractoryPeriod));
 
@@ -284,7 +284,7 @@ namespace CybeNix.DataProcessing
                         this.baseStdMean[ch] = baseStdMean[ch];
                 SetOnlyNoisyChannelsFields(this.baseStdMean.Keys.ToArray());
             }
-            else if (noiseEvaluation == NoiseEvaluation.Offline)
+            else if (noiseEvaluation == NoiseEvaluation.Disabled)
                 SetOnlyNoisyChannelsFields(spikeDetSettings.Chs);
         }
 
@@ -454,7 +454,7 @@ namespace CybeNix.DataProcessing
             cycleState.channelStartFrom = new int[onlynoisy.Length];
 
             // In Offline mode the existing mean and std arrays are left as they are.
-            if (noiseEvaluation != NoiseEvaluation.Offline)
+            if (noiseEvaluation != NoiseEvaluation.Disabled)
             {
                 cycleState.channelStdDevs = new double[onlynoisy.Length];
                 cycleState.channelMeans = new double[onlynoisy.Length];
@@ -463,7 +463,7 @@ namespace CybeNix.DataProcessing
             cycleState.channelSpikeTimes = new List<long>[onlynoisy.Length];
             for (int i = 0; i < onlynoisy.Length; i++)
             {
-                if (noiseEvaluation != NoiseEvaluation.Offline && spikeDetSettings.Params.Algorithm != SpikeDetectionAlgorithm.Qbd)
+                if (noiseEvaluation != NoiseEvaluation.Disabled && spikeDetSettings.Params.Algorithm != SpikeDetectionAlgorithm.Qbd)
                 {
                     cycleState.channelStdDevs[i] = baseStdMean[onlynoisy[i]][0];
                     cycleState.channelMeans[i] = baseStdMean[onlynoisy[i]][1];
@@ -502,7 +502,7 @@ namespace CybeNix.DataProcessing
                         AcqController.SpikeDetMaxRemainderOnCycle = stopAtOffset;
                     device.RawBuffer.SetDequeueSignal(worker, nFramesPerCycle);
                     break;
-                case SpikeDetectionAlgorithm.Ht:
+                case SpikeDetectionAlgorithm.HardThr:
                     stopAtOffset = (int)device.MeaRecInfo.MsToFrames(spikeDetSettings.Params.HtInspectionWindowLength);
 
                     if (nFramesPerCycle < stopAtOffset * 2)
@@ -662,7 +662,7 @@ namespace CybeNix.DataProcessing
                         // removing already analyzed values (that's different from JIT analysis!)
                         device.RawBuffer.RemoveValues(worker, streamPos - 1);
                     }
-                    else if (noiseEvaluation == NoiseEvaluation.Online && spikeDetSettings.Params.Algorithm != SpikeDetectionAlgorithm.Qbd)
+                    else if (noiseEvaluation == NoiseEvaluation.Auto && spikeDetSettings.Params.Algorithm != SpikeDetectionAlgorithm.Qbd)
                     {
                         EvaluateOnlineNoise();
                         cycler.Reset();
@@ -1000,7 +1000,7 @@ namespace CybeNix.DataProcessing
                             // removing already analyzed values (that's different from JIT analysis!)
                             device.RawBuffer.RemoveValues(worker, streamPos - 1 - bufferOffset);
                         }
-                        else if (noiseEvaluation == NoiseEvaluation.Online)
+                        else if (noiseEvaluation == NoiseEvaluation.Auto)
                         {
                             EvaluateOnlineNoise();
                             swdtCojump.Reset();

@@ -233,7 +233,7 @@ namespace CybeNix.DataStorage
                         _spikes.SpikeTimeStamps[i] = new List<long>();
                 }
 
-                _file = new BrwFile(_recInfo.SourceFilePaths[0], _recInfo);
+                _file = new BrwFileLevel0(_recInfo.SourceFilePaths[0], _recInfo, new ExpNotes());
                 if (_recInfo.IsRecSpikeStream)
                     _file.SetDiscontinuousDataSettings(AcqController.NFramesPerCycle * _spikes.CyclesPerFlush);
                 _file.InitWriting();
@@ -439,7 +439,7 @@ namespace CybeNix.DataStorage
                 this._nFinishedFrames = e.ToMeaStreamPosExclusive;
                 if (e.SpikesFound)
                 {
-                    if (_recInfo.SpikeDetParams.Algorithm != SpikeDetParams.DetectionAlgorithm.Ranges)
+                    if (_recInfo.SpikeDetParams.Algorithm != SpikeDetectionAlgorithm.SaturationDetection)
                     {
                         if (_spikes.DiscontinuityStart == -1)
                         {
@@ -490,7 +490,7 @@ namespace CybeNix.DataStorage
         {
             // Notes are only stored once the file has been created by the setup task.
             if (_file != null)
-                _file.StoreAdditionalInformation(expNotes, -1, StreamType.Unknown);
+                _file.StoreAdditionalInformation(expNotes, -1, StreamType.Null);
         }
 
 

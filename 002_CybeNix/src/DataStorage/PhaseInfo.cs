@@ -344,7 +344,7 @@ namespace CybeNix.DataStorage
             // device format throws further down.
             BxrFile file = new BxrFile(resultFilePath);
             ProcessResult result = file.ReadExperimentResults();
-            if (result != ProcessResult.Success)
+            if (result != ProcessResult.Successful)
             {
                 file.CloseFile();
                 return result;
@@ -363,7 +363,7 @@ namespace CybeNix.DataStorage
             }
             // Device names stored in the results file win; a difference replaces the phase names
             // and raises the update flag.
-            if (!Common.Utilities.AreObjectEqual(deviceNames, newDevicesNames, "String"))
+            if (!Common.Utilities.AreObjectEqual(deviceNames, newDevicesNames, "String", false, true))
                 UpdateDevicesNames(newDevicesNames);
 
             deviceOut = new Device[meaRecInfoOut.Length];
@@ -444,7 +444,7 @@ namespace CybeNix.DataStorage
 
             // Check If PhaseInfo is the same based on source file names.
             string[] newSourceFilePaths = meaRecInfoOut[0].SourceFilePaths;
-            if (!Common.Utilities.AreObjectEqual(sourceFilePaths, newSourceFilePaths, "String"))
+            if (!Common.Utilities.AreObjectEqual(sourceFilePaths, newSourceFilePaths, "String", false, true))
                 UpdateSourceFilePaths(newSourceFilePaths);
 
             return result;
@@ -511,14 +511,14 @@ namespace CybeNix.DataStorage
                                    "Error", MessageBoxButtons.YesNo) == DialogResult.Yes)
                                     i--;
                                 else
-                                    return ProcessResult.Cancelled;
+                                    return ProcessResult.UserAborted;
                             }
                         }
                         else
-                            return ProcessResult.Cancelled;
+                            return ProcessResult.UserAborted;
                     }
                     else
-                        return ProcessResult.Cancelled;
+                        return ProcessResult.UserAborted;
                 }
 
             }
@@ -547,7 +547,7 @@ namespace CybeNix.DataStorage
                 }
             }
 
-            return ProcessResult.Success;
+            return ProcessResult.Successful;
         }
 
         public void UpdateSourceFilePaths(string[] newSourceFilePaths)

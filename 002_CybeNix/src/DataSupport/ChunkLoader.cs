@@ -243,7 +243,7 @@ namespace CybeNix.DataSupport
                 // chunk read already under way is not interrupted.
                 status = value;
                 //if an empty SBF is loaded and subsequently the stop button is pressed, we must wait for the setRawDataThread to finish
-                if (status == ProcessStatus.Stopped && setRawDataThread != null)
+                if (status == ProcessStatus.Aborted && setRawDataThread != null)
                     setRawDataThread.Join();
             }
         }
@@ -418,7 +418,7 @@ namespace CybeNix.DataSupport
             // reads the status while the loaders read the abort flag.
             if (this.setRawDataThread != null && this.setRawDataThread.IsAlive)
             {
-                this.status = ProcessStatus.Stopped;
+                this.status = ProcessStatus.Aborted;
                 this.rawDataLoadingAborted = true;
                 System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
                 // Polls every 100 ms and blocks the calling thread, with a wait cursor, until
@@ -896,7 +896,7 @@ namespace CybeNix.DataSupport
                 int millisecondTimeout = 100;
                 Thread.Sleep(millisecondTimeout); //wait some time and go through cycle again
             }
-            if (this.status == ProcessStatus.Stopped)
+            if (this.status == ProcessStatus.Aborted)
                     this.rawDataLoadingAborted = true;
         }
 
