@@ -1182,6 +1182,8 @@ namespace CybeNix.DataProcessing
                 return new Artifact[] { };
 
             TimeInterval[] intervalArray = Functions.GenerateIntervalsBasedOnAdjacentElements(indexArray, true);
+            // The runs end on their last sample, while FindMaximum/FindMinimum stop before End.
+            intervalArray = intervalArray.Select(e => new TimeInterval(e.Begin, e.End + 1)).ToArray();
             int[] peakArray = artifactThr >= 0 ? Functions.FindMaximum(data, intervalArray) : Functions.FindMinimum(data, intervalArray);
 
             long lastMin = 0;
@@ -2053,10 +2055,9 @@ namespace CybeNix.DataProcessing
             double max, min;
             long minIndex, maxIndex;
             int index = 0;
-            // Only windows that end before the last frame are scanned. With 100 frames and swl 10,
-            // windows starting at 0 to 80 are checked, so frames 90–99 are never examined. swl
-            // must be positive; with 0, index never advances.
-            while (index + swl < numberOfFrames)
+            // Every whole window is scanned: with 100 frames and swl 10, windows start at 0 to 90.
+            // swl must be positive; with 0, index never advances.
+            while (index + swl <= numberOfFrames)
             {
                 double value = dataChunk[index];
 
@@ -2112,7 +2113,7 @@ namespace CybeNix.DataProcessing
             double max, min;
             long minIndex, maxIndex;
             int index = 0;
-            while (index + swl < dataChunk.Length)
+            while (index + swl <= dataChunk.Length)
             {
                 double value = dataChunk[index];
 
