@@ -391,7 +391,7 @@ namespace CybeNix.GUI.UserControls
             //validate and show plot
             BeginInvoke(new MethodInvoker(() =>
             {
-                DrawRawGraphs(e.LoadedData);
+                DrawRawGraphs(e.ChannelData);
             }));
         }
 
