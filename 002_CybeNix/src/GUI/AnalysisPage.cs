@@ -12,20 +12,20 @@ namespace CybeNix.GUI
         /// <summary>
         /// RecorderPage is the only page whose file path and duration can be modified.
         /// </summary>
-        [AnalysisTabPageAttribute(ChCoordsTypes.Matrix, XAxisCommandEnabled = false, YAxisCommandEnabled = true, FilePathModifiable = true, FilePathDoubleClicking = true, DurationModifiable = true, AllowedGraphItemTypes = new GraphItemTypes[] { GraphItemTypes.BarGraph, GraphItemTypes.TimeHistogram, GraphItemTypes.Curve, GraphItemTypes.Raster })]
+        [AnalysisTabPageAttribute(ChCoordsTypes.Raw, XAxisCommandEnabled = false, YAxisCommandEnabled = true, FilePathModifiable = true, FilePathDoubleClicking = true, DurationModifiable = true, AllowedGraphItemTypes = new GraphItemTypes[] { GraphItemTypes.ArtifactEvents, GraphItemTypes.SpikeEvents, GraphItemTypes.BurstEvents, GraphItemTypes.NetBurstEvents })]
         RecorderPage = -2,
-        [AnalysisTabPageAttribute(ChCoordsTypes.Matrix, XAxisCommandEnabled = true, YAxisCommandEnabled = true, FilePathModifiable = false, FilePathDoubleClicking = true, DurationModifiable = false, AllowedGraphItemTypes = new GraphItemTypes[] { GraphItemTypes.BarGraph, GraphItemTypes.TimeHistogram, GraphItemTypes.Curve, GraphItemTypes.Raster })]
+        [AnalysisTabPageAttribute(ChCoordsTypes.Raw, XAxisCommandEnabled = true, YAxisCommandEnabled = true, FilePathModifiable = false, FilePathDoubleClicking = true, DurationModifiable = false, AllowedGraphItemTypes = new GraphItemTypes[] { GraphItemTypes.ArtifactEvents, GraphItemTypes.SpikeEvents, GraphItemTypes.BurstEvents, GraphItemTypes.NetBurstEvents })]
         ReplayViewRawTabPage = 0,
         /// <summary>
         /// SpikeStatisticsTabPage and IsiTabPage set no AllowedGraphItemTypes.
         /// </summary>
-        [AnalysisTabPageAttribute(ChCoordsTypes.Linear, XAxisCommandEnabled = false, YAxisCommandEnabled = false, FilePathModifiable = false, FilePathDoubleClicking = true, DurationModifiable = false)]
+        [AnalysisTabPageAttribute(ChCoordsTypes.PeakDetected, XAxisCommandEnabled = false, YAxisCommandEnabled = false, FilePathModifiable = false, FilePathDoubleClicking = true, DurationModifiable = false)]
         SpikeStatisticsTabPage = 1,
-        [AnalysisTabPageAttribute(ChCoordsTypes.Linear, XAxisCommandEnabled = true, YAxisCommandEnabled = false, FilePathModifiable = false, FilePathDoubleClicking = true, DurationModifiable = false, AllowedGraphItemTypes = new GraphItemTypes[] { GraphItemTypes.BarGraph , GraphItemTypes.Raster })]
+        [AnalysisTabPageAttribute(ChCoordsTypes.PeakDetected, XAxisCommandEnabled = true, YAxisCommandEnabled = false, FilePathModifiable = false, FilePathDoubleClicking = true, DurationModifiable = false, AllowedGraphItemTypes = new GraphItemTypes[] { GraphItemTypes.ArtifactEvents , GraphItemTypes.NetBurstEvents })]
         RasterTabPage = 2,
-        [AnalysisTabPageAttribute(ChCoordsTypes.Linear, XAxisCommandEnabled = true, YAxisCommandEnabled = false, FilePathModifiable = false, FilePathDoubleClicking = true, DurationModifiable = false, AllowedGraphItemTypes = new GraphItemTypes[] { GraphItemTypes.BarGraph, GraphItemTypes.Raster })]
+        [AnalysisTabPageAttribute(ChCoordsTypes.PeakDetected, XAxisCommandEnabled = true, YAxisCommandEnabled = false, FilePathModifiable = false, FilePathDoubleClicking = true, DurationModifiable = false, AllowedGraphItemTypes = new GraphItemTypes[] { GraphItemTypes.ArtifactEvents, GraphItemTypes.NetBurstEvents })]
         AfrTabPage = 3,
-        [AnalysisTabPageAttribute(ChCoordsTypes.Linear, XAxisCommandEnabled = false, YAxisCommandEnabled = false, FilePathModifiable = false, FilePathDoubleClicking = true, DurationModifiable = false)]
+        [AnalysisTabPageAttribute(ChCoordsTypes.PeakDetected, XAxisCommandEnabled = false, YAxisCommandEnabled = false, FilePathModifiable = false, FilePathDoubleClicking = true, DurationModifiable = false)]
         IsiTabPage = 4,
         /// <summary>
         /// AnyTabPage and None carry no AnalysisTabPageAttribute.

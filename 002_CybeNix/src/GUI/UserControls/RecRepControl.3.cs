@@ -13,7 +13,7 @@ using CybeNix.Diagnostic;
 using CybeNix.Acquisition;
 using CybeNix.Common;
 using CybeNix.DataStorage;
-using CybeNix.Acquisition.ClosedLoopServer;
+using static CybeNix.Acquisition.ClosedLoopServer;
 using static CybeNix.Common.Utilities;
 
 namespace CybeNix.GUI.UserControls

@@ -17,6 +17,7 @@ using TD.SandDock;
 using CybeNix.Configurations;
 using CybeNix.GUI.UserControls;
 using CybeNix.GUI.Controls;
+using Label = System.Windows.Forms.Label;
 
 namespace CybeNix.GUI.UserControls
 {

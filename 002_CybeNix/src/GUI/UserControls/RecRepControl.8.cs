@@ -6,7 +6,6 @@ using ZedGraph;
 using CybeNix.Common;
 using CybeNix.Configurations;
 using CybeNix.DataProcessing;
-using CybeNix.IO.HDF5;
 
 using CybeNix.GUI.UserControls;
 using CybeNix.GUI.Forms;
