@@ -251,7 +251,7 @@ namespace CybeNix.GUI
                         xAxisMinVal = 0;
                         break;
                     }
-                case DataFileFormat.Native:
+                case DataFileFormat.Brw:
                     {
                         xAxisUnitMeasure = (TimeUnitMeasures)(ConstDisplaying.BrwFileDefaultAxisProp.X_AXIS_UNIT_MEASURE);
 
@@ -297,7 +297,7 @@ namespace CybeNix.GUI
                         yAxisMinVal = yAxisLowValDisp;
                         break;
                     }
-                case DataFileFormat.Native:
+                case DataFileFormat.Brw:
                     {
                         yAxisUnitMeasure = (VoltageUnitMeasures)(ConstDisplaying.BrwFileDefaultAxisProp.Y_AXIS_UNIT_MEASURE);
 
@@ -418,8 +418,8 @@ namespace CybeNix.GUI
             int axisUnit = 0;
             switch (this.yAxisUnitMeasure)
             {
-                case VoltageUnitMeasures.Microvolt: axisUnit = 1; break;
-                case VoltageUnitMeasures.Millivolt: axisUnit = 1000; break;
+                case VoltageUnitMeasures.MicroVolt: axisUnit = 1; break;
+                case VoltageUnitMeasures.MilliVolt: axisUnit = 1000; break;
             }
             return axisUnit;
         }

@@ -27,28 +27,28 @@ namespace CybeNix.GUI
             // The case with both analyses must be tested first, because each single-analysis
             // branch would also match it. If neither analysis is listed, including an empty list,
             // the dictionary comes back empty.
-            if (analysisToPerform.Contains(AnalysesType.PowerSpectrumDensity) && analysisToPerform.Contains(AnalysesType.Coherence))
+            if (analysisToPerform.Contains(AnalysesType.ArtifactDetection) && analysisToPerform.Contains(AnalysesType.SpikeDetection))
             {
-                progressBarSharing[AnalysesType.DataExtraction] = extractionLoad;
-                progressBarSharing[AnalysesType.PowerSpectrumDensity] = processCalculationsLoad;
-                // Coherence takes the remainder, 1 - 0.05 - 0.15 = 0.8, so the shares always sum
+                progressBarSharing[AnalysesType.StdAndMean] = extractionLoad;
+                progressBarSharing[AnalysesType.ArtifactDetection] = processCalculationsLoad;
+                // Spike detection takes the remainder, 1 - 0.05 - 0.15 = 0.8, so the shares always sum
                 // to 1.
-                progressBarSharing[AnalysesType.Coherence] = 1 - progressBarSharing[AnalysesType.DataExtraction] - progressBarSharing[AnalysesType.PowerSpectrumDensity];
+                progressBarSharing[AnalysesType.SpikeDetection] = 1 - progressBarSharing[AnalysesType.StdAndMean] - progressBarSharing[AnalysesType.ArtifactDetection];
             }
-            else if (analysisToPerform.Contains(AnalysesType.PowerSpectrumDensity))
+            else if (analysisToPerform.Contains(AnalysesType.ArtifactDetection))
             {
-                // With only power spectral density, extraction takes its own 0.05 plus a share of
+                // With only artifact detection, extraction takes its own 0.05 plus a share of
                 // the unused 0.8 synthesis load in proportion 0.05 : 0.15: 0.05 + 0.25 * 0.8 =
-                // 0.25. That leaves 0.75 for power spectral density.
-                progressBarSharing[AnalysesType.DataExtraction] = extractionLoad + (extractionLoad / (extractionLoad + processCalculationsLoad)) * synthesisLoad;
-                progressBarSharing[AnalysesType.PowerSpectrumDensity] = 1 - progressBarSharing[AnalysesType.DataExtraction];
+                // 0.25. That leaves 0.75 for artifact detection.
+                progressBarSharing[AnalysesType.StdAndMean] = extractionLoad + (extractionLoad / (extractionLoad + processCalculationsLoad)) * synthesisLoad;
+                progressBarSharing[AnalysesType.ArtifactDetection] = 1 - progressBarSharing[AnalysesType.StdAndMean];
             }
-            else if (analysisToPerform.Contains(AnalysesType.Coherence))
+            else if (analysisToPerform.Contains(AnalysesType.SpikeDetection))
             {
-                // With only coherence, the unused 0.15 is split in proportion 0.05 : 0.8: 0.05 +
-                // (0.05 / 0.85) * 0.15 ≈ 0.0588. That leaves about 0.941 for coherence.
-                progressBarSharing[AnalysesType.DataExtraction] = extractionLoad + (extractionLoad / (extractionLoad + synthesisLoad)) * processCalculationsLoad;
-                progressBarSharing[AnalysesType.Coherence] = 1 - progressBarSharing[AnalysesType.DataExtraction];
+                // With only spike detection, the unused 0.15 is split in proportion 0.05 : 0.8: 0.05 +
+                // (0.05 / 0.85) * 0.15 ≈ 0.0588. That leaves about 0.941 for spike detection.
+                progressBarSharing[AnalysesType.StdAndMean] = extractionLoad + (extractionLoad / (extractionLoad + synthesisLoad)) * processCalculationsLoad;
+                progressBarSharing[AnalysesType.SpikeDetection] = 1 - progressBarSharing[AnalysesType.StdAndMean];
             }
             return progressBarSharing;
         }
@@ -74,9 +74,9 @@ namespace CybeNix.GUI
                     // This form is used as the reference only when formLocation is neither
                     // MainForm nor ParentForm.
                     Form referenceForm = new Form();
-                    if (formLocation == FormLocation.MainForm)
+                    if (formLocation == FormLocation.MainFormBased)
                         referenceForm = MainForm.Instance;
-                    else if (formLocation == FormLocation.ParentForm)
+                    else if (formLocation == FormLocation.ParentOwnerBased)
                     {
                         if (form.Parent is System.Windows.Forms.Form)
                             referenceForm = (Form)form.Parent;
@@ -130,7 +130,7 @@ namespace CybeNix.GUI
                     referenceForm.Top + (referenceForm.Height - form.Height) / 2);
                     return;
 
-                case FormLocation.OS:
+                case FormLocation.CursorBased:
 
                     if (oppositeScreen && Screen.AllScreens.Length > 1)
                     {

@@ -6,7 +6,7 @@ namespace CybeNix.GUI
 {
     /// <summary>
     /// Each check matches exactly one GraphItemTypes value, so an item tagged with any other value
-    /// fails all six.
+    /// fails all seven.
     /// </summary>
     static class GraphItemChecks
     {
@@ -14,42 +14,50 @@ namespace CybeNix.GUI
         {
             // The is test guards the unboxing cast, so a null Tag or one of another type returns
             // false instead of throwing InvalidCastException. A null item still throws.
-            if (item.Tag is GraphItemTypes && (GraphItemTypes)item.Tag == GraphItemTypes.Raster)
+            if (item.Tag is GraphItemTypes && (GraphItemTypes)item.Tag == GraphItemTypes.SpikeEvents)
                 return true;
             return false;
         }
 
         public static bool IsItemTypeTwo(GraphObj item)
         {
-            if (item.Tag is GraphItemTypes && (GraphItemTypes)item.Tag == GraphItemTypes.Spectrum)
+            if (item.Tag is GraphItemTypes && (GraphItemTypes)item.Tag == GraphItemTypes.BurstEvents)
                 return true;
             return false;
         }
 
         public static bool IsItemTypeThree(GraphObj item)
         {
-            if (item.Tag is GraphItemTypes && (GraphItemTypes)item.Tag == GraphItemTypes.MultitaperSpectrum)
+            if (item.Tag is GraphItemTypes && (GraphItemTypes)item.Tag == GraphItemTypes.NetBurstEvents)
                 return true;
             return false;
         }
 
         public static bool IsItemTypeZero(GraphObj item)
         {
-            if (item.Tag is GraphItemTypes && (GraphItemTypes)item.Tag == GraphItemTypes.Cohgram)
+            if (item.Tag is GraphItemTypes && (GraphItemTypes)item.Tag == GraphItemTypes.ArtifactEvents)
                 return true;
             return false;
         }
 
         public static bool IsItemTypeFour(GraphObj item)
         {
-            if (item.Tag is GraphItemTypes && (GraphItemTypes)item.Tag == GraphItemTypes.Plethysmogram)
+            if (item.Tag is GraphItemTypes && (GraphItemTypes)item.Tag == GraphItemTypes.RasterChLabel)
+                return true;
+            return false;
+        }
+
+        public static bool IsItemTypeFive(GraphObj item)
+        {
+            // Row and column titles carry an object[] whose first element is their type.
+            if (item.Tag is object[] && ((object[])item.Tag)[0] is GraphItemTypes && (GraphItemTypes)((object[])item.Tag)[0] == GraphItemTypes.RasterChRowLabel)
                 return true;
             return false;
         }
 
         public static bool IsItemTypeSix(GraphObj item)
         {
-            if (item.Tag is GraphItemTypes && (GraphItemTypes)item.Tag == GraphItemTypes.Ekg)
+            if (item.Tag is GraphItemTypes && (GraphItemTypes)item.Tag == GraphItemTypes.RasterTics)
                 return true;
             return false;
         }

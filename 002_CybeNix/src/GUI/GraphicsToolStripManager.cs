@@ -314,11 +314,11 @@ namespace CybeNix.GUI
         {
             // Only choices other than the grid are remembered, so the fallback is never the grid
             // itself.
-            if (graphsArrangementToolStripComboBox.SelectedIndex != (int)GraphsArrangements.GridArrangement)
+            if (graphsArrangementToolStripComboBox.SelectedIndex != (int)GraphsArrangements.DeviceLayout)
                 _previousSelectedIndex = graphsArrangementToolStripComboBox.SelectedIndex;
 
-            //CASE SPECIAL : You cannot select the grid Arrangment if the BurstWidget settings is selected
-            if (graphsArrangementToolStripComboBox.SelectedIndex == (int)GraphsArrangements.GridArrangement && SettingsControl.Instance.PlotType == PlotType.BurstWidget)
+            //CASE SPECIAL : You cannot select the grid Arrangment if the cumulative plot is selected
+            if (graphsArrangementToolStripComboBox.SelectedIndex == (int)GraphsArrangements.DeviceLayout && SettingsControl.Instance.PlotType == PlotType.Cumulative)
             {
                 // This assignment re-enters the handler with a non-grid index, and that nested
                 // call runs ResetDocumentsForPause. Returning here keeps the reset from running a
@@ -333,25 +333,25 @@ namespace CybeNix.GUI
         private void showSpikeEventsToolStripButton_CheckedChanged(object sender, EventArgs e)
         {
             this._buttonsCheckedState[Buttons.showSpikeEvents] = this.showSpikeEventsToolStripButton.Checked;
-            MainForm.Instance.SetGraphItemsChecked(GraphItemTypes.Spike, this.showSpikeEventsToolStripButton.Checked);
+            MainForm.Instance.SetGraphItemsChecked(GraphItemTypes.SpikeEvents, this.showSpikeEventsToolStripButton.Checked);
         }
 
         private void showBurstEventsToolStripButton_CheckedChanged(object sender, EventArgs e)
         {
             this._buttonsCheckedState[Buttons.showBurstEvents] = this.showBurstEventsToolStripButton.Checked;
-            MainForm.Instance.SetGraphItemsChecked(GraphItemTypes.Burst, this.showBurstEventsToolStripButton.Checked);
+            MainForm.Instance.SetGraphItemsChecked(GraphItemTypes.BurstEvents, this.showBurstEventsToolStripButton.Checked);
         }
 
         private void showNetBurstEventsToolStripButton_CheckedChanged(object sender, EventArgs e)
         {
             this._buttonsCheckedState[Buttons.showNetBurstEvents] = this.showNetBurstEventsToolStripButton.Checked;
-            MainForm.Instance.SetGraphItemsChecked(GraphItemTypes.NetworkBurst, this.showNetBurstEventsToolStripButton.Checked);
+            MainForm.Instance.SetGraphItemsChecked(GraphItemTypes.NetBurstEvents, this.showNetBurstEventsToolStripButton.Checked);
         }
 
         private void showArtifactEventsToolStripButton_CheckedChanged(object sender, EventArgs e)
         {
             this._buttonsCheckedState[Buttons.showArtifactEvents] = this.showArtifactEventsToolStripButton.Checked;
-            MainForm.Instance.SetGraphItemsChecked(GraphItemTypes.Artifact, this.showArtifactEventsToolStripButton.Checked);
+            MainForm.Instance.SetGraphItemsChecked(GraphItemTypes.ArtifactEvents, this.showArtifactEventsToolStripButton.Checked);
         }
 
         /// <summary>
@@ -362,7 +362,7 @@ namespace CybeNix.GUI
             PlotType plotType = args.GenAnalysisSettings.plotType;
             // Each assignment fires the selection handler, which resets the documents. The loop
             // stops as soon as the selection is no longer the grid.
-            while (plotType == PlotType.BurstWidget && graphsArrangementToolStripComboBox.SelectedIndex == (int)GraphsArrangements.GridArrangement)
+            while (plotType == PlotType.Cumulative && graphsArrangementToolStripComboBox.SelectedIndex == (int)GraphsArrangements.DeviceLayout)
                 graphsArrangementToolStripComboBox.SelectedIndex = 0;
         }
     }

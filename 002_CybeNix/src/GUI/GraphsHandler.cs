@@ -62,7 +62,7 @@ namespace CybeNix.GUI
             set
             {
                 _samplingRate = value;
-                _conversionFactor = Converters.GetConversionFactor(TimeUnitMeasures.Frame, _axesConfig.XAxisUnitMeasure, _samplingRate);
+                _conversionFactor = Converters.GetConversionFactor(TimeUnitMeasures.Frames, _axesConfig.XAxisUnitMeasure, _samplingRate);
             }
         }
 
@@ -85,7 +85,7 @@ namespace CybeNix.GUI
             set
             {
                 _axesConfig = value;
-                _conversionFactor = Converters.GetConversionFactor(TimeUnitMeasures.Frame, _axesConfig.XAxisUnitMeasure, _samplingRate);
+                _conversionFactor = Converters.GetConversionFactor(TimeUnitMeasures.Frames, _axesConfig.XAxisUnitMeasure, _samplingRate);
             }
         }
 
@@ -140,7 +140,7 @@ namespace CybeNix.GUI
             _meaResults = meaResults;
             _axesConfig = axisConfig;
             _tabPageIndex = analysisPage;
-            _conversionFactor = Converters.GetConversionFactor(TimeUnitMeasures.Frame, axisConfig.XAxisUnitMeasure, samplingRate);
+            _conversionFactor = Converters.GetConversionFactor(TimeUnitMeasures.Frames, axisConfig.XAxisUnitMeasure, samplingRate);
             _graphsArrangement = graphsArrangement;
             _hideAdornments = hideAdornments;
             _chLabelingConvention = channelLabelingConvention;
@@ -617,7 +617,7 @@ namespace CybeNix.GUI
                     // Pages whose GraphData does not allow spike markers are left untouched.
                     if (!graphData.IsGraphItemAllowed(GraphItemTypes.SpikeEvents)) return;
 
-                    if (_meaResults.ExistResultsOn(AnalysesType.SPIKE_DETECTION))
+                    if (_meaResults.ExistResultsOn(AnalysesType.SpikeDetection))
                     {
                         // Every linked object is cast to ChCoord below. Only graphs whose channel
                         // has a spike train are changed and redrawn.
@@ -678,7 +678,7 @@ namespace CybeNix.GUI
 
                     if (!graphData.IsGraphItemAllowed(GraphItemTypes.BurstEvents)) return;
 
-                    if (_meaResults.ExistResultsOn(AnalysesType.BURST_DETECTION))
+                    if (_meaResults.ExistResultsOn(AnalysesType.BurstDetection))
                     {
                         if (graphData.IsLinkedObjectOfType(typeof(ChCoord)))
                         {
@@ -735,7 +735,7 @@ namespace CybeNix.GUI
 
                     if (!graphData.IsGraphItemAllowed(GraphItemTypes.ArtifactEvents)) return;
 
-                    if (_meaResults.ExistResultsOn(AnalysesType.ARTIFACT_REMOVAL))
+                    if (_meaResults.ExistResultsOn(AnalysesType.ArtifactDetection))
                     {
                         // removed the check for the linked object type, cause now the first graph is not always
                         // linked to a channel (e.g. noise level graph)
@@ -790,7 +790,7 @@ namespace CybeNix.GUI
 
                     if (!graphData.IsGraphItemAllowed(GraphItemTypes.NetBurstEvents)) return;
 
-                    if (_meaResults.ExistResultsOn(AnalysesType.NETWORK_BURST_DETECTION))
+                    if (_meaResults.ExistResultsOn(AnalysesType.NetBurstDetection))
                     {
                         for (int i = 0; i < graphData.Graphs.Length; i++)
                         {
@@ -836,7 +836,7 @@ namespace CybeNix.GUI
             try
             {
                 if (!GraphicsToolStripManager.Instance.GetButtonCheckedState(GraphicsToolStripManager.Buttons.showArtifactEvents)) return;
-                if (!_meaResults.ExistResultsOn(AnalysesType.ARTIFACT_REMOVAL)) return;
+                if (!_meaResults.ExistResultsOn(AnalysesType.ArtifactDetection)) return;
 
                 GraphPane pane = zgc.GraphPane;
                 ChCoord[] chCoords = _meaResults.ArtifactTrains.Keys.ToArray();
@@ -905,7 +905,7 @@ namespace CybeNix.GUI
             {
                 if (!GraphicsToolStripManager.Instance.GetButtonCheckedState(GraphicsToolStripManager.Buttons.showSpikeEvents))
                     return;
-                if (!_meaResults.ExistResultsOn(AnalysesType.SPIKE_DETECTION, chCoord)) return;
+                if (!_meaResults.ExistResultsOn(AnalysesType.SpikeDetection, chCoord)) return;
 
                 GraphPane pane = zgc.GraphPane;
                 double[] timeStamps;
@@ -957,7 +957,7 @@ namespace CybeNix.GUI
             {
                 if (!GraphicsToolStripManager.Instance.GetButtonCheckedState(GraphicsToolStripManager.Buttons.showBurstEvents))
                     return;
-                if (!_meaResults.ExistResultsOn(AnalysesType.BURST_DETECTION, chCoord)) return;
+                if (!_meaResults.ExistResultsOn(AnalysesType.BurstDetection, chCoord)) return;
 
                 GraphPane pane = zgc.GraphPane;
                 Burst[] bursts = _meaResults.BurstTrains[chCoord];
@@ -998,7 +998,7 @@ namespace CybeNix.GUI
             {
                 if (!GraphicsToolStripManager.Instance.GetButtonCheckedState(GraphicsToolStripManager.Buttons.showNetBurstEvents))
                     return;
-                if (!_meaResults.ExistResultsOn(AnalysesType.NETWORK_BURST_DETECTION)) return;
+                if (!_meaResults.ExistResultsOn(AnalysesType.NetBurstDetection)) return;
 
                 GraphPane pane = zgc.GraphPane;
                 NetBurst[] netBursts = _meaResults.NetBursts;
@@ -1178,7 +1178,7 @@ namespace CybeNix.GUI
             {
                 if (graphObj.Tag == null || !(graphObj.Tag is GraphItemTypes))
                     return false;
-                if ((GraphItemTypes)graphObj.Tag != GraphItemTypes.Tic)
+                if ((GraphItemTypes)graphObj.Tag != GraphItemTypes.RasterTics)
                     return false;
                 return true;
             }
@@ -1580,16 +1580,16 @@ namespace CybeNix.GUI
                     // min gives 300000 frames.
                     switch (_axesConfig.XAxisUnitMeasure)
                     {
-                        case TimeUnitMeasures.Frame:
+                        case TimeUnitMeasures.Frames:
                             majorStep = roundedMajorStep;
                             break;
-                        case TimeUnitMeasures.Millisec:
+                        case TimeUnitMeasures.Milliseconds:
                             majorStep = roundedMajorStep / (double)1000 * _samplingRate;
                             break;
-                        case TimeUnitMeasures.Sec:
+                        case TimeUnitMeasures.Seconds:
                             majorStep = roundedMajorStep * _samplingRate;
                             break;
-                        case TimeUnitMeasures.Min:
+                        case TimeUnitMeasures.Minutes:
                             majorStep = roundedMajorStep * _samplingRate * 60;
                             break;
                     }
@@ -1742,22 +1742,22 @@ namespace CybeNix.GUI
                     case AnalysisPage.ReplayViewRawTabPage:
                         if (GraphicsToolStripManager.Instance.GetButtonCheckedState(GraphicsToolStripManager.Buttons.showSpikeEvents))
                         {
-                            if (_meaResults.IsAnalysisPerformed(AnalysesType.SPIKE_DETECTION))
+                            if (_meaResults.IsAnalysisPerformed(AnalysesType.SpikeDetection))
                                 HandleGraphItemZoomState(pane, GraphItemTypes.SpikeEvents);
                         }
                         if (GraphicsToolStripManager.Instance.GetButtonCheckedState(GraphicsToolStripManager.Buttons.showBurstEvents))
                         {
-                            if (_meaResults.IsAnalysisPerformed(AnalysesType.BURST_DETECTION))
+                            if (_meaResults.IsAnalysisPerformed(AnalysesType.BurstDetection))
                                 HandleGraphItemZoomState(pane, GraphItemTypes.BurstEvents);
                         }
                         if (GraphicsToolStripManager.Instance.GetButtonCheckedState(GraphicsToolStripManager.Buttons.showNetBurstEvents))
                         {
-                            if (_meaResults.IsAnalysisPerformed(AnalysesType.NETWORK_BURST_DETECTION))
+                            if (_meaResults.IsAnalysisPerformed(AnalysesType.NetBurstDetection))
                                 HandleGraphItemZoomState(pane, GraphItemTypes.NetBurstEvents);
                         }
                         if (GraphicsToolStripManager.Instance.GetButtonCheckedState(GraphicsToolStripManager.Buttons.showArtifactEvents))
                         {
-                            if (_meaResults.IsAnalysisPerformed(AnalysesType.ARTIFACT_REMOVAL))
+                            if (_meaResults.IsAnalysisPerformed(AnalysesType.ArtifactDetection))
                                 HandleGraphItemZoomState(pane, GraphItemTypes.ArtifactEvents);
                         }
                         break;
@@ -1765,12 +1765,12 @@ namespace CybeNix.GUI
                     case AnalysisPage.RasterTabPage :
                         if (GraphicsToolStripManager.Instance.GetButtonCheckedState(GraphicsToolStripManager.Buttons.showArtifactEvents))
                         {
-                            if (_meaResults.IsAnalysisPerformed(AnalysesType.ARTIFACT_REMOVAL))
+                            if (_meaResults.IsAnalysisPerformed(AnalysesType.ArtifactDetection))
                                 HandleGraphItemZoomState(pane, GraphItemTypes.ArtifactEvents);
                         }
                         if (GraphicsToolStripManager.Instance.GetButtonCheckedState(GraphicsToolStripManager.Buttons.showNetBurstEvents))
                         {
-                            if (_meaResults.IsAnalysisPerformed(AnalysesType.NETWORK_BURST_DETECTION))
+                            if (_meaResults.IsAnalysisPerformed(AnalysesType.NetBurstDetection))
                                 HandleGraphItemZoomState(pane, GraphItemTypes.NetBurstEvents);
                         }
                         break;
@@ -1778,7 +1778,7 @@ namespace CybeNix.GUI
                     case AnalysisPage.AfrTabPage :
                         if (GraphicsToolStripManager.Instance.GetButtonCheckedState(GraphicsToolStripManager.Buttons.showNetBurstEvents))
                         {
-                            if (!_meaResults.IsAnalysisPerformed(AnalysesType.NETWORK_BURST_DETECTION)) return;
+                            if (!_meaResults.IsAnalysisPerformed(AnalysesType.NetBurstDetection)) return;
                             HandleGraphItemZoomState(pane, GraphItemTypes.NetBurstEvents);
                         }
                         break;
@@ -1812,25 +1812,25 @@ namespace CybeNix.GUI
 
                 switch (_axesConfig.XAxisUnitMeasure)
                 {
-                    case TimeUnitMeasures.Frame:
+                    case TimeUnitMeasures.Frames:
                         val = _axesConfig.XAxisHighVal;
                         if (val > e0) rval = "frames (10^6)";
                         else if (val > e1) rval = "frames (10^3)";
                         else rval = "frames";
                         break;
-                    case TimeUnitMeasures.Millisec:
+                    case TimeUnitMeasures.Milliseconds:
                         val = ((double)_axesConfig.XAxisHighVal / (double)_samplingRate) * 1000;
                         if (val > e0) rval = "ms (10^6)";
                         else if (val > e1) rval = "ms (10^3)";
                         else rval = "ms";
                         break;
-                    case TimeUnitMeasures.Sec:
+                    case TimeUnitMeasures.Seconds:
                         val = (double)_axesConfig.XAxisHighVal / (double)_samplingRate;
                         // Seconds have no 10^6 band, and minutes add a 10^-3 band below 0.001.
                         if (val > e1) rval = "sec (10^3)";
                         else rval = "sec";
                         break;
-                    case TimeUnitMeasures.Min:
+                    case TimeUnitMeasures.Minutes:
                         val = ((double)_axesConfig.XAxisHighVal / (double)_samplingRate) / 60;
                         if (val > e1) rval = "min (10^3)";
                         else if (val < 0.001) rval = "min (10^-3)";
@@ -1864,24 +1864,24 @@ namespace CybeNix.GUI
 
                 switch (_axesConfig.XAxisUnitMeasure)
                 {
-                    case TimeUnitMeasures.Frame:
+                    case TimeUnitMeasures.Frames:
                         temp = _axesConfig.XAxisHighVal;
                         if (temp > e0) rval = val / e0;
                         else if (temp > e1) rval = val / e1;
                         else rval = val;
                         break;
-                    case TimeUnitMeasures.Millisec:
+                    case TimeUnitMeasures.Milliseconds:
                         temp = ((double)_axesConfig.XAxisHighVal / (double)_samplingRate) * e1;
                         if (temp > e0) rval = ((val / (double)_samplingRate) * e1) / e0;
                         else if (temp > e1) rval = ((val / (double)_samplingRate) * e1) / e1;
                         else rval = (val / (double)_samplingRate) * e1;
                         break;
-                    case TimeUnitMeasures.Sec:
+                    case TimeUnitMeasures.Seconds:
                         temp = (double)_axesConfig.XAxisHighVal / (double)_samplingRate;
                         if (temp > e1) rval = (val / (double)_samplingRate) / e1;
                         else rval = (val / (double)_samplingRate);
                         break;
-                    case TimeUnitMeasures.Min:
+                    case TimeUnitMeasures.Minutes:
                         temp = ((double)_axesConfig.XAxisHighVal / (double)_samplingRate) / 60;
                         if (temp > e1) rval = ((val / (double)_samplingRate) / 60) / e1;
                         else if (temp > e2) rval = ((val / (double)_samplingRate) / 60);
@@ -1918,13 +1918,13 @@ namespace CybeNix.GUI
 
                 switch (_axesConfig.YAxisUnitMeasure)
                 {
-                    case VoltageUnitMeasures.Microvolt:
+                    case VoltageUnitMeasures.MicroVolt:
                         val = _axesConfig.YAxisHighVal;
                         if (val > e0) rval = "uVolt (10^6)";
                         else if (val > e1) rval = "uVolt (10^3)";
                         else rval = "uVolt";
                         break;
-                    case VoltageUnitMeasures.Millivolt:
+                    case VoltageUnitMeasures.MilliVolt:
                         val = _axesConfig.YAxisHighVal / e1;
                         if (val > e0) rval = "mVolt (10^6)";
                         else if (val > e1) rval = "mVolt (10^3)";
@@ -1958,13 +1958,13 @@ namespace CybeNix.GUI
 
                         switch (_axesConfig.YAxisUnitMeasure)
                         {
-                            case VoltageUnitMeasures.Microvolt:
+                            case VoltageUnitMeasures.MicroVolt:
                                 temp = _axesConfig.YAxisHighVal;
                                 if (temp > e0) rval = val / e0;
                                 else if (temp > e1) rval = val / e1;
                                 else rval = val;
                                 break;
-                            case VoltageUnitMeasures.Millivolt:
+                            case VoltageUnitMeasures.MilliVolt:
                                 temp = _axesConfig.YAxisHighVal / e1;
                                 // Example: with a high value of 2500 uV in millivolts, a tick at
                                 // 1200 is shown as 1.2.

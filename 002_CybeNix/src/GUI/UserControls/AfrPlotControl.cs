@@ -359,7 +359,7 @@ namespace CybeNix.GUI.UserControls
         /// </summary>
         void MeaResults_ResultsChanged(object sender, CybeNix.DataStorage.MeaResults.ResultsChangedEventArgs e)
         {
-            if (e.AnalysesType != AnalysesType.SpikeDetectionAnalysesType)
+            if (e.AnalysesType != AnalysesType.SpikeDetection)
                 return;
             if (this.Visible)
             {
@@ -446,12 +446,12 @@ namespace CybeNix.GUI.UserControls
                 chCoords = deviceControl.SelectedChCoords;
                 BottomToolStripManager.Instance.HideLabel(true);
 
-                if (!deviceControl.MeaResults.IsAnalysisPerformed(AnalysesType.SpikeDetectionAnalysesType))
+                if (!deviceControl.MeaResults.IsAnalysisPerformed(AnalysesType.SpikeDetection))
                 {
                     BottomToolStripManager.Instance.ShowLabel("No available data to display. Please select \"Analysys\" to process spike detection.", true);
                     return;
                 }
-                else if (!deviceControl.MeaResults.ExistResultsOn(AnalysesType.SpikeDetectionAnalysesType))
+                else if (!deviceControl.MeaResults.ExistResultsOn(AnalysesType.SpikeDetection))
                 {
                     BottomToolStripManager.Instance.ShowLabel("No spikes have been found. Please select \"Analysys\" to process spike detection.", true);
                     return;
@@ -470,10 +470,10 @@ namespace CybeNix.GUI.UserControls
 				
 				switch(UserSettings.Instance.genAnalysisSettings.plotType)
 				{
-					case PlotType.Raster:
+					case PlotType.PerChannel:
 						RasterPlot();
 						break;
-					case PlotType.Histogram:
+					case PlotType.Cumulative:
 						HistogramPlot();
 						break;
 					case PlotType.PerCluster:

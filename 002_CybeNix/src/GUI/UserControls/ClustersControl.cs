@@ -266,7 +266,7 @@ namespace CybeNix.GUI.UserControls
 			}
 			using (ClusterCreationForm clusterCreationForm = new ClusterCreationForm(ref userCluster, this.userClusters.ToArray()))
 			{
-				FormUtilities.LocateForm(clusterCreationForm, FormLocation.Centred, false, false);
+				FormUtilities.LocateForm(clusterCreationForm, FormLocation.MainFormBased, false, false);
 				bool flag2 = clusterCreationForm.ShowDialog() == DialogResult.OK;
 				if (flag2)
 				{
@@ -883,7 +883,7 @@ namespace CybeNix.GUI.UserControls
 			source.Remove(clusterFromName);
 			using (ClusterCreationForm clusterCreationForm = new ClusterCreationForm(ref clusterFromName, source.ToArray()))
 			{
-				FormUtilities.LocateForm(clusterCreationForm, FormLocation.Centred, false, false);
+				FormUtilities.LocateForm(clusterCreationForm, FormLocation.MainFormBased, false, false);
 				bool flag2 = clusterCreationForm.ShowDialog() == DialogResult.OK;
 				if (flag2)
 				{

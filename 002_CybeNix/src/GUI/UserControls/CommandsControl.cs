@@ -1091,26 +1091,26 @@ namespace CybeNix.GUI.UserControls
 		private void framesToolStripMenuItem_Click(object sender, EventArgs e)
 		{
 			TimeUnitMeasures previousUMeasure = axisConfig.XAxisUnitMeasure;
-			TimeUnitMeasures newUMeasure = TimeUnitMeasures.TimeUnitMeasures_Frames;
+			TimeUnitMeasures newUMeasure = TimeUnitMeasures.Frames;
 			this.HandleXAxisUnitMeasureChange(previousUMeasure, newUMeasure);
 		}
 		private void msToolStripMenuItem_Click(object sender, EventArgs e)
 		{
 			TimeUnitMeasures previousUMeasure = axisConfig.XAxisUnitMeasure;
-			TimeUnitMeasures newUMeasure = TimeUnitMeasures.TimeUnitMeasures_Ms;
+			TimeUnitMeasures newUMeasure = TimeUnitMeasures.Milliseconds;
 			this.HandleXAxisUnitMeasureChange(previousUMeasure, newUMeasure);
 		}
 		private void secToolStripMenuItem_Click(object sender, EventArgs e)
 		{
 			TimeUnitMeasures previousUMeasure = axisConfig.XAxisUnitMeasure;
-			TimeUnitMeasures newUMeasure = TimeUnitMeasures.TimeUnitMeasures_Sec;
+			TimeUnitMeasures newUMeasure = TimeUnitMeasures.Seconds;
 			this.HandleXAxisUnitMeasureChange(previousUMeasure, newUMeasure);
 		}
 
 		private void minToolStripMenuItem_Click(object sender, EventArgs e)
 		{
 			TimeUnitMeasures previousUMeasure = axisConfig.XAxisUnitMeasure;
-			TimeUnitMeasures newUMeasure = TimeUnitMeasures.TimeUnitMeasures_Min;
+			TimeUnitMeasures newUMeasure = TimeUnitMeasures.Minutes;
 			this.HandleXAxisUnitMeasureChange(previousUMeasure, newUMeasure);
 		}
 
@@ -1193,7 +1193,7 @@ namespace CybeNix.GUI.UserControls
 		private void mVoltToolStripMenuItem_Click(object sender, EventArgs e)
 		{
 			VoltageUnitMeasures previousUMeasure = axisConfig.YAxisUnitMeasure;
-			VoltageUnitMeasures newUMeasure = VoltageUnitMeasures.VoltageUnitMeasures_mV;
+			VoltageUnitMeasures newUMeasure = VoltageUnitMeasures.MilliVolt;
 			this.HandleYAxisUnitMeasureChange(previousUMeasure, newUMeasure);
 		}
 

@@ -196,7 +196,7 @@ namespace CybeNix.GUI.UserControls
                 // Pages that need artifact information offer no channels until artifact analysis
                 // has been performed. meaResults must be non-null here.
                 return AnalysisTabPageAttribute.GetWhetherArtifactInfoNeeded(page) &&
-                                   !this.meaResults.IsAnalysisPerformed(AnalysesType.ArtifactsAnalysis) ?
+                                   !this.meaResults.IsAnalysisPerformed(AnalysesType.ArtifactDetection) ?
                                         new ChCoord[0]
                                         :
                                         this.chCoordsForAnalyses[AnalysisTabPageAttribute.GetChCoordsType(page)];
@@ -368,9 +368,9 @@ namespace CybeNix.GUI.UserControls
             // Every type gets an entry, empty when no device or results exist, so lookups never
             // miss.
             this.chCoordsForAnalyses[ChCoordsTypes.Raw] = (device != null) ? device.MeaRecInfo.RawRecChs : new ChCoord[0];
-            this.chCoordsForAnalyses[ChCoordsTypes.Spikes] = (this.meaResults != null) ? this.meaResults.PeakDetPerformedChCoords : new ChCoord[0];
-            this.chCoordsForAnalyses[ChCoordsTypes.Bursts] = (this.meaResults != null) ? this.meaResults.BurstDetPerformedChCoords : new ChCoord[0];
-            this.chCoordsForAnalyses[ChCoordsTypes.Clusters] = (this.meaResults != null) ? this.meaResults.WaveletDetPerformedChCoords : new ChCoord[0];
+            this.chCoordsForAnalyses[ChCoordsTypes.PeakDetected] = (this.meaResults != null) ? this.meaResults.PeakDetPerformedChCoords : new ChCoord[0];
+            this.chCoordsForAnalyses[ChCoordsTypes.BurstDetected] = (this.meaResults != null) ? this.meaResults.BurstDetPerformedChCoords : new ChCoord[0];
+            this.chCoordsForAnalyses[ChCoordsTypes.WaveletDetected] = (this.meaResults != null) ? this.meaResults.WaveletDetPerformedChCoords : new ChCoord[0];
       }
 
         #endregion
@@ -415,7 +415,7 @@ namespace CybeNix.GUI.UserControls
             
             //Call UpdateChCoordsAndTabs in order to redisplay only those analyses results
             //that contain chCoords the same as the channels that have just been re-detected
-            UpdateChCoordsAndTabs(new ChCoordsTypes[] { ChCoordsTypes.Spikes });
+            UpdateChCoordsAndTabs(new ChCoordsTypes[] { ChCoordsTypes.PeakDetected });
         }
 
         //Refreshes the stored chCoords of the given types from the current results
@@ -429,39 +429,39 @@ namespace CybeNix.GUI.UserControls
             {
                 switch (chCoordsTypes[i])
                 {
-                    case ChCoordsTypes.Spikes:
+                    case ChCoordsTypes.PeakDetected:
                         // A Spikes request also refreshes the burst channels, whether or not the
                         // spike channels changed.
-                        if (!ManageChCoords.ChCoordsMatch(chCoordsForAnalyses[ChCoordsTypes.Spikes], this.meaResults.PeakDetPerformedChCoords))
+                        if (!ManageChCoords.ChCoordsMatch(chCoordsForAnalyses[ChCoordsTypes.PeakDetected], this.meaResults.PeakDetPerformedChCoords))
                         {
-                            this.chCoordsForAnalyses[ChCoordsTypes.Spikes] = this.meaResults.PeakDetPerformedChCoords;
-                            chCoordTypesMatching.Add(ChCoordsTypes.Spikes);
-                            if (!ManageChCoords.ChCoordsMatch(chCoordsForAnalyses[ChCoordsTypes.Bursts], this.meaResults.BurstDetPerformedChCoords))
+                            this.chCoordsForAnalyses[ChCoordsTypes.PeakDetected] = this.meaResults.PeakDetPerformedChCoords;
+                            chCoordTypesMatching.Add(ChCoordsTypes.PeakDetected);
+                            if (!ManageChCoords.ChCoordsMatch(chCoordsForAnalyses[ChCoordsTypes.BurstDetected], this.meaResults.BurstDetPerformedChCoords))
                             {
-                                this.chCoordsForAnalyses[ChCoordsTypes.Bursts] = this.meaResults.BurstDetPerformedChCoords;
-                                chCoordTypesMatching.Add(ChCoordsTypes.Bursts);
+                                this.chCoordsForAnalyses[ChCoordsTypes.BurstDetected] = this.meaResults.BurstDetPerformedChCoords;
+                                chCoordTypesMatching.Add(ChCoordsTypes.BurstDetected);
                             }
                         }
-                        else if (!ManageChCoords.ChCoordsMatch(chCoordsForAnalyses[ChCoordsTypes.Bursts], this.meaResults.BurstDetPerformedChCoords))
+                        else if (!ManageChCoords.ChCoordsMatch(chCoordsForAnalyses[ChCoordsTypes.BurstDetected], this.meaResults.BurstDetPerformedChCoords))
                         {
-                            this.chCoordsForAnalyses[ChCoordsTypes.Bursts] = this.meaResults.BurstDetPerformedChCoords;
-                            chCoordTypesMatching.Add(ChCoordsTypes.Bursts);
+                            this.chCoordsForAnalyses[ChCoordsTypes.BurstDetected] = this.meaResults.BurstDetPerformedChCoords;
+                            chCoordTypesMatching.Add(ChCoordsTypes.BurstDetected);
                         }
                         break;
 
-                    case ChCoordsTypes.Bursts:
-                        if (!ManageChCoords.ChCoordsMatch(chCoordsForAnalyses[ChCoordsTypes.Bursts], this.meaResults.BurstDetPerformedChCoords))
+                    case ChCoordsTypes.BurstDetected:
+                        if (!ManageChCoords.ChCoordsMatch(chCoordsForAnalyses[ChCoordsTypes.BurstDetected], this.meaResults.BurstDetPerformedChCoords))
                         {
-                            this.chCoordsForAnalyses[ChCoordsTypes.Bursts] = this.meaResults.BurstDetPerformedChCoords;
-                            chCoordTypesMatching.Add(ChCoordsTypes.Bursts);
+                            this.chCoordsForAnalyses[ChCoordsTypes.BurstDetected] = this.meaResults.BurstDetPerformedChCoords;
+                            chCoordTypesMatching.Add(ChCoordsTypes.BurstDetected);
                         }
                         break;
 
-                    case ChCoordsTypes.Clusters:
-                        if (!ManageChCoords.ChCoordsMatch(chCoordsForAnalyses[ChCoordsTypes.Clusters], this.meaResults.WaveletDetPerformedChCoords))
+                    case ChCoordsTypes.WaveletDetected:
+                        if (!ManageChCoords.ChCoordsMatch(chCoordsForAnalyses[ChCoordsTypes.WaveletDetected], this.meaResults.WaveletDetPerformedChCoords))
                         {
-                            this.chCoordsForAnalyses[ChCoordsTypes.Clusters] = this.meaResults.WaveletDetPerformedChCoords;
-                            chCoordTypesMatching.Add(ChCoordsTypes.Clusters);
+                            this.chCoordsForAnalyses[ChCoordsTypes.WaveletDetected] = this.meaResults.WaveletDetPerformedChCoords;
+                            chCoordTypesMatching.Add(ChCoordsTypes.WaveletDetected);
                         }
                         break;
 
@@ -489,12 +489,12 @@ namespace CybeNix.GUI.UserControls
                     // Raw availability depends only on a device being attached, not on the channel
                     // count.
                     return device != null ? true : false;
-                case ChCoordsTypes.Spikes:
-                    return this.chCoordsForAnalyses[ChCoordsTypes.Spikes].Length > 0;
-                case ChCoordsTypes.Bursts:
-                    return this.chCoordsForAnalyses[ChCoordsTypes.Bursts].Length > 0;
-                case ChCoordsTypes.Clusters:
-                    return this.chCoordsForAnalyses[ChCoordsTypes.Clusters].Length > 0;
+                case ChCoordsTypes.PeakDetected:
+                    return this.chCoordsForAnalyses[ChCoordsTypes.PeakDetected].Length > 0;
+                case ChCoordsTypes.BurstDetected:
+                    return this.chCoordsForAnalyses[ChCoordsTypes.BurstDetected].Length > 0;
+                case ChCoordsTypes.WaveletDetected:
+                    return this.chCoordsForAnalyses[ChCoordsTypes.WaveletDetected].Length > 0;
             }
             return false;
         }
@@ -506,7 +506,7 @@ namespace CybeNix.GUI.UserControls
 
         public bool AreArtifactsAvailable()
         {
-            return this.meaResults.ExistResultsOn(AnalysesType.ArtifactsAnalysis);
+            return this.meaResults.ExistResultsOn(AnalysesType.ArtifactDetection);
         }
 
         private void UpdateChCoords(ChCoordsTypes chCoordsType, ChCoord[] chCoords) 
@@ -976,7 +976,7 @@ namespace CybeNix.GUI.UserControls
                         if (this.analysisTabControl.TabPages[tp].Controls[c] is AnalysisControlBase)
                         {
                             AnalysisControlBase ac = (AnalysisControlBase)analysisTabControl.TabPages[tp].Controls[c];
-                            if (ac.RequireInvalidation(InvalidationReason.SelectedChannelsChanged))
+                            if (ac.RequireInvalidation(InvalidationReason.selChsChanged))
                             {
                                 ac.InvalidateData();
                             }
@@ -985,7 +985,7 @@ namespace CybeNix.GUI.UserControls
                 }
                 //now the one current
                 AnalysisControlBase selectedCtrl = GetSelectedTabPage();
-                if (selectedCtrl.RequireInvalidation(InvalidationReason.SelectedChannelsChanged))
+                if (selectedCtrl.RequireInvalidation(InvalidationReason.selChsChanged))
                 {
                     selectedCtrl.Redraw();
                 }

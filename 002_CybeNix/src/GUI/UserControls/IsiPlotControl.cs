@@ -91,7 +91,7 @@ namespace CybeNix.GUI.UserControls
                     // cannot tell that the two ifs share one condition.
                     double[] binsISI = new double[0];
 
-                    if (UserSettings.Instance.isiSettings.plotType == IsiPlotType.linear)
+                    if (UserSettings.Instance.isiSettings.plotType == IsiPlotType.Linear)
                     {
                         // The quotient is truncated, so a trailing partial bin is dropped. For
                         // example, maxIsiValue 100 and binSize 3 give 33.33, which becomes 33 bins
@@ -112,7 +112,7 @@ namespace CybeNix.GUI.UserControls
                     double[] ISIHistogram;
                     int nISI;
 
-                    if (UserSettings.Instance.isiSettings.plotType == IsiPlotType.linear)
+                    if (UserSettings.Instance.isiSettings.plotType == IsiPlotType.Linear)
                     {
                         ISIs = deviceControl.MeaResults.GetIsi(electrode);
 
@@ -180,7 +180,7 @@ namespace CybeNix.GUI.UserControls
                 double[] ISIs;
                 int nISI;
 
-                if (UserSettings.Instance.isiSettings.plotType == IsiPlotType.linear)
+                if (UserSettings.Instance.isiSettings.plotType == IsiPlotType.Linear)
                 {
                     binsISI = new double[(int)(maxISIValue / binSize)];
 
@@ -278,7 +278,7 @@ namespace CybeNix.GUI.UserControls
                     // plot. The log branch supplies the real array through its out parameter.
                     double[] binsISI = new double[0];
 
-                    if (UserSettings.Instance.isiSettings.plotType == IsiPlotType.linear)
+                    if (UserSettings.Instance.isiSettings.plotType == IsiPlotType.Linear)
                     {
                         binsISI = new double[(int)(maxISIValue / binSize)];
 
@@ -292,7 +292,7 @@ namespace CybeNix.GUI.UserControls
                     double[] ISIHistogram;
                     int nHistogram;
 
-                    if (UserSettings.Instance.isiSettings.plotType == IsiPlotType.linear)
+                    if (UserSettings.Instance.isiSettings.plotType == IsiPlotType.Linear)
                     {
                         // chCoords runs parallel to clusters, so the cluster's position picks its
                         // channel group. IndexOf compares by equality and returns the first match,
@@ -488,7 +488,7 @@ namespace CybeNix.GUI.UserControls
                     Cursor.Current = Cursors.WaitCursor;
                     switch (UserSettings.Instance.genAnalysisSettings.plotType)
                     {
-                        case PlotType.PerChipGlobal:
+                        case PlotType.Cumulative:
                             this.BuildGlobalGraph();
                             break;
                         case PlotType.PerChannel:

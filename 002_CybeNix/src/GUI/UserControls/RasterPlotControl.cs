@@ -181,7 +181,7 @@ namespace CybeNix.GUI.UserControls
 			ChCoord[] orderedChCoords;
 			// For row order the selection is used as it is; for column order it is sorted Horiz
 			// first. DisplayRowColLabels depends on this grouping.
-			if( UserSettings.Instance.rasSettings.rasterOrder == RasterOrder.Row )
+			if( UserSettings.Instance.rasSettings.rasterOrder == RasterOrder.Rows )
 				orderedChCoords								= mrChCoords;
 			else
 				orderedChCoords								= ManageChCoords.SortChCoords( mrChCoords, SortChsOrder.Horiz );
@@ -305,7 +305,7 @@ namespace CybeNix.GUI.UserControls
 				rLabels[i].FontSpec.Border.IsVisible	= false;
 				rLabels[i].FontSpec.Fill.IsVisible	= false;
 				rLabels[i].IsVisible				= displayChLabels;
-				rLabels[i].Tag						= GraphItemTypes.ChannelLabel;
+				rLabels[i].Tag						= GraphItemTypes.RasterChLabel;
 			}
 			myPane.GraphObjList.AddRange( rLabels );
 
@@ -339,7 +339,7 @@ namespace CybeNix.GUI.UserControls
 			// the same order as groupedChCoords.
 			UserCluster[] clusters				= ClustersControl.Instance.GetVisibleClusters();
 
-			if( UserSettings.Instance.rasSettings.rasterOrder == RasterOrder.Row )
+			if( UserSettings.Instance.rasSettings.rasterOrder == RasterOrder.Rows )
 				ManageChCoords.GroupChCoords( clusters, mrChCoords, SortChsOrder.Vert, out clusters, out groupedChCoords );
 			else
 				ManageChCoords.GroupChCoords( clusters, mrChCoords, SortChsOrder.Horiz, out clusters, out groupedChCoords );
@@ -469,7 +469,7 @@ namespace CybeNix.GUI.UserControls
 					rLabels[j].FontSpec.Border.IsVisible	= false;
 					rLabels[j].FontSpec.Fill.IsVisible	= false;
 					rLabels[j].IsVisible				= displayChLabels;
-					rLabels[j].Tag						= GraphItemTypes.ChannelLabel;
+					rLabels[j].Tag						= GraphItemTypes.RasterChLabel;
 
 				}
 				myPane.GraphObjList.AddRange( rLabels );
@@ -503,7 +503,7 @@ namespace CybeNix.GUI.UserControls
 
 			UserCluster[] clusters					= ClustersControl.Instance.GetVisibleClusters();
 
-			if( UserSettings.Instance.rasSettings.rasterOrder == RasterOrder.Row )
+			if( UserSettings.Instance.rasSettings.rasterOrder == RasterOrder.Rows )
 				ManageChCoords.GroupChCoords( clusters, mrChCoords, SortChsOrder.Vert, out clusters, out groupedChCoords );
 			else
 				ManageChCoords.GroupChCoords( clusters, mrChCoords, SortChsOrder.Horiz, out clusters, out groupedChCoords );
@@ -598,9 +598,9 @@ namespace CybeNix.GUI.UserControls
 		{
 			RasterOrder orderType				= UserSettings.Instance.rasSettings.rasterOrder;
 
-			myPane.YAxis.Title.Text				= orderType == RasterOrder.Row ? "Rows" : "Columns";
+			myPane.YAxis.Title.Text				= orderType == RasterOrder.Rows ? "Rows" : "Columns";
 
-			int nlabels							= ( orderType == RasterOrder.Row ? mrDeviceControl.MeaRecInfo.MeaChip.LayoutNRows : mrDeviceControl.MeaRecInfo.MeaChip.LayoutNCols );
+			int nlabels							= ( orderType == RasterOrder.Rows ? mrDeviceControl.MeaRecInfo.MeaChip.LayoutNRows : mrDeviceControl.MeaRecInfo.MeaChip.LayoutNCols );
 
 			TextObj[] rLabels					= new TextObj[nlabels];
 			GraphObj[] lineLabels				= new GraphObj[nlabels + 1];
@@ -609,21 +609,21 @@ namespace CybeNix.GUI.UserControls
 			// chart (-0.01 chart fraction) to its edge, forming a short tick in the margin.
 			lineLabels[0]						= new LineObj( Color.Black, -0.01, mrYHighVal, 0, mrYHighVal );
 			lineLabels[0].Location.CoordinateFrame	= CoordType.XChartFractionYScale;
-			lineLabels[0].Tag					= GraphItemTypes.YAxisLabel;
+			lineLabels[0].Tag					= GraphItemTypes.RasterTics;
 
 			int nlabel							= 1;
 
-			int currRowCol						= orderType == RasterOrder.Row ? chCoords[0].Row : chCoords[0].Col;
+			int currRowCol						= orderType == RasterOrder.Rows ? chCoords[0].Row : chCoords[0].Col;
 
 			int i1								= 0;
 			for( int i = 0; i < chCoords.Length; i++ )
 			{
-				if( ( orderType == RasterOrder.Row && chCoords[i].Row != currRowCol ) || ( orderType == RasterOrder.Col && chCoords[i].Col != currRowCol ) )
+				if( ( orderType == RasterOrder.Rows && chCoords[i].Row != currRowCol ) || ( orderType == RasterOrder.Columns && chCoords[i].Col != currRowCol ) )
 				{
 					// The separator for a new group sits at the band top of its first channel.
 					lineLabels[i1 + 1]				= new LineObj( Color.Black, -0.01, positions[i], 0, positions[i] );
 					lineLabels[i1 + 1].Location.CoordinateFrame	= CoordType.XChartFractionYScale;
-					lineLabels[i1 + 1].Tag			= GraphItemTypes.YAxisLabel;
+					lineLabels[i1 + 1].Tag			= GraphItemTypes.RasterTics;
 
 					// The group label is centred between its two separators.
 					rLabels[i1]						= new TextObj( currRowCol.ToString(), 0, ( lineLabels[i1].Location.Y + lineLabels[i1 + 1].Location.Y ) / 2 );
@@ -637,18 +637,18 @@ namespace CybeNix.GUI.UserControls
 					rLabels[i1].IsVisible			= ( lineLabels[i1].Location.Y - lineLabels[i1 + 1].Location.Y > mrAxisMajorStepSize );
 					// The zoom handler needs the group's top and bottom to decide label visibility
 					// again after a zoom.
-					rLabels[i1].Tag					= new object[]{ GraphItemTypes.RowColTitle, lineLabels[i1].Location.Y, lineLabels[i1 + 1].Location.Y };
+					rLabels[i1].Tag					= new object[]{ GraphItemTypes.RasterChRowLabel, lineLabels[i1].Location.Y, lineLabels[i1 + 1].Location.Y };
 
 					i1++;
 					nlabel++;
 				
-					currRowCol						= orderType == RasterOrder.Row ? chCoords[i].Row : chCoords[i].Col;
+					currRowCol						= orderType == RasterOrder.Rows ? chCoords[i].Row : chCoords[i].Col;
 				}
 			}
 			// The last separator closes the final group at the bottom of the scale.
 			lineLabels[i1 + 1]						= new LineObj( Color.Black, -0.01, 0, 0, 0 );
 			lineLabels[i1 + 1].Location.CoordinateFrame	= CoordType.XChartFractionYScale;
-			lineLabels[i1 + 1].Tag					= GraphItemTypes.YAxisLabel;
+			lineLabels[i1 + 1].Tag					= GraphItemTypes.RasterTics;
 
 			rLabels[i1]								= new TextObj( currRowCol.ToString(), 0, ( lineLabels[i1].Location.Y + lineLabels[i1 + 1].Location.Y ) / 2 );
 			rLabels[i1].Location.CoordinateFrame	= CoordType.XChartFractionYScale;
@@ -659,7 +659,7 @@ namespace CybeNix.GUI.UserControls
 			rLabels[i1].FontSpec.Border.IsVisible	= false;
 			rLabels[i1].FontSpec.Fill.IsVisible		= false;
 			rLabels[i1].IsVisible					= ( lineLabels[i1].Location.Y - lineLabels[i1 + 1].Location.Y > mrAxisMajorStepSize );
-			rLabels[i1].Tag							= new object[]{ GraphItemTypes.RowColTitle, lineLabels[i1].Location.Y, lineLabels[i1 + 1].Location.Y };
+			rLabels[i1].Tag							= new object[]{ GraphItemTypes.RasterChRowLabel, lineLabels[i1].Location.Y, lineLabels[i1 + 1].Location.Y };
 
 			// nlabel counts the groups found, so the arrays are cut to nlabel labels and nlabel +
 			// 1 separators. This drops the unused slots.
@@ -916,7 +916,7 @@ namespace CybeNix.GUI.UserControls
 				}
 				else
 				{
-					sender.GraphPane.YAxis.Title.Text	= UserSettings.Instance.rasSettings.rasterOrder == RasterOrder.Row ? "Rows" : "Columns";
+					sender.GraphPane.YAxis.Title.Text	= UserSettings.Instance.rasSettings.rasterOrder == RasterOrder.Rows ? "Rows" : "Columns";
 					channelLabelsList.ForEach( GraphItemVisibility.HideItem );
 
 					for( int i = 0; i < rowcolLabelsList.Count; i++ )
@@ -1022,7 +1022,7 @@ namespace CybeNix.GUI.UserControls
 			BWGuid myBWGuid							= mrDeviceControl.BWGuid;
 			
 			// Cluster edits matter only in grouped mode and only for this device.
-			if( bwGuid == myBWGuid && UserSettings.Instance.genAnalysisSettings.plotType == PlotType.GroupedChannels )
+			if( bwGuid == myBWGuid && UserSettings.Instance.genAnalysisSettings.plotType == PlotType.PerCluster )
 			{
 				if( this.Visible )
 					Redraw();
@@ -1092,7 +1092,7 @@ namespace CybeNix.GUI.UserControls
 
 				switch( UserSettings.Instance.genAnalysisSettings.plotType )
 				{
-					case PlotType.MergedChannels:
+					case PlotType.Cumulative:
 					
 						if( UserSettings.Instance.rasSettings.summedActivity )
 							PresentSelectedChsActivity();
@@ -1101,12 +1101,12 @@ namespace CybeNix.GUI.UserControls
 						
 						break;
 
-					case PlotType.SplitChannels:
+					case PlotType.PerChannel:
 				
 							DisplayAllChannels();
 						break;
 
-					case PlotType.GroupedChannels:
+					case PlotType.PerCluster:
 				
 						if( UserSettings.Instance.rasSettings.summedActivity )
 							PresentChsClustersActivity();

@@ -582,20 +582,20 @@ namespace CybeNix.GUI.UserControls
                 {
                     if (Args.IsProtocol)
                     {
-                        AppMessagesManager.Instance.AddEvent(LoggingEventType.Info, "Protocol completed", new string[0]);
+                        AppMessagesManager.Instance.AddEvent(LoggingEventType.Information, "Protocol completed", new string[0]);
                         BottomToolStripManager.Instance.ShowLabel("Protocol completed", true);
-                        MainForm.Instance.ShowMessageForm("", "Protocol completed!", "", BWMessageIcon.Information);
+                        MainForm.Instance.ShowMessageForm("", "Protocol completed!", "", BWMessageIcon.Info);
                     }
                     else
                     {
-                        AppMessagesManager.Instance.AddEvent(LoggingEventType.Info, "Recording completed", new string[0]);
+                        AppMessagesManager.Instance.AddEvent(LoggingEventType.Information, "Recording completed", new string[0]);
                         BottomToolStripManager.Instance.ShowLabel("Recording completed", true);
                         // A successful protocol always shows a message. A plain recording shows
                         // one only when the protocol window is closed and the preference asks for
                         // it.
                         if (!OwnerControl.protocolDockWindow.IsOpen && AppPreferences.Instance.warningPrompts.informOnRecordingComplete)
                         {
-                            MainForm.Instance.ShowMessageForm("", "Recording completed!", "", BWMessageIcon.Information, BWMessageButtons.OK, true,
+                            MainForm.Instance.ShowMessageForm("", "Recording completed!", "", BWMessageIcon.Info, BWMessageButtons.OK, true,
                                 new Action<BaseMessageForm.DialogAdvResult>(SetInformOnRecordingComplete));
                         }
                     }
@@ -603,7 +603,7 @@ namespace CybeNix.GUI.UserControls
                 else
                 {
                     string title = Args.IsProtocol ? "Protocol Error!" : "Recording Error!";
-                    MainForm.Instance.ShowMessageForm("", title, Args.Error, BWMessageIcon.Error);
+                    MainForm.Instance.ShowMessageForm("", title, Args.Error, BWMessageIcon.FatalError);
                     // On failure, acquisition is stopped after the error message is shown.
                     AcqController.Stop();
                 }

@@ -494,7 +494,7 @@ namespace CybeNix.GUI.UserControls
             Forms.MainForm.Instance.ShowMessageForm("Error",
                 "Acquisition error",
                 "Unrecoverable acquisition error.",
-                BWMessageIcon.Stop);
+                BWMessageIcon.FatalError);
         }
 
         #endregion
@@ -540,7 +540,7 @@ namespace CybeNix.GUI.UserControls
                 recordingInfo.OnRecordingSetDestPath(UserSettings.Instance.rrdSettings.
                     DefaultRecordingFullFilePath);
                 recordingInfo.OnRecordingSetDuration(UserSettings.Instance.rrdSettings.
-                    recordingDuration, TimeUnitMeasures.Second);
+                    recordingDuration, TimeUnitMeasures.Seconds);
 
                 experimentNotes = new ExpNotes();
                 BuildNotes(experimentNotes, false);
@@ -566,7 +566,7 @@ namespace CybeNix.GUI.UserControls
                                 "If you have the acquisition board installed, this " +
                                 "might indicate missing or corrupted driver files. " +
                                 "Please contact technical support.",
-                                BWMessageIcon.Error);
+                                BWMessageIcon.FatalError);
                         }
                         else if (BioCamDiscoverer.NMountedBoards == 0)
                         {
@@ -675,12 +675,12 @@ namespace CybeNix.GUI.UserControls
 
                 this.axisConfiguration.SetYAxisLowValDisp(
                     UserSettings.Instance.rrdSettings.minimumDisplayedVoltage,
-                    VoltageUnitMeasures.Microvolt);
+                    VoltageUnitMeasures.MicroVolt);
                 this.axisConfiguration.SetYAxisHighValDisp(
                     UserSettings.Instance.rrdSettings.maximumDisplayedVoltage,
-                    VoltageUnitMeasures.Microvolt);
+                    VoltageUnitMeasures.MicroVolt);
 
-                this.axisConfiguration.XAxisUnitMeasure = TimeUnitMeasures.Second;
+                this.axisConfiguration.XAxisUnitMeasure = TimeUnitMeasures.Seconds;
 
                 colorScaleImage.MinimumScaleValue = (float)axisConfiguration.YAxisLowVal;
                 colorScaleImage.MaximumScaleValue = (float)axisConfiguration.YAxisHighVal;
@@ -762,7 +762,7 @@ namespace CybeNix.GUI.UserControls
                     Environment.NewLine + "If this error persists you may try to restart" +
                     " the computer." + BWApp.NewLineSpaced + "Error details:" + Environment.NewLine +
                     ex.Message,
-                    BWMessageIcon.Error);
+                    BWMessageIcon.FatalError);
 
                 return false;
             }
@@ -826,7 +826,7 @@ namespace CybeNix.GUI.UserControls
                         Environment.NewLine + "If the error persists, you can" +
                         " avoid analog reference calibration by setting a custom" +
                         " analog reference in settings menu.",
-                        BWMessageIcon.Error);
+                        BWMessageIcon.FatalError);
                 }
             });
         }

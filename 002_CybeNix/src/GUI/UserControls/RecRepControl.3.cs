@@ -105,7 +105,7 @@ namespace CybeNix.GUI.UserControls
             catch (AcqBoardException ex)
             {
                 MainForm.Instance.ShowMessageForm("Error", "Acquisition settings error",
-                                                  ex.Message, BWMessageIcon.Error);
+                                                  ex.Message, BWMessageIcon.FatalError);
                 return false;
             }
         }

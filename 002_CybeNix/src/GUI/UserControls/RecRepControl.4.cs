@@ -65,7 +65,7 @@ namespace CybeNix.GUI.UserControls
             // CursorLine tag is what lets IsCursorItem find and remove it later.
             BoxObj rectBox = new BoxObj(xStart, 0d, xEnd - xStart, 1d, Color.Transparent, Color.FromArgb(20, Color.Red))
                                  {
-                                     Tag = new object[1] { GraphItemTypes.CursorLine },
+                                     Tag = new object[1] { GraphItemTypes.Cursors },
                                      ZOrder = ZOrder.A_InFront,
                                      Location = { CoordinateFrame = CoordType.XScaleYChartFraction }
                                  };
@@ -80,7 +80,7 @@ namespace CybeNix.GUI.UserControls
             // Any object in the list with a Tag must hold an object array whose first element is a
             // GraphItemTypes value, or the cast throws.
             if (graphObj.Tag != null &&
-                (GraphItemTypes)((object[])graphObj.Tag)[0] == GraphItemTypes.CursorLine)
+                (GraphItemTypes)((object[])graphObj.Tag)[0] == GraphItemTypes.Cursors)
             {
                 return true;
             }
@@ -656,7 +656,7 @@ namespace CybeNix.GUI.UserControls
             {
                 MainForm.Instance.ShowMessageForm(String.Empty, "Missing Component",
                                                   "Impossible to activate the closed-loop mode. The required module for the Closed-Loop feature is either missing or not activated. Please contact the customer support.",
-                                                  BWMessageIcon.Information);
+                                                  BWMessageIcon.Info);
 
                 // restore the status of the button
                 closedLoopButton.CheckedChanged -= OnClosedLoopCheckedChanged;

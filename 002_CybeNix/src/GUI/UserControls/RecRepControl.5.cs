@@ -397,8 +397,8 @@ namespace CybeNix.GUI.UserControls
 				double maxY = sender.GraphPane.YAxis.Scale.Max;
 				double minX = sender.GraphPane.XAxis.Scale.Min;
 				double maxX = sender.GraphPane.XAxis.Scale.Max;
-				axisConfiguration.SetYAxisLowValDisp(minY, VoltageUnitMeasures.microvolts);
-				axisConfiguration.SetYAxisHighValDisp(maxY, VoltageUnitMeasures.microvolts);
+				axisConfiguration.SetYAxisLowValDisp(minY, VoltageUnitMeasures.MicroVolt);
+				axisConfiguration.SetYAxisHighValDisp(maxY, VoltageUnitMeasures.MicroVolt);
 				
 				// The X axis is in samples, so the visible span is turned into milliseconds, and
 				// anything under 1 ms is raised to 1. For example, 2000 samples at 10000 Hz gives

@@ -470,10 +470,10 @@ namespace CybeNix.GUI.UserControls
         {
             // The zoomed graph's scale is written into the shared configuration, X in ticks and Y
             // in microvolts. This happens before the trackbar and the other graphs read it.
-            axisConfiguration.SetXAxisLowValDisp(zoomedZgc.GraphPane.XAxis.Scale.Min, TimeUnitMeasures.Tick);
-            axisConfiguration.SetXAxisHighValDisp(zoomedZgc.GraphPane.XAxis.Scale.Max, TimeUnitMeasures.Tick);
-            axisConfiguration.SetYAxisLowValDisp(zoomedZgc.GraphPane.YAxis.Scale.Min, VoltageUnitMeasures.Microvolt);
-            axisConfiguration.SetYAxisHighValDisp(zoomedZgc.GraphPane.YAxis.Scale.Max, VoltageUnitMeasures.Microvolt);
+            axisConfiguration.SetXAxisLowValDisp(zoomedZgc.GraphPane.XAxis.Scale.Min, TimeUnitMeasures.Frames);
+            axisConfiguration.SetXAxisHighValDisp(zoomedZgc.GraphPane.XAxis.Scale.Max, TimeUnitMeasures.Frames);
+            axisConfiguration.SetYAxisLowValDisp(zoomedZgc.GraphPane.YAxis.Scale.Min, VoltageUnitMeasures.MicroVolt);
+            axisConfiguration.SetYAxisHighValDisp(zoomedZgc.GraphPane.YAxis.Scale.Max, VoltageUnitMeasures.MicroVolt);
             UpdateStreamTrackBar();
             CommandsControl.Instance.UpdateComponents(axisConfiguration);
 
@@ -506,8 +506,8 @@ namespace CybeNix.GUI.UserControls
 
                 //set axis config
                 axisConfig.YAxisUnitMeasure = UserSettings.Instance.rrdSettings.displayedValueVoltageUnitMeasure;
-                axisConfig.SetYAxisLowValDisp(UserSettings.Instance.rrdSettings.minimumDisplayedVoltage, VoltageUnitMeasures.Microvolt);
-                axisConfig.SetYAxisHighValDisp(UserSettings.Instance.rrdSettings.maximumDisplayedVoltage, VoltageUnitMeasures.Microvolt);
+                axisConfig.SetYAxisLowValDisp(UserSettings.Instance.rrdSettings.minimumDisplayedVoltage, VoltageUnitMeasures.MicroVolt);
+                axisConfig.SetYAxisHighValDisp(UserSettings.Instance.rrdSettings.maximumDisplayedVoltage, VoltageUnitMeasures.MicroVolt);
 
                 // With a null device, only the data fields, the Y axis and the settings
                 // subscription are set up. Redraw then reports that no raw data is linked.

@@ -183,7 +183,7 @@ namespace CybeNix.GUI.UserControls
                 // the case at start-up and on any page not listed for UpperToolStrip. The cast
                 // relies on item i being (PlotType)i, as LoadPlotTypes builds them.
                 if(!plotTypeToolStripComboBox.Enabled)
-                    return PlotType.Unknown;
+                    return PlotType.none;
                 else
                     return (PlotType)plotTypeToolStripComboBox.SelectedIndex;
             }           
@@ -494,10 +494,10 @@ namespace CybeNix.GUI.UserControls
         {
             if (plotTypeToolStripComboBox.Items.Count == 0)
             {
-                // This adds one item per enum value below Unknown, so Unknown must stay last and
+                // This adds one item per enum value below none, so none must stay last and
                 // the values must run contiguously from 0. The Count guard keeps the retry in
                 // LoadUserSettings from adding the items twice.
-                for (int i = 0; i < (int)PlotType.Unknown; i++)                            
+                for (int i = 0; i < (int)PlotType.none; i++)                            
                     plotTypeToolStripComboBox.Items.Add(InfoAttribute.GetText((PlotType)i));
 
                 // Setting SelectedIndex raises SelectedIndexChanged, which writes plotType back

@@ -198,7 +198,7 @@ namespace CybeNix.GUI.UserControls
             // if stats are grouped according to firing rates or the isi mean
             // and also builds a list of the in-range and out-range channels
 
-            if (UserSettings.Instance.sstSettings.spikeStatType == SpikeStatType.MeanFiringRate)
+            if (UserSettings.Instance.sstSettings.spikeStatType == SpikeStatType.Mfr)
             {
                 for (int i = 0; i < chCoords.Length; i++)
                 {
@@ -377,7 +377,7 @@ namespace CybeNix.GUI.UserControls
 
             // We set each element of the matrix given the value of some of the fields of each result (for the selected result type).
 
-            if (UserSettings.Instance.sstSettings.spikeStatType == SpikeStatType.MeanFiringRate)
+            if (UserSettings.Instance.sstSettings.spikeStatType == SpikeStatType.Mfr)
             {
                 for (int j = 0; j < chCoords.Length; j++)
                 {
@@ -402,7 +402,7 @@ namespace CybeNix.GUI.UserControls
             // The map takes its gradient from the scale image so that both show the same colours.
             sstDeviceImage.ColorGradient = sstColorScaleImage.ColorGradient;
 
-            if (UserSettings.Instance.sstSettings.spikeStatType == SpikeStatType.MeanFiringRate)
+            if (UserSettings.Instance.sstSettings.spikeStatType == SpikeStatType.Mfr)
             {
                 // The displayed value range and the colour scale both span the threshold range.
                 sstDeviceImage.MinimumDisplayedValue = UserSettings.Instance.sstSettings.lowThrFr;
@@ -436,7 +436,7 @@ namespace CybeNix.GUI.UserControls
             LineItem li;
             ZedGraphControl zgc;
 
-            if (UserSettings.Instance.sstSettings.spikeStatType == SpikeStatType.MeanFiringRate)
+            if (UserSettings.Instance.sstSettings.spikeStatType == SpikeStatType.Mfr)
             {
                 // The graph is rebuilt in the right-hand panel on every call, and GetGraphs()[0]
                 // takes the single graph just built.

@@ -6,7 +6,8 @@ namespace CybeNix.DataStorage
 	public enum DataFileFormat
 	{
 		Unknown = -1,
-		Brw = 0
+		Brw = 0,
+		MCRack = 1
 	}
 
     public delegate void StopRecordingDelegate(bool userStopped);
