@@ -164,6 +164,9 @@ namespace CybeNix.Common
         ReplayerOn,
         ReplayerOff,
         FullView,
+        Standby,
+        OnPlay,
+        OnRec,
     }
 
     public enum AcquisitionStatus

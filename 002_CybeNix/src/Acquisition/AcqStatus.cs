@@ -34,6 +34,9 @@ namespace CybeNix.Acquisition
         PlayRecSpikes = Play | Rec | Spikes,
         PlayRecRawSpikes =  Play | Rec | Raw | Spikes,
         PlayRawBufferMode = Raw | Play | BufferMode, // = 32 + 8 + 128
-        StopBufferMode = Stop | BufferMode // = 128 + 4
+        StopBufferMode = Stop | BufferMode, // = 128 + 4
+        ClosedLoopStopped = 1024,
+        ClosedLoopActive = 2048,
+        ClosedLoopPaused = 4096
     }
 }

@@ -81,14 +81,13 @@ namespace CybeNix.GUI.UserControls
                 double[] x = new double[(int)(deviceControl.MeaRecInfo.NRecFrames / binSize)];
                 for (int d = 0; d < x.Length; d++)
                     x[d] = binSize / 2 + binSize*d;
-                // Assigned here because it is passed by ref.
                 int nonZeroBinsNum = 0;
                 for (int d = 0; d < chCoords.Length; d++)
                 {
                     newZgc = deviceControl.GraphsHandler[chCoords[d]];
                     newZgc.ZoomEvent += new ZedGraphControl.ZoomEventHandler(zgc_ZoomEvent);
                     double[] spikesTimeStampsD = deviceControl.MeaResults.GetSpikesTimeStampsAsDouble(chCoords[d]);
-                    double[] spikeCount = Functions.HistogramFast(spikesTimeStampsD, 0d, 0d, deviceControl.MeaRecInfo.NRecFrames, binSize, false, ref nonZeroBinsNum);
+                    double[] spikeCount = Functions.HistogramFast(spikesTimeStampsD, 0d, 0d, deviceControl.MeaRecInfo.NRecFrames, binSize, false, out nonZeroBinsNum);
                     // normTo comes back from Normalize and sets the Y range below.
                     double normTo; spikeCount = Functions.Normalize(spikeCount, binSizeSec, out normTo);
 
@@ -212,7 +211,7 @@ namespace CybeNix.GUI.UserControls
 
                 // Replaces uclusters with only the clusters that hold selected channels. It also
                 // fills chCoordsLists in parallel, so chCoordsLists[d] belongs to uclusters[d].
-                ManageChCoords.GroupChCoords(uclusters, chCoords, SortChsOrder.Pyramid, ref uclusters, ref chCoordsLists);
+                ManageChCoords.GroupChCoords(uclusters, chCoords, SortChsOrder.None, out uclusters, out chCoordsLists);
 
                 // Clusters exist, but none of them contains a selected channel.
                 if (uclusters.Length == 0)

@@ -948,16 +948,16 @@ namespace CybeNix.GUI.UserControls
                         // Any result other than OK leaves device null and the control unchanged,
                         // so the button can be used again.
                         ProcessResult rslt = BxrFile.RelocateRawData(new MeaRecInfo[1] { meaRecInfo });
-						if (rslt != ProcessResult.OK)
+						if (rslt != ProcessResult.Successful)
 							return;
 
 						ISrcMeaFile sourceMeaFile = null;
 
-						// Only BrwBxrFile opens a source file here. For any other format the
+						// Only Brw opens a source file here. For any other format the
 						// Device is built with a null sourceMeaFile.
 						switch (meaRecInfo.SourceFileFormat)
 						{
-							case DataFileFormat.BrwBxrFile:
+							case DataFileFormat.Brw:
 								sourceMeaFile = IOUtilities.LoadBrwSourceMeaDataFile(meaRecInfo.SourceFilePaths[0]);
 								break;
 						}
@@ -1186,7 +1186,7 @@ namespace CybeNix.GUI.UserControls
 		private void uVoltToolStripMenuItem_Click(object sender, EventArgs e)
 		{
 			VoltageUnitMeasures previousUMeasure = axisConfig.YAxisUnitMeasure;
-			VoltageUnitMeasures newUMeasure = VoltageUnitMeasures.VoltageUnitMeasures_µV;
+			VoltageUnitMeasures newUMeasure = VoltageUnitMeasures.MicroVolt;
 			this.HandleYAxisUnitMeasureChange(previousUMeasure, newUMeasure);
 		}
 
@@ -1255,7 +1255,7 @@ namespace CybeNix.GUI.UserControls
 				if (selectedChannelsChanged != null)
 					selectedChannelsChanged.Invoke(this,
 						new SelectedChannelsChangedEventArgs(deviceImage.GetSelectedChannelCoords(),
-							CybeNix.GUI.BWGuid.NotSpecif));
+							CybeNix.Common.BWGuid.NotSpecif));
 			}
 		}
 

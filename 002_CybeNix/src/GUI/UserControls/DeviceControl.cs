@@ -332,7 +332,7 @@ namespace CybeNix.GUI.UserControls
                                                     this.SelectedAnalysisTabPage,
                                                     GraphicsToolStripManager.Instance.GetGraphArrangement(),
                                                     GraphicsToolStripManager.Instance.GetButtonCheckedState(GraphicsToolStripManager.Buttons.hideAdornments),
-                                                    ChLabelingConventions.Coordinates, MeaFamily.Quad);
+                                                    ChLabelingConventions.Matrix, MeaFamily.Idea);
 
             // This is subscribed after the handler wired in InitializeComponent, so on a tab
             // change analysisTabControl_SelectedIndexChanged runs first and the graphs handler
@@ -1077,7 +1077,7 @@ namespace CybeNix.GUI.UserControls
         /// </summary>
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
         {
-            if (this.SelectedAnalysisTabPage == AnalysisPage.ReplayViewRawTabPage && (this.RecRepControl.RawVisualizationStatus != RawVisualizationStatus.Playback))
+            if (this.SelectedAnalysisTabPage == AnalysisPage.ReplayViewRawTabPage && (this.RecRepControl.RawVisualizationStatus != RawVisualizationStatus.ReplayerOn))
             {
                 if (keyData != Keys.Right && keyData != Keys.Left && keyData != Keys.Up && keyData != Keys.Down)
                     return base.ProcessCmdKey(ref msg, keyData);

@@ -246,7 +246,7 @@ namespace CybeNix.GUI.UserControls
                 {
                     switch (areas[i].AreaDrawType)
                     {
-                        case AreaDrawType.Frame:
+                        case AreaDrawType.Edge:
                             // Converts to 0-based indices. DrawAreaFrame treats the stop index as
                             // exclusive, like the fill cases.
                             DrawAreaFrame(data, chHeight, chWidth,
@@ -682,23 +682,23 @@ namespace CybeNix.GUI.UserControls
             labelingConventions = convention;
 
             // All three items are cleared first so that at most one stays checked.
-            // RowLetter_ColLetter leaves none checked.
+            // UserDefined leaves none checked.
             areaMenuClear.Checked = false;
             areaMenuDeselect.Checked = false;
             areaMenuHighlight.Checked = false;
 
             switch (convention)
             {
-                case ChLabelingConventions.RowLetter_ColNum:
+                case ChLabelingConventions.None:
                     areaMenuClear.Checked = true;
                     break;
-                case ChLabelingConventions.RowNum_ColNum:
+                case ChLabelingConventions.Matrix:
                     areaMenuDeselect.Checked = true;
                     break;
-                case ChLabelingConventions.RowNum_ColLetter:
+                case ChLabelingConventions.MultiChannelSystems:
                     areaMenuHighlight.Checked = true;
                     break;
-                case ChLabelingConventions.RowLetter_ColLetter:
+                case ChLabelingConventions.UserDefined:
                     break;
             }
 

@@ -124,7 +124,7 @@ namespace CybeNix.GUI.UserControls
 				}
 				// Overlap and shape are checked only in ClustersDefinition mode, and only as
 				// strictly as the active cluster mode requires.
-				if (this.userMode == DeviceImage.UserModes.ClustersDefinition && this.clusterDefinitionMode != DeviceImage.ClusterDefinitionModes.AllowOverlapping)
+				if (this.userMode == DeviceImage.UserModes.ClustersDefinition && this.clusterDefinitionMode != DeviceImage.ClusterDefinitionModes.Free)
 				{
 					if (cluster.IsAnyOverlapping())
 					{
@@ -436,7 +436,7 @@ namespace CybeNix.GUI.UserControls
 											}
 										case DeviceImage.UserModes.ClustersDefinition:
 											{
-												if (this.clusterDefinitionMode == DeviceImage.ClusterDefinitionModes.AllowOverlapping)
+												if (this.clusterDefinitionMode == DeviceImage.ClusterDefinitionModes.Free)
 												{
 													if (Control.ModifierKeys != Keys.Shift)
 													{
@@ -468,7 +468,7 @@ namespace CybeNix.GUI.UserControls
 							var chCoord2 = this.GetChannelCoord(rectangle.Location);
 							var chCoord3 = this.GetChannelCoord(rectangle.Right, rectangle.Bottom);
 							var chCoords = new List<ChCoord>();
-							if (this.channelSelectionMode == DeviceImage.ChannelSelectionMode.SquaredArea || this.channelSelectionMode == DeviceImage.ChannelSelectionMode.SingleSquaredArea)
+							if (this.channelSelectionMode == DeviceImage.ChannelSelectionMode.Full || this.channelSelectionMode == DeviceImage.ChannelSelectionMode.SingleSquaredArea)
 							{
 								for (var i = chCoord2.Row; i <= chCoord3.Row; i++)
 								{
@@ -773,17 +773,17 @@ namespace CybeNix.GUI.UserControls
 
 		private void OnSetLabelingConventionTwoClick(object sender, EventArgs e)
 		{
-			this.SetLabelingConvention(ChLabelingConventions.RC);
+			this.SetLabelingConvention(ChLabelingConventions.Matrix);
 		}
 
 		private void OnSetLabelingConventionOneClick(object sender, EventArgs e)
 		{
-			this.SetLabelingConvention(ChLabelingConventions.Numerical);
+			this.SetLabelingConvention(ChLabelingConventions.MultiChannelSystems);
 		}
 
 		private void OnSetLabelingConventionZeroClick(object sender, EventArgs e)
 		{
-			this.SetLabelingConvention(ChLabelingConventions.Excel);
+			this.SetLabelingConvention(ChLabelingConventions.None);
 		}
 
 		private void OnSelectClusterChannelsClick(object sender, EventArgs e)

@@ -818,7 +818,7 @@ namespace CybeNix.GUI.UserControls
             // All checks run before the list is touched, in this order: empty name, duplicate
             // name, overlap, solid rectangle. A failing cluster therefore leaves the collection
             // and the map unchanged.
-            if (clusterDefinitionMode != ClusterDefinitionModes.NoLimitation)
+            if (clusterDefinitionMode != ClusterDefinitionModes.Free)
             {
                 if (cluster.OverlapWithAny(clusters.ToArray()))
                     throw new ArgumentException("The cluster being added overlaps with one or " +

@@ -249,7 +249,7 @@ namespace CybeNix.GUI.UserControls
                 ChCoord[][] chCoords;
                 // Keeps only the visible clusters that contain at least one selected channel. The
                 // two outputs are parallel arrays.
-                ManageChCoords.GroupChCoords(visibleClusters, selectedChCoords, SortChsOrder.Select, out clusters, out chCoords);
+                ManageChCoords.GroupChCoords(visibleClusters, selectedChCoords, SortChsOrder.None, out clusters, out chCoords);
 
                 if (clusters.Length == 0)
                 {

@@ -72,7 +72,7 @@ namespace CybeNix.GUI.UserControls
                 Cursor.Current = Cursors.WaitCursor;
                 ProcessResult pRes = phaseInfo.LoadPhaseData(out devices, out recInfos, out results);
                 Cursor.Current = Cursors.Default;
-                if (pRes != ProcessResult.ErrorNone)
+                if (pRes != ProcessResult.Successful)
                 {
                     MessageBox.Show("unable to load data for the current phase.");
                     return;

@@ -184,7 +184,7 @@ namespace CybeNix.GUI.UserControls
 			if( UserSettings.Instance.rasSettings.rasterOrder == RasterOrder.Rows )
 				orderedChCoords								= mrChCoords;
 			else
-				orderedChCoords								= ManageChCoords.SortChCoords( mrChCoords, SortChsOrder.Horiz );
+				orderedChCoords								= ManageChCoords.SortChCoords( mrChCoords, SortChsOrder.ByColumns );
 
 			// Each band is mrBarHeight tall and consecutive band tops are mrBarHeight /
 			// barHeightFactor apart, so with overlap the bands exactly fill 0..mrYHighVal. For
@@ -340,9 +340,9 @@ namespace CybeNix.GUI.UserControls
 			UserCluster[] clusters				= ClustersControl.Instance.GetVisibleClusters();
 
 			if( UserSettings.Instance.rasSettings.rasterOrder == RasterOrder.Rows )
-				ManageChCoords.GroupChCoords( clusters, mrChCoords, SortChsOrder.Vert, out clusters, out groupedChCoords );
+				ManageChCoords.GroupChCoords( clusters, mrChCoords, SortChsOrder.ByRows, out clusters, out groupedChCoords );
 			else
-				ManageChCoords.GroupChCoords( clusters, mrChCoords, SortChsOrder.Horiz, out clusters, out groupedChCoords );
+				ManageChCoords.GroupChCoords( clusters, mrChCoords, SortChsOrder.ByColumns, out clusters, out groupedChCoords );
 
 			if( clusters.Length == 0 )
 			{
@@ -504,9 +504,9 @@ namespace CybeNix.GUI.UserControls
 			UserCluster[] clusters					= ClustersControl.Instance.GetVisibleClusters();
 
 			if( UserSettings.Instance.rasSettings.rasterOrder == RasterOrder.Rows )
-				ManageChCoords.GroupChCoords( clusters, mrChCoords, SortChsOrder.Vert, out clusters, out groupedChCoords );
+				ManageChCoords.GroupChCoords( clusters, mrChCoords, SortChsOrder.ByRows, out clusters, out groupedChCoords );
 			else
-				ManageChCoords.GroupChCoords( clusters, mrChCoords, SortChsOrder.Horiz, out clusters, out groupedChCoords );
+				ManageChCoords.GroupChCoords( clusters, mrChCoords, SortChsOrder.ByColumns, out clusters, out groupedChCoords );
 
 			if( clusters.Length == 0 )
 			{

@@ -109,12 +109,12 @@ namespace CybeNix.GUI.UserControls
                     // Calibration is checked first, so a chip that supports both calibration and
                     // chip type gets the export button. If it supports neither, visibility is left
                     // as it was.
-                    if (AcqController.BioCam.DoesSupportFunc(BioCamFunc.Calibration))
+                    if (AcqController.BioCam.DoesSupportFunc(BioCamFunc.ProgrammableReferenceOffset))
                     {
                         ((Control)owner.exportSplitButton).Visible = true;
                         ((Control)owner.biochipButton).Visible = false;
                     }
-                    else if (AcqController.BioCam.DoesSupportFunc(BioCamFunc.ChipType))
+                    else if (AcqController.BioCam.DoesSupportFunc(BioCamFunc.FixedReferenceOffsetOnOff))
                     {
                         ((Control)owner.exportSplitButton).Visible = false;
                         ((Control)owner.biochipButton).Visible = true;

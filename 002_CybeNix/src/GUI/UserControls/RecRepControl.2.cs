@@ -108,7 +108,7 @@ namespace CybeNix.GUI.UserControls
             // and that null is passed to SetDisplayedValues.
             switch (UserSettings.Instance.rrdSettings.deviceImageDisplayedValue)
             {
-                case DeviceImageDisplayedValue.Variance:
+                case DeviceImageDisplayedValue.Variation:
                     // The variance bin is set in ms and converted to frames before the call.
                     displayedData = device.GetVariance(
                         frameNumber,
@@ -235,7 +235,7 @@ namespace CybeNix.GUI.UserControls
         {
             // The tooltip shows the slider position in seconds, which is value / sampling rate.
             float time = frameTrackBar.Value / (float)device.MeaRecInfo.SamplingRate; // in seconds
-            string text = Utilities.GetValueString(time) + " s";
+            string text = Common.Utilities.GetValueString(time) + " s";
 
             toolTip.SetToolTip(this.frameTrackBar, text);
 
@@ -424,7 +424,7 @@ namespace CybeNix.GUI.UserControls
             // The initial status refresh happens only in the default user mode, and only in a
             // 64-bit process, which is the only case where InitializeForRecording sets up the
             // acquisition board.
-            if (userMode == UserControlModes.None
+            if (userMode == UserControlModes.Online
                 && Environment.Is64BitProcess)
                 InvokeAcqStatusUpdate(AcqController.AcqStatus);
         }
@@ -479,7 +479,7 @@ namespace CybeNix.GUI.UserControls
         {
             // Losses are counted only while recording. The pre-increment means the first loss
             // shows 1. Nothing in this file resets the count.
-            if (AcqController.AcqStatus == AcqStatus.PlayRec
+            if (AcqController.AcqStatus == AcqStatus.PlayRecRawSpikes
                 || AcqController.AcqStatus == AcqStatus.PlayRecRaw
                 || AcqController.AcqStatus == AcqStatus.PlayRecSpikes)
             {
@@ -505,8 +505,8 @@ namespace CybeNix.GUI.UserControls
         {
             try
             {
-                this.acquisitionStatus = AcquisitionStatus.None;
-                this.userMode = UserControlModes.None;
+                this.acquisitionStatus = AcquisitionStatus.AcqBoardUninitialized;
+                this.userMode = UserControlModes.Online;
 
                 channelCoords = new ChCoord[0];
 
@@ -697,7 +697,7 @@ namespace CybeNix.GUI.UserControls
                     GraphicsToolStripManager.Instance.GetGraphArrangement(),
                     GraphicsToolStripManager.Instance.GetButtonCheckedState(
                         GraphicsToolStripManager.Buttons.hideAdornments),
-                    this.deviceImage.ChannelLabelingConvention, MeaFamily.ApsMea);
+                    this.deviceImage.ChannelLabelingConvention, MeaFamily.Idea);
 
                 chartsMenuItem.Visible = BWApp.IsDebugVersion || BWApp.IsBetaVersion;
                 debugLabel.Visible = BWApp.IsDebugVersion || BWApp.IsBetaVersion;
@@ -712,9 +712,9 @@ namespace CybeNix.GUI.UserControls
                     dynamicPictureBox.ImageList = new ImageList();
 
                     dynamicPictureBox.ImageList.Images.Add("off",
-                        Properties.Resources.fxk);
+                        CybeNix.Properties.Resources.fxk);
                     dynamicPictureBox.ImageList.Images.Add("on",
-                        Properties.Resources.fwn);
+                        CybeNix.Properties.Resources.fwn);
 
                     dynamicPictureBox.DisabledImgKey = "off";
                     dynamicPictureBox.StaticImgKey = "on";
@@ -779,7 +779,7 @@ namespace CybeNix.GUI.UserControls
             this.BeginInvoke((MethodInvoker)delegate()
             {
                 this.txtboxBioChipSaturation.Text =
-                    Utilities.GetValueString(e.Value) + " μV";
+                    Common.Utilities.GetValueString(e.Value) + " μV";
             });
         }
 

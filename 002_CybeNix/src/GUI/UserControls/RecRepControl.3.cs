@@ -15,6 +15,7 @@ using CybeNix.Common;
 using CybeNix.DataStorage;
 using static CybeNix.Acquisition.ClosedLoopServer;
 using static CybeNix.Common.Utilities;
+using Label = System.Windows.Forms.Label;
 
 namespace CybeNix.GUI.UserControls
 {
@@ -37,7 +38,7 @@ namespace CybeNix.GUI.UserControls
                     // image is a grayscale copy of that result, so the two must be built in this
                     // order.
                     colorButton.CurrentButtonImage = (Image)GuiUtilities.ChangeColor(
-                        Properties.Resources.fyk, Color.Black, acqSettings.Color, 1);
+                        CybeNix.Properties.Resources.fyk, Color.Black, acqSettings.Color, 1);
                     colorButton.CurrentButtonDisabledImage = (Image)GuiUtilities.ToGrayScale(
                         colorButton.CurrentButtonImage, new Rectangle(0, 0, 21, 24), false);
 
@@ -112,7 +113,7 @@ namespace CybeNix.GUI.UserControls
 
         internal void UpdateGraphsArrangement()
         {
-            if (userMode == UserControlModes.Recorder)
+            if (userMode == UserControlModes.Online)
                 graphsHandler.UpdateGraphs(GraphicsToolStripManager.Instance.GetGraphArrangement(),
                                 GraphicsToolStripManager.Instance.GetButtonCheckedState(GraphicsToolStripManager.Buttons.hideAdornments));
         }
@@ -127,7 +128,7 @@ namespace CybeNix.GUI.UserControls
             {
                 switch (e)
                 {
-                    case AcqStatus.Stopped:
+                    case AcqStatus.Stop:
                         {
                             // After a stop, the closed-loop control is re-enabled only when the
                             // button is checked and the stored settings ask for closed loop.
@@ -173,7 +174,7 @@ namespace CybeNix.GUI.UserControls
             double dispMaxBoundADu = 0.0;
             switch (UserSettings.Instance.rrdSettings.deviceImageDisplayedValue)
             {
-                case DeviceImageDisplayedValue.MinimumVariance:
+                case DeviceImageDisplayedValue.Variation:
                     {
                         var data = device.RawBuffer.GetValues(deviceImageRefreshWorker, startFrame,
                             nIntFrames, channelStateHolder.channelIndices, out overflow);
@@ -184,28 +185,28 @@ namespace CybeNix.GUI.UserControls
                             device.AnalogToDigital(axisConfiguration.YAxisLowVal, out dispMinBoundADu);
                             device.AnalogToDigital(axisConfiguration.YAxisHighVal, out dispMaxBoundADu);
                             Parallel.For(0, channelStateHolder.channelCoords.Length,
-                                parallelOptions, i => Utilities.CalculateValues_Variance(
-                                data[i], dispMinBoundADu, dispMaxBoundADu, channelStateHolder.samples[i]));
+                                parallelOptions, new DeviceImageRefreshState { OwnerControl = this,
+                                Samples = data, Gain = dispMinBoundADu }.ComputeVariance);
                         }
                     }
                     break;
-                case DeviceImageDisplayedValue.PeakFrame:
+                case DeviceImageDisplayedValue.Potential:
                     {
                         // Only the single middle frame of the window is read, e.g. startFrame 1000
                         // and nIntFrames 200 read frame 1100.
                         var data = device.RawBuffer.GetValues(deviceImageRefreshWorker, startFrame +
-                            nIntFrames / 2, 1, ref overflow);
+                            nIntFrames / 2, 1, out overflow);
                         if (!overflow && data.Length > 0)
                         {
                             device.AnalogToDigital(axisConfiguration.YAxisLowVal, out dispMinBoundADu);
                             device.AnalogToDigital(axisConfiguration.YAxisHighVal, out dispMaxBoundADu);
                             Parallel.For(0, channelStateHolder.channelCoords.Length,
-                                parallelOptions, i => Utilities.CalculateValues_PeakMax(
-                                data[i], dispMinBoundADu, dispMaxBoundADu, channelStateHolder.samples[i]));
+                                parallelOptions, new DeviceImageRefreshState { OwnerControl = this,
+                                Samples = data }.ComputePotential);
                         }
                     }
                     break;
-                case DeviceImageDisplayedValue.Potential:
+                case DeviceImageDisplayedValue.None:
                     // samples is allocated only at the start of DeviceImageRefreshCycle, so after
                     // this line it stays null for later calls in the same cycle.
                     channelStateHolder.samples = null; // Skip rendering cycle
@@ -597,9 +598,9 @@ namespace CybeNix.GUI.UserControls
 
         private void SetupGraphs(ChCoord[] chsToRead)
         {
-            AnalysisPage analysisPage = (userMode == UserControlModes.Recorder) ? AnalysisPage.RecorderPage : AnalysisPage.ReplayViewRawTabPage;
+            AnalysisPage analysisPage = (userMode == UserControlModes.Online) ? AnalysisPage.RecorderPage : AnalysisPage.ReplayViewRawTabPage;
             graphsHandler.BuildGraphs(graphsPanel, analysisPage,
-                                       chsToRead.Length, chsToRead.ConvertToObjects(), new GraphAssets[0]);
+                                       chsToRead.Length, ManageChCoords.ConvertToObjects(chsToRead), new GraphAssets[0]);
             for (int i = 0; i < chsToRead.Length; i++)
             {
                 ZedGraphControl zgc = graphsHandler[chsToRead[i]];
@@ -653,7 +654,7 @@ namespace CybeNix.GUI.UserControls
 
                     // Review mode re-plots all events for the channel. Other modes show only the
                     // buffered spike markers built for this window.
-                    if (userMode == UserControlModes.Review)
+                    if (userMode == UserControlModes.Offline)
                     {
                         // More expensive, not buffered graph, get the whole list of crossings
                         // Remove any old events drawn in previous cycle refresh
@@ -688,7 +689,7 @@ namespace CybeNix.GUI.UserControls
                     // when showBin is set.
                     if (!GraphicsToolStripManager.Instance.GetButtonCheckedState(GraphicsToolStripManager.Buttons.hideAdornments))
                     {
-                        if (UserSettings.Instance.rrdSettings.deviceImageDisplayedValue == DeviceImageDisplayedValue.MinimumVariance)
+                        if (UserSettings.Instance.rrdSettings.deviceImageDisplayedValue == DeviceImageDisplayedValue.Variation)
                         {
                             if (UserSettings.Instance.rrdSettings.showBin)
                             {
@@ -702,7 +703,7 @@ namespace CybeNix.GUI.UserControls
                         }
                         else
                         {
-                            if (UserSettings.Instance.rrdSettings.deviceImageDisplayedValue == DeviceImageDisplayedValue.PeakFrame)
+                            if (UserSettings.Instance.rrdSettings.deviceImageDisplayedValue == DeviceImageDisplayedValue.Potential)
                             {
                                 DrawVerticalCursorLine(zedGraph, displayedData.x[left],
                                     displayedData.y[ch][left]);
@@ -711,7 +712,7 @@ namespace CybeNix.GUI.UserControls
                     }
                     else
                     {
-                        if ((UserSettings.Instance.rrdSettings.deviceImageDisplayedValue == DeviceImageDisplayedValue.MinimumVariance
+                        if ((UserSettings.Instance.rrdSettings.deviceImageDisplayedValue == DeviceImageDisplayedValue.Variation
                           && UserSettings.Instance.rrdSettings.showBin))
                         {
                             ReplaceCursorBox(zedGraph, displayedData.x[left] -

@@ -238,7 +238,7 @@ namespace CybeNix.GUI.UserControls
             {
                 case UserControlModes.Online:
 
-                    AnalysisPage p = AnalysisPage.RecordRawTabPage;
+                    AnalysisPage p = AnalysisPage.RecorderPage;
                     // An enum value's ToString gives its member name, which is also its field name
                     // for the reflection lookup.
                     var fi = p.GetType().GetField(p.ToString());
@@ -270,7 +270,7 @@ namespace CybeNix.GUI.UserControls
 
                     // each analysis page defines globally whether they support the x and y axis commands
                     capabilitiesMap[CommandsControl.Capabilities.xAxisEnabled] = rawVisualizationStatus !=
-                                                                                 RawVisualizationStatus.NoGraphs &&
+                                                                                 RawVisualizationStatus.ReplayerOn &&
                                                                                  attr.XAxisCommandEnabled &&
                                                                                  device != null;
                     capabilitiesMap[CommandsControl.Capabilities.yAxisEnabled] = attr.YAxisCommandEnabled &&
@@ -412,7 +412,7 @@ namespace CybeNix.GUI.UserControls
                 if (Visible && (this.rrdSettings == null || !this.rrdSettings.SettingsEqual(UserSettings.Instance.rrdSettings)))
                 {
                     this.rrdSettings = (RrdSettings) e.AnalysisSettingsBase.Clone();
-                    if (userMode == UserControlModes.Replay)
+                    if (userMode == UserControlModes.Offline)
                     {
                         PlotAllDataReplayer(device, frameTrackBar.Value);
                     }
@@ -449,11 +449,11 @@ namespace CybeNix.GUI.UserControls
                     if (forwardSplitButton.Checked)
                         AcqController.SpikesOn();
                 }
-                else if (userMode == UserControlModes.Replay)
+                else if (userMode == UserControlModes.Offline)
                 {
                     //Start raw player
                     StartReplaying();
-                    ApplyVisualizationStatus(RawVisualizationStatus.NoGraphs);
+                    ApplyVisualizationStatus(RawVisualizationStatus.ReplayerOn);
                 }
 
                 Cursor.Current = Cursors.Default;
@@ -500,7 +500,7 @@ namespace CybeNix.GUI.UserControls
                     case RecMode.Raw:
                         spikesButton.SelectedButtonId = "raw";
                         break;
-                    case RecMode.Spikes:
+                    case RecMode.Spk:
                         spikesButton.SelectedButtonId = "spikes";
                         break;
                     default:
@@ -549,10 +549,10 @@ namespace CybeNix.GUI.UserControls
                 if (longProgressChanged != null)
                     AcqController.AcquisitionProgressChanged -= longProgressChanged;
             }
-            else if (userMode == UserControlModes.Replay)
+            else if (userMode == UserControlModes.Offline)
             {
                 StopReplaying();
-                ApplyVisualizationStatus(RawVisualizationStatus.Graphs);
+                ApplyVisualizationStatus(RawVisualizationStatus.FullView);
             }
             // Closed-loop status is reset in both modes.
             closedLoopStatus = ClosedLoopServer.Status.Empty;
@@ -582,12 +582,12 @@ namespace CybeNix.GUI.UserControls
             }
             else if (e.Id == "spikes")
             {
-                AcqController.RecOn(RecMode.Spikes, -1);
+                AcqController.RecOn(RecMode.Spk, -1);
             }
             else if (e.Id == "rawspikes")
             {
                 // An Id other than these three starts no recording.
-                AcqController.RecOn(RecMode.RawAndSpikes, -1);
+                AcqController.RecOn(RecMode.RawSpk, -1);
             }
 
             Cursor.Current = Cursors.Default;
@@ -635,7 +635,7 @@ namespace CybeNix.GUI.UserControls
             if (cam != null)
             {
                 // Only cameras supporting OffsetSettingMode accept a bias.
-                bool MCSupportsIt = AcqController.BioCam.DoesSupportFunc(BioCamFunc.OffsetSettingMode);
+                bool MCSupportsIt = AcqController.BioCam.DoesSupportFunc(BioCamFunc.ProgrammableReferenceOffset);
                 if (MCSupportsIt)
                 {
                     // Maps the trackbar onto the bias: with Minimum 0 and Maximum 100, value 50

@@ -146,7 +146,7 @@ namespace CybeNix.GUI.UserControls
 			// Work on a copy, so the noise, name and color changes below stay off the instance
 			// this one came from, which may be an entry of AcqSettingsConfig.Saved.
 			this.acqSettings = this.acqSettings.DeepClone();
-			this.acqSettings.SetNoiseEvaluation(NoiseEvaluation.None, null);
+			this.acqSettings.SetNoiseEvaluation(NoiseEvaluation.Disabled, null);
 			
 			this.acqSettings.Name = "User Defined [Type a different name to save]";//signal that this is an unsaved settings configuration
 			// PopulateSettingsMenu detects the selected entry by color, so a saved entry sharing
@@ -487,7 +487,7 @@ namespace CybeNix.GUI.UserControls
 		
 		private void SaveExperimentNotes(ExpNotes notes)
 		{
-			if(this.userMode == UserControlModes.Recording)
+			if(this.userMode == UserControlModes.Online)
 			{
 				AcqController.FileManager.SetExperimentNotes(notes);
 				return;

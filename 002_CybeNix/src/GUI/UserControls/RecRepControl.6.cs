@@ -157,7 +157,7 @@ namespace CybeNix.GUI.UserControls
                 // Saves the current image mode before replacing it, so turning test mode off can
                 // restore it.
                 channelMenuItem.Tag = RrdPanel.Instance.DeviceImageDisplayedValue;
-                RrdPanel.Instance.DeviceImageDisplayedValue = DeviceImageDisplayedValue.TestMode;
+                RrdPanel.Instance.DeviceImageDisplayedValue = DeviceImageDisplayedValue.Potential;
                 // Returns early so the restore below runs only when test mode is off.
                 return;
             }

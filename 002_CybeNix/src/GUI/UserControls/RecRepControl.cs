@@ -205,7 +205,7 @@ namespace CybeNix.GUI.UserControls
                     UpdateStreamTrackBar();
 
                 //update graphs and markers if the raw data are visiualized
-                if (rawVisualizationStatus == RawVisualizationStatus.Visualized)
+                if (rawVisualizationStatus == RawVisualizationStatus.FullView)
                     pendingGraphsUpdate = true;
             }
         }
@@ -321,7 +321,7 @@ namespace CybeNix.GUI.UserControls
 
             // When raw data is visualized, the chosen file range is loaded. Otherwise the traces
             // are replotted at the current stream position.
-            if (rawVisualizationStatus == RawVisualizationStatus.Visualized)
+            if (rawVisualizationStatus == RawVisualizationStatus.FullView)
             {
                 StartRawLoading();
             }
@@ -375,7 +375,7 @@ namespace CybeNix.GUI.UserControls
         {
             // Cancelling only sets the loader's status. The progress items are hidden and the
             // command status is restored here at once.
-            rawDataLoader.ProcessStatus = ProcessStatus.Canceled;
+            rawDataLoader.ProcessStatus = ProcessStatus.Aborted;
             BottomToolStripManager.Instance.HideProgressBarItems();
             CommandsControl.Instance.RestorePreviousStatus();
         }
@@ -498,8 +498,8 @@ namespace CybeNix.GUI.UserControls
                 channelCoords = selChCoords;
                 axisConfiguration = axisConfig;
                 this.graphsHandler = graphsHandler;
-                userMode = UserControlModes.Replay;
-                rawVisualizationStatus = RawVisualizationStatus.NotVisualized;
+                userMode = UserControlModes.Offline;
+                rawVisualizationStatus = RawVisualizationStatus.ReplayerOff;
                 // Replay mode never uses the protocol or control windows.
                 protocolDockWindow.Close();
                 controlWindow.Close();
@@ -527,7 +527,7 @@ namespace CybeNix.GUI.UserControls
                     //DeviceImage
                     deviceImage.ChangeLayoutDimensions(meaRecInfo.MeaChip.LayoutNRows, meaRecInfo.MeaChip.LayoutNCols);
                     //mark all recorded channels
-                    deviceImage.SetChannelsStatus(meaRecInfo.RawRecChs, DeviceImage.ChannelStatus.Masked);
+                    deviceImage.SetChannelsStatus(meaRecInfo.RawRecChs, DeviceImage.ChannelStatus.Recorded);
                     //set the clusters if present
                     deviceImage.Clusters = meaRecInfo.MeaChip.Clusters;
                     //color map
@@ -563,7 +563,7 @@ namespace CybeNix.GUI.UserControls
                     playButton.Items.RemoveAt(1);
                     playButton.Width -= 12;
 
-                    ApplyVisualizationStatus(RawVisualizationStatus.NotVisualized);
+                    ApplyVisualizationStatus(RawVisualizationStatus.ReplayerOff);
 
                     UpdateStreamTrackBar();
 
@@ -741,7 +741,7 @@ namespace CybeNix.GUI.UserControls
             if (isReplaying == false)
                 return;
             isReplaying = false;
-            ApplyVisualizationStatus(RawVisualizationStatus.NotVisualized);
+            ApplyVisualizationStatus(RawVisualizationStatus.ReplayerOff);
         }
 
         /// <summary>

@@ -677,7 +677,7 @@ namespace CybeNix.GUI.UserControls
             // 
             // colorScaleImage
             // 
-            this.colorScaleImage.ColorScale = CybeNix.Common.ColorScales.Rainbow;
+            this.colorScaleImage.ColorScale = CybeNix.Common.ColorScales.BlueGreenYellowRed;
             this.colorScaleImage.ExpFactor = 50;
             this.colorScaleImage.IsExpScale = false;
             this.colorScaleImage.Location = new System.Drawing.Point(0, 360);
@@ -693,7 +693,7 @@ namespace CybeNix.GUI.UserControls
             // 
             // deviceImage
             // 
-            this.deviceImage.ChannelLabelingConvention = CybeNix.Common.ChLabelingConventions.BlackrockStyle;
+            this.deviceImage.ChannelLabelingConvention = CybeNix.Common.ChLabelingConventions.None;
             this.deviceImage.ChannelsNumbersMapping = CybeNix.GUI.UserControls.DeviceImage.ChannelsNumbersMappings.UserDefined;
             this.deviceImage.ChSelectionMode = CybeNix.GUI.UserControls.DeviceImage.ChannelSelectionMode.Full;
             this.deviceImage.ChsSelectionCustomRank = 2;

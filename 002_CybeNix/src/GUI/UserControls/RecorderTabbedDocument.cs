@@ -129,7 +129,7 @@ namespace CybeNix.GUI.UserControls
         {
             // Interval limits are changed only in the None user mode of a 64-bit process; in every
             // other case the panel keeps its current limits.
-            if (recRepControl.UserMode == UserControlModes.None && Environment.Is64BitProcess)
+            if (recRepControl.UserMode == UserControlModes.Online && Environment.Is64BitProcess)
             {
                 // The cycle time is floored to whole milliseconds before it is passed on.
                 SettingsControl.Instance.RrdPanel.RawTracesDisplayedInterval.Minimum =
@@ -144,7 +144,7 @@ namespace CybeNix.GUI.UserControls
                 SettingsControl.Instance.RrdPanel.RawTracesDisplayedInterval.Maximum = val;
                 SettingsControl.Instance.RrdPanel.BinSizeDeviceImage.Maximum = val;
             }
-            SettingsControl.Instance.ChangeSettings(AnalysisPage.DataDisplay);
+            SettingsControl.Instance.ChangeSettings(AnalysisPage.RecorderPage);
 
             SettingsControl.Instance.RrdPanel.RecRepMode = true;
         }

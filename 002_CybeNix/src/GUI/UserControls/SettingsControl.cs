@@ -290,7 +290,7 @@ namespace CybeNix.GUI.UserControls
             // property must carry SettingsControlComponentsAttribute. Otherwise prop or the
             // attribute is null and the next lines throw. For example, "upperToolStrip" resolves
             // to UpperToolStrip.
-            var prop = this.GetType().GetProperty(name.FirstCharToUpper());
+            var prop = this.GetType().GetProperty(Common.Utilities.FirstCharToUpper(name));
             var attributes = (SettingsControlComponentsAttribute)Attribute.GetCustomAttribute(prop, typeof(SettingsControlComponentsAttribute));
             // Only the first listed page is returned, so a sender in upperToolStrip always maps to
             // RasterTabPage, even while the Afr or Isi page is active.
@@ -365,7 +365,7 @@ namespace CybeNix.GUI.UserControls
                 // field without renaming its property silently drops it from switching.
                 // lowerToolStrip has no matching property, so it is never touched and the link
                 // button stays usable on every page.
-                PropertyInfo property = this.GetType().GetProperty(crt.Name.FirstCharToUpper());
+                PropertyInfo property = this.GetType().GetProperty(Common.Utilities.FirstCharToUpper(crt.Name));
 
                 if (property != null)
                 {

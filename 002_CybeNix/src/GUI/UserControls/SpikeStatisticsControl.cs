@@ -995,7 +995,7 @@ namespace CybeNix.GUI.UserControls
             // sstColorScaleImage
             // 
             this.sstColorScaleImage.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
-            this.sstColorScaleImage.ColorScale = CybeNix.Common.ColorScales.Grayscale;
+            this.sstColorScaleImage.ColorScale = CybeNix.Common.ColorScales.WhiteBlack;
             this.sstColorScaleImage.Location = new System.Drawing.Point(-43, 391);
             this.sstColorScaleImage.MaximumScaleValue = 0F;
             this.sstColorScaleImage.MinimumScaleValue = 0F;
