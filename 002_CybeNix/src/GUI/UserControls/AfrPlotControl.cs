@@ -346,7 +346,7 @@ namespace CybeNix.GUI.UserControls
             axisConfig.SetXAxisLowValDisp(sender.GraphPane.XAxis.Scale.Min, TimeUnitMeasures.Seconds);
             axisConfig.SetXAxisHighValDisp(sender.GraphPane.XAxis.Scale.Max, TimeUnitMeasures.Seconds);
 
-            deviceControl.RecRepControl.UpdateAxis();
+            deviceControl.RecRepControl.UpdateStreamTrackBar();
 
             CommandsControl.Instance.UpdateComponents(deviceControl.AxisConfig);
             deviceControl.GraphsHandler.UpdateGraphsZoomState(deviceControl.AxisConfig, false, false);

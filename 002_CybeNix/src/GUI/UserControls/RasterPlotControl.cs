@@ -964,7 +964,7 @@ namespace CybeNix.GUI.UserControls
 			AxisConfiguration axisConfig		= mrDeviceControl.AxisConfig;
 			axisConfig.SetXAxisLowValDisp( sender.GraphPane.XAxis.Scale.Min, TimeUnitMeasures.Seconds );
 			axisConfig.SetXAxisHighValDisp( sender.GraphPane.XAxis.Scale.Max, TimeUnitMeasures.Seconds );
-			mrDeviceControl.RecRepControl.RefreshValuesOnDisplay();
+			mrDeviceControl.RecRepControl.UpdateStreamTrackBar();
 			CommandsControl.Instance.UpdateComponents( mrDeviceControl.AxisConfig );
 
 			mrDeviceControl.GraphsHandler.UpdateGraphsZoomState( mrDeviceControl.AxisConfig, false, false );

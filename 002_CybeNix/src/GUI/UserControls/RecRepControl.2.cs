@@ -123,7 +123,7 @@ namespace CybeNix.GUI.UserControls
                     break;
 
                 case DeviceImageDisplayedValue.Potential:
-                    displayedData = device.GetPotential(frameNumber);
+                    displayedData = device.GetPotential(frameNumber, (int)nFramesForward);
 
                     DeviceImage.MinimumDisplayedValue = axisConfiguration.YAxisLowVal;
                     DeviceImage.MaximumDisplayedValue = axisConfiguration.YAxisHighVal;
@@ -471,7 +471,7 @@ namespace CybeNix.GUI.UserControls
             if (acquisitionErrorCount == 0)
             {
                 BottomToolStripManager.Instance.ShowLabel("Acquisition buffer level critical!",
-                    BottomToolStripLabelType.Warning, false);
+                    true, false);
             }
         }
 
@@ -778,8 +778,8 @@ namespace CybeNix.GUI.UserControls
             // raised from any thread. The control's handle must already exist.
             this.BeginInvoke((MethodInvoker)delegate()
             {
-                this.txtboxBioChipSaturation.Text =
-                    Common.Utilities.GetValueString(e.Value) + " μV";
+                this.valueTextBox.Text =
+                    Common.Utilities.GetValueString(e.Value) + " ‰";
             });
         }
 
@@ -808,12 +808,12 @@ namespace CybeNix.GUI.UserControls
                             count++;
                         }
 
-                        txtboxBioChipReference.Text = ((double)sum / (double)count).ToString();
+                        debugLabel.Text = ((double)sum / (double)count).ToString();
                     }
                     else
                     {
                         // Outside autocalibration, only the first element is shown.
-                        txtboxBioChipReference.Text = ((int[])e.Result)[0].ToString();
+                        debugLabel.Text = ((int[])e.Result)[0].ToString();
                     }
                 }
                 else

@@ -126,6 +126,7 @@ namespace CybeNix.GUI.UserControls
                 return;
             this.BeginInvoke(new MethodInvoker(() =>
             {
+                new AcqStatusNotifier { OwnerControl = this, Status = e }.UpdateControlsForStatus();
                 switch (e)
                 {
                     case AcqStatus.Stop:
@@ -149,6 +150,15 @@ namespace CybeNix.GUI.UserControls
                         break;
                 }
             }));
+        }
+
+        /// <summary>
+        /// Enables or disables the closed-loop button and sets its tooltip.
+        /// </summary>
+        private void ClosedLoopEnable(string toolTipText, bool enabled)
+        {
+            closedLoopButton.CurrentButtonToolTipText = toolTipText;
+            closedLoopButton.CurrentButtonEnabled = enabled;
         }
         #endregion
 
@@ -283,33 +293,9 @@ namespace CybeNix.GUI.UserControls
 
         private void InvokeClosedLoopStatusUpdate(Status e)
         {
-            // acqSettings must be non-null here, because it is dereferenced in the UI callback.
             if (!e.Enabled)
                 return;
-            this.BeginInvoke(new MethodInvoker(() =>
-            {
-                lblClosedLoopMode_DeviceImage.Text = e.AcqMode.ToString();
-                // This compares against the enum name text "Stopped", so it depends on
-                // AcqMode.ToString().
-                lblT_ClosedLoopMode_DeviceImage.Text =
-                    lblClosedLoopMode_DeviceImage.Text != "Stopped"? "Playing...":"Idle";
-                // Counts above int.MaxValue are shown as "MAX".
-                if (e.AcquiredFramesNo > 2147483647)
-                    lblAcquiredFrames_DeviceImage.Text = "MAX";
-                else
-                    lblAcquiredFrames_DeviceImage.Text = e.AcquiredFramesNo.ToString();
-                lblIterationSoFar_DeviceImage.Text = e.IterationSoFar.ToString();
-
-                // The wait cursor stays on through the last iteration. With Iterations 3 it is
-                // shown up to IterationSoFar 3 and cleared at 4.
-                if (e.AcqMode != ClosedLoopServer.AcqMode.Stopped &&
-                    e.IterationSoFar < acqSettings.Iterations + 1)
-                    this.Cursor = Cursors.WaitCursor;
-                else
-                    this.Cursor = Cursors.Default;
-
-                watchUpdate.Start();
-            }));
+            this.BeginInvoke(new MethodInvoker(new ClosedLoopStatusNotifier { OwnerControl = this, ReaderStatus = e }.RefreshClosedLoop));
         }
         #endregion
 

@@ -360,6 +360,14 @@ namespace CybeNix.GUI.UserControls
 			this.BeginInvoke(new MethodInvoker(context.HandleCompletion));
 		}
 		
+		/// <summary>
+		/// Keeps the user's choice about being told again when a recording completes.
+		/// </summary>
+		private static void SetInformOnRecordingComplete(BaseMessageForm.DialogAdvResult result)
+		{
+			AppPreferences.Instance.warningPrompts.informOnRecordingComplete = result.PromptNextTime;
+		}
+		
 		#endregion
 		
 		#region Graphs and device image display		
@@ -495,10 +503,13 @@ namespace CybeNix.GUI.UserControls
 			
 			// Outside recording mode, notes are stored only when the source is a BrwFile; other
 			// sources keep them in memory only.
-			BrwFile brwFile = device.ISourceMea as BrwFile;
+			BrwFileLevel0 brwFile = device.ISourceMea as BrwFileLevel0;
 			
 			if(brwFile != null)
-				brwFile.StoreAdditionalInformation(notes, -1, StreamType.Unknown);
+			{
+				brwFile.StoreAdditionalInformation(notes, -1, StreamType.Null);
+				brwFile.SaveExperimentNotes();
+			}
 		}
 		
 		private int GetNoteIndexFromTextBox(TextBox txtBox)

@@ -82,6 +82,7 @@ namespace CybeNix.GUI.UserControls
         private int selectedNoteIndex = -1;
 
         private Stopwatch frameStopwatch = new Stopwatch();
+        private DateTime tstart;
         private bool isBusy = false;
         private ParallelOptions parallelOptions;
         private ClosedLoopServer.Status closedLoopStatus;
@@ -391,7 +392,7 @@ namespace CybeNix.GUI.UserControls
             //validate and show plot
             BeginInvoke(new MethodInvoker(() =>
             {
-                DrawRawGraphs(e.LoadedData);
+                DrawRawGraphs(e.ChannelData);
             }));
         }
 
@@ -547,7 +548,7 @@ namespace CybeNix.GUI.UserControls
 
                     CheckableMenuItem.Checked = true;
                     // Enabled only when the source is a BrwFile.
-                    CheckableMenuItem.Enabled = device.ISourceMea as BrwFile == null ? false : true;
+                    CheckableMenuItem.Enabled = device.ISourceMea as BrwFileLevel0 == null ? false : true;
 
                     acqWindow.ShowOptions = false;
                     channelMenuItem.Visible = false;

@@ -766,7 +766,7 @@ namespace CybeNix.GUI.UserControls
             // Only peak-detection results feed this view; other analysis types are ignored.
             switch (e.AnalysesType)
             {
-                case AnalysesType.PeakDetection:                    
+                case AnalysesType.SpikeDetection:                    
                     if (Visible)
                     {
                         Redraw();
@@ -850,14 +850,14 @@ namespace CybeNix.GUI.UserControls
                 BottomToolStripManager.Instance.HideLabel(true);
                 // There are two empty states: no peak detection run yet, or a run that found no
                 // spikes. Both hide the whole view.
-                if (!deviceControl.MeaResults.IsAnalysisPerformed(AnalysesType.PeakDetection))
+                if (!deviceControl.MeaResults.IsAnalysisPerformed(AnalysesType.SpikeDetection))
                 {                
                     BottomToolStripManager.Instance.ShowLabel("No available data to display. Please select \"Analysys\" to process spike detection.", true);
                     sstHorizSplitContainerBrw.Visible = false;
                 }
                 else
                 {
-                    if (!deviceControl.MeaResults.ExistResultsOn(AnalysesType.PeakDetection))
+                    if (!deviceControl.MeaResults.ExistResultsOn(AnalysesType.SpikeDetection))
                     {
                         BottomToolStripManager.Instance.ShowLabel("No spikes have been found. Please select \"Analysys\" to process spike detection.", true);                   
                         sstHorizSplitContainerBrw.Visible = false;
