@@ -788,6 +788,7 @@ namespace CybeNix.GUI.UserControls
         {
             this.BeginInvoke((MethodInvoker)delegate()
             {
+                new ProcessCompletedHandler { OwnerControl = this, CompletedArgs = e }.ApplyCompletion();
                 // Value is updated also in on recording mode to give feedback
                 if (e.Error == null && e.Result is int[])
                 {
@@ -816,10 +817,15 @@ namespace CybeNix.GUI.UserControls
                         debugLabel.Text = ((int[])e.Result)[0].ToString();
                     }
                 }
+                else if (e.Error == null && e.Result is double)
+                {
+                    // The calibrator reports the reference offset it has set.
+                    debugLabel.Text = "Ampl. bias = " + ((double)e.Result).ToString("0.0");
+                }
                 else
                 {
                     // This error is shown both when the worker failed and when its result is not
-                    // an int array.
+                    // an offset.
                     Forms.MainForm.Instance.ShowMessageForm("Error",
                         "Vref Calibration Error",
                         "Acquisition board reference offset calibration error." +
