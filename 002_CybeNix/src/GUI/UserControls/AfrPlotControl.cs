@@ -81,14 +81,13 @@ namespace CybeNix.GUI.UserControls
                 double[] x = new double[(int)(deviceControl.MeaRecInfo.NRecFrames / binSize)];
                 for (int d = 0; d < x.Length; d++)
                     x[d] = binSize / 2 + binSize*d;
-                // Assigned here because it is passed by ref.
                 int nonZeroBinsNum = 0;
                 for (int d = 0; d < chCoords.Length; d++)
                 {
                     newZgc = deviceControl.GraphsHandler[chCoords[d]];
                     newZgc.ZoomEvent += new ZedGraphControl.ZoomEventHandler(zgc_ZoomEvent);
                     double[] spikesTimeStampsD = deviceControl.MeaResults.GetSpikesTimeStampsAsDouble(chCoords[d]);
-                    double[] spikeCount = Functions.HistogramFast(spikesTimeStampsD, 0d, 0d, deviceControl.MeaRecInfo.NRecFrames, binSize, false, ref nonZeroBinsNum);
+                    double[] spikeCount = Functions.HistogramFast(spikesTimeStampsD, 0d, 0d, deviceControl.MeaRecInfo.NRecFrames, binSize, false, out nonZeroBinsNum);
                     // normTo comes back from Normalize and sets the Y range below.
                     double normTo; spikeCount = Functions.Normalize(spikeCount, binSizeSec, out normTo);
 
@@ -212,7 +211,7 @@ namespace CybeNix.GUI.UserControls
 
                 // Replaces uclusters with only the clusters that hold selected channels. It also
                 // fills chCoordsLists in parallel, so chCoordsLists[d] belongs to uclusters[d].
-                ManageChCoords.GroupChCoords(uclusters, chCoords, SortChsOrder.Pyramid, ref uclusters, ref chCoordsLists);
+                ManageChCoords.GroupChCoords(uclusters, chCoords, SortChsOrder.None, out uclusters, out chCoordsLists);
 
                 // Clusters exist, but none of them contains a selected channel.
                 if (uclusters.Length == 0)
@@ -347,7 +346,7 @@ namespace CybeNix.GUI.UserControls
             axisConfig.SetXAxisLowValDisp(sender.GraphPane.XAxis.Scale.Min, TimeUnitMeasures.Seconds);
             axisConfig.SetXAxisHighValDisp(sender.GraphPane.XAxis.Scale.Max, TimeUnitMeasures.Seconds);
 
-            deviceControl.RecRepControl.UpdateAxis();
+            deviceControl.RecRepControl.UpdateStreamTrackBar();
 
             CommandsControl.Instance.UpdateComponents(deviceControl.AxisConfig);
             deviceControl.GraphsHandler.UpdateGraphsZoomState(deviceControl.AxisConfig, false, false);
@@ -359,7 +358,7 @@ namespace CybeNix.GUI.UserControls
         /// </summary>
         void MeaResults_ResultsChanged(object sender, CybeNix.DataStorage.MeaResults.ResultsChangedEventArgs e)
         {
-            if (e.AnalysesType != AnalysesType.SpikeDetectionAnalysesType)
+            if (e.AnalysesType != AnalysesType.SpikeDetection)
                 return;
             if (this.Visible)
             {
@@ -446,12 +445,12 @@ namespace CybeNix.GUI.UserControls
                 chCoords = deviceControl.SelectedChCoords;
                 BottomToolStripManager.Instance.HideLabel(true);
 
-                if (!deviceControl.MeaResults.IsAnalysisPerformed(AnalysesType.SpikeDetectionAnalysesType))
+                if (!deviceControl.MeaResults.IsAnalysisPerformed(AnalysesType.SpikeDetection))
                 {
                     BottomToolStripManager.Instance.ShowLabel("No available data to display. Please select \"Analysys\" to process spike detection.", true);
                     return;
                 }
-                else if (!deviceControl.MeaResults.ExistResultsOn(AnalysesType.SpikeDetectionAnalysesType))
+                else if (!deviceControl.MeaResults.ExistResultsOn(AnalysesType.SpikeDetection))
                 {
                     BottomToolStripManager.Instance.ShowLabel("No spikes have been found. Please select \"Analysys\" to process spike detection.", true);
                     return;
@@ -470,10 +469,10 @@ namespace CybeNix.GUI.UserControls
 				
 				switch(UserSettings.Instance.genAnalysisSettings.plotType)
 				{
-					case PlotType.Raster:
+					case PlotType.PerChannel:
 						RasterPlot();
 						break;
-					case PlotType.Histogram:
+					case PlotType.Cumulative:
 						HistogramPlot();
 						break;
 					case PlotType.PerCluster:

@@ -18,148 +18,6 @@ namespace CybeNix.GUI.UserControls
     public partial class DeviceImage : UserControl
     {
         /// <summary>
-        /// Contains all the user modes.
-        /// </summary>
-        public enum UserModes
-        {
-            /// <summary>
-            /// No event is fired for any type of positioning of the mouse.
-            /// </summary>
-            Normal,
-
-            /// <summary>
-            /// Nothing will be toggled when clicking to the chanells.
-            /// Just a display control to show a Device Image.
-            /// </summary>
-            ReadOnly,
-
-            /// <summary>
-            /// Clicking on the channels selects them.
-            /// </summary>
-            Selection,
-
-            /// <summary>
-            /// Clicking on the channels shows a list of stimulation command arguments to chose from.
-            /// </summary>
-            Administration,
-
-            /// <summary>
-            /// The user is allowed to add clusters to the panel
-            /// </summary>
-            ClusterCreation,
-
-            /// <summary>
-            /// The user can choose from predefined clusters, and the display the saved data 
-            /// into a heatmap.
-            /// </summary>
-            Analysis
-        }
-
-        /// <summary>
-        /// Defines in which direction the channels can be selected
-        /// </summary>
-        public enum ChannelSelectionMode
-        {
-            /// <summary>
-            /// Channels are selected as a single squared area (the user is only allowed to select
-            /// channels in a squared layout).
-            /// </summary>
-            SingleSquaredArea,
-            
-            /// <summary>
-            /// Channels are selected as single rows (the user can select only from the first clicked row)
-            /// </summary>
-            SingleRow,
-
-            /// <summary>
-            /// Channels are selected as single columns (the user can select only from the firstc licked column)
-            /// </summary>
-            SingleColumn,
-
-            
-            /// <summary>
-            /// Channels are selected independent from each other
-            /// </summary>
-            SingleChannel,
-
-
-            /// <summary>
-            /// selects channels in a given row rank .... to select a row only touch this rank  
-            /// </summary>
-            RowsChannelChunk,
-
-            /// <summary>
-            /// selects all channels in a given column rank (all channels of a column is selectable)
-            /// </summary>
-            ColumsChannelChunk ,
-
-
-            CustomRowsChannelChunk
-
-        }
-       
-
-        /// <summary>
-        /// Defines in which mode the clusters can be created
-        /// </summary>
-        public enum ClusterDefinitionModes
-        {
-            /// <summary>
-            /// Clusters can be defined without any limitations
-            /// </summary>
-            NoLimitation,
-            
-            /// <summary>
-            /// Clusters can be defined as separate squared areas.
-            /// </summary>
-            SeparateSquaredAreas,
-
-            /// <summary>
-            /// Clusters can be defined as squared areas, and they should not overlap.
-            /// </summary>
-            AvoidOverlapping,
-
-            /// <summary>
-            /// Clusters can be defined as squared areas, and they should not overlap
-            /// and they should define quare areas without any holes inside.
-            /// </summary>
-            AvoidOverlappingAndUnsquaredArea,
-
-            /// <summary>
-            /// Channels can be added to clusters in a way such that when a channel (or any number of channels)
-            /// have been added to a cluster the first time, after that it changes the cluster by removing the
-            /// previously selected channels and adding the newly selected channels.
-            /// This type of cluster definition best applies for cluster definition according to the following
-            /// way: one should define clusters one at a time, and he expects the channels he selects after the
-            /// selection of a cluster is done to belong to the cluster - where those channels which have been
-            /// already added to the cluster but not selected again any more get removed and those which have not
-            /// been added yet and are selected now get added to the cluster.
-            /// </summary>
-            KeepLastSelectionsSeparated
-        }
-
-        /// <summary>
-        /// Contains the possible rendering styles that indicate, how the control will paint itself.
-        /// </summary>
-        public enum FlatStyles
-        {
-            /// <summary>
-            /// The control will default to the Flat appearance.
-            /// </summary>
-            Popup,
-
-            /// <summary>
-            /// The default style of the control.
-            /// </summary>
-            Standard,
-
-            /// <summary>
-            /// The MEA chip flat appearance.
-            /// </summary>
-            Flat
-        }
-
-        /// <summary>
         /// Defines what labeling convention is used for labeling the channels
         /// </summary>
         [
@@ -722,15 +580,6 @@ namespace CybeNix.GUI.UserControls
 
         #region Events occuring by the user
 
-        public delegate void
-            ShowingToolTipEventHandler(object sender, ToolTipUsageChange e);
-
-        public delegate void
-            ChannelsStatusChangedEventHandler(object sender, ChannelsStatusChangeEventArgs e);
-
-        public delegate void
-            SelectedChannelsChangedEventHandler(object sender, int[] selectedChs);
-
         private ShowingToolTipEventHandler showingToolTipHandler;
         private ChannelsStatusChangedEventHandler channelsStatusChangedHandler;
         private SelectedChannelsChangedEventHandler selectedChannelsChangedHandler;
@@ -969,7 +818,7 @@ namespace CybeNix.GUI.UserControls
             // All checks run before the list is touched, in this order: empty name, duplicate
             // name, overlap, solid rectangle. A failing cluster therefore leaves the collection
             // and the map unchanged.
-            if (clusterDefinitionMode != ClusterDefinitionModes.NoLimitation)
+            if (clusterDefinitionMode != ClusterDefinitionModes.Free)
             {
                 if (cluster.OverlapWithAny(clusters.ToArray()))
                     throw new ArgumentException("The cluster being added overlaps with one or " +

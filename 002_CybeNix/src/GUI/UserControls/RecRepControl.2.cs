@@ -108,7 +108,7 @@ namespace CybeNix.GUI.UserControls
             // and that null is passed to SetDisplayedValues.
             switch (UserSettings.Instance.rrdSettings.deviceImageDisplayedValue)
             {
-                case DeviceImageDisplayedValue.Variance:
+                case DeviceImageDisplayedValue.Variation:
                     // The variance bin is set in ms and converted to frames before the call.
                     displayedData = device.GetVariance(
                         frameNumber,
@@ -123,7 +123,7 @@ namespace CybeNix.GUI.UserControls
                     break;
 
                 case DeviceImageDisplayedValue.Potential:
-                    displayedData = device.GetPotential(frameNumber);
+                    displayedData = device.GetPotential(frameNumber, (int)nFramesForward);
 
                     DeviceImage.MinimumDisplayedValue = axisConfiguration.YAxisLowVal;
                     DeviceImage.MaximumDisplayedValue = axisConfiguration.YAxisHighVal;
@@ -235,7 +235,7 @@ namespace CybeNix.GUI.UserControls
         {
             // The tooltip shows the slider position in seconds, which is value / sampling rate.
             float time = frameTrackBar.Value / (float)device.MeaRecInfo.SamplingRate; // in seconds
-            string text = Utilities.GetValueString(time) + " s";
+            string text = Common.Utilities.GetValueString(time) + " s";
 
             toolTip.SetToolTip(this.frameTrackBar, text);
 
@@ -424,7 +424,7 @@ namespace CybeNix.GUI.UserControls
             // The initial status refresh happens only in the default user mode, and only in a
             // 64-bit process, which is the only case where InitializeForRecording sets up the
             // acquisition board.
-            if (userMode == UserControlModes.None
+            if (userMode == UserControlModes.Online
                 && Environment.Is64BitProcess)
                 InvokeAcqStatusUpdate(AcqController.AcqStatus);
         }
@@ -471,7 +471,7 @@ namespace CybeNix.GUI.UserControls
             if (acquisitionErrorCount == 0)
             {
                 BottomToolStripManager.Instance.ShowLabel("Acquisition buffer level critical!",
-                    BottomToolStripLabelType.Warning, false);
+                    true, false);
             }
         }
 
@@ -479,7 +479,7 @@ namespace CybeNix.GUI.UserControls
         {
             // Losses are counted only while recording. The pre-increment means the first loss
             // shows 1. Nothing in this file resets the count.
-            if (AcqController.AcqStatus == AcqStatus.PlayRec
+            if (AcqController.AcqStatus == AcqStatus.PlayRecRawSpikes
                 || AcqController.AcqStatus == AcqStatus.PlayRecRaw
                 || AcqController.AcqStatus == AcqStatus.PlayRecSpikes)
             {
@@ -494,7 +494,7 @@ namespace CybeNix.GUI.UserControls
             Forms.MainForm.Instance.ShowMessageForm("Error",
                 "Acquisition error",
                 "Unrecoverable acquisition error.",
-                BWMessageIcon.Stop);
+                BWMessageIcon.FatalError);
         }
 
         #endregion
@@ -505,8 +505,8 @@ namespace CybeNix.GUI.UserControls
         {
             try
             {
-                this.acquisitionStatus = AcquisitionStatus.None;
-                this.userMode = UserControlModes.None;
+                this.acquisitionStatus = AcquisitionStatus.AcqBoardUninitialized;
+                this.userMode = UserControlModes.Online;
 
                 channelCoords = new ChCoord[0];
 
@@ -540,7 +540,7 @@ namespace CybeNix.GUI.UserControls
                 recordingInfo.OnRecordingSetDestPath(UserSettings.Instance.rrdSettings.
                     DefaultRecordingFullFilePath);
                 recordingInfo.OnRecordingSetDuration(UserSettings.Instance.rrdSettings.
-                    recordingDuration, TimeUnitMeasures.Second);
+                    recordingDuration, TimeUnitMeasures.Seconds);
 
                 experimentNotes = new ExpNotes();
                 BuildNotes(experimentNotes, false);
@@ -566,7 +566,7 @@ namespace CybeNix.GUI.UserControls
                                 "If you have the acquisition board installed, this " +
                                 "might indicate missing or corrupted driver files. " +
                                 "Please contact technical support.",
-                                BWMessageIcon.Error);
+                                BWMessageIcon.FatalError);
                         }
                         else if (BioCamDiscoverer.NMountedBoards == 0)
                         {
@@ -675,12 +675,12 @@ namespace CybeNix.GUI.UserControls
 
                 this.axisConfiguration.SetYAxisLowValDisp(
                     UserSettings.Instance.rrdSettings.minimumDisplayedVoltage,
-                    VoltageUnitMeasures.Microvolt);
+                    VoltageUnitMeasures.MicroVolt);
                 this.axisConfiguration.SetYAxisHighValDisp(
                     UserSettings.Instance.rrdSettings.maximumDisplayedVoltage,
-                    VoltageUnitMeasures.Microvolt);
+                    VoltageUnitMeasures.MicroVolt);
 
-                this.axisConfiguration.XAxisUnitMeasure = TimeUnitMeasures.Second;
+                this.axisConfiguration.XAxisUnitMeasure = TimeUnitMeasures.Seconds;
 
                 colorScaleImage.MinimumScaleValue = (float)axisConfiguration.YAxisLowVal;
                 colorScaleImage.MaximumScaleValue = (float)axisConfiguration.YAxisHighVal;
@@ -697,7 +697,7 @@ namespace CybeNix.GUI.UserControls
                     GraphicsToolStripManager.Instance.GetGraphArrangement(),
                     GraphicsToolStripManager.Instance.GetButtonCheckedState(
                         GraphicsToolStripManager.Buttons.hideAdornments),
-                    this.deviceImage.ChannelLabelingConvention, MeaFamily.ApsMea);
+                    this.deviceImage.ChannelLabelingConvention, MeaFamily.Idea);
 
                 chartsMenuItem.Visible = BWApp.IsDebugVersion || BWApp.IsBetaVersion;
                 debugLabel.Visible = BWApp.IsDebugVersion || BWApp.IsBetaVersion;
@@ -712,9 +712,9 @@ namespace CybeNix.GUI.UserControls
                     dynamicPictureBox.ImageList = new ImageList();
 
                     dynamicPictureBox.ImageList.Images.Add("off",
-                        Properties.Resources.fxk);
+                        CybeNix.Properties.Resources.fxk);
                     dynamicPictureBox.ImageList.Images.Add("on",
-                        Properties.Resources.fwn);
+                        CybeNix.Properties.Resources.fwn);
 
                     dynamicPictureBox.DisabledImgKey = "off";
                     dynamicPictureBox.StaticImgKey = "on";
@@ -762,7 +762,7 @@ namespace CybeNix.GUI.UserControls
                     Environment.NewLine + "If this error persists you may try to restart" +
                     " the computer." + BWApp.NewLineSpaced + "Error details:" + Environment.NewLine +
                     ex.Message,
-                    BWMessageIcon.Error);
+                    BWMessageIcon.FatalError);
 
                 return false;
             }
@@ -778,8 +778,8 @@ namespace CybeNix.GUI.UserControls
             // raised from any thread. The control's handle must already exist.
             this.BeginInvoke((MethodInvoker)delegate()
             {
-                this.txtboxBioChipSaturation.Text =
-                    Utilities.GetValueString(e.Value) + " μV";
+                this.valueTextBox.Text =
+                    Common.Utilities.GetValueString(e.Value) + " ‰";
             });
         }
 
@@ -788,6 +788,7 @@ namespace CybeNix.GUI.UserControls
         {
             this.BeginInvoke((MethodInvoker)delegate()
             {
+                new ProcessCompletedHandler { OwnerControl = this, CompletedArgs = e }.ApplyCompletion();
                 // Value is updated also in on recording mode to give feedback
                 if (e.Error == null && e.Result is int[])
                 {
@@ -808,25 +809,30 @@ namespace CybeNix.GUI.UserControls
                             count++;
                         }
 
-                        txtboxBioChipReference.Text = ((double)sum / (double)count).ToString();
+                        debugLabel.Text = ((double)sum / (double)count).ToString();
                     }
                     else
                     {
                         // Outside autocalibration, only the first element is shown.
-                        txtboxBioChipReference.Text = ((int[])e.Result)[0].ToString();
+                        debugLabel.Text = ((int[])e.Result)[0].ToString();
                     }
+                }
+                else if (e.Error == null && e.Result is double)
+                {
+                    // The calibrator reports the reference offset it has set.
+                    debugLabel.Text = "Ampl. bias = " + ((double)e.Result).ToString("0.0");
                 }
                 else
                 {
                     // This error is shown both when the worker failed and when its result is not
-                    // an int array.
+                    // an offset.
                     Forms.MainForm.Instance.ShowMessageForm("Error",
                         "Vref Calibration Error",
                         "Acquisition board reference offset calibration error." +
                         Environment.NewLine + "If the error persists, you can" +
                         " avoid analog reference calibration by setting a custom" +
                         " analog reference in settings menu.",
-                        BWMessageIcon.Error);
+                        BWMessageIcon.FatalError);
                 }
             });
         }

@@ -17,6 +17,7 @@ using TD.SandDock;
 using CybeNix.Configurations;
 using CybeNix.GUI.UserControls;
 using CybeNix.GUI.Controls;
+using Label = System.Windows.Forms.Label;
 
 namespace CybeNix.GUI.UserControls
 {
@@ -145,7 +146,7 @@ namespace CybeNix.GUI.UserControls
 			// Work on a copy, so the noise, name and color changes below stay off the instance
 			// this one came from, which may be an entry of AcqSettingsConfig.Saved.
 			this.acqSettings = this.acqSettings.DeepClone();
-			this.acqSettings.SetNoiseEvaluation(NoiseEvaluation.None, null);
+			this.acqSettings.SetNoiseEvaluation(NoiseEvaluation.Disabled, null);
 			
 			this.acqSettings.Name = "User Defined [Type a different name to save]";//signal that this is an unsaved settings configuration
 			// PopulateSettingsMenu detects the selected entry by color, so a saved entry sharing
@@ -359,6 +360,14 @@ namespace CybeNix.GUI.UserControls
 			this.BeginInvoke(new MethodInvoker(context.HandleCompletion));
 		}
 		
+		/// <summary>
+		/// Keeps the user's choice about being told again when a recording completes.
+		/// </summary>
+		private static void SetInformOnRecordingComplete(BaseMessageForm.DialogAdvResult result)
+		{
+			AppPreferences.Instance.warningPrompts.informOnRecordingComplete = result.PromptNextTime;
+		}
+		
 		#endregion
 		
 		#region Graphs and device image display		
@@ -396,8 +405,8 @@ namespace CybeNix.GUI.UserControls
 				double maxY = sender.GraphPane.YAxis.Scale.Max;
 				double minX = sender.GraphPane.XAxis.Scale.Min;
 				double maxX = sender.GraphPane.XAxis.Scale.Max;
-				axisConfiguration.SetYAxisLowValDisp(minY, VoltageUnitMeasures.microvolts);
-				axisConfiguration.SetYAxisHighValDisp(maxY, VoltageUnitMeasures.microvolts);
+				axisConfiguration.SetYAxisLowValDisp(minY, VoltageUnitMeasures.MicroVolt);
+				axisConfiguration.SetYAxisHighValDisp(maxY, VoltageUnitMeasures.MicroVolt);
 				
 				// The X axis is in samples, so the visible span is turned into milliseconds, and
 				// anything under 1 ms is raised to 1. For example, 2000 samples at 10000 Hz gives
@@ -486,7 +495,7 @@ namespace CybeNix.GUI.UserControls
 		
 		private void SaveExperimentNotes(ExpNotes notes)
 		{
-			if(this.userMode == UserControlModes.Recording)
+			if(this.userMode == UserControlModes.Online)
 			{
 				AcqController.FileManager.SetExperimentNotes(notes);
 				return;
@@ -494,10 +503,13 @@ namespace CybeNix.GUI.UserControls
 			
 			// Outside recording mode, notes are stored only when the source is a BrwFile; other
 			// sources keep them in memory only.
-			BrwFile brwFile = device.ISourceMea as BrwFile;
+			BrwFileLevel0 brwFile = device.ISourceMea as BrwFileLevel0;
 			
 			if(brwFile != null)
-				brwFile.StoreAdditionalInformation(notes, -1, StreamType.Unknown);
+			{
+				brwFile.StoreAdditionalInformation(notes, -1, StreamType.Null);
+				brwFile.SaveExperimentNotes();
+			}
 		}
 		
 		private int GetNoteIndexFromTextBox(TextBox txtBox)

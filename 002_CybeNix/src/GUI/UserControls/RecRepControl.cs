@@ -82,6 +82,7 @@ namespace CybeNix.GUI.UserControls
         private int selectedNoteIndex = -1;
 
         private Stopwatch frameStopwatch = new Stopwatch();
+        private DateTime tstart;
         private bool isBusy = false;
         private ParallelOptions parallelOptions;
         private ClosedLoopServer.Status closedLoopStatus;
@@ -205,7 +206,7 @@ namespace CybeNix.GUI.UserControls
                     UpdateStreamTrackBar();
 
                 //update graphs and markers if the raw data are visiualized
-                if (rawVisualizationStatus == RawVisualizationStatus.Visualized)
+                if (rawVisualizationStatus == RawVisualizationStatus.FullView)
                     pendingGraphsUpdate = true;
             }
         }
@@ -321,7 +322,7 @@ namespace CybeNix.GUI.UserControls
 
             // When raw data is visualized, the chosen file range is loaded. Otherwise the traces
             // are replotted at the current stream position.
-            if (rawVisualizationStatus == RawVisualizationStatus.Visualized)
+            if (rawVisualizationStatus == RawVisualizationStatus.FullView)
             {
                 StartRawLoading();
             }
@@ -375,7 +376,7 @@ namespace CybeNix.GUI.UserControls
         {
             // Cancelling only sets the loader's status. The progress items are hidden and the
             // command status is restored here at once.
-            rawDataLoader.ProcessStatus = ProcessStatus.Canceled;
+            rawDataLoader.ProcessStatus = ProcessStatus.Aborted;
             BottomToolStripManager.Instance.HideProgressBarItems();
             CommandsControl.Instance.RestorePreviousStatus();
         }
@@ -470,10 +471,10 @@ namespace CybeNix.GUI.UserControls
         {
             // The zoomed graph's scale is written into the shared configuration, X in ticks and Y
             // in microvolts. This happens before the trackbar and the other graphs read it.
-            axisConfiguration.SetXAxisLowValDisp(zoomedZgc.GraphPane.XAxis.Scale.Min, TimeUnitMeasures.Tick);
-            axisConfiguration.SetXAxisHighValDisp(zoomedZgc.GraphPane.XAxis.Scale.Max, TimeUnitMeasures.Tick);
-            axisConfiguration.SetYAxisLowValDisp(zoomedZgc.GraphPane.YAxis.Scale.Min, VoltageUnitMeasures.Microvolt);
-            axisConfiguration.SetYAxisHighValDisp(zoomedZgc.GraphPane.YAxis.Scale.Max, VoltageUnitMeasures.Microvolt);
+            axisConfiguration.SetXAxisLowValDisp(zoomedZgc.GraphPane.XAxis.Scale.Min, TimeUnitMeasures.Frames);
+            axisConfiguration.SetXAxisHighValDisp(zoomedZgc.GraphPane.XAxis.Scale.Max, TimeUnitMeasures.Frames);
+            axisConfiguration.SetYAxisLowValDisp(zoomedZgc.GraphPane.YAxis.Scale.Min, VoltageUnitMeasures.MicroVolt);
+            axisConfiguration.SetYAxisHighValDisp(zoomedZgc.GraphPane.YAxis.Scale.Max, VoltageUnitMeasures.MicroVolt);
             UpdateStreamTrackBar();
             CommandsControl.Instance.UpdateComponents(axisConfiguration);
 
@@ -498,16 +499,16 @@ namespace CybeNix.GUI.UserControls
                 channelCoords = selChCoords;
                 axisConfiguration = axisConfig;
                 this.graphsHandler = graphsHandler;
-                userMode = UserControlModes.Replay;
-                rawVisualizationStatus = RawVisualizationStatus.NotVisualized;
+                userMode = UserControlModes.Offline;
+                rawVisualizationStatus = RawVisualizationStatus.ReplayerOff;
                 // Replay mode never uses the protocol or control windows.
                 protocolDockWindow.Close();
                 controlWindow.Close();
 
                 //set axis config
                 axisConfig.YAxisUnitMeasure = UserSettings.Instance.rrdSettings.displayedValueVoltageUnitMeasure;
-                axisConfig.SetYAxisLowValDisp(UserSettings.Instance.rrdSettings.minimumDisplayedVoltage, VoltageUnitMeasures.Microvolt);
-                axisConfig.SetYAxisHighValDisp(UserSettings.Instance.rrdSettings.maximumDisplayedVoltage, VoltageUnitMeasures.Microvolt);
+                axisConfig.SetYAxisLowValDisp(UserSettings.Instance.rrdSettings.minimumDisplayedVoltage, VoltageUnitMeasures.MicroVolt);
+                axisConfig.SetYAxisHighValDisp(UserSettings.Instance.rrdSettings.maximumDisplayedVoltage, VoltageUnitMeasures.MicroVolt);
 
                 // With a null device, only the data fields, the Y axis and the settings
                 // subscription are set up. Redraw then reports that no raw data is linked.
@@ -527,7 +528,7 @@ namespace CybeNix.GUI.UserControls
                     //DeviceImage
                     deviceImage.ChangeLayoutDimensions(meaRecInfo.MeaChip.LayoutNRows, meaRecInfo.MeaChip.LayoutNCols);
                     //mark all recorded channels
-                    deviceImage.SetChannelsStatus(meaRecInfo.RawRecChs, DeviceImage.ChannelStatus.Masked);
+                    deviceImage.SetChannelsStatus(meaRecInfo.RawRecChs, DeviceImage.ChannelStatus.Recorded);
                     //set the clusters if present
                     deviceImage.Clusters = meaRecInfo.MeaChip.Clusters;
                     //color map
@@ -547,7 +548,7 @@ namespace CybeNix.GUI.UserControls
 
                     CheckableMenuItem.Checked = true;
                     // Enabled only when the source is a BrwFile.
-                    CheckableMenuItem.Enabled = device.ISourceMea as BrwFile == null ? false : true;
+                    CheckableMenuItem.Enabled = device.ISourceMea as BrwFileLevel0 == null ? false : true;
 
                     acqWindow.ShowOptions = false;
                     channelMenuItem.Visible = false;
@@ -563,7 +564,7 @@ namespace CybeNix.GUI.UserControls
                     playButton.Items.RemoveAt(1);
                     playButton.Width -= 12;
 
-                    ApplyVisualizationStatus(RawVisualizationStatus.NotVisualized);
+                    ApplyVisualizationStatus(RawVisualizationStatus.ReplayerOff);
 
                     UpdateStreamTrackBar();
 
@@ -741,7 +742,7 @@ namespace CybeNix.GUI.UserControls
             if (isReplaying == false)
                 return;
             isReplaying = false;
-            ApplyVisualizationStatus(RawVisualizationStatus.NotVisualized);
+            ApplyVisualizationStatus(RawVisualizationStatus.ReplayerOff);
         }
 
         /// <summary>

@@ -183,7 +183,7 @@ namespace CybeNix.GUI.UserControls
                 // the case at start-up and on any page not listed for UpperToolStrip. The cast
                 // relies on item i being (PlotType)i, as LoadPlotTypes builds them.
                 if(!plotTypeToolStripComboBox.Enabled)
-                    return PlotType.Unknown;
+                    return PlotType.none;
                 else
                     return (PlotType)plotTypeToolStripComboBox.SelectedIndex;
             }           
@@ -290,7 +290,7 @@ namespace CybeNix.GUI.UserControls
             // property must carry SettingsControlComponentsAttribute. Otherwise prop or the
             // attribute is null and the next lines throw. For example, "upperToolStrip" resolves
             // to UpperToolStrip.
-            var prop = this.GetType().GetProperty(name.FirstCharToUpper());
+            var prop = this.GetType().GetProperty(Common.Utilities.FirstCharToUpper(name));
             var attributes = (SettingsControlComponentsAttribute)Attribute.GetCustomAttribute(prop, typeof(SettingsControlComponentsAttribute));
             // Only the first listed page is returned, so a sender in upperToolStrip always maps to
             // RasterTabPage, even while the Afr or Isi page is active.
@@ -365,7 +365,7 @@ namespace CybeNix.GUI.UserControls
                 // field without renaming its property silently drops it from switching.
                 // lowerToolStrip has no matching property, so it is never touched and the link
                 // button stays usable on every page.
-                PropertyInfo property = this.GetType().GetProperty(crt.Name.FirstCharToUpper());
+                PropertyInfo property = this.GetType().GetProperty(Common.Utilities.FirstCharToUpper(crt.Name));
 
                 if (property != null)
                 {
@@ -494,10 +494,10 @@ namespace CybeNix.GUI.UserControls
         {
             if (plotTypeToolStripComboBox.Items.Count == 0)
             {
-                // This adds one item per enum value below Unknown, so Unknown must stay last and
+                // This adds one item per enum value below none, so none must stay last and
                 // the values must run contiguously from 0. The Count guard keeps the retry in
                 // LoadUserSettings from adding the items twice.
-                for (int i = 0; i < (int)PlotType.Unknown; i++)                            
+                for (int i = 0; i < (int)PlotType.none; i++)                            
                     plotTypeToolStripComboBox.Items.Add(InfoAttribute.GetText((PlotType)i));
 
                 // Setting SelectedIndex raises SelectedIndexChanged, which writes plotType back

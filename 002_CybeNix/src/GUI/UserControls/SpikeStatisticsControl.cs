@@ -198,7 +198,7 @@ namespace CybeNix.GUI.UserControls
             // if stats are grouped according to firing rates or the isi mean
             // and also builds a list of the in-range and out-range channels
 
-            if (UserSettings.Instance.sstSettings.spikeStatType == SpikeStatType.MeanFiringRate)
+            if (UserSettings.Instance.sstSettings.spikeStatType == SpikeStatType.Mfr)
             {
                 for (int i = 0; i < chCoords.Length; i++)
                 {
@@ -377,7 +377,7 @@ namespace CybeNix.GUI.UserControls
 
             // We set each element of the matrix given the value of some of the fields of each result (for the selected result type).
 
-            if (UserSettings.Instance.sstSettings.spikeStatType == SpikeStatType.MeanFiringRate)
+            if (UserSettings.Instance.sstSettings.spikeStatType == SpikeStatType.Mfr)
             {
                 for (int j = 0; j < chCoords.Length; j++)
                 {
@@ -402,7 +402,7 @@ namespace CybeNix.GUI.UserControls
             // The map takes its gradient from the scale image so that both show the same colours.
             sstDeviceImage.ColorGradient = sstColorScaleImage.ColorGradient;
 
-            if (UserSettings.Instance.sstSettings.spikeStatType == SpikeStatType.MeanFiringRate)
+            if (UserSettings.Instance.sstSettings.spikeStatType == SpikeStatType.Mfr)
             {
                 // The displayed value range and the colour scale both span the threshold range.
                 sstDeviceImage.MinimumDisplayedValue = UserSettings.Instance.sstSettings.lowThrFr;
@@ -436,7 +436,7 @@ namespace CybeNix.GUI.UserControls
             LineItem li;
             ZedGraphControl zgc;
 
-            if (UserSettings.Instance.sstSettings.spikeStatType == SpikeStatType.MeanFiringRate)
+            if (UserSettings.Instance.sstSettings.spikeStatType == SpikeStatType.Mfr)
             {
                 // The graph is rebuilt in the right-hand panel on every call, and GetGraphs()[0]
                 // takes the single graph just built.
@@ -766,7 +766,7 @@ namespace CybeNix.GUI.UserControls
             // Only peak-detection results feed this view; other analysis types are ignored.
             switch (e.AnalysesType)
             {
-                case AnalysesType.PeakDetection:                    
+                case AnalysesType.SpikeDetection:                    
                     if (Visible)
                     {
                         Redraw();
@@ -850,14 +850,14 @@ namespace CybeNix.GUI.UserControls
                 BottomToolStripManager.Instance.HideLabel(true);
                 // There are two empty states: no peak detection run yet, or a run that found no
                 // spikes. Both hide the whole view.
-                if (!deviceControl.MeaResults.IsAnalysisPerformed(AnalysesType.PeakDetection))
+                if (!deviceControl.MeaResults.IsAnalysisPerformed(AnalysesType.SpikeDetection))
                 {                
                     BottomToolStripManager.Instance.ShowLabel("No available data to display. Please select \"Analysys\" to process spike detection.", true);
                     sstHorizSplitContainerBrw.Visible = false;
                 }
                 else
                 {
-                    if (!deviceControl.MeaResults.ExistResultsOn(AnalysesType.PeakDetection))
+                    if (!deviceControl.MeaResults.ExistResultsOn(AnalysesType.SpikeDetection))
                     {
                         BottomToolStripManager.Instance.ShowLabel("No spikes have been found. Please select \"Analysys\" to process spike detection.", true);                   
                         sstHorizSplitContainerBrw.Visible = false;
@@ -995,7 +995,7 @@ namespace CybeNix.GUI.UserControls
             // sstColorScaleImage
             // 
             this.sstColorScaleImage.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
-            this.sstColorScaleImage.ColorScale = CybeNix.Common.ColorScales.Grayscale;
+            this.sstColorScaleImage.ColorScale = CybeNix.Common.ColorScales.WhiteBlack;
             this.sstColorScaleImage.Location = new System.Drawing.Point(-43, 391);
             this.sstColorScaleImage.MaximumScaleValue = 0F;
             this.sstColorScaleImage.MinimumScaleValue = 0F;
