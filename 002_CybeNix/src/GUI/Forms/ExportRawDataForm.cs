@@ -320,7 +320,7 @@ namespace CybeNix.GUI.Forms
 																 selChRecSeq, info.MeaChip.ChLabelingConvention, mea.UserClusters)) {
 				chsChoosingForm.Owner = this;
 				chsChoosingForm.StartPosition = FormStartPosition.Manual;
-				FormUtilities.LocateForm(chsChoosingForm, FormLocation.CenterAboveOwner, false);
+				FormUtilities.LocateForm(chsChoosingForm, FormLocation.ParentOwnerBased, false, false);
 				if(chsChoosingForm.ShowDialog() == DialogResult.OK) {	// At least 1 chs has been selected
 					rChCoords = chsChoosingForm.ChosenChCoords;
 				}

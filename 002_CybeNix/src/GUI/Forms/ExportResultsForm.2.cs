@@ -46,7 +46,7 @@ namespace CybeNix.GUI.Forms
 						}
 						empty = stringBuilder.ToString();
 					}
-					MessageForm.Show("Warning", "The exporting can not continue", empty, BWMessageIcon.Warning, BWMessageButtons.Ok);
+					MessageForm.Show("Warning", "The exporting can not continue", empty, BWMessageIcon.Warning, BWMessageButtons.OK);
 					outIntervals = new TimeInterval[0];
 					return false;
 				}

@@ -97,7 +97,7 @@ namespace CybeNix.GUI.Forms
             cancelationSource = new CancellationTokenSource ();
 
             // The 0..1000 range must match the scaling in ReportProgress.
-            progressBarForm = new ProgressBarForm ("Exporting...", 0, 1000, "", ProgressBarForm.Buttons.CANCEL);
+            progressBarForm = new ProgressBarForm ("Exporting...", 0, 1000, "", ProgressBarForm.Buttons.Cancel);
             progressBarForm.CancelSource = cancelationSource;
             progBarOperation = ReportProgress;
             IProgressNestable<double> progrOp = new ProgressNestable<double> (progBarOperation);
@@ -173,10 +173,10 @@ namespace CybeNix.GUI.Forms
             IProgressNestable<double> progrOp = null;
 
 
-            // Only NEX5 and NEX are handled. Any other format index exports nothing.
+            // Only Mat and Nex are handled. Any other format index exports nothing.
             switch ((ExportResultsFormat)formatIndex)
             {
-                case ExportResultsFormat.NEX5:
+                case ExportResultsFormat.Mat:
                 {
                     // One nested progress slot for each selected result.
                     if (progressOverall != null)
@@ -194,21 +194,21 @@ namespace CybeNix.GUI.Forms
                                 if (!Directory.Exists (BuildOutputFolder (result_i, true)))
                                     Directory.CreateDirectory (BuildOutputFolder (result_i, true));
 
-                                await WriteTestDataAsync (this.GetPeakDetectedChs (), valParams, cancelOp, progrOp);
+                                await ExportAsync (this.GetPeakDetectedChs (), valParams, cancelOp, progrOp);
                                 break;
 
                             case ResultItem.SpikesWaveforms:
                                 if (!Directory.Exists (BuildOutputFolder (result_i, true)))
                                     Directory.CreateDirectory (BuildOutputFolder (result_i, true));
 
-                                await WriteTestParamsAsync (this.GetPeakDetectedChs (), valParams, cancelOp, progrOp);
+                                await ExportMatFilesAsync (this.GetPeakDetectedChs (), valParams, cancelOp, progrOp);
                                 break;
                         }
                     }
                     break;
                 }
 
-                case ExportResultsFormat.NEX:
+                case ExportResultsFormat.Nex:
                 {
                     if (progressOverall != null)
                         progrOp = progressOverall.GetNested (this.selectedList.Items.Count);
@@ -230,7 +230,7 @@ namespace CybeNix.GUI.Forms
                                 if (!Directory.Exists (BuildOutputFolder (result_i, true)))
                                     Directory.CreateDirectory (BuildOutputFolder (result_i, true));
 
-                                await WriteChannelsAsync (this.GetPeakDetectedChs (), valParams, cancelOp, progrOp);
+                                await NexExportWaveformsAsync (this.GetPeakDetectedChs (), valParams, cancelOp, progrOp);
                                 break;
                         }
                     }
@@ -294,7 +294,7 @@ namespace CybeNix.GUI.Forms
                     }
                     else
                     {
-                        List<Event> events = await ReadEventsAsync (chs, this.timeIntervals[intervalInd],
+                        List<Event> events = await ReadSpikesTimestampsAsync (chs, this.timeIntervals[intervalInd],
                             cancelToken, progCurrOp);
 
                         var spikesFile = new FileData ();
@@ -336,7 +336,7 @@ namespace CybeNix.GUI.Forms
                         if (progressOverall != null)
                             progCurrOp.GetNested (chs.Length);
 
-                        List<Event> chEvents = await ReadEventsAsync (new ChCoord[] { chs[chInd] },
+                        List<Event> chEvents = await ReadSpikesTimestampsAsync (new ChCoord[] { chs[chInd] },
                             this.timeIntervals[intervalInd], cancelToken, progCurrOp);
 
                         var chSpikesFile = new FileData ();

@@ -83,7 +83,7 @@ namespace CybeNix.GUI.Forms {
 				else {
 					// Without grouping, every channel gets its own file for each interval.
 					for (int j = 0; j < chs.Length; j++) {
-						Invoke((MethodInvoker)(() => path = BuildFullPath(ResultItem.SpikesTimeStamps, chs[j], ".nex")));
+						Invoke((MethodInvoker)(() => path = BuildFullPath(ResultItem.SpikesWaveforms, chs[j], ".nex")));
 						if (timeIntervals.Length != 1) {
 							path = IOUtilities.GetProgressiveFileNameFullPath(path, AppPreferences.Instance.exportSettings.timeIntervalTag, i, filenameFormat);
 						}

@@ -26,7 +26,7 @@ namespace CybeNix.GUI.Forms
             string filePath = "";
             for (int j = 0; j < this.timeIntervals.Length; j++)
             {
-                if (UserSettings.Instance.exportResultsSettings.expMatSpkTsOptions.exportMatSpikesMethod == ExportMatSpikesMethod.SeparatedByChannel)
+                if (UserSettings.Instance.exportResultsSettings.expMatSpkTsOptions.exportMatSpikesMethod == ExportMatSpikesMethod.sparseArrays)
                 {
                     // One id per interval links its existing-file and invalid-interval entries. In
                     // the per-channel path, every channel file of the interval shares it.
@@ -47,7 +47,7 @@ namespace CybeNix.GUI.Forms
                         // returns, so filePath is set before it is read below.
                         Invoke(new MethodInvoker(delegate
                         {
-                            filePath = BuildFullPath(ResultItem.SpikesTimestamps, null, ".mat");
+                            filePath = BuildFullPath(ResultItem.SpikesTimeStamps, null, ".mat");
                         }));
                         if (this.timeIntervals.Length != 1)
                             filePath = IOUtilities.GetProgressiveFileNameFullPath(filePath, AppPreferences.Instance.exportSettings.timeIntervalTag, j, numberFormat);
@@ -70,7 +70,7 @@ namespace CybeNix.GUI.Forms
                         {
                             Invoke(new MethodInvoker(delegate
                             {
-                                filePath = BuildFullPath(ResultItem.SpikesTimestamps, chs[i], ".mat");
+                                filePath = BuildFullPath(ResultItem.SpikesTimeStamps, chs[i], ".mat");
                             }));
                             if (this.timeIntervals.Length != 1)
                                 filePath = IOUtilities.GetProgressiveFileNameFullPath(filePath, AppPreferences.Instance.exportSettings.timeIntervalTag, j, numberFormat);
@@ -104,7 +104,7 @@ namespace CybeNix.GUI.Forms
                 {
                     Invoke(new MethodInvoker(delegate
                     {
-                        filePath = BuildFullPath(ResultItem.SpikesTimestamps, null, ".mat");
+                        filePath = BuildFullPath(ResultItem.SpikesTimeStamps, null, ".mat");
                     }));
                     if (this.timeIntervals.Length != 1)
                         filePath = IOUtilities.GetProgressiveFileNameFullPath(filePath, AppPreferences.Instance.exportSettings.timeIntervalTag, j, numberFormat);
@@ -189,10 +189,10 @@ namespace CybeNix.GUI.Forms
 
                     Parallel.For(0, ts.Length, pOpt, (j) =>
                     {
-                        // The index is the spike's offset from the interval begin minus one. It is
+                        // The index is the spike's offset from the interval begin, as in the 3D matrix. It is
                         // cast to int, which is why the dry run flags intervals longer than
                         // int.MaxValue frames.
-                        sparse.SetRealConcurrently(1, (int)(ts[j] - ti.Begin - 1), 1);
+                        sparse.SetRealConcurrently(1, (int)(ts[j] - ti.Begin), 1);
                     });
                     sparse.EndConcurrentCreation();
 

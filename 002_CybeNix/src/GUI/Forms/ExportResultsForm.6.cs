@@ -61,10 +61,10 @@ namespace CybeNix.GUI.Forms
                         Parallel.For(0, waveforms.Length, options, (int spike) => {
                             for (int sample = 0; sample < waveforms[spike].Length; ++sample)
                             {
-                                // Row = timestamp - interval.Begin - preFrames + sample - 1. With
+                                // Row = timestamp - interval.Begin - preFrames + sample. With
                                 // Begin 1000, preFrames 10 and a spike at 1500, sample 0 goes to
-                                // row 489.
-                                sparse.SetRealConcurrently(waveforms[spike][sample], (int)(timestamps[spike] - interval.Begin - preFrames + sample - 1L), 1);
+                                // row 490.
+                                sparse.SetRealConcurrently(waveforms[spike][sample], (int)(timestamps[spike] - interval.Begin - preFrames + sample), 1);
                             }
                         });
                         sparse.EndConcurrentCreation();
@@ -132,7 +132,7 @@ namespace CybeNix.GUI.Forms
             {
                 // Only this sparse, time-aligned method is limited by the Int32 row count, so only
                 // here is the interval length checked.
-                if (UserSettings.Instance.exportResultsSettings.expMatSpkWfOptions.exportMatSpikesMethod == ExportMatSpikesMethod.SingleFile)
+                if (UserSettings.Instance.exportResultsSettings.expMatSpkWfOptions.exportMatSpikesMethod == ExportMatSpikesMethod.sparseArrays)
                 {
                     int fileId;
                     // The id links the entries this interval adds to the test report.
@@ -148,7 +148,7 @@ namespace CybeNix.GUI.Forms
                     {
                         // The path is fetched through the form's thread with Invoke.
                         Invoke(new MethodInvoker(() => {
-                            spikesPath = GetSparseMatPath();
+                            spikesPath = BuildFullPath(ResultItem.SpikesWaveforms, null, ".mat");
                         }));
 
                         // A single interval keeps the chosen path as is. With several intervals,
@@ -173,7 +173,7 @@ namespace CybeNix.GUI.Forms
                         for (int i = 0; i < channels.Length; i++)
                         {
                             Invoke(new MethodInvoker(() => {
-                                spikesPath = GetSparseMatPath();
+                                spikesPath = BuildFullPath(ResultItem.SpikesWaveforms, channels[i], ".mat");
                             }));
                             if (timeIntervals.Length != 1) spikesPath = IOUtilities.GetProgressiveFileNameFullPath(spikesPath, AppPreferences.Instance.exportSettings.timeIntervalTag, k, fileNumberFormat);
                             if (exportParams != null)
@@ -212,7 +212,7 @@ namespace CybeNix.GUI.Forms
                     if (UserSettings.Instance.exportResultsSettings.groupChsData)
                     {
                         Invoke(new MethodInvoker(() => {
-                            spikesPath = GetSparseMatPath();
+                            spikesPath = BuildFullPath(ResultItem.SpikesWaveforms, null, ".mat");
                         }));
 
                         if (timeIntervals.Length != 1)
@@ -236,7 +236,7 @@ namespace CybeNix.GUI.Forms
                         for (int i = 0; i < channels.Length; i++)
                         {
                             Invoke(new MethodInvoker(() => {
-                                spikesPath = GetSparseMatPath();
+                                spikesPath = BuildFullPath(ResultItem.SpikesWaveforms, channels[i], ".mat");
                             }));
                             if (timeIntervals.Length != 1) spikesPath = IOUtilities.GetProgressiveFileNameFullPath(spikesPath, AppPreferences.Instance.exportSettings.timeIntervalTag, k, fileNumberFormat);
                             if (exportParams != null)

@@ -26,7 +26,7 @@ namespace CybeNix.GUI.Forms
             this.namingCombo1 = new System.Windows.Forms.ComboBox();
             this.fileNamingLabel = new System.Windows.Forms.Label();
             this.examplePathLabel = new System.Windows.Forms.Label();
-            this.chooseDestinationFolderButton = new System.Windows.Forms.Button();
+            this.browseButton = new System.Windows.Forms.Button();
             this.destLabel = new System.Windows.Forms.Label();
             this.destFolderBox = new System.Windows.Forms.TextBox();
             this.layoutGroup = new System.Windows.Forms.GroupBox();
@@ -56,7 +56,7 @@ namespace CybeNix.GUI.Forms
             this.insertMenu = new System.Windows.Forms.ContextMenuStrip(this.components);
             this.insertMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
             this.insertMenuItem2 = new System.Windows.Forms.ToolStripMenuItem();
-            this.mmddyydateToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.insertMenuItem3 = new System.Windows.Forms.ToolStripMenuItem();
             this.insertMenuItem4 = new System.Windows.Forms.ToolStripMenuItem();
             this.wfOptionsPanel = new System.Windows.Forms.Panel();
             this.spikeWaveformPanel = new System.Windows.Forms.Panel();
@@ -105,7 +105,7 @@ namespace CybeNix.GUI.Forms
             this.cancelButton.TabIndex = 19;
             this.cancelButton.Text = "Export";
             this.cancelButton.UseVisualStyleBackColor = true;
-            this.cancelButton.Click += new System.EventHandler(this.OnClickAsync);
+            this.cancelButton.Click += new System.EventHandler(this.GoBtn_Click);
             // 
             // outputGroup
             // 
@@ -262,14 +262,14 @@ namespace CybeNix.GUI.Forms
             // 
             // chooseDestinationFolderButton
             // 
-            this.chooseDestinationFolderButton.Font = new System.Drawing.Font("Microsoft Sans Serif", 6.5F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.chooseDestinationFolderButton.Location = new System.Drawing.Point(527, 25);
-            this.chooseDestinationFolderButton.Name = "chooseDestinationFolderButton";
-            this.chooseDestinationFolderButton.Size = new System.Drawing.Size(29, 20);
-            this.chooseDestinationFolderButton.TabIndex = 12;
-            this.chooseDestinationFolderButton.Text = "...";
-            this.chooseDestinationFolderButton.UseVisualStyleBackColor = true;
-            this.chooseDestinationFolderButton.Click += new System.EventHandler(this.BrowseDestinationFolder);
+            this.browseButton.Font = new System.Drawing.Font("Microsoft Sans Serif", 6.5F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.browseButton.Location = new System.Drawing.Point(527, 25);
+            this.browseButton.Name = "chooseDestinationFolderButton";
+            this.browseButton.Size = new System.Drawing.Size(29, 20);
+            this.browseButton.TabIndex = 12;
+            this.browseButton.Text = "...";
+            this.browseButton.UseVisualStyleBackColor = true;
+            this.browseButton.Click += new System.EventHandler(this.BrowseDestinationFolder);
             // 
             // destLabel
             // 
@@ -298,7 +298,7 @@ namespace CybeNix.GUI.Forms
             // 
             this.layoutGroup.Controls.Add(this.pathModeGroup);
             this.layoutGroup.Controls.Add(this.destFolderBox);
-            this.layoutGroup.Controls.Add(this.chooseDestinationFolderButton);
+            this.layoutGroup.Controls.Add(this.browseButton);
             this.layoutGroup.Controls.Add(this.destLabel);
             this.layoutGroup.Location = new System.Drawing.Point(12, 313);
             this.layoutGroup.Name = "destinationGroupBox";
@@ -562,7 +562,7 @@ namespace CybeNix.GUI.Forms
             this.insertMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.insertMenuItem1,
             this.insertMenuItem2,
-            this.mmddyydateToolStripMenuItem,
+            this.insertMenuItem3,
             this.insertMenuItem4});
             this.insertMenu.Name = "fileNamingContextMenuStrip";
             this.insertMenu.Size = new System.Drawing.Size(179, 92);
@@ -582,9 +582,9 @@ namespace CybeNix.GUI.Forms
             // 
             // mmddyydateToolStripMenuItem
             // 
-            this.mmddyydateToolStripMenuItem.Name = "mmddyydateToolStripMenuItem";
-            this.mmddyydateToolStripMenuItem.Size = new System.Drawing.Size(178, 22);
-            this.mmddyydateToolStripMenuItem.Text = "mm-dd-yy (date)";
+            this.insertMenuItem3.Name = "mmddyydateToolStripMenuItem";
+            this.insertMenuItem3.Size = new System.Drawing.Size(178, 22);
+            this.insertMenuItem3.Text = "mm-dd-yy (date)";
             // 
             // insertMenuItem4
             // 

@@ -155,7 +155,7 @@ namespace CybeNix.GUI.Forms
             groupedHintLabel.Visible = false;
 
             if (UserSettings.Instance.exportResultsSettings.expMatSpkTsOptions.exportMatSpikesMethod
-                == ExportMatSpikesMethod.AllTsInSingleRow)
+                == ExportMatSpikesMethod.fullMatrix)
             {
                 tsMethodRadio1.Checked = true;
             }
@@ -165,7 +165,7 @@ namespace CybeNix.GUI.Forms
             }
 
             if (UserSettings.Instance.exportResultsSettings.expMatSpkWfOptions.exportMatSpikesMethod
-                == ExportMatSpikesMethod.AllTsInSingleRow)
+                == ExportMatSpikesMethod.fullMatrix)
             {
                 wfMethodRadio1.Checked = true;
             }
@@ -211,7 +211,7 @@ namespace CybeNix.GUI.Forms
             }
 
             // ExportFormat.
-            for (int ef = 0; ef != (int)ExportResultsFormat.Max; ++ef)
+            for (int ef = 0; ef != (int)ExportResultsFormat.None; ++ef)
             {
                 formatCombo.Items.Add(
                     InfoAttribute.GetText((ExportResultsFormat)ef));
@@ -462,7 +462,7 @@ namespace CybeNix.GUI.Forms
             {
                 chsForm.Owner = this;
                 chsForm.StartPosition = FormStartPosition.Manual;
-                FormUtilities.LocateForm(chsForm, FormLocation.CenterScreen);
+                FormUtilities.LocateForm(chsForm, FormLocation.MainFormBased, false, true);
                 if (chsForm.ShowDialog() == DialogResult.OK)
                     selectedChCoords = chsForm.ChosenChCoords;
 
@@ -695,12 +695,12 @@ namespace CybeNix.GUI.Forms
             if (tsMethodRadio2.Checked)
             {
                 UserSettings.Instance.exportResultsSettings.expMatSpkTsOptions.exportMatSpikesMethod =
-                    ExportMatSpikesMethod.DontGroupTsInSingleRow;
+                    ExportMatSpikesMethod.sparseArrays;
             }
             else
             {
                 UserSettings.Instance.exportResultsSettings.expMatSpkTsOptions.exportMatSpikesMethod =
-                    ExportMatSpikesMethod.AllTsInSingleRow;
+                    ExportMatSpikesMethod.fullMatrix;
             }
         }
 
@@ -709,12 +709,12 @@ namespace CybeNix.GUI.Forms
             if (wfMethodRadio2.Checked)
             {
                 UserSettings.Instance.exportResultsSettings.expMatSpkWfOptions.exportMatSpikesMethod =
-                    ExportMatSpikesMethod.DontGroupTsInSingleRow;
+                    ExportMatSpikesMethod.sparseArrays;
             }
             else
             {
                 UserSettings.Instance.exportResultsSettings.expMatSpkWfOptions.exportMatSpikesMethod =
-                    ExportMatSpikesMethod.AllTsInSingleRow;
+                    ExportMatSpikesMethod.fullMatrix;
             }
         }
 

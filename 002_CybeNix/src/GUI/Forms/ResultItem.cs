@@ -12,12 +12,12 @@ namespace CybeNix.GUI.Forms
 {
     public enum ResultItem
     {
-        [ResultAttribute("Spikes Time Stamps", "SpkTs", BaseAnalysis = AnalysesType.ThresholdStdDev)]
+        [ResultAttribute("Spikes Time Stamps", "SpkTs", BaseAnalysis = AnalysesType.SpikeDetection)]
         SpikesTimeStamps, 
         /// <summary>
         /// Only SpikesWaveforms sets IsRawNeeded.
         /// </summary>
-        [ResultAttribute("Spikes Waveforms", "SpkWf", BaseAnalysis = AnalysesType.ThresholdStdDev, IsRawNeeded = true)]
+        [ResultAttribute("Spikes Waveforms", "SpkWf", BaseAnalysis = AnalysesType.SpikeDetection, IsRawNeeded = true)]
         SpikesWaveforms,
         /// <summary>
         /// none carries no ResultAttribute.
