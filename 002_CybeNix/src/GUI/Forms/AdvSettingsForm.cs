@@ -137,7 +137,7 @@ namespace CybeNix.GUI.Forms
                 Acquisition.IBioCam biocam = Acquisition.AcqController.BioCam;
                 if (biocam == null)
                 {
-                    MainForm.Instance.ShowMessageForm("No BioCam found!", "", "", BWMessageIcon.Error);
+                    MainForm.Instance.ShowMessageForm("No BioCam found!", "", "", BWMessageIcon.FatalError);
                     return false;
                 }
 

@@ -163,7 +163,7 @@ namespace CybeNix.GUI.Forms
             for (int fileIndex = 0; fileIndex < sourceFileList.Length; fileIndex++)
             {
                 // devices
-                devicesPerFile[fileIndex] = Utilities.GetDevicesForBrwFile(sourceFileList[fileIndex]);
+                devicesPerFile[fileIndex] = CybeNix.Utilities.GetDevicesForBrwFile(sourceFileList[fileIndex]);
 
                 // info...remember when there is more than one device for the file
                 recInfoPerFile[fileIndex] = new MeaRecInfo[devicesPerFile[fileIndex].Length];
@@ -414,7 +414,7 @@ namespace CybeNix.GUI.Forms
                             // so the user can fix it.
                             if (parametersSettings[fileIndex][deviceIndex].ArtifactDetParams.IsScheduled &&
                                 parametersSettings[fileIndex][deviceIndex].ArtifactDetParams.Algorithm ==
-                                ArtifactDetectionAlgorithm.ManualThreshold &&
+                                ArtifactDetectionAlgorithm.Manual &&
                                 parametersSettings[fileIndex][deviceIndex].ArtifactDetParams.ReferenceChs.Count == 0)
                             {
                                 fileListComboBox.SelectedIndex = fileIndex;
@@ -470,7 +470,7 @@ namespace CybeNix.GUI.Forms
 
             // pbform
             pbForm = new ProgressBarForm(" Perform Analysis", "Overall Progress (0/" + noOfFilesToUse + " completed)",
-              ProgressBarForm.Buttons.CancelButton, filesTotalDuration, noOfThreadsToUse, true, true);
+              ProgressBarForm.Buttons.Cancel, filesTotalDuration, noOfThreadsToUse, true, true);
 
             pbForm.ProcessStatusChanged -= ProcessStatusChangedEventHandler;
             pbForm.ProcessStatusChanged += ProcessStatusChangedEventHandler;
@@ -520,18 +520,18 @@ namespace CybeNix.GUI.Forms
                         analysesToPerform[currentDeviceIndex] = new List<AnalysesType>();
                         subchs[currentDeviceIndex] = new Dictionary<AnalysesType, ChCoord[]>();
 
-                        // DataRetrieval always comes first, followed by PreProcess and then
-                        // Sorting, each only when scheduled. Sorting uses all raw channels.
-                        analysesToPerform[currentDeviceIndex].Add(AnalysesType.DataRetrieval);
-                        subchs[currentDeviceIndex][AnalysesType.DataRetrieval] = recInfoPerFile[currentFileIndex][currentDeviceIndex].RawRecChs;
+                        // StdAndMean always comes first, followed by ArtifactDetection and then
+                        // SpikeDetection, each only when scheduled. SpikeDetection uses all raw channels.
+                        analysesToPerform[currentDeviceIndex].Add(AnalysesType.StdAndMean);
+                        subchs[currentDeviceIndex][AnalysesType.StdAndMean] = recInfoPerFile[currentFileIndex][currentDeviceIndex].RawRecChs;
 
                         if (useSameParams.ArtifactDetParams.IsScheduled)
-                            analysesToPerform[currentDeviceIndex].Add(AnalysesType.PreProcess);
+                            analysesToPerform[currentDeviceIndex].Add(AnalysesType.ArtifactDetection);
 
                         if (useSameParams.SpikeDetParams.IsScheduled)
                         {
-                            analysesToPerform[currentDeviceIndex].Add(AnalysesType.Sorting);
-                            subchs[currentDeviceIndex][AnalysesType.Sorting] = recInfoPerFile[currentFileIndex][currentDeviceIndex].RawRecChs;
+                            analysesToPerform[currentDeviceIndex].Add(AnalysesType.SpikeDetection);
+                            subchs[currentDeviceIndex][AnalysesType.SpikeDetection] = recInfoPerFile[currentFileIndex][currentDeviceIndex].RawRecChs;
                         }
 
                         // Each file gets its own clone of the shared parameters, so later edits to
@@ -563,16 +563,16 @@ namespace CybeNix.GUI.Forms
                             // dictionaries, so no entry for this file is null.
                             if (isAnalysisScheduledForCurrentFileDevice(currentFileIndex, currentDeviceIndex))
                             {
-                                analysesToPerform[currentDeviceIndex].Add(AnalysesType.DataRetrieval);
-                                subchs[currentDeviceIndex][AnalysesType.DataRetrieval] = recInfoPerFile[currentFileIndex][currentDeviceIndex].RawRecChs;
+                                analysesToPerform[currentDeviceIndex].Add(AnalysesType.StdAndMean);
+                                subchs[currentDeviceIndex][AnalysesType.StdAndMean] = recInfoPerFile[currentFileIndex][currentDeviceIndex].RawRecChs;
 
                                 if (parametersSettings[currentFileIndex][currentDeviceIndex].ArtifactDetParams.IsScheduled)
-                                    analysesToPerform[currentDeviceIndex].Add(AnalysesType.PreProcess);
+                                    analysesToPerform[currentDeviceIndex].Add(AnalysesType.ArtifactDetection);
 
                                 if (parametersSettings[currentFileIndex][currentDeviceIndex].SpikeDetParams.IsScheduled)
                                 {
-                                    analysesToPerform[currentDeviceIndex].Add(AnalysesType.Sorting);
-                                    subchs[currentDeviceIndex][AnalysesType.Sorting] = recInfoPerFile[currentFileIndex][currentDeviceIndex].RawRecChs;
+                                    analysesToPerform[currentDeviceIndex].Add(AnalysesType.SpikeDetection);
+                                    subchs[currentDeviceIndex][AnalysesType.SpikeDetection] = recInfoPerFile[currentFileIndex][currentDeviceIndex].RawRecChs;
                                 }
                             }
 
@@ -694,13 +694,13 @@ namespace CybeNix.GUI.Forms
 
             int fileIndex = fileIndexForThreadIndex[threadIndex];
 
-            if (e.AnalysisResult == ProcessResult.Success)
+            if (e.AnalysisResult == ProcessResult.Successful)
             {
                 // Update the progress bar
                 pbForm.SetSubProgressBar(threadIndex, procMans[threadIndex].BuildAnalysisLabel(), true);
 
-                // No step total is set up when the next step is MEASelection.
-                if (procMans[threadIndex].GetNextAnalysisType() == AnalysesType.MEASelection)
+                // No step total is set up when no analysis is left (Unknown).
+                if (procMans[threadIndex].GetNextAnalysisType() == AnalysesType.Unknown)
                     return;
 
                 pbForm.SubTaskSetNextJobTotSteps(fileIndex, procMans[threadIndex].GetNextAnalysisType(), procMans[threadIndex].GetNextAnalysisSteps());
@@ -709,7 +709,7 @@ namespace CybeNix.GUI.Forms
 
             // On cancel, it polls every 200 ms until no save thread is alive, then restores the
             // dialog, so a half-written result file is not abandoned mid-write.
-            if (e.AnalysisResult == ProcessResult.Cancelled)
+            if (e.AnalysisResult == ProcessResult.UserAborted)
             {
                 pbForm.Cursor = Cursors.WaitCursor;
                 while (checkIfAnySaveThreadInProgress()) { Thread.Sleep(200); }
@@ -718,7 +718,7 @@ namespace CybeNix.GUI.Forms
             }
 
             // Only Error continues past here. Any other non-success result is ignored.
-            if (e.AnalysisResult != ProcessResult.Error)
+            if (e.AnalysisResult != ProcessResult.UnableToAccomplish)
                 return;
 
             // A failed file is recorded for the final report, and the slot moves on to the next
@@ -752,7 +752,7 @@ namespace CybeNix.GUI.Forms
             string fileNameString =
                 this.fileNamingExpression == "" ?
                 IOUtilities.GetFileNameFromPath(sourceFileList[fileIndex], false) + ".bxr" :
-                Utilities.ParseFileNamingString(this.fileNamingExpression, null, recInfoPerFile[fileIndex][0],
+                CybeNix.Utilities.ParseFileNamingString(this.fileNamingExpression, null, recInfoPerFile[fileIndex][0],
                 resultsPerFile[fileIndex][0], ".bxr", new string[0]);
 
             // Save the file
@@ -775,9 +775,9 @@ namespace CybeNix.GUI.Forms
                 if (!skipErrorMessageCheckBox.Checked)
                     MainForm.Instance.ShowMessageForm("Error", "Error while saving",
                         "Unable to save results to the " + savePath + " path.",
-                        BWMessageIcon.Error);
+                        BWMessageIcon.FatalError);
 
-                saveResult(threadIndex, ProcessResult.Error);
+                saveResult(threadIndex, ProcessResult.UnableToAccomplish);
             }
 
             // Handeling the result
@@ -816,7 +816,7 @@ namespace CybeNix.GUI.Forms
 
         private void saveResult(byte threadIndex, ProcessResult result)
         {
-            if (result == ProcessResult.Error)
+            if (result == ProcessResult.UnableToAccomplish)
                 sourcePathsWithErrors.Add(sourceFileList[fileIndexForThreadIndex[threadIndex]]);
 
             restToInitialState(threadIndex);
@@ -844,14 +844,14 @@ namespace CybeNix.GUI.Forms
             pbForm.SetOverallProgressBarText(overAllMsg);
             pbForm.SubTaskFinished(fileIndex);
 
-            // Running reuses the slot for the next file. Stopped tears the whole batch down.
+            // Running reuses the slot for the next file. Aborted tears the whole batch down.
             // Paused leaves the slot idle; ProcessStatusChangedEventHandler restarts it when the
             // status returns to Running.
             if (curProcessStatus == ProcessStatus.Running)
             {
                 RunNextAnalyses(threadIndex);
             }
-            else if (curProcessStatus == ProcessStatus.Stopped)
+            else if (curProcessStatus == ProcessStatus.Aborted)
             {
                 // If cancled clearup
                 restToInitialState();

@@ -9,7 +9,7 @@ using CybeNix.Common;
 using CybeNix.DataStorage;
 using CybeNix.GUI.UserControls;
 using static CybeNix.Common.Utilities;
-using CybeNix.DataProcessing.ConstAlgorithms;
+using static CybeNix.DataProcessing.ConstAlgorithms;
 using CybeNix.DataProcessing;
 using CybeNix.GUI.Controls;
 
@@ -819,7 +819,7 @@ namespace CybeNix.GUI.Forms{
             nextBufferSplitButton.Checked = false;
             nextBufferSplitButton.CurrentButtonDisabledImage = null;
             nextBufferSplitButton.CurrentButtonEnabled = true;
-            nextBufferSplitButton.CurrentButtonImage = Properties.Resources.fwh;
+            nextBufferSplitButton.CurrentButtonImage = CybeNix.Properties.Resources.fwh;
             nextBufferSplitButton.CurrentButtonText = "";
             nextBufferSplitButton.CurrentButtonToolTipText = "Stop acquisition";
             nextBufferSplitButton.Cursor = Cursors.Hand;
@@ -828,7 +828,7 @@ namespace CybeNix.GUI.Forms{
             nextBufferSplitButton.ForeDownColor = Color.White;
             splitButtonItem1.Enabled = true;
             splitButtonItem1.Id = "playback";
-            splitButtonItem1.Image = Properties.Resources.fwh;
+            splitButtonItem1.Image = CybeNix.Properties.Resources.fwh;
             splitButtonItem1.Text = "";
             splitButtonItem1.ToolTipText = "Stop acquisition";
             nextBufferSplitButton.Items.Add(splitButtonItem1);
@@ -848,7 +848,7 @@ namespace CybeNix.GUI.Forms{
             panelOnlineButtons.Size = new Size(32, 34);
             panelOnlineButtons.TabIndex = 126;
 
-            waitPictureBox.Image = Properties.Resources.fyv;
+            waitPictureBox.Image = CybeNix.Properties.Resources.fyv;
             waitPictureBox.Location = new Point(3, 3);
             waitPictureBox.Name = "waitPictureBox";
             waitPictureBox.Size = new Size(24, 24);
@@ -1028,7 +1028,7 @@ namespace CybeNix.GUI.Forms{
             deviceImage.TabIndex = 1;
             deviceImage.UserMode = DeviceImage.UserModes.DeviceLayoutDefinition;
 
-            colorScaleImage.ColorScale = ColorScales.Jet;
+            colorScaleImage.ColorScale = ColorScales.BlueGreenYellowRed;
             colorScaleImage.ExpFactor = 50d;
             colorScaleImage.IsExpScale = false;
             colorScaleImage.Location = new Point(12, 354);

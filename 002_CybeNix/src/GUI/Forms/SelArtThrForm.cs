@@ -7,6 +7,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using CybeNix.DataProcessing;
 using ZedGraph;
+using Label = System.Windows.Forms.Label;
 using CybeNix.DataSupport;
 using CybeNix.Common;
 using CybeNix.GUI;

@@ -50,9 +50,9 @@ namespace CybeNix.GUI.Forms
         /// </summary>
         public enum ExportTimeIntervalsBeginRef
         {
-            [InfoAttribute("Stream begin", Info = AnalysesType.RAW)]
+            [InfoAttribute("Stream begin", Info = AnalysesType.Unknown)]
             StreamBegin,
-            [InfoAttribute("Network Bursts Begin", Info = AnalysesType.NBURST)]
+            [InfoAttribute("Network Bursts Begin", Info = AnalysesType.NetBurstDetection)]
             NetworkBurstBegin,
             none
         }
@@ -62,9 +62,9 @@ namespace CybeNix.GUI.Forms
         /// </summary>
         public enum ExportTimeIntervalsEndRef
         {
-            [InfoAttribute("Begin positions", Info = AnalysesType.RAW)]
+            [InfoAttribute("Begin positions", Info = AnalysesType.Unknown)]
             beginsPos,
-            [InfoAttribute("Network Bursts End", Info = AnalysesType.NBURST)]
+            [InfoAttribute("Network Bursts End", Info = AnalysesType.NetBurstDetection)]
             networkBurstEnd,
             none
         }
@@ -125,7 +125,7 @@ namespace CybeNix.GUI.Forms
             for (int i = 0; i < 2; i++)
             {
                 AnalysesType tempAnalsRef = (AnalysesType)InfoAttribute.GetInfo(ExportTimeIntervalsBeginRef.StreamBegin + i);
-                if (tempAnalsRef == AnalysesType.RAW || meaResults != null && meaResults.ExistResultsOn(tempAnalsRef))
+                if (tempAnalsRef == AnalysesType.Unknown || meaResults != null && meaResults.ExistResultsOn(tempAnalsRef))
                     beginReferenceComboBox.Items.Add(InfoAttribute.GetText(ExportTimeIntervalsBeginRef.StreamBegin + i));
             }
 
@@ -137,7 +137,7 @@ namespace CybeNix.GUI.Forms
             for (int i = 0; i < 2; i++)
             {
                 AnalysesType tempAnalsRef = (AnalysesType)InfoAttribute.GetInfo(ExportTimeIntervalsEndRef.beginsPos + i);
-                if (tempAnalsRef == AnalysesType.RAW || meaResults != null && meaResults.ExistResultsOn(tempAnalsRef))
+                if (tempAnalsRef == AnalysesType.Unknown || meaResults != null && meaResults.ExistResultsOn(tempAnalsRef))
                     endReferenceComboBox.Items.Add(InfoAttribute.GetText(ExportTimeIntervalsEndRef.beginsPos + i));
             }
 
@@ -149,7 +149,7 @@ namespace CybeNix.GUI.Forms
                 // Iterations is a count, not a time, so it keeps its own maximum. Every other
                 // field is capped at the recording length in the current unit.
                 if (!nud.Name.StartsWith("beginIterations"))
-                    nud.Maximum = (decimal)Utilities.Converters.ConvertTimeValue((double)meaRecInfo.NRecFrames, TimeUnitMeasures.FrameCount, axisConfig.XAxisUnitMeasure, meaRecInfo.SamplingRate);
+                    nud.Maximum = (decimal)Common.Utilities.Converters.ConvertTimeValue((double)meaRecInfo.NRecFrames, TimeUnitMeasures.Frames, axisConfig.XAxisUnitMeasure, meaRecInfo.SamplingRate);
             }
 
             // Defaults to the whole recording, so nothing is cut unless the user lowers it.
@@ -231,11 +231,11 @@ namespace CybeNix.GUI.Forms
             {
                 if (!nud.Name.StartsWith("beginIterations"))
                 {
-                    double newValue = Utilities.Converters.ConvertTimeValue((double)nud.Value, tmpTum, axisConfig.XAxisUnitMeasure, tmpSamplingRate);
+                    double newValue = Common.Utilities.Converters.ConvertTimeValue((double)nud.Value, tmpTum, axisConfig.XAxisUnitMeasure, tmpSamplingRate);
                     nud.DecimalPlaces = decimals;
                     // Maximum is set before Value because NumericUpDown rejects a Value outside
                     // its range. The converted value is then clamped to the recording length.
-                    nud.Maximum = (decimal)(Utilities.Converters.ConvertTimeValue((double)meaRecInfo.NRecFrames, TimeUnitMeasures.FrameCount, axisConfig.XAxisUnitMeasure, tmpSamplingRate));
+                    nud.Maximum = (decimal)(Common.Utilities.Converters.ConvertTimeValue((double)meaRecInfo.NRecFrames, TimeUnitMeasures.Frames, axisConfig.XAxisUnitMeasure, tmpSamplingRate));
                     nud.Value = (decimal)(newValue) > nud.Maximum ? nud.Maximum : (decimal)(newValue);
                 }
             }
@@ -305,7 +305,7 @@ namespace CybeNix.GUI.Forms
             // During construction this runs from the unit handler before any column exists, so
             // rows are filled only once the columns are added.
             TimeUnitMeasures selectedUnit = (TimeUnitMeasures)timeUnitComboBox.SelectedIndex;
-            string numericFormat = Utilities.GetFormatString((int)InfoAttribute.GetInfo(selectedUnit));
+            string numericFormat = Common.Utilities.GetFormatString((int)InfoAttribute.GetInfo(selectedUnit));
 
             // Refresh timeIntervalsListView
             if (timeIntervalsListView.Columns.Count > 0)
@@ -318,8 +318,8 @@ namespace CybeNix.GUI.Forms
                 {
                     // Intervals are stored in frames and converted only for display, so changing
                     // the unit never alters the stored list.
-                    double beginPos = Utilities.Converters.ConvertTimeValue((double)timeIntervals[i].Begin, TimeUnitMeasures.FrameCount, selectedUnit, meaRecInfo.SamplingRate);
-                    double endPos = Utilities.Converters.ConvertTimeValue((double)timeIntervals[i].End, TimeUnitMeasures.FrameCount, selectedUnit, meaRecInfo.SamplingRate);
+                    double beginPos = Common.Utilities.Converters.ConvertTimeValue((double)timeIntervals[i].Begin, TimeUnitMeasures.Frames, selectedUnit, meaRecInfo.SamplingRate);
+                    double endPos = Common.Utilities.Converters.ConvertTimeValue((double)timeIntervals[i].End, TimeUnitMeasures.Frames, selectedUnit, meaRecInfo.SamplingRate);
                     ListViewItem item = new ListViewItem(beginPos.ToString(numericFormat));
                     item.SubItems.Add(endPos.ToString(numericFormat));
 
@@ -383,7 +383,7 @@ namespace CybeNix.GUI.Forms
 
                     TimeUnitMeasures timeUnit = (TimeUnitMeasures) timeUnitComboBox.SelectedIndex;
                     // Limit in frames. Begins and ends must be strictly below it.
-                    long maxMeaFrames = (long)Utilities.Converters.ConvertTimeValue((double)notBeyondNumericUpDown.Value, timeUnit, TimeUnitMeasures.FrameCount, meaRecInfo.SamplingRate);
+                    long maxMeaFrames = (long)Common.Utilities.Converters.ConvertTimeValue((double)notBeyondNumericUpDown.Value, timeUnit, TimeUnitMeasures.Frames, meaRecInfo.SamplingRate);
 
                     switch ((ExportTimeIntervalsBeginRef)beginReferenceComboBox.SelectedIndex)
                     {
@@ -393,11 +393,11 @@ namespace CybeNix.GUI.Forms
                             // begins. For example, delay 100, period 500, iterations 3 and a limit
                             // of 1200 frames give 100, 600, 1100, and 1600 is trimmed off.
                             newBegins = new long[nIterations + 1];
-                            long spanLength= (long)Utilities.Converters.ConvertTimeValue((double)beginPeriodNumericUpDown.Value, timeUnit, TimeUnitMeasures.FrameCount, meaRecInfo.SamplingRate);
+                            long spanLength= (long)Common.Utilities.Converters.ConvertTimeValue((double)beginPeriodNumericUpDown.Value, timeUnit, TimeUnitMeasures.Frames, meaRecInfo.SamplingRate);
 
                             for (int i = 0; i <= nIterations; i++)
                             {
-                                long tempPos = (long)Utilities.Converters.ConvertTimeValue((double)beginDelayNumericUpDown.Value, timeUnit, TimeUnitMeasures.FrameCount, meaRecInfo.SamplingRate)
+                                long tempPos = (long)Common.Utilities.Converters.ConvertTimeValue((double)beginDelayNumericUpDown.Value, timeUnit, TimeUnitMeasures.Frames, meaRecInfo.SamplingRate)
                                     + spanLength * i;
 
                                 if (tempPos < maxMeaFrames)
@@ -407,7 +407,7 @@ namespace CybeNix.GUI.Forms
                                     // Positions only grow with i, so the first one at or past the
                                     // limit ends the series, and the array is cut to the i valid
                                     // entries.
-                                    newBegins = (long[])Utilities.ManageArrays.TrimArray(newBegins, i);
+                                    newBegins = (long[])Common.Utilities.ManageArrays.TrimArray(newBegins, i);
                                     //break proceeding on the for() cycle
                                     break;
                                 }
@@ -419,7 +419,7 @@ namespace CybeNix.GUI.Forms
 
                             for (int i = 0; i < meaResults.NetBursts.Length; i++)
                             {
-                                long tempPos = (long)Utilities.Converters.ConvertTimeValue((double)beginDelayNumericUpDown.Value, timeUnit, TimeUnitMeasures.FrameCount, meaRecInfo.SamplingRate)
+                                long tempPos = (long)Common.Utilities.Converters.ConvertTimeValue((double)beginDelayNumericUpDown.Value, timeUnit, TimeUnitMeasures.Frames, meaRecInfo.SamplingRate)
                                     + meaResults.NetBursts[i].Start;
 
                                 if (tempPos < maxMeaFrames)
@@ -428,7 +428,7 @@ namespace CybeNix.GUI.Forms
                                 {
                                     // Cut at the first burst whose shifted start reaches the
                                     // limit. All later bursts are dropped with it.
-                                    newBegins = (long[])Utilities.ManageArrays.TrimArray(newBegins, i);
+                                    newBegins = (long[])Common.Utilities.ManageArrays.TrimArray(newBegins, i);
                                     //break proceeding on the for() cycle
                                     break;
                                 }
@@ -441,7 +441,7 @@ namespace CybeNix.GUI.Forms
                             break;
                     }
 
-                    long endDelay = (long)Utilities.Converters.ConvertTimeValue((double)endDelayNumericUpDown.Value, timeUnit, TimeUnitMeasures.FrameCount, meaRecInfo.SamplingRate);
+                    long endDelay = (long)Common.Utilities.Converters.ConvertTimeValue((double)endDelayNumericUpDown.Value, timeUnit, TimeUnitMeasures.Frames, meaRecInfo.SamplingRate);
 
                     switch ((ExportTimeIntervalsEndRef)endReferenceComboBox.SelectedIndex)
                     {
@@ -458,8 +458,8 @@ namespace CybeNix.GUI.Forms
                                     newEnds[i] = tempPos;
                                 else
                                 {
-                                    newBegins = (long[])Utilities.ManageArrays.TrimArray(newBegins, i);
-                                    newEnds = (long[])Utilities.ManageArrays.TrimArray(newEnds, i);
+                                    newBegins = (long[])Common.Utilities.ManageArrays.TrimArray(newBegins, i);
+                                    newEnds = (long[])Common.Utilities.ManageArrays.TrimArray(newEnds, i);
 
                                     //break proceeding on the for() cycle
                                     break;
@@ -478,8 +478,8 @@ namespace CybeNix.GUI.Forms
                                     newEnds[i] = tempPos;
                                 else
                                 {
-                                    newBegins = (long[])Utilities.ManageArrays.TrimArray(newBegins, i);
-                                    newEnds = (long[])Utilities.ManageArrays.TrimArray(newEnds, i);
+                                    newBegins = (long[])Common.Utilities.ManageArrays.TrimArray(newBegins, i);
+                                    newEnds = (long[])Common.Utilities.ManageArrays.TrimArray(newEnds, i);
 
                                     //break proceeding on the for() cycle
                                     break;
@@ -592,8 +592,8 @@ namespace CybeNix.GUI.Forms
             TimeUnitMeasures sourceTum = (TimeUnitMeasures)timeUnitComboBox.Tag;
 
             // Slider values are in the Tag unit, and the cast to long drops any fractional frame.
-            TimeInterval tiWorkingValue = new TimeInterval((long)Utilities.Converters.ConvertTimeValue(timeRangeTrackBar.LowValue, sourceTum, TimeUnitMeasures.FrameCount, tmpSamplingRate),
-                                                        (long)Utilities.Converters.ConvertTimeValue(timeRangeTrackBar.HighValue, sourceTum, TimeUnitMeasures.FrameCount, tmpSamplingRate));
+            TimeInterval tiWorkingValue = new TimeInterval((long)Common.Utilities.Converters.ConvertTimeValue(timeRangeTrackBar.LowValue, sourceTum, TimeUnitMeasures.Frames, tmpSamplingRate),
+                                                        (long)Common.Utilities.Converters.ConvertTimeValue(timeRangeTrackBar.HighValue, sourceTum, TimeUnitMeasures.Frames, tmpSamplingRate));
             UpdateTimeIntervalsView(new TimeInterval[] { tiWorkingValue });
         }
 
