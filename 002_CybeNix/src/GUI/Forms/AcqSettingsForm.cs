@@ -10,7 +10,7 @@ using CybeNix.DataProcessing;
 using CybeNix.DataStorage;
 using CybeNix.Devices;
 using CybeNix.GUI.UserControls;
-using CybeNix.GUI.UserControls.ColorScaleImage;
+using static CybeNix.GUI.UserControls.ColorScaleImage;
 
 namespace CybeNix.GUI.Forms
 {
@@ -79,20 +79,20 @@ namespace CybeNix.GUI.Forms
                 var excludedModes = new List<object>();
                 // RawTrigger is offered only when the camera supports it. DigitalOutputDev is left
                 // out of release builds.
-                if (bioCam.DoesSupportFunc(BioCamFunc.AnalogIORawTrigger))
+                if (bioCam.DoesSupportFunc(BioCamFunc.AnalogIOWithSimpleAnalogInput))
                 {
                     if (BWApp.IsReleaseVersion)
-                        excludedModes.Add(AnalogIOMode.DigitalOutputDev);
+                        excludedModes.Add(AnalogIOMode.ChannelOutput);
                 }
                 else
                 {
-                    excludedModes.Add(AnalogIOMode.RawTrigger);
+                    excludedModes.Add(AnalogIOMode.AnalogInput);
                     if (BWApp.IsReleaseVersion)
-                        excludedModes.Add(AnalogIOMode.DigitalOutputDev);
+                        excludedModes.Add(AnalogIOMode.ChannelOutput);
                 }
                 ComboBoxExtensions.SetDataSourceToEnumValues(analogIOModeComboBox, typeof(AnalogIOMode), excludedModes.ToArray());
 
-                if (!bioCam.DoesSupportFunc(BioCamFunc.AnalogIOChannelOutput))
+                if (!bioCam.DoesSupportFunc(BioCamFunc.AnalogIOWithDedicatedSysChannelOutput))
                     analogIOChannelOutputPanel.Visible = false;
             }
 
@@ -177,7 +177,7 @@ namespace CybeNix.GUI.Forms
             if (recRoisRadioButton.Checked)
             {
                 var rois = deviceImage.NotEmptyClusters;
-                if (rois.All(r => r.ClusterType == ClusterType.UserDefinedRoi))
+                if (rois.All(r => r.ClusterType == ClusterType.Roi))
                     retRois = rois.Cast<Roi>().ToArray();
                 else
                     retRois = rois.Select(r => new Roi(r)).ToArray();
@@ -196,9 +196,9 @@ namespace CybeNix.GUI.Forms
                 // Ideal is 40 ms and Strong is 150 ms. Any other value is 400 ms.
                 switch ((CalibrationInterval)calibrationComboBox.SelectedValue)
                 {
-                    case CalibrationInterval.Ideal:
+                    case CalibrationInterval.Short:
                         return 40F;
-                    case CalibrationInterval.Strong:
+                    case CalibrationInterval.Normal:
                         return 150F;
                     default:
                         return 400F;
@@ -231,7 +231,7 @@ namespace CybeNix.GUI.Forms
             {
                 // A stim channel is returned only in StimTrigger mode, otherwise null.
                 return (AnalogIOMode)analogIOModeComboBox.SelectedValue ==
-                       AnalogIOMode.StimTrigger
+                       AnalogIOMode.Stimulation
                            ? ChCoord.FromString((string)analogIOChannelComboBox.SelectedItem)
                            : null;
             }
@@ -277,9 +277,9 @@ namespace CybeNix.GUI.Forms
 
             // One combo box holds the stim channel in StimTrigger mode and the output channel in
             // DigitalOutputDev mode.
-            if (ret.AnalogIOMode == AnalogIOMode.StimTrigger)
+            if (ret.AnalogIOMode == AnalogIOMode.Stimulation)
                 ret.AnalogIOChStim = ChCoord.FromString((string)analogIOChannelComboBox.SelectedItem);
-            else if (ret.AnalogIOMode == AnalogIOMode.DigitalOutputDev)
+            else if (ret.AnalogIOMode == AnalogIOMode.ChannelOutput)
                 ret.AnalogIOChOutput = ChCoord.FromString((string)analogIOChannelComboBox.SelectedItem);
 
             ret.AnalogIOTriggerDelay = (float)analogIOTriggerDealyNumericUpDown.Value;
@@ -289,22 +289,22 @@ namespace CybeNix.GUI.Forms
                      && analogIOChannelOutputComboBox.SelectedItem is string
              ? ChCoord.FromString((string)analogIOChannelOutputComboBox.SelectedItem)
              : ChCoord.None;
-            // The noise section disabled means Buffering. Enabled means manual or automatic,
+            // The noise section disabled means Disabled. Enabled means manual or automatic,
             // following the radio buttons.
             if (noiseEvalGroupBox.Enabled)
             {
                 if (noiseManualEvalRadioButton.Checked)
                 {
-                    ret.SetNoiseEvaluation(NoiseEvaluation.ManualEvaluationFromPlataux, _manualNoiseValues);
+                    ret.SetNoiseEvaluation(NoiseEvaluation.Manual, _manualNoiseValues);
                 }
                 else
                 {
-                    ret.SetNoiseEvaluation(NoiseEvaluation.AutomaticPerChannel, null);
+                    ret.SetNoiseEvaluation(NoiseEvaluation.Auto, null);
                 }
             }
             else
             {
-                ret.SetNoiseEvaluation(NoiseEvaluation.Buffering, null);
+                ret.SetNoiseEvaluation(NoiseEvaluation.Disabled, null);
             }
 
             ret.SpikeDetParams = peakDetectionSettingsControl.SpikeDetParams.Params;
@@ -316,7 +316,7 @@ namespace CybeNix.GUI.Forms
                 // The current manual noise values are written onto the matched preset before it is
                 // returned.
                 if (noiseEvalGroupBox.Enabled && noiseManualEvalRadioButton.Checked)
-                    AcqSettingsConfig.Saved[existingIndex].SetNoiseEvaluation(NoiseEvaluation.ManualEvaluationFromPlataux, _manualNoiseValues);
+                    AcqSettingsConfig.Saved[existingIndex].SetNoiseEvaluation(NoiseEvaluation.Manual, _manualNoiseValues);
                 return AcqSettingsConfig.Saved[existingIndex];
             }
             // otherwise it's a new settings form:
@@ -334,7 +334,7 @@ namespace CybeNix.GUI.Forms
             // always kept locally.
             var ind = AcqSettingsConfig.Saved.IndexOf(SelectedName);
             if (ind != -1)
-                AcqSettingsConfig.Saved[ind].SetNoiseEvaluation(NoiseEvaluation.ManualEvaluationFromPlataux,
+                AcqSettingsConfig.Saved[ind].SetNoiseEvaluation(NoiseEvaluation.Manual,
                                                                 manualNoiseValues);
             _manualNoiseValues = manualNoiseValues;
         }
@@ -411,7 +411,7 @@ namespace CybeNix.GUI.Forms
                 // The stim list is built without zero padding and the output list with "00"
                 // padding. The strings written here must use the same format, or SelectedItem
                 // finds no match.
-                analogIOChannelComboBox.SelectedItem = settings.AnalogIOMode == AnalogIOMode.StimTrigger
+                analogIOChannelComboBox.SelectedItem = settings.AnalogIOMode == AnalogIOMode.Stimulation
                     ? settings.AnalogIOChStim.ToLongString("_")
                     : settings.AnalogIOChOutput.ToLongString("_", "00");
                 analogIOTriggerDealyNumericUpDown.Value = (decimal)settings.AnalogIOTriggerDelay;
@@ -427,12 +427,12 @@ namespace CybeNix.GUI.Forms
                 // Detached while loading so that checking the manual button cannot run
                 // EvaluateNoise. EvaluateNoise would hide this form and open the noise dialog.
                 noiseAutoEvalRadioButton.CheckedChanged -= noiseAutoEvalRadioButton_CheckedChanged;
-                if (settings.NoiseEvaluation == NoiseEvaluation.AutomaticPerChannel)
+                if (settings.NoiseEvaluation == NoiseEvaluation.Auto)
                 {
                     noiseAutoEvalRadioButton.Checked = true;
                     noiseAdjustButton.Enabled = false;
                 }
-                else if (settings.NoiseEvaluation == NoiseEvaluation.ManualEvaluationFromPlataux)
+                else if (settings.NoiseEvaluation == NoiseEvaluation.Manual)
                 {
                     noiseManualEvalRadioButton.Checked = true;
                     noiseAdjustButton.Enabled = true;
@@ -888,10 +888,10 @@ namespace CybeNix.GUI.Forms
             var index = 0;
 
             // With no clusters this loop makes all four placeholders. Each placeholder gets the
-            // fixed default color for its number and records LfFilt.
+            // fixed default color for its number and records Raw.
             for (var i = 0; i < 4 - clusters.Length; i++)
             {
-                allRois[index] = new Roi("ROI" + roiNum, GetRoiColor(roiNum), RecMode.LfFilt);
+                allRois[index] = new Roi("ROI" + roiNum, GetRoiColor(roiNum), RecMode.Raw);
                 index++;
                 roiNum--;
             }
@@ -1341,7 +1341,7 @@ namespace CybeNix.GUI.Forms
             }
 
             // Fill and keep current analog IO channel selection
-            if ((AnalogIOMode)analogIOModeComboBox.SelectedValue == AnalogIOMode.DigitalOutputDev)
+            if ((AnalogIOMode)analogIOModeComboBox.SelectedValue == AnalogIOMode.ChannelOutput)
             {
                 currSystemCh = analogIOChannelComboBox.SelectedItem;
                 analogIOChannelComboBox.Items.Clear();
@@ -1410,14 +1410,14 @@ namespace CybeNix.GUI.Forms
             var mode = (AnalogIOMode)analogIOModeComboBox.SelectedValue;
             switch (mode)
             {
-                case AnalogIOMode.DigitalOutputDev:
+                case AnalogIOMode.ChannelOutput:
                 {
                     var item = ChCoord.FromString((string)analogIOChannelComboBox.SelectedItem);
                     deviceImage.Highlight2Channels(new[] { item });
                     break;
                 }
                 
-                case AnalogIOMode.StimTrigger:
+                case AnalogIOMode.Stimulation:
                 {
                     var item = ChCoord.FromString((string)analogIOChannelComboBox.SelectedItem);
                     // Draws a red edge around the channels that surround the stim channel.
@@ -1451,17 +1451,17 @@ namespace CybeNix.GUI.Forms
 
     		//Disables analog IO section interaction if "None" selected as AnalogIOMode.
     		switch((AnalogIOMode)analogIOModeComboBox.SelectedValue) {
-                    case AnalogIOMode.None:
+                    case AnalogIOMode.Off:
                             analogIOChannelPanel.Enabled = false;
                             analogIOTriggerPanel.Enabled = false;
                             analogIOChannelOutputPanel.Enabled = false;
                             break;
-                    case AnalogIOMode.RawTrigger:
+                    case AnalogIOMode.AnalogInput:
                             analogIOChannelPanel.Enabled = false;
                             analogIOTriggerPanel.Enabled = false;
                             analogIOChannelOutputPanel.Enabled = true;
                             break;
-                    case AnalogIOMode.StimTrigger:
+                    case AnalogIOMode.Stimulation:
                             // The channel panel and the trigger panel share one position.
                             // StimTrigger, CalibrationTrigger and DigitalOutputDev show one of
                             // them by Visible. None and RawTrigger only disable them.
@@ -1480,7 +1480,7 @@ namespace CybeNix.GUI.Forms
                             analogIOTriggerPanel.Visible = true;
                             analogIOChannelOutputPanel.Enabled = true;
                             break;
-                    case AnalogIOMode.DigitalOutputDev:
+                    case AnalogIOMode.ChannelOutput:
                             analogIOChannelPanel.Visible = true;
                             analogIOTriggerPanel.Visible = false;
                             analogIOChannelOutputPanel.Enabled = false;
@@ -1600,11 +1600,11 @@ namespace CybeNix.GUI.Forms
         /// </summary>
         private void EvaluateNoise()
         {
-            // Noise can only be evaluated when at least one ROI records Raw or HpFilt.
+            // Noise can only be evaluated when at least one ROI records spikes (Spk or RawSpk).
             var rois = GetRois();
 
             // check that some channels are selected: if not show pop-up and move on
-            if (rois.Any(r => r.UserRecType == RecMode.Raw || r.UserRecType == RecMode.HpFilt))
+            if (rois.Any(r => r.UserRecType == RecMode.RawSpk || r.UserRecType == RecMode.Spk))
             {
                 if (_noiseIsUpdated)
                 {
@@ -1630,9 +1630,9 @@ namespace CybeNix.GUI.Forms
         		switch (e.SpikeDetParams.Params.Algorithm)
     			{
     				// No noise evaluation is needed for these algorithms. With the group disabled,
-    				// GetAcqSettings stores Buffering.
-    				case SpikeDetectionAlgorithm.None:
-    				case SpikeDetectionAlgorithm.HardThreshold:
+    				// GetAcqSettings stores Disabled.
+    				case SpikeDetectionAlgorithm.SaturationDetection:
+    				case SpikeDetectionAlgorithm.HardThr:
     					noiseEvalGroupBox.Enabled = false;
     					break;
     				default:

@@ -163,7 +163,7 @@ namespace CybeNix.GUI.Forms
 			videoSizeComboBox.ValueMember = "Item2";
 			// Ensure that the user settings ExpVideoSize is good:
 			if(!Enum.IsDefined(typeof(ExportCamShotSize), UserSettings.Instance.exportRawDataSettings.expVideoOptions.expVideoSize))
-				UserSettings.Instance.exportRawDataSettings.expVideoOptions.expVideoSize = ExportCamShotSize.M;
+				UserSettings.Instance.exportRawDataSettings.expVideoOptions.expVideoSize = ExportCamShotSize.Factor08;
 			videoSizeComboBox.SelectedValue = (int)UserSettings.Instance.exportRawDataSettings.expVideoOptions.expVideoSize;
 			videoFpsNumericUpDown.Value = UserSettings.Instance.exportRawDataSettings.expVideoOptions.frameRate;
 			videoSpeedTrackBar.Value = UserSettings.Instance.exportRawDataSettings.expVideoOptions.videoSpeed;
@@ -199,7 +199,7 @@ namespace CybeNix.GUI.Forms
 				matOptionsPanel.Visible = true;
 				break;
 
-			case ExportRawDataFormat.Video:
+			case ExportRawDataFormat.Avi:
 				videoOptionsPanel.Visible = true;
 				// Video frames always render the whole chip, so the channel subset is disabled.
 				limitToChsCheckBox.Enabled = false;
@@ -364,7 +364,7 @@ namespace CybeNix.GUI.Forms
 			// This condition prevents, when combining multiple channels in a single .mat file,
 			// the creation of a named struct where the data field is the plain uint16 array
 			// plus other txt fields
-			if(rawExpFormatComboBox.SelectedIndex == (int)ExportMatRawMethod.PerRowColumnArray) {
+			if(rawExpFormatComboBox.SelectedIndex == (int)ExportMatRawMethod.fullMatrix) {
 				groupDataCheckBox.Checked = true;
 				groupDataCheckBox.Enabled = false;
 			}
@@ -591,7 +591,7 @@ namespace CybeNix.GUI.Forms
 			catch(Exception ex) {
 				if(!(ex is OperationCanceledException)) {
 					AppMessagesManager.Instance.AddException(ex);
-					ExceptionMessageForm.Show("An error occurred during the export.", "Please report this error to melreVan and then try to change your exporting settings.", "EXPORT EXCEPTION", ex, null, ExceptionMessageForm.ContinuationMode.Continue);
+					ExceptionMessageForm.Show("An error occurred during the export.", "Please report this error to melreVan and then try to change your exporting settings.", "EXPORT EXCEPTION", ex, null, ExceptionMessageForm.ContinuationMode.ContinueExecuting);
 				}
 			}
 			finally {
@@ -646,7 +646,7 @@ namespace CybeNix.GUI.Forms
 					break;
 
 				case ExportRawDataFormat.Mat:
-					if(UserSettings.Instance.exportRawDataSettings.expMatRawDataOptions.exportMatRawMethod == ExportMatRawMethod.PerArray) {
+					if(UserSettings.Instance.exportRawDataSettings.expMatRawDataOptions.exportMatRawMethod == ExportMatRawMethod.perChannelArrays) {
 						if(UserSettings.Instance.exportRawDataSettings.expMatRawDataOptions.groupChannels) {
 							Invoke((MethodInvoker)(() => destinationWithPrefixedDirAndPostfixedNumber = getFilePath(null, ".mat")));
 							if(timeIntervals.Length != 1) {	//"single" tagged options
@@ -684,7 +684,7 @@ namespace CybeNix.GUI.Forms
 
 						writingChannelsToMatSeparately(device, rChCoords, destinationMatWithPrefixedDirAndPostfixedNumber, timeIntervals[j], token, childNestedProgress);
 					}
-					else {	// ExportMatRawMethod.PerRowColumnArray: the whole matrix in a single file
+					else {	// ExportMatRawMethod.fullMatrix: the whole matrix in a single file
 						Invoke((MethodInvoker)(() => destinationWithPrefixedDirAndPostfixedNumber = getFilePath(null, ".mat")));
 						if(timeIntervals.Length != 1) {	//"single" tagged options
 							destinationWithPrefixedDirAndPostfixedNumber = IOUtilities.GetProgressiveFileNameFullPath(destinationWithPrefixedDirAndPostfixedNumber, AppPreferences.Instance.exportSettings.timeIntervalTag, j, fileNumberFormat);
@@ -699,7 +699,7 @@ namespace CybeNix.GUI.Forms
 							}
 							// Check if it exceedes the allowed limit for Matlab matrixes
 							const int maxElementsInMat = 2147482623;
-							int bytesPerElement = UserSettings.Instance.exportRawDataSettings.expMatRawDataOptions.rawDataCodingType == RawDataCodingType.Voltage ? 8 : 2;
+							int bytesPerElement = UserSettings.Instance.exportRawDataSettings.expMatRawDataOptions.rawDataCodingType == RawDataCodingType.MicroVolt ? 8 : 2;
 							// Each integer division truncates. For example, a 64x64 chip gives
 							// 2147482623/64/64/8 = 65535 frames for Voltage (8 bytes per element)
 							// and 262143 frames for ADC (2 bytes per element). Intervals longer
@@ -732,7 +732,7 @@ namespace CybeNix.GUI.Forms
 					}
 					break;
 
-				case ExportRawDataFormat.Video:
+				case ExportRawDataFormat.Avi:
 					Invoke((MethodInvoker)(() => destinationWithPrefixedDirAndPostfixedNumber = getFilePath(null, ".avi")));
 					if(timeIntervals.Length != 1) {	//"single" tagged options
 						destinationWithPrefixedDirAndPostfixedNumber = IOUtilities.GetProgressiveFileNameFullPath(destinationWithPrefixedDirAndPostfixedNumber, AppPreferences.Instance.exportSettings.timeIntervalTag, j, fileNumberFormat);
@@ -780,7 +780,7 @@ namespace CybeNix.GUI.Forms
 				this.Invoke(new MethodInvoker(delegate { level = brwVersionComboBox.SelectedIndex; }));
 				switch(level) {
 				case 0:
-					brwFile = new BrwFile(destinationFile, copyInfo);
+					brwFile = new BrwFileLevel0(destinationFile, copyInfo, device.ISourceMea.ExpNotes);
 					break;
 				case 1:
 					brwFile = new BrwFileLevel0(destinationFile, copyInfo, device.ISourceMea.ExpNotes);
@@ -788,7 +788,7 @@ namespace CybeNix.GUI.Forms
 				}
 
 				brwFile.InitWriting();
-				brwFile.StoreAdditionalInformation(device.ISourceMea.ExpNotes);
+				brwFile.StoreAdditionalInformation(device.ISourceMea.ExpNotes, -1, StreamType.Null);
 
 				// Shortens the read if the interval runs past the end of the recording.
 				if(from + to > device.MeaRecInfo.NRecFrames)
@@ -826,7 +826,7 @@ namespace CybeNix.GUI.Forms
 
 			// ADC counts also need the conversion factor and offset. The two variables are reused
 			// for these entries.
-			if(UserSettings.Instance.exportRawDataSettings.expMatRawDataOptions.rawDataCodingType == RawDataCodingType.ADC) {
+			if(UserSettings.Instance.exportRawDataSettings.expMatRawDataOptions.rawDataCodingType == RawDataCodingType.AdcCounts) {
 				sampRate = new MLDouble("ADCCountsToMV", new double[] { info.GetADCCountsToMV(false) }, 1);
 				startFrame = new MLDouble("MVOffset", new double[] { info.GetMVOffset(false) }, 1);
 				matInfo.Add(sampRate);
@@ -955,7 +955,7 @@ namespace CybeNix.GUI.Forms
 			device.SeekFrameNumber(from);
 
 			switch(UserSettings.Instance.exportRawDataSettings.expMatRawDataOptions.rawDataCodingType) {
-			case RawDataCodingType.Voltage:
+			case RawDataCodingType.MicroVolt:
 				results = new List<MLArray>();
 				MLDouble[] analogChs = new MLDouble[chsCoords.Length];
 				while(to - exportedSamples > 0) {
@@ -991,7 +991,7 @@ namespace CybeNix.GUI.Forms
 				}
 				matOutput.EndWrite(resultsDescription);
 				break;
-			case RawDataCodingType.ADC:
+			case RawDataCodingType.AdcCounts:
 				results = new List<MLArray>();
 				MLInt16[] digitalChs = new MLInt16[chsCoords.Length];
 				while(to - exportedSamples > 0) {
@@ -1045,11 +1045,11 @@ namespace CybeNix.GUI.Forms
 			MatFileBuilder[] matOutputs = new MatFileBuilder[chsCoords.Length];
 
 			switch(UserSettings.Instance.exportRawDataSettings.expMatRawDataOptions.rawDataCodingType) {
-			case RawDataCodingType.Voltage:
+			case RawDataCodingType.MicroVolt:
 				while(to - exportedSamples > 0) {
 					int blockLen = to - exportedSamples > bufferLength ? bufferLength : (int)(to - exportedSamples);
 					double[][] data = device.GetRawNextAnalogData(chsCoords, blockLen);
-					results.ForEach(l => l.Clear());
+					Array.ForEach(results, l => l.Clear());
 					for(int i = 0; i < chsCoords.Length; i++) {
 						MLDouble current = new MLDouble("Ch" + chsCoords[i].ToString("_", "00"), data[i], 1);
 						results[i].Add(current);
@@ -1078,11 +1078,11 @@ namespace CybeNix.GUI.Forms
 				foreach(MatFileBuilder item in matOutputs)
 					item.EndWrite(resultsDescription);
 				break;
-			case RawDataCodingType.ADC:
+			case RawDataCodingType.AdcCounts:
 				while(to - exportedSamples > 0) {
 					int blockLen = to - exportedSamples > bufferLength ? bufferLength : (int)(to - exportedSamples);
 					short[][] data = device.GetRawNextDigitalData(chsCoords, blockLen);
-					results.ForEach(l => l.Clear());
+					Array.ForEach(results, l => l.Clear());
 					for(int i = 0; i < chsCoords.Length; i++) {
 						MLInt16 current = new MLInt16("Ch" + chsCoords[i].ToString("_", "00"), data[i], 1);
 						results[i].Add(current);
@@ -1134,7 +1134,7 @@ namespace CybeNix.GUI.Forms
 				int nRows = info.MeaChip.LayoutNRows;
 				int nCols = info.MeaChip.LayoutNCols;
 
-				if(UserSettings.Instance.exportRawDataSettings.expMatRawDataOptions.rawDataCodingType == RawDataCodingType.Voltage) {
+				if(UserSettings.Instance.exportRawDataSettings.expMatRawDataOptions.rawDataCodingType == RawDataCodingType.MicroVolt) {
 					MLArray currentDescription;
 					while(to - exportedSamples > 0) {
 						cancellationToken.ThrowIfCancellationRequested();

@@ -46,6 +46,7 @@ namespace CybeNix.GUI.Forms
 
         private DeviceControl deviceControl;
         private Dictionary<ChCoord, float[]> manualNoiseValues;
+        private bool isManualNoiseEvalOngoing;
         private ProcessingManager processingManager;
         private ProgressBarForm progressBarForm;
         private int totalSteps;
@@ -83,6 +84,14 @@ namespace CybeNix.GUI.Forms
         public RecRepControl RecRepControl
         {
             get { return deviceControl.RecRepControl; }
+        }
+
+        /// <summary>
+        /// True while the noise form opened from here is shown (this form is hidden meanwhile).
+        /// </summary>
+        public bool IsManualNoiseEvalOngoing
+        {
+            get { return isManualNoiseEvalOngoing; }
         }
 
         /// <summary>
@@ -155,8 +164,16 @@ namespace CybeNix.GUI.Forms
         private void evaluateNoiseButton_Click(object sender, EventArgs e)
         {
             // The noise form shows this form again when it closes.
+            isManualNoiseEvalOngoing = true;
             Hide();
             RecRepControl.ShowEvaluateNoiseForm(this);
+        }
+
+        protected override void OnVisibleChanged(EventArgs e)
+        {
+            if (Visible)
+                isManualNoiseEvalOngoing = false;
+            base.OnVisibleChanged(e);
         }
 
         #endregion
