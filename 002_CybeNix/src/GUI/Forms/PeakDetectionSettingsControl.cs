@@ -215,11 +215,31 @@ namespace CybeNix.GUI.UserControls
             if (this.spikeDetParams.Params == null)
                 this.spikeDetParams.Params = new SpikeDetSettings.Parameters();
 
+            ShowSettings();
+            OnSettingsChanged();
+        }
+
+        /// <summary>
+        /// The combo boxes take their lists (and select their first item) only once the control
+        /// is on a form, so the settings are shown again then.
+        /// </summary>
+        protected override void OnBindingContextChanged(EventArgs e)
+        {
             isLoading = true;
-            performArtifactCheckBox.Checked = this.artifactDetParams.IsScheduled;
-            artifactAlgorithmComboBox.SelectedValue = this.artifactDetParams.Algorithm;
-            performSpikeCheckBox.Checked = this.spikeDetParams.IsScheduled;
-            SpikeDetSettings.Parameters p = this.spikeDetParams.Params;
+            base.OnBindingContextChanged(e);
+            ShowSettings();
+        }
+
+        /// <summary>
+        /// Shows the settings in the controls without writing them back.
+        /// </summary>
+        private void ShowSettings()
+        {
+            isLoading = true;
+            performArtifactCheckBox.Checked = artifactDetParams.IsScheduled;
+            artifactAlgorithmComboBox.SelectedValue = artifactDetParams.Algorithm;
+            performSpikeCheckBox.Checked = spikeDetParams.IsScheduled;
+            SpikeDetSettings.Parameters p = spikeDetParams.Params;
             spikeAlgorithmComboBox.SelectedValue = p.Algorithm;
             assignmentRuleComboBox.SelectedValue = p.AssignmentRule;
             noiseUpdateCheckBox.Checked = p.IsNoiseUpdated;

@@ -84,7 +84,7 @@ namespace CybeNix.GUI.Forms
         #region Properties
 
         /// <summary>
-        /// Cancelled when the user presses Cancel (or Abort) or closes the form.
+        /// Cancelled when the user presses Cancel (or Abort).
         /// </summary>
         public CancellationTokenSource CancelSource { get; set; }
 
@@ -331,17 +331,6 @@ namespace CybeNix.GUI.Forms
                 handler(this, new ProcessStatusChangedEventArgs(processStatus));
         }
 
-        /// <summary>
-        /// A close by the user that no FormClosing handler refused stops the operation, as
-        /// Cancel does.
-        /// </summary>
-        protected override void OnFormClosing(FormClosingEventArgs e)
-        {
-            base.OnFormClosing(e);
-            if (!e.Cancel && e.CloseReason == CloseReason.UserClosing && cancelButton.Visible)
-                Abort();
-        }
-
         protected override void OnFormClosed(FormClosedEventArgs e)
         {
             elapsedTimer.Stop();
@@ -411,7 +400,9 @@ namespace CybeNix.GUI.Forms
 
             AutoScaleMode = AutoScaleMode.Font;
             ClientSize = new Size(width + 2 * margin, y);
-            ControlBox = buttons != Buttons.None;
+            // The operation is stopped with the buttons only: the owner closes the form when it
+            // has finished, cancelled or failed.
+            ControlBox = false;
             FormBorderStyle = FormBorderStyle.FixedDialog;
             MaximizeBox = false;
             MinimizeBox = false;
