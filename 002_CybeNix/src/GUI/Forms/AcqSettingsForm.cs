@@ -289,7 +289,7 @@ namespace CybeNix.GUI.Forms
                      && analogIOChannelOutputComboBox.SelectedItem is string
              ? ChCoord.FromString((string)analogIOChannelOutputComboBox.SelectedItem)
              : ChCoord.None;
-            // The noise section disabled means Disabled. Enabled means manual or automatic,
+            // The noise section disabled means NoiseEvaluation.Disabled. Enabled means manual or automatic,
             // following the radio buttons.
             if (noiseEvalGroupBox.Enabled)
             {
