@@ -6,6 +6,7 @@ using System.Threading;
 using System.Windows.Forms;
 using CybeNix.Acquisition;
 using CybeNix.Configurations;
+using CybeNix.DataProcessing;
 using CybeNix.DataStorage;
 using CybeNix.Diagnostic;
 using CybeNix.GUI.UserControls;
