@@ -755,7 +755,7 @@ namespace CybeNix.GUI.Controls
 
             // The arrow is shown only when there is something to open: a custom menu, or at least
             // one item besides the current one. A checked button hides it.
-            if (_showSplit && !_checked && (UseCustomContextMenu || _items.Count > 1))
+            if (_showSplit && !_checked && (UseCustomContextMenu || (_items != null && _items.Count > 1)))
             {
                 arrowButton.Visible = true;
 

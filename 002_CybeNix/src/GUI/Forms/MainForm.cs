@@ -50,6 +50,11 @@ namespace CybeNix.GUI.Forms
 
         #region Fields
 
+        /// <summary>
+        /// Width of the panels docked at the sides (the commands panel's own width).
+        /// </summary>
+        private const int SideWindowWidth = 332;
+
         private MenuStrip menuStrip;
         private ToolStripMenuItem saveResultsToolStripMenuItem;
         private ToolStripMenuItem saveResultsAsToolStripMenuItem;
@@ -430,7 +435,7 @@ namespace CybeNix.GUI.Forms
             DockableWindow window = new DockableWindow();
             window.Text = text;
             window.AllowClose = false;
-            window.Size = new Size(content.Width + 4, content.Height);
+            window.Size = new Size(SideWindowWidth, content.Height);
             window.DockingRules.AllowDockLeft = !dockRight;
             content.Dock = DockStyle.Fill;
             window.Controls.Add(content);
