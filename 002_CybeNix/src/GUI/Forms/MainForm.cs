@@ -61,6 +61,8 @@ namespace CybeNix.GUI.Forms
         private ToolStripMenuItem saveAllResultsToolStripMenuItem;
         private ToolStripMenuItem exportResultsToolStripMenuItem;
         private ToolStripMenuItem exportRawDataToolStripMenuItem;
+        private ToolStripMenuItem spikeDetectionToolStripMenuItem;
+        private ToolStripMenuItem bioCamUpdatesToolStripMenuItem;
         private ToolStripPanel toolStripPanel;
         private ToolStrip standardToolStrip;
         private ToolStrip graphToolStrip;
@@ -75,6 +77,7 @@ namespace CybeNix.GUI.Forms
         private readonly List<ExperimentTabbedDocument> experimentTabbedDocuments = new List<ExperimentTabbedDocument>();
         private readonly string startupFilePath;
         private bool isExiting;
+        private bool isBioCamConnected;
 
         #endregion
 
@@ -317,6 +320,42 @@ namespace CybeNix.GUI.Forms
                 form.ShowDialog(this);
         }
 
+        private void spikeDetectionToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            ExperimentTabbedDocument document = sandDockManager.ActiveTabbedDocument as ExperimentTabbedDocument;
+            if (document == null || document.SelectedDeviceControl == null || document.SelectedDeviceControl.Device == null)
+                return;
+            DeviceControl deviceControl = document.SelectedDeviceControl;
+            PeakDetectionForm form = new PeakDetectionForm(deviceControl);
+            form.PeakDetectionAccomplished += deviceControl.OnPeakDetectionAccomplished;
+            // Not modal: the noise evaluation it opens hides it and shows it again.
+            form.Show(this);
+        }
+
+        private void batchAnalysisToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            BatchSettings batchSettings = UserSettings.Instance.batchSettings;
+            using (OpenFileDialog dialog = new OpenFileDialog())
+            {
+                dialog.Filter = "Recordings (*.brw)|*.brw";
+                dialog.Multiselect = true;
+                dialog.InitialDirectory = batchSettings.sourceFolderPath;
+                if (dialog.ShowDialog(this) != DialogResult.OK)
+                    return;
+                UserSettings.Instance.batchSettings.sourceFolderPath = Path.GetDirectoryName(dialog.FileNames[0]);
+                using (BatchForm form = new BatchForm(dialog.FileNames,
+                    batchSettings.destSameAsSource ? "" : batchSettings.destfolderPath,
+                    batchSettings.fileNamingStrings[batchSettings.fileNamingStringSelectedIndex],
+                    batchSettings.nameFilesSerially))
+                    form.ShowDialog(this);
+            }
+        }
+
+        private void bioCamUpdatesToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            CheckForBioCamUpdates();
+        }
+
         private void exitToolStripMenuItem_Click(object sender, EventArgs e)
         {
             Close();
@@ -430,6 +469,24 @@ namespace CybeNix.GUI.Forms
             }
         }
 
+        /// <summary>
+        /// Looks on the firmware server for a newer firmware of the connected device and, when the
+        /// user downloads one, starts the upgrade.
+        /// </summary>
+        private void CheckForBioCamUpdates()
+        {
+            IBioCam bioCam = AcqController.BioCam;
+            if (bioCam == null)
+                return;
+            AppPreferences.Instance.updates.bioCAMUpdates.lastCheck = DateTime.Now;
+            using (FwUpgrade.CheckForm form = new FwUpgrade.CheckForm(BWApp.BioCAMUpdatesFtpAddress, BWApp.BioCAMUpdatesFtpUsername,
+                BWApp.BioCAMUpdatesFtpPwd, bioCam.BioCamVersion.Hardware, bioCam.BioCamVersion.Firmware, BWApp.ProductVersionFull))
+            {
+                if (form.ShowDialog(this) == DialogResult.OK)
+                    DeploymentUtils.LaunchBioCAMUpgradeInitialization(form.FirmwareVersion, form.Firmware);
+            }
+        }
+
         private DockableWindow CreateDockableWindow(Control content, string text, bool dockRight)
         {
             DockableWindow window = new DockableWindow();
@@ -510,6 +567,7 @@ namespace CybeNix.GUI.Forms
             saveAllResultsToolStripMenuItem.Enabled = experimentTabbedDocuments.Count > 0;
             exportResultsToolStripMenuItem.Enabled = isExperiment;
             exportRawDataToolStripMenuItem.Enabled = isExperiment;
+            spikeDetectionToolStripMenuItem.Enabled = isExperiment;
 
             if (document is RecorderTabbedDocument)
             {
@@ -569,6 +627,14 @@ namespace CybeNix.GUI.Forms
             BottomToolStripManager.Instance.SetBioChipState((e.AcqStatus & AcqStatus.NoBioChip) == 0);
             StandardToolStripManager.Instance.SetButtonEnabledState(StandardToolStripManager.Buttons.newRecording,
                 !e.AcqStatus.IsAcquiring() && BioCamDiscoverer.NMountedBoards > 0);
+
+            bool wasBioCamConnected = isBioCamConnected;
+            isBioCamConnected = (e.AcqStatus & AcqStatus.NoBioCam) == 0 && AcqController.BioCam != null;
+            bioCamUpdatesToolStripMenuItem.Enabled = isBioCamConnected;
+            // A device just connected is checked for updates as often as the preferences say.
+            Updates.BioCAMUpdates updates = AppPreferences.Instance.updates.bioCAMUpdates;
+            if (isBioCamConnected && !wasBioCamConnected && updates.automaticCheck && DateTime.Now - updates.lastCheck >= updates.checkFrequency)
+                CheckForBioCamUpdates();
         }
 
         #endregion
@@ -608,14 +674,24 @@ namespace CybeNix.GUI.Forms
             foreach (ToolStripItem item in new ToolStripItem[] { saveResultsToolStripMenuItem, saveResultsAsToolStripMenuItem,
                 saveAllResultsToolStripMenuItem, exportResultsToolStripMenuItem, exportRawDataToolStripMenuItem })
                 item.Enabled = false;
+            ToolStripMenuItem analysisMenu = new ToolStripMenuItem("&Analysis");
+            this.spikeDetectionToolStripMenuItem = new ToolStripMenuItem("&Spike Detection...", null, spikeDetectionToolStripMenuItem_Click);
+            this.spikeDetectionToolStripMenuItem.Enabled = false;
+            analysisMenu.DropDownItems.AddRange(new ToolStripItem[] {
+                this.spikeDetectionToolStripMenuItem,
+                new ToolStripMenuItem("&Batch Analysis...", null, batchAnalysisToolStripMenuItem_Click)
+            });
             ToolStripMenuItem toolsMenu = new ToolStripMenuItem("&Tools");
+            this.bioCamUpdatesToolStripMenuItem = new ToolStripMenuItem("Check for BioCAM &Updates...", null, bioCamUpdatesToolStripMenuItem_Click);
+            this.bioCamUpdatesToolStripMenuItem.Enabled = false;
             toolsMenu.DropDownItems.AddRange(new ToolStripItem[] {
                 new ToolStripMenuItem("Acquisition &Boards...", null, acqBoardsToolStripMenuItem_Click),
+                this.bioCamUpdatesToolStripMenuItem,
                 new ToolStripMenuItem("&Preferences...", null, preferencesToolStripMenuItem_Click)
             });
             ToolStripMenuItem helpMenu = new ToolStripMenuItem("&Help");
             helpMenu.DropDownItems.Add(new ToolStripMenuItem("&About...", null, aboutToolStripMenuItem_Click));
-            this.menuStrip.Items.AddRange(new ToolStripItem[] { fileMenu, toolsMenu, helpMenu });
+            this.menuStrip.Items.AddRange(new ToolStripItem[] { fileMenu, analysisMenu, toolsMenu, helpMenu });
             this.menuStrip.Dock = DockStyle.Top;
 
             this.toolStripPanel.Dock = DockStyle.Top;
