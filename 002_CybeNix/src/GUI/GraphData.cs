@@ -434,7 +434,16 @@ namespace CybeNix.GUI
         /// </summary>
         public static KeyState GetKeyState(Keys key)
         {
-            short keydata = ReadKeyState((int)key);
+            short keydata;
+            try
+            {
+                keydata = ReadKeyState((int)key);
+            }
+            catch (Exception e) when (e is EntryPointNotFoundException || e is DllNotFoundException)
+            {
+                // Without user32 (Mono on Linux) the key state cannot be read: no key reads as held.
+                keydata = 0;
+            }
             byte[] databytes = BitConverter.GetBytes(keydata);
             bool ispressed = databytes[1] > 0;
             bool istoggled = databytes[0] > 0;
