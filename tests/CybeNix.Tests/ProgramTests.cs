@@ -6,17 +6,22 @@ using Xunit;
 
 namespace CybeNix.Tests
 {
+    [Collection("MainWindow")]
     public class ProgramTests
     {
+        private readonly MainWindowFixture window;
+
+        public ProgramTests(MainWindowFixture window)
+        {
+            this.window = window;
+        }
+
         [Fact]
         public void MainWindow_BuildsItsStripsAndDocksTheSidePanels()
         {
-            MainForm form = new MainForm(null);
-            try
+            window.Run(delegate
             {
-                form.Show();
-                Application.DoEvents();
-
+                MainForm form = window.Form;
                 Assert.Same(form, MainForm.Instance);
                 Assert.Equal(5, form.StandardToolStrip.Items.Count);
                 Assert.NotEmpty(form.GraphToolStrip.Items);
@@ -27,11 +32,7 @@ namespace CybeNix.Tests
                     Assert.True(window.IsOpen);
                     Assert.True(panel.Visible);
                 }
-            }
-            finally
-            {
-                form.Close();
-            }
+            });
         }
     }
 }
