@@ -191,8 +191,10 @@ namespace CybeNix.GUI.Forms
                     {
                         // The index is the spike's offset from the interval begin, as in the 3D matrix. It is
                         // cast to int, which is why the dry run flags intervals longer than
-                        // int.MaxValue frames.
-                        sparse.SetRealConcurrently(1, (int)(ts[j] - ti.Begin), 1);
+                        // int.MaxValue frames. A spike at End (the search includes it) lies one
+                        // past the last row.
+                        if (ts[j] < ti.End)
+                            sparse.SetRealConcurrently(1, (int)(ts[j] - ti.Begin), 1);
                     });
                     sparse.EndConcurrentCreation();
 

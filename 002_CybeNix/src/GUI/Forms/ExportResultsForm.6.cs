@@ -63,8 +63,11 @@ namespace CybeNix.GUI.Forms
                             {
                                 // Row = timestamp - interval.Begin - preFrames + sample. With
                                 // Begin 1000, preFrames 10 and a spike at 1500, sample 0 goes to
-                                // row 490.
-                                sparse.SetRealConcurrently(waveforms[spike][sample], (int)(timestamps[spike] - interval.Begin - preFrames + sample), 1);
+                                // row 490. A window reaching past either end of the interval
+                                // keeps only its samples inside the array.
+                                long row = timestamps[spike] - interval.Begin - preFrames + sample;
+                                if (row >= 0 && row < interval.Duration)
+                                    sparse.SetRealConcurrently(waveforms[spike][sample], (int)row, 1);
                             }
                         });
                         sparse.EndConcurrentCreation();
