@@ -206,6 +206,9 @@ namespace CybeNix.GUI.Forms
 				selectChsButton.Enabled = false;
 				break;
 			}
+			// Mono lays an auto-sized flow panel out in one row: the panel takes the size of its
+			// contents wrapped at 574 pixels.
+			flowLayoutPanel1.Size = flowLayoutPanel1.GetPreferredSize(new Size(574, 0));
 		}
 
 
@@ -1821,7 +1824,7 @@ namespace CybeNix.GUI.Forms
 			// 
 			// flowLayoutPanel1
 			// 
-			this.flowLayoutPanel1.AutoSize = true;
+			this.flowLayoutPanel1.AutoSize = false;
 			this.flowLayoutPanel1.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
 			this.flowLayoutPanel1.Controls.Add(this.optionGroupBox);
 			this.flowLayoutPanel1.Controls.Add(this.destinationGroupBox);
@@ -1829,7 +1832,6 @@ namespace CybeNix.GUI.Forms
 			this.flowLayoutPanel1.Controls.Add(this.cancelButton);
 			this.flowLayoutPanel1.FlowDirection = System.Windows.Forms.FlowDirection.RightToLeft;
 			this.flowLayoutPanel1.Location = new System.Drawing.Point(3, 7);
-			this.flowLayoutPanel1.MaximumSize = new System.Drawing.Size(574, 0);
 			this.flowLayoutPanel1.Name = "flowLayoutPanel1";
 			this.flowLayoutPanel1.Size = new System.Drawing.Size(574, 274);
 			this.flowLayoutPanel1.TabIndex = 46;
