@@ -125,6 +125,8 @@ namespace CybeNix.GUI.Forms
 
             // Size for design time.
             this.Size = new Size(605, 567);
+            // Mono scales the controls to its font beyond that size: the form grows to hold them.
+            this.AutoSize = true;
 
             // Args.
             this.phaseInfo = phaseInfo;
