@@ -13,9 +13,9 @@ namespace CybeNix.GUI
         /// </summary>
         public static void SetDataSourceToEnumValues(this ComboBox comboBox, Type enumType, params object[] excluded)
         {
-            comboBox.DataSource = enumType.EnumToExtendedList<int>(excluded);
             comboBox.DisplayMember = "Item3";
             comboBox.ValueMember = "Item1";
+            comboBox.DataSource = enumType.EnumToExtendedList<int>(excluded);
         }
     }
 }
