@@ -195,6 +195,10 @@ namespace CybeNix.GUI.UserControls
 		#region BioCAM TC
 		private void OnTemperatureControlToggled(object sender, EventArgs e)
 		{
+			// Under Mono a modal dialog disables the main window's controls (EnabledChanged), also
+			// when no BioCAM has set up the temperature control.
+			if(AcqController.BioCam == null)
+				return;
 			try
 			{
 				if(followCheckBox.Enabled && followCheckBox.Checked)
