@@ -235,7 +235,7 @@ namespace CybeNix.GUI.UserControls
 			myPane.BarSettings.ClusterScaleWidth	= 0.0;
 			myPane.BarSettings.MinClusterGap		= 0f;
 			myPane.BarSettings.MinBarGap			= 0f;
-			myPane.BarSettings.Type					= BarType.Cluster;
+			myPane.BarSettings.Type					= BarType.Overlay;
 
 			mrDeviceControl.GraphsHandler.DefineXAxisMajorMinorSteps( myPane.XAxis.Scale );
 
@@ -401,7 +401,7 @@ namespace CybeNix.GUI.UserControls
 				myPane.BarSettings.ClusterScaleWidth							= 0.0;
 				myPane.BarSettings.MinClusterGap								= 0f;
 				myPane.BarSettings.MinBarGap									= 0f;
-				myPane.BarSettings.Type											= BarType.Cluster;
+				myPane.BarSettings.Type											= BarType.Overlay;
 
 				mrDeviceControl.GraphsHandler.DefineXAxisMajorMinorSteps( myPane.XAxis.Scale );
 
