@@ -193,6 +193,8 @@ namespace CybeNix.GUI.Forms
             ChCoord[] chs = ValidChsForNoiseEval;
             List<AnalysesType> analyses = new List<AnalysesType>();
             Dictionary<AnalysesType, ChCoord[]> chsToAnalyze = new Dictionary<AnalysesType, ChCoord[]>();
+            // Automatic artifact detection picks its channels among these, also with manual noise.
+            chsToAnalyze[AnalysesType.StdAndMean] = chs;
             if (manualNoiseValues != null)
             {
                 meaResults.SignalStdAndMean = new Dictionary<ChCoord, float[]>(manualNoiseValues);
@@ -201,7 +203,6 @@ namespace CybeNix.GUI.Forms
             else
             {
                 analyses.Add(AnalysesType.StdAndMean);
-                chsToAnalyze[AnalysesType.StdAndMean] = chs;
                 meaResults.SignalStdAndMeanManual = false;
             }
             if (artifactDetParams.IsScheduled)
