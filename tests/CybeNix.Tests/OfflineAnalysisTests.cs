@@ -1,0 +1,142 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using CybeNix.Common;
+using CybeNix.DataStorage;
+using CybeNix.Devices;
+using CybeNix.GUI.Forms;
+using CybeNix.GUI.UserControls;
+using Xunit;
+
+namespace CybeNix.Tests
+{
+    /// <summary>
+    /// Offline analysis as the user runs it: open a recording, Analysis > Spike Detection, Save
+    /// Results As, close, and open the results file.
+    /// </summary>
+    [Collection("MainWindow")]
+    public class OfflineAnalysisTests : IDisposable
+    {
+        const int NFrames = 10000;
+        static readonly int[] SpikeFrames = { 1000, 4000, 7000 };
+
+        readonly MainWindowFixture window;
+        readonly string dir = Path.Combine(Path.GetTempPath(), "cybenix-oa-" + Guid.NewGuid().ToString("N"));
+
+        public OfflineAnalysisTests(MainWindowFixture window)
+        {
+            this.window = window;
+            Directory.CreateDirectory(dir);
+        }
+
+        public void Dispose()
+        {
+            window.Run(delegate
+            {
+                foreach (ExperimentTabbedDocument document in Documents().ToArray())
+                    document.Close();
+            });
+            Directory.Delete(dir, true);
+        }
+
+        /// <summary>
+        /// A 4x4 recording of 1 s at 10 kHz: low noise on every channel, and on the channels of
+        /// even index a one-frame negative spike at SpikeFrames shifted by 37 frames per channel.
+        /// Returns the spike frames of each channel.
+        /// </summary>
+        Dictionary<ChCoord, long[]> WriteRecording(string path)
+        {
+            ChCoord[] chs = Enumerable.Range(0, 16).Select(i => new ChCoord(1 + i / 4, 1 + i % 4)).ToArray();
+            MeaRecInfo info = new MeaRecInfo(DataFileFormat.Brw, new[] { path }, new[] { "" }, 0, new ApsMeaChip(), 10000, 0, 12, -4125, 4125, -1);
+            info.SetRawStream(chs);
+            ExpNotes notes = new ExpNotes();
+            while (notes.Count > 0)
+                notes.Remove(notes[0].Item1);
+            notes.Add("Name", "");
+            notes.Add("Phase", "");
+            notes.Add("Comments", "");
+
+            Dictionary<ChCoord, long[]> spikes = chs.ToDictionary(ch => ch, ch => new long[0]);
+            Random random = new Random(1);
+            short[] samples = new short[NFrames * chs.Length];
+            for (int i = 0; i < samples.Length; i++)
+                samples[i] = (short)(2048 + random.Next(-20, 21));
+            for (int c = 0; c < chs.Length; c += 2)
+            {
+                spikes[chs[c]] = SpikeFrames.Select(f => (long)(f + 37 * c)).ToArray();
+                // Stored samples are read back flipped (4095 - value): this reads as a dip.
+                foreach (long frame in spikes[chs[c]])
+                    samples[frame * chs.Length + c] += 400;
+            }
+
+            BrwFileLevel0 file = new BrwFileLevel0(path, info, notes);
+            file.InitWriting();
+            byte[] data = new byte[samples.Length * 2];
+            Buffer.BlockCopy(samples, 0, data, 0, data.Length);
+            file.WriteRawData(0, data, NFrames);
+            file.FinishWriting();
+            return spikes;
+        }
+
+        List<ExperimentTabbedDocument> Documents()
+        {
+            return (List<ExperimentTabbedDocument>)typeof(MainForm).GetField("experimentTabbedDocuments",
+                BindingFlags.NonPublic | BindingFlags.Instance).GetValue(window.Form);
+        }
+
+        void CallMainForm(string method, params object[] args)
+        {
+            typeof(MainForm).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(window.Form, args);
+        }
+
+        [Fact]
+        public void SpikeDetection_FindsTheRecordedSpikes_AndTheSavedResultsOpenWithThem()
+        {
+            string brw = Path.Combine(dir, "rec.brw");
+            string bxr = Path.Combine(dir, "rec.bxr");
+            Dictionary<ChCoord, long[]> expected = WriteRecording(brw);
+            ExperimentTabbedDocument document = null;
+
+            window.Run(delegate
+            {
+                CallMainForm("OpenFile", brw);
+                document = Documents().Last();
+                CallMainForm("spikeDetectionToolStripMenuItem_Click", null, EventArgs.Empty);
+                PeakDetectionForm form = window.Form.OwnedForms.OfType<PeakDetectionForm>().Single();
+                // Detect: runs the noise evaluation and the spike detection under a modal
+                // progress form, then hands the results to the device control and closes.
+                form.AcceptButton.PerformClick();
+                Assert.True(form.IsDisposed);
+
+                MeaResults results = document.SelectedDeviceControl.MeaResults;
+                foreach (ChCoord ch in expected.Keys)
+                    Assert.Equal(expected[ch], results.GetSpikesTimeStamps(ch));
+
+                CallMainForm("SaveResults", document, bxr);
+            });
+            // The results are saved on a thread of their own; the document then names the file.
+            for (int i = 0; i < 100 && document.PhaseInfo.ResultsFilePath != bxr; i++)
+            {
+                Thread.Sleep(100);
+                window.Run(delegate { });
+            }
+            Assert.Equal(bxr, document.PhaseInfo.ResultsFilePath);
+
+            window.Run(delegate
+            {
+                document.Close();
+                CallMainForm("OpenFile", bxr);
+                ExperimentTabbedDocument reopened = Documents().Single();
+                Assert.NotSame(document, reopened);
+                Assert.Equal(new[] { brw }, reopened.PhaseInfo.SourceFilesPaths);
+                MeaResults results = reopened.SelectedDeviceControl.MeaResults;
+                foreach (ChCoord ch in expected.Keys)
+                    Assert.Equal(expected[ch], results.GetSpikesTimeStamps(ch));
+            });
+        }
+    }
+}
