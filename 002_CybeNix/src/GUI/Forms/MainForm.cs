@@ -325,11 +325,8 @@ namespace CybeNix.GUI.Forms
             ExperimentTabbedDocument document = sandDockManager.ActiveTabbedDocument as ExperimentTabbedDocument;
             if (document == null || document.SelectedDeviceControl == null || document.SelectedDeviceControl.Device == null)
                 return;
-            DeviceControl deviceControl = document.SelectedDeviceControl;
-            PeakDetectionForm form = new PeakDetectionForm(deviceControl);
-            form.PeakDetectionAccomplished += deviceControl.OnPeakDetectionAccomplished;
-            // Not modal: the noise evaluation it opens hides it and shows it again.
-            form.Show(this);
+            // The form hands its results to the device control itself. Not modal: the noise evaluation it opens hides it and shows it again.
+            new PeakDetectionForm(document.SelectedDeviceControl).Show(this);
         }
 
         private void batchAnalysisToolStripMenuItem_Click(object sender, EventArgs e)
