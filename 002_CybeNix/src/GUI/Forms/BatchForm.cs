@@ -669,7 +669,7 @@ namespace CybeNix.GUI.Forms
                     MultipleAnalysesAccomplished(this, new EventArgs());
 
                 // Flushing
-                ((Form)Tag).Close();
+                (Tag as Form)?.Close();
                 Close();
 
                 // Forces a collection once the batch's results have been disposed and the forms
@@ -892,13 +892,13 @@ namespace CybeNix.GUI.Forms
 
         private void cancelButton_Click(object sender, EventArgs e)
         {
-            ((Form)Tag).Close();
+            (Tag as Form)?.Close();
             Close();
         }
         private void backButton_Click(object sender, EventArgs e)
         {
             Close();
-            ((Form)Tag).Show();
+            (Tag as Form)?.Show();
         }
 
         private void fileListComboBox_SelectedIndexChanged(object sender, EventArgs e)

@@ -227,7 +227,9 @@ namespace CybeNix.GUI.UserControls
         {
             isLoading = true;
             base.OnBindingContextChanged(e);
-            ShowSettings();
+            // Under Mono the control makes its own binding context while the constructor binds the first list.
+            if (assignmentRuleComboBox.DataSource != null)
+                ShowSettings();
         }
 
         /// <summary>
