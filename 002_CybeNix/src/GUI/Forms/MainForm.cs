@@ -63,7 +63,6 @@ namespace CybeNix.GUI.Forms
         private ToolStripMenuItem exportRawDataToolStripMenuItem;
         private ToolStripMenuItem spikeDetectionToolStripMenuItem;
         private ToolStripMenuItem bioCamUpdatesToolStripMenuItem;
-        private ToolStripPanel toolStripPanel;
         private ToolStrip standardToolStrip;
         private ToolStrip graphToolStrip;
         private StatusStrip bottomStatusStrip;
@@ -343,11 +342,11 @@ namespace CybeNix.GUI.Forms
                 if (dialog.ShowDialog(this) != DialogResult.OK)
                     return;
                 UserSettings.Instance.batchSettings.sourceFolderPath = Path.GetDirectoryName(dialog.FileNames[0]);
-                using (BatchForm form = new BatchForm(dialog.FileNames,
+                // Not modal: the form hides itself while the batch runs and closes itself at the end.
+                new BatchForm(dialog.FileNames,
                     batchSettings.destSameAsSource ? "" : batchSettings.destfolderPath,
-                    batchSettings.fileNamingStrings[batchSettings.fileNamingStringSelectedIndex],
-                    batchSettings.nameFilesSerially))
-                    form.ShowDialog(this);
+                    batchSettings.fileNaming ? batchSettings.fileNamingStrings[batchSettings.fileNamingStringSelectedIndex] : "",
+                    batchSettings.nameFilesSerially).Show(this);
             }
         }
 
@@ -369,7 +368,9 @@ namespace CybeNix.GUI.Forms
 
         private void preferencesToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            PreferencesForm.Instance.ShowDialog(this);
+            // Not modal: the form hides itself on OK and Cancel, and under Mono a modal form that
+            // hides leaves its owner disabled.
+            PreferencesForm.Instance.Show(this);
         }
 
         private void aboutToolStripMenuItem_Click(object sender, EventArgs e)
@@ -517,6 +518,8 @@ namespace CybeNix.GUI.Forms
             commandsDockWindow = CreateDockableWindow(CommandsControl.Instance, "Commands", false);
             settingsDockWindow = CreateDockableWindow(SettingsControl.Instance, "Settings", true);
             clustersDockWindow = CreateDockableWindow(ClustersControl.Instance, "Clusters", true);
+            // No document yet: no settings page shows.
+            SettingsControl.Instance.ChangeSettings(AnalysisPage.None);
 
             CommandsControl.Instance.AxisConfigurationChanged += OnAxisConfigurationChanged;
             CommandsControl.Instance.ExpFilePathChanged += OnExpFilePathChanged;
@@ -578,6 +581,8 @@ namespace CybeNix.GUI.Forms
             else if (isExperiment)
                 OnSelectedDeviceControlChanged(SelectedDeviceControlChangeReason.DocumentActivation,
                     new DeviceControl[] { ((ExperimentTabbedDocument)document).SelectedDeviceControl });
+            else
+                SettingsControl.Instance.ChangeSettings(AnalysisPage.None);
         }
 
         private void OnAxisConfigurationChanged(object sender, CommandsControl.AxisConfigurationChangedEventArgs e)
@@ -644,7 +649,6 @@ namespace CybeNix.GUI.Forms
         private void InitializeComponent()
         {
             this.menuStrip = new MenuStrip();
-            this.toolStripPanel = new ToolStripPanel();
             this.standardToolStrip = new ToolStrip();
             this.graphToolStrip = new ToolStrip();
             this.bottomStatusStrip = new StatusStrip();
@@ -694,10 +698,6 @@ namespace CybeNix.GUI.Forms
             this.menuStrip.Items.AddRange(new ToolStripItem[] { fileMenu, analysisMenu, toolsMenu, helpMenu });
             this.menuStrip.Dock = DockStyle.Top;
 
-            this.toolStripPanel.Dock = DockStyle.Top;
-            this.toolStripPanel.Join(this.graphToolStrip);
-            this.toolStripPanel.Join(this.standardToolStrip);
-
             this.documentsPanel.Dock = DockStyle.Fill;
 
             this.sandDockManager.OwnerForm = this;
@@ -707,7 +707,10 @@ namespace CybeNix.GUI.Forms
 
             this.Controls.Add(this.documentsPanel);
             this.Controls.Add(this.bottomStatusStrip);
-            this.Controls.Add(this.toolStripPanel);
+            // One under the other: under Mono a ToolStripPanel keeps a strip at the width it had
+            // when joined and moves the second strip back over the first.
+            this.Controls.Add(this.graphToolStrip);
+            this.Controls.Add(this.standardToolStrip);
             this.Controls.Add(this.menuStrip);
             this.MainMenuStrip = this.menuStrip;
             this.ClientSize = new Size(1280, 900);
