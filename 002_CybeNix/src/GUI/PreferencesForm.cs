@@ -2458,7 +2458,7 @@ namespace CybeNix.GUI
       this._maxNoOfPlotsNumericUpDown.Value = AppPreferences.Instance.graphsSettings.maxNoOfPlots;
       // Page: graphsAppearance
       this._rawTracesColorPictureBox.BackColor = AppPreferences.Instance.graphsSettings.rawTracesColor;
-      this._rawTracesWidthNumericUpDown.Value = (decimal)AppPreferences.Instance.graphsSettings.plotsLineWidth;
+      this._rawTracesWidthNumericUpDown.Value = (decimal)AppPreferences.Instance.graphsSettings.rawTracesWidth;
       // plots
       this._plotsLineColorPictureBox.BackColor = AppPreferences.Instance.graphsSettings.plotsLineColor;
       this._plotsFillColorPictureBox.BackColor = AppPreferences.Instance.graphsSettings.plotsFillColor;
@@ -2527,7 +2527,7 @@ namespace CybeNix.GUI
       AppPreferences.Instance.graphsSettings.maxNoOfPlots = (short)this._maxNoOfPlotsNumericUpDown.Value;
       // Page: graphsAppearance
       AppPreferences.Instance.graphsSettings.rawTracesColor = this._rawTracesColorPictureBox.BackColor;
-      AppPreferences.Instance.graphsSettings.plotsLineWidth = (float)this._rawTracesWidthNumericUpDown.Value;
+      AppPreferences.Instance.graphsSettings.rawTracesWidth = (float)this._rawTracesWidthNumericUpDown.Value;
       // plots
       AppPreferences.Instance.graphsSettings.plotsLineColor = this._plotsLineColorPictureBox.BackColor;
       AppPreferences.Instance.graphsSettings.plotsFillColor = this._plotsFillColorPictureBox.BackColor;
