@@ -1,0 +1,148 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using CybeNix.Common;
+using CybeNix.Configurations;
+using CybeNix.DataProcessing;
+using CybeNix.DataStorage;
+using CybeNix.Devices;
+using CybeNix.GUI;
+using CybeNix.GUI.Forms;
+using Xunit;
+
+namespace CybeNix.Tests
+{
+    [Collection("MainWindow")]
+    public class MainWindowCommandsTests : IDisposable
+    {
+        const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
+        static readonly ChCoord[] Chs = { new ChCoord(1, 1), new ChCoord(1, 2) };
+        readonly MainWindowFixture window;
+        readonly string dir = Path.Combine(Path.GetTempPath(), "cybenix-mw-" + Guid.NewGuid().ToString("N"));
+
+        public MainWindowCommandsTests(MainWindowFixture window)
+        {
+            this.window = window;
+            Directory.CreateDirectory(dir);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(dir, true);
+        }
+
+        /// <summary>
+        /// One second at 10 kHz: noise on both channels, a negative spike on the first at each of
+        /// the frames given.
+        /// </summary>
+        static void WriteRecording(string path, int[] spikeFrames)
+        {
+            MeaRecInfo info = new MeaRecInfo(DataFileFormat.Brw, new[] { path }, new[] { "" }, 0, new ApsMeaChip(),
+                10000, 0, 12, -4125, 4125, -1);
+            info.SetRawStream(Chs);
+            ExpNotes notes = new ExpNotes();
+            while (notes.Count > 0)
+                notes.Remove(notes[0].Item1);
+            notes.Add("Name", "Batch");
+            notes.Add("Phase", "1");
+            notes.Add("Comments", "");
+            BrwFileLevel0 file = new BrwFileLevel0(path, info, notes);
+            file.InitWriting();
+            Random random = new Random(1);
+            short[] samples = new short[10000 * Chs.Length];
+            for (int i = 0; i < samples.Length; i++)
+                samples[i] = (short)(2048 + random.Next(-20, 21));
+            foreach (int frame in spikeFrames)
+                for (int k = 0; k < 10; k++)
+                    samples[(frame + k) * Chs.Length] -= (short)(400 * Math.Sin(Math.PI * k / 10.0));
+            byte[] data = new byte[samples.Length * 2];
+            Buffer.BlockCopy(samples, 0, data, 0, data.Length);
+            file.WriteRawData(0, data, 10000);
+            file.FinishWriting();
+        }
+
+        [Fact]
+        public void BatchAnalysis_WritesAResultsFileBesideEachRecordingWithItsSpikes()
+        {
+            int[][] spikeFrames = { new[] { 2000, 5000, 8000 }, new[] { 1500, 3500, 5500, 7500 } };
+            string[] sources = { Path.Combine(dir, "a.brw"), Path.Combine(dir, "b.brw") };
+            for (int i = 0; i < sources.Length; i++)
+                WriteRecording(sources[i], spikeFrames[i]);
+
+            BatchForm form = null;
+            window.Run(delegate
+            {
+                ProcessingParameters parameters = new ProcessingParameters();
+                parameters.ArtifactDetParams.IsScheduled = false;
+                parameters.SpikeDetParams.IsScheduled = true;
+                UserSettings.Instance.batchSettings.processingParameters = parameters;
+                // As MainForm's Batch Analysis starts it with the default settings: results beside
+                // the recordings, named after them.
+                form = new BatchForm(sources, "", "", false);
+                form.Show(window.Form);
+                ((Button)typeof(BatchForm).GetField("okButton", Private).GetValue(form)).PerformClick();
+            });
+
+            // The batch ends by telling the result in a message box over the main window.
+            Form message = null;
+            Stopwatch watch = Stopwatch.StartNew();
+            while (message == null && watch.Elapsed < TimeSpan.FromSeconds(60))
+            {
+                Thread.Sleep(200);
+                window.Run(delegate { message = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name.Contains("MessageBox")); });
+            }
+            Assert.NotNull(message);
+            window.Run(delegate { message.Close(); });
+            // Then the batch form closes itself.
+            bool closed = false;
+            for (watch.Restart(); !closed && watch.Elapsed < TimeSpan.FromSeconds(10); Thread.Sleep(100))
+                window.Run(delegate { closed = form.IsDisposed; });
+            Assert.True(closed);
+
+            for (int i = 0; i < sources.Length; i++)
+            {
+                BxrFile bxr = new BxrFile(Path.ChangeExtension(sources[i], ".bxr"));
+                Assert.Equal(ProcessResult.Successful, bxr.ReadExperimentResults());
+                MeaResults results = bxr.DevResults[0];
+                Assert.True(results.IsAnalysisPerformed(AnalysesType.SpikeDetection));
+                long[] found = results.SpikeTrains[Chs[0]].Select(s => s.Time).ToArray();
+                foreach (int frame in spikeFrames[i])
+                    Assert.Contains(found, t => Math.Abs(t - frame) <= 20);
+                Assert.All(found, t => Assert.Contains(spikeFrames[i], frame => Math.Abs(t - frame) <= 20));
+                Assert.True(!results.SpikeTrains.ContainsKey(Chs[1]) || results.SpikeTrains[Chs[1]].Length == 0);
+            }
+        }
+
+        [Fact]
+        public void Preferences_OkSavesTheRawTracesAndPlotsLineWidthsApart()
+        {
+            FieldInfo instanceField = typeof(AppPreferences).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static);
+            try
+            {
+                window.Run(delegate
+                {
+                    PreferencesForm form = PreferencesForm.Instance;
+                    form.Show(window.Form);
+                    ((NumericUpDown)typeof(PreferencesForm).GetField("_rawTracesWidthNumericUpDown", Private).GetValue(form)).Value = 3.5m;
+                    ((NumericUpDown)typeof(PreferencesForm).GetField("_plotsLineWidthNumericUpDown", Private).GetValue(form)).Value = 1.5m;
+                    ((Button)typeof(PreferencesForm).GetField("_okButton", Private).GetValue(form)).PerformClick();
+                    Assert.False(form.Visible);
+                });
+
+                // Read back from the file, as at the next start.
+                instanceField.SetValue(null, null);
+                Assert.Equal(3.5f, AppPreferences.Instance.graphsSettings.rawTracesWidth);
+                Assert.Equal(1.5f, AppPreferences.Instance.graphsSettings.plotsLineWidth);
+            }
+            finally
+            {
+                File.Delete(BWApp.AppPreferencesFilePath);
+                instanceField.SetValue(null, null);
+            }
+        }
+    }
+}
