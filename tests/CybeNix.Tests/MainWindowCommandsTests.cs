@@ -73,8 +73,10 @@ namespace CybeNix.Tests
             for (int i = 0; i < sources.Length; i++)
                 WriteRecording(sources[i], spikeFrames[i]);
 
+            // Through Invoke alone: the fixture's Run lets the window process what is queued,
+            // which could run the batch's end (and its modal message box) inside it.
             BatchForm form = null;
-            window.Run(delegate
+            window.Form.Invoke(new MethodInvoker(delegate
             {
                 ProcessingParameters parameters = new ProcessingParameters();
                 parameters.ArtifactDetParams.IsScheduled = false;
@@ -85,7 +87,7 @@ namespace CybeNix.Tests
                 form = new BatchForm(sources, "", "", false);
                 form.Show(window.Form);
                 ((Button)typeof(BatchForm).GetField("okButton", Private).GetValue(form)).PerformClick();
-            });
+            }));
 
             // The batch ends by telling the result in a message box over the main window.
             Form message = null;
@@ -93,14 +95,14 @@ namespace CybeNix.Tests
             while (message == null && watch.Elapsed < TimeSpan.FromSeconds(60))
             {
                 Thread.Sleep(200);
-                window.Run(delegate { message = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name.Contains("MessageBox")); });
+                window.Form.Invoke(new MethodInvoker(delegate { message = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name.Contains("MessageBox")); }));
             }
             Assert.NotNull(message);
-            window.Run(delegate { message.Close(); });
+            window.Form.Invoke(new MethodInvoker(message.Close));
             // Then the batch form closes itself.
             bool closed = false;
             for (watch.Restart(); !closed && watch.Elapsed < TimeSpan.FromSeconds(10); Thread.Sleep(100))
-                window.Run(delegate { closed = form.IsDisposed; });
+                window.Form.Invoke(new MethodInvoker(delegate { closed = form.IsDisposed; }));
             Assert.True(closed);
 
             for (int i = 0; i < sources.Length; i++)
