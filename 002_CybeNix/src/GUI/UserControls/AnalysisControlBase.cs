@@ -22,11 +22,11 @@ namespace CybeNix.GUI.UserControls
         #region Methods
         /// <summary>
         /// Tells whether the control must be redrawn for the given reason. A control that does not
-        /// override it follows its changes by itself.
+        /// override it is redrawn for every reason.
         /// </summary>
         public virtual bool RequireInvalidation(InvalidationReason invalidationReason)
         {
-            return false;
+            return true;
         }
 
         /// <summary>
