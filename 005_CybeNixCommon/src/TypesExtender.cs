@@ -164,9 +164,6 @@ namespace CybeNix.Common
         ReplayerOn,
         ReplayerOff,
         FullView,
-        Standby,
-        OnPlay,
-        OnRec,
     }
 
     public enum AcquisitionStatus

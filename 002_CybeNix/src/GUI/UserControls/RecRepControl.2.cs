@@ -175,9 +175,9 @@ namespace CybeNix.GUI.UserControls
 
             switch (value)
             {
-                // In Standby the replay button and stop are enabled, and play and pause are
-                // disabled.
-                case RawVisualizationStatus.Standby:
+                // While replaying the stop and zoom-mode buttons are enabled, and play and
+                // playback mode are disabled.
+                case RawVisualizationStatus.ReplayerOn:
                 {
                     this.recRepDockWindow.Open();
                     playButton.Enabled = false;
@@ -187,7 +187,7 @@ namespace CybeNix.GUI.UserControls
                     SettingsControl.Instance.RrdPanel.RecRepMode = true;
                 }
                 break;
-                case RawVisualizationStatus.OnPlay:
+                case RawVisualizationStatus.ReplayerOff:
                 {
                     this.recRepDockWindow.Open();
                     playButton.Enabled = true;
@@ -197,8 +197,9 @@ namespace CybeNix.GUI.UserControls
                     SettingsControl.Instance.RrdPanel.RecRepMode = true;
                 }
                 break;
-                // Recording closes the replay window and disables every button except pause.
-                case RawVisualizationStatus.OnRec:
+                // The full view closes the replay window and disables every button except
+                // playback mode.
+                case RawVisualizationStatus.FullView:
                 {
                     this.recRepDockWindow.Close();
                     playButton.Enabled = false;
@@ -216,7 +217,7 @@ namespace CybeNix.GUI.UserControls
             // The graphs' mode is switched before the status change and the redraw, so the redraw
             // uses replay mode.
             graphsHandler.RecRepMode = true;
-            ApplyVisualizationStatus(RawVisualizationStatus.OnPlay);
+            ApplyVisualizationStatus(RawVisualizationStatus.ReplayerOff);
 
             ((DeviceControl)Tag).RecRepControl.Redraw();
         }
@@ -224,9 +225,9 @@ namespace CybeNix.GUI.UserControls
         private void OnStopClicked(object sender, SplitButton.ClickEventArgs e)
         {
             graphsHandler.RecRepMode = false;
-            // Replay is stopped before switching to the recording status and redrawing.
+            // Replay is stopped before switching to the full view and redrawing.
             StopReplaying();
-            ApplyVisualizationStatus(RawVisualizationStatus.OnRec);
+            ApplyVisualizationStatus(RawVisualizationStatus.FullView);
             
             ((DeviceControl)Tag).RecRepControl.Redraw();
         }
