@@ -917,22 +917,13 @@ namespace CybeNix.GUI.UserControls
         [Browsable(true), Description("Occurs when either the low value or the high one or both, change."), Category("Action")]
         public event ValuesChangedEventHandler ValuesChanged;
 
-        // regular expression used to check the text typed in the text boxes, depending on the current culture
+        // regular expression used to check the text typed in the text boxes, with the comma
+        // separator nfi formats and parses them with, whatever the current culture
         private string regexExpression
         {
             get
             {
-                // The pattern is chosen by culture name. Only it-IT gets a comma separator, and
-                // every other culture gets the same pattern as en-US.
-                switch (Thread.CurrentThread.CurrentCulture.ToString())
-                {
-                    case "it-IT":
-                        return "^-?(0|0,[0-9]*?|[1-9][0-9]*\\,?[0-9]*)$";
-                    case "en-US":
-                        return "^-?(0|0.[0-9]*?|[1-9][0-9]*\\.?[0-9]*)$";
-                    default:
-                        return "^-?(0|0.[0-9]*?|[1-9][0-9]*\\.?[0-9]*)$";
-                }
+                return "^-?(0|0,[0-9]*?|[1-9][0-9]*\\,?[0-9]*)$";
             }
         }
         #endregion
