@@ -1,0 +1,150 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using CybeNix.Common;
+using CybeNix.Configurations;
+using CybeNix.DataStorage;
+using CybeNix.Devices;
+using CybeNix.GUI.Controls;
+using CybeNix.GUI.Forms;
+using CybeNix.GUI.UserControls;
+using TD.SandDock;
+using Xunit;
+using ZedGraph;
+
+namespace CybeNix.Tests
+{
+    [Collection("MainWindow")]
+    public class ReplayTests : IDisposable
+    {
+        const int NFrames = 10000;
+        static readonly ChCoord[] Chs = { new ChCoord(1, 1), new ChCoord(1, 2), new ChCoord(2, 1), new ChCoord(2, 2) };
+        readonly MainWindowFixture window;
+        readonly string dir = Path.Combine(Path.GetTempPath(), "cybenix-replay-" + Guid.NewGuid().ToString("N"));
+
+        public ReplayTests(MainWindowFixture window)
+        {
+            this.window = window;
+            Directory.CreateDirectory(dir);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(dir, true);
+        }
+
+        static short Sample(int frame, int ch)
+        {
+            return (short)((frame * 7 + ch * 900) % 4096);
+        }
+
+        /// <summary>
+        /// The recorded value in microvolts (inverted 12-bit range -4125..4125), the unit the graphs hold.
+        /// </summary>
+        static double MicroVolts(int frame, int ch)
+        {
+            return 4125 - Sample(frame, ch) * 8250d / 4096;
+        }
+
+        /// <summary>
+        /// Every point the channel's trace shows is the recorded sample of its frame, from the first frame of the window on.
+        /// </summary>
+        static void AssertTraceHoldsRecording(ZedGraphControl zgc, int ch, long firstFrame)
+        {
+            IPointList points = zgc.GraphPane.CurveList[0].Points;
+            Assert.Equal(firstFrame, points[0].X);
+            // The filtered list picks its points as it is read: each point is read once.
+            foreach (PointPair point in Enumerable.Range(0, points.Count).Select(i => points[i]).Where(p => p.X != PointPair.Missing))
+                Assert.Equal(MicroVolts((int)point.X, ch), point.Y, 6);
+        }
+
+        [Fact]
+        public void Replay_DrawsTheSelectedChannelsRecordedSamplesAndStopsAtTheEnd()
+        {
+            string path = Path.Combine(dir, "replay.brw");
+            MeaRecInfo info = new MeaRecInfo(DataFileFormat.Brw, new[] { path }, new[] { "" }, 0, new ApsMeaChip(), 10000, 0, 12, -4125, 4125, -1);
+            info.SetRawStream(Chs);
+            // The footer reads back exactly these three notes, whatever fields the user settings name.
+            ExpNotes notes = new ExpNotes();
+            while (notes.Count > 0)
+                notes.Remove(notes[0].Item1);
+            notes.Add("Name", "");
+            notes.Add("Phase", "");
+            notes.Add("Comments", "");
+            BrwFileLevel0 file = new BrwFileLevel0(path, info, notes);
+            file.InitWriting();
+            short[] samples = new short[NFrames * Chs.Length];
+            for (int f = 0; f < NFrames; f++)
+                for (int c = 0; c < Chs.Length; c++)
+                    samples[f * Chs.Length + c] = Sample(f, c);
+            byte[] data = new byte[samples.Length * 2];
+            Buffer.BlockCopy(samples, 0, data, 0, data.Length);
+            file.WriteRawData(0, data, NFrames);
+            file.FinishWriting();
+
+            ExperimentTabbedDocument document = null;
+            RecRepControl replayer = null;
+            SplitButton playButton = null;
+            long halfWindow = (long)(10000 * UserSettings.Instance.rrdSettings.rawDisplayedInterval / 1000d + 1) / 2;
+            try
+            {
+                window.Run(delegate
+                {
+                    typeof(MainForm).GetMethod("OpenFile", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(window.Form, new object[] { path });
+                    SandDockManager manager = ((DockableWindow)CommandsControl.Instance.Parent).Manager;
+                    document = Assert.IsType<ExperimentTabbedDocument>(manager.ActiveTabbedDocument);
+                    DeviceControl device = document.SelectedDeviceControl;
+                    replayer = device.RecRepControl;
+
+                    // The commands panel shows the recording's time range (1 s) in its own comma format.
+                    Control xAxis = (Control)typeof(CommandsControl).GetField("xAxisRangeTrackBar", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(CommandsControl.Instance);
+                    Assert.Equal(new[] { "0,0", "1,0" }, xAxis.Controls.OfType<TextBox>().Select(t => t.Text));
+
+                    // Selecting channels on the commands panel builds their graphs at the stream position.
+                    CommandsControl.Instance.SelectChannels(new[] { Chs[1], Chs[3] }, true);
+                    AssertTraceHoldsRecording(device.GraphsHandler[Chs[1]], 1, 0);
+                    AssertTraceHoldsRecording(device.GraphsHandler[Chs[3]], 3, 0);
+
+                    // Moving the stream redraws the window around the new frame.
+                    replayer.DataStreamTrackBar.Value = 2500;
+                    AssertTraceHoldsRecording(device.GraphsHandler[Chs[3]], 3, 2500 - halfWindow);
+
+                    // Play: the replayer steps the stream on its own thread; play is disabled meanwhile.
+                    replayer.DataStreamTrackBar.Value = 9000;
+                    playButton = (SplitButton)typeof(RecRepControl).GetField("playButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(replayer);
+                    typeof(SplitButton).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(SplitButton.ClickEventArgs) }, null).Invoke(playButton, new object[] { new SplitButton.ClickEventArgs("play", playButton.Items[0]) });
+                    Assert.True(replayer.IsPlaybackRunning);
+                    Assert.False(playButton.Enabled);
+                });
+
+                // Without loop, replaying stops at the end of the range and play is offered again.
+                bool running = true;
+                for (int i = 0; i < 200 && running; i++)
+                {
+                    Thread.Sleep(50);
+                    window.Run(delegate { running = replayer.IsPlaybackRunning; });
+                }
+                window.Run(delegate
+                {
+                    Assert.False(running);
+                    Assert.Equal(NFrames, replayer.DataStreamTrackBar.Value);
+                    Assert.True(playButton.Enabled);
+                    AssertTraceHoldsRecording(document.SelectedDeviceControl.GraphsHandler[Chs[1]], 1, NFrames - 1 - halfWindow);
+                });
+            }
+            finally
+            {
+                window.Run(delegate
+                {
+                    if (replayer != null)
+                        replayer.StopReplaying();
+                    if (document != null)
+                        document.Close();
+                });
+            }
+        }
+    }
+}
