@@ -61,6 +61,12 @@ namespace CybeNix.Tests
                 Assert.Equal(MicroVolts((int)point.X, ch), point.Y, 6);
         }
 
+        static void Click(SplitButton button, string id)
+        {
+            typeof(SplitButton).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(SplitButton.ClickEventArgs) }, null)
+                .Invoke(button, new object[] { new SplitButton.ClickEventArgs(id, button.Items[id]) });
+        }
+
         [Fact]
         public void Replay_DrawsTheSelectedChannelsRecordedSamplesAndStopsAtTheEnd()
         {
@@ -115,7 +121,7 @@ namespace CybeNix.Tests
                     // Play: the replayer steps the stream on its own thread; play is disabled meanwhile.
                     replayer.DataStreamTrackBar.Value = 9000;
                     playButton = (SplitButton)typeof(RecRepControl).GetField("playButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(replayer);
-                    typeof(SplitButton).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(SplitButton.ClickEventArgs) }, null).Invoke(playButton, new object[] { new SplitButton.ClickEventArgs("play", playButton.Items[0]) });
+                    Click(playButton, "play");
                     Assert.True(replayer.IsPlaybackRunning);
                     Assert.False(playButton.Enabled);
                 });
@@ -133,6 +139,12 @@ namespace CybeNix.Tests
                     Assert.Equal(NFrames, replayer.DataStreamTrackBar.Value);
                     Assert.True(playButton.Enabled);
                     AssertTraceHoldsRecording(document.SelectedDeviceControl.GraphsHandler[Chs[1]], 1, NFrames - 1 - halfWindow);
+
+                    // Closing the document stops a replay in progress.
+                    Click(playButton, "play");
+                    Assert.True(replayer.IsPlaybackRunning);
+                    document.Close();
+                    Assert.False(replayer.IsPlaybackRunning);
                 });
             }
             finally
@@ -141,7 +153,7 @@ namespace CybeNix.Tests
                 {
                     if (replayer != null)
                         replayer.StopReplaying();
-                    if (document != null)
+                    if (document != null && document.IsOpen)
                         document.Close();
                 });
             }

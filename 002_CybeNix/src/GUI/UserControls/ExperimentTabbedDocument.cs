@@ -24,6 +24,20 @@ namespace CybeNix.GUI.UserControls
             this.Controls.Add(this.phaseControl);
             // The PhaseControl keeps this up to date when the user picks another device tab.
             this.selectedDeviceControl = this.phaseControl.DeviceControls.Length > 0 ? this.phaseControl.DeviceControls[0] : null;
+            this.Closing += new DockControlClosingEventHandler(this.ExperimentTabbedDocument_Closing);
+        }
+
+        #endregion
+
+        #region Event Handlers
+
+        /// <summary>
+        /// The replayers stop before the document and its devices are disposed.
+        /// </summary>
+        private void ExperimentTabbedDocument_Closing(object sender, DockControlClosingEventArgs e)
+        {
+            foreach (DeviceControl deviceControl in this.phaseControl.DeviceControls)
+                deviceControl.RecRepControl.StopReplaying();
         }
 
         #endregion
