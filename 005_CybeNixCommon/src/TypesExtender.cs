@@ -123,7 +123,6 @@ namespace CybeNix.Common
         [Info("mV", Info = 2)]
         MilliVolt,
         None,
-        Volt,
     }
 
     /// <summary>

@@ -863,22 +863,22 @@ namespace CybeNix.Common
 			/// <returns>The conversion factor.</returns>
 			public static double GetConversionFactor(VoltageUnitMeasures initialUnitMeasure, VoltageUnitMeasures targetUnitMeasure)
 			{
-				// Only Volt changes the factor; every other unit is treated as millivolts. So
-				// volts to volts gives 1000 × 0.001 = 1, and any two non-volt units give 1.
+				// Only MilliVolt changes the factor; every other unit is treated as microvolts. So
+				// microvolts to millivolts gives 1 × 0.001 and millivolts to millivolts 1000 × 0.001 = 1.
 				double factorMvIn = 1;
-				// 1) Convert from the initial uinit measure to millivolts.
+				// 1) Convert from the initial uinit measure to microvolts.
 				switch (initialUnitMeasure)
 				{
-					case VoltageUnitMeasures.Volt:
+					case VoltageUnitMeasures.MilliVolt:
 						factorMvIn = (double)1000;
 						break;
 				}
 
 				double factorMvOut = 1;
-				// 2) Convert from millivolts to the target unit measure.
+				// 2) Convert from microvolts to the target unit measure.
 				switch (targetUnitMeasure)
 				{
-					case VoltageUnitMeasures.Volt:
+					case VoltageUnitMeasures.MilliVolt:
 						factorMvOut = (double)1 / 1000;
 						break;
 				}

@@ -118,6 +118,15 @@ namespace CybeNix.Tests
                     replayer.DataStreamTrackBar.Value = 2500;
                     AssertTraceHoldsRecording(device.GraphsHandler[Chs[3]], 3, 2500 - halfWindow);
 
+                    // The voltage axis switched to mV keeps its range: the graphs still hold microvolts.
+                    double low = device.AxisConfig.YAxisLowVal;
+                    ContextMenuStrip units = (ContextMenuStrip)typeof(CommandsControl).GetField("yAxisUMcontextMenuStrip", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(CommandsControl.Instance);
+                    units.Items[(int)VoltageUnitMeasures.MilliVolt].PerformClick();
+                    Assert.Equal(low / 1000, device.AxisConfig.YAxisLowValDisp, 6);
+                    replayer.DataStreamTrackBar.Value = 3000;
+                    Assert.Equal(low, device.GraphsHandler[Chs[3]].GraphPane.YAxis.Scale.Min, 6);
+                    AssertTraceHoldsRecording(device.GraphsHandler[Chs[3]], 3, 3000 - halfWindow);
+
                     // Play: the replayer steps the stream on its own thread; play is disabled meanwhile.
                     replayer.DataStreamTrackBar.Value = 9000;
                     playButton = (SplitButton)typeof(RecRepControl).GetField("playButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(replayer);
