@@ -61,10 +61,26 @@ namespace CybeNix.Tests
                 Assert.Equal(MicroVolts((int)point.X, ch), point.Y, 6);
         }
 
+        static SplitButton Button(RecRepControl replayer, string field)
+        {
+            return (SplitButton)typeof(RecRepControl).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(replayer);
+        }
+
         static void Click(SplitButton button, string id)
         {
             typeof(SplitButton).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(SplitButton.ClickEventArgs) }, null)
                 .Invoke(button, new object[] { new SplitButton.ClickEventArgs(id, button.Items[id]) });
+        }
+
+        void WaitUntil(Func<bool> condition)
+        {
+            bool met = false;
+            for (int i = 0; i < 200 && !met; i++)
+            {
+                Thread.Sleep(50);
+                window.Run(delegate { met = condition(); });
+            }
+            Assert.True(met);
         }
 
         [Fact]
@@ -127,24 +143,30 @@ namespace CybeNix.Tests
                     Assert.Equal(low, device.GraphsHandler[Chs[3]].GraphPane.YAxis.Scale.Min, 6);
                     AssertTraceHoldsRecording(device.GraphsHandler[Chs[3]], 3, 3000 - halfWindow);
 
-                    // Play: the replayer steps the stream on its own thread; play is disabled meanwhile.
+                    // The zoom mode loads the whole time range of the selected channels.
+                    Click(Button(replayer, "stopButton"), "zoom");
+                    Assert.Equal(RawVisualizationStatus.FullView, replayer.RawVisualizationStatus);
+                });
+                WaitUntil(() => replayer.RawPanel.Visible);
+                window.Run(delegate
+                {
+                    ZedGraphControl zgc = document.SelectedDeviceControl.GraphsHandler[Chs[1]];
+                    Assert.Equal(NFrames, zgc.GraphPane.XAxis.Scale.Max);
+                    AssertTraceHoldsRecording(zgc, 1, 0);
+
+                    // Back in playback mode, play steps the stream on the replayer's thread; play is disabled meanwhile.
+                    Click(Button(replayer, "pauseButton"), "playback");
                     replayer.DataStreamTrackBar.Value = 9000;
-                    playButton = (SplitButton)typeof(RecRepControl).GetField("playButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(replayer);
+                    playButton = Button(replayer, "playButton");
                     Click(playButton, "play");
                     Assert.True(replayer.IsPlaybackRunning);
                     Assert.False(playButton.Enabled);
                 });
 
                 // Without loop, replaying stops at the end of the range and play is offered again.
-                bool running = true;
-                for (int i = 0; i < 200 && running; i++)
-                {
-                    Thread.Sleep(50);
-                    window.Run(delegate { running = replayer.IsPlaybackRunning; });
-                }
+                WaitUntil(() => !replayer.IsPlaybackRunning);
                 window.Run(delegate
                 {
-                    Assert.False(running);
                     Assert.Equal(NFrames, replayer.DataStreamTrackBar.Value);
                     Assert.True(playButton.Enabled);
                     AssertTraceHoldsRecording(document.SelectedDeviceControl.GraphsHandler[Chs[1]], 1, NFrames - 1 - halfWindow);
