@@ -123,7 +123,6 @@ namespace CybeNix.Common
         [Info("mV", Info = 2)]
         MilliVolt,
         None,
-        Volt,
     }
 
     /// <summary>
@@ -164,9 +163,6 @@ namespace CybeNix.Common
         ReplayerOn,
         ReplayerOff,
         FullView,
-        Standby,
-        OnPlay,
-        OnRec,
     }
 
     public enum AcquisitionStatus
