@@ -46,32 +46,11 @@ namespace CybeNix.Tests
         }
 
         /// <summary>
-        /// Notes holding exactly Name, Phase and Comments (the three the BRW footer reads back),
-        /// whatever fields the user settings name.
-        /// </summary>
-        static ExpNotes NewNotes(string name, string phase, string comments)
-        {
-            ExpNotes notes = new ExpNotes();
-            while (notes.Count > 0)
-                notes.Remove(notes[0].Item1);
-            notes.Add("Name", name);
-            notes.Add("Phase", phase);
-            notes.Add("Comments", comments);
-            return notes;
-        }
-
-        /// <summary>
         /// Writes frames (one row of samples per frame, a column per channel of Chs).
         /// </summary>
         static void WriteBrw(string path, MeaRecInfo info, ExpNotes notes, short[][] frames)
         {
-            BrwFileLevel0 file = new BrwFileLevel0(path, info, notes);
-            file.InitWriting();
-            short[] samples = frames.SelectMany(f => f).ToArray();
-            byte[] data = new byte[samples.Length * 2];
-            Buffer.BlockCopy(samples, 0, data, 0, data.Length);
-            file.WriteRawData(0, data, frames.Length);
-            file.FinishWriting();
+            TestRecordings.Write(path, info, notes, frames.SelectMany(f => f).ToArray(), frames.Length);
         }
 
         static short[][] Frames(int n, int first)
@@ -85,7 +64,7 @@ namespace CybeNix.Tests
             string path = Path.Combine(dir, "rec.brw");
             Cluster[] clusters = { new Cluster("Left", Color.FromArgb(255, 10, 20, 30)) { Chs = new[] { Chs[0], Chs[1] } } };
             short[][] frames = Frames(5, 0);
-            WriteBrw(path, NewRecInfo(new ApsMeaChip(clusters)), NewNotes("mouse 3", "baseline", "drug at 2 min"), frames);
+            WriteBrw(path, NewRecInfo(new ApsMeaChip(clusters)), TestRecordings.Notes("mouse 3", "baseline", "drug at 2 min"), frames);
 
             using (ISrcMeaFile file = IOUtilities.LoadBrwSourceMeaDataFile(path))
             {
@@ -124,7 +103,7 @@ namespace CybeNix.Tests
             string single = Path.Combine(dir, "single.brw");
             MeaRecInfo one = NewRecInfo(new ApsMeaChip());
             one.SetRawStream(new[] { Chs[1] });
-            WriteBrw(single, one, NewNotes("", "", ""), new[] { new short[] { 7 }, new short[] { 2048 } });
+            WriteBrw(single, one, TestRecordings.Notes("", "", ""), new[] { new short[] { 7 }, new short[] { 2048 } });
             using (ISrcMeaFile file = IOUtilities.LoadBrwSourceMeaDataFile(single))
             {
                 Assert.Equal(new short[] { 4095 - 7, 4095 - 2048 }, file.GetRawDigitalData(0, new[] { Chs[1] }, 0, 2)[0]);
@@ -137,7 +116,7 @@ namespace CybeNix.Tests
         {
             MeaRecInfo info = NewRecInfo(new ApsMeaChip());
             info.SetSpikeStream(new[] { Chs[0] }, new SpikeDetSettings.Parameters());
-            ExpNotes notes = NewNotes("", "", "");
+            ExpNotes notes = TestRecordings.Notes("", "", "");
             Assert.Throws<ArgumentException>(() => new BrwFileLevel0(Path.Combine(dir, "both.brw"), info, notes));
 
             // Recording raw only: the spike stream stays set but is not recorded.
@@ -181,7 +160,7 @@ namespace CybeNix.Tests
             short[] acquired = Enumerable.Range(0, 3 * 5).Select(i => (short)(10 * (i / 5) + i % 5)).ToArray();
             byte[] data = new byte[acquired.Length * 2];
             Buffer.BlockCopy(acquired, 0, data, 0, data.Length);
-            BrwFileLevel0 file = new BrwFileLevel0(info.SourceFilePaths[0], info, NewNotes("", "", ""));
+            BrwFileLevel0 file = new BrwFileLevel0(info.SourceFilePaths[0], info, TestRecordings.Notes("", "", ""));
             file.InitWriting();
             file.WriteRawData(0, mask.GetMaskedBytes(data, 0, 3), 3);
             file.FinishWriting();
@@ -199,15 +178,15 @@ namespace CybeNix.Tests
         public void Brw_HashIdentifiesTheRecordingAndSurvivesSavedNotes()
         {
             string a = Path.Combine(dir, "a.brw"), b = Path.Combine(dir, "b.brw");
-            WriteBrw(a, NewRecInfo(new ApsMeaChip()), NewNotes("x", "", ""), Frames(4, 0));
-            WriteBrw(b, NewRecInfo(new ApsMeaChip()), NewNotes("x", "", ""), Frames(4, 7));
+            WriteBrw(a, NewRecInfo(new ApsMeaChip()), TestRecordings.Notes("x", "", ""), Frames(4, 0));
+            WriteBrw(b, NewRecInfo(new ApsMeaChip()), TestRecordings.Notes("x", "", ""), Frames(4, 7));
             string hash = IOUtilities.GetBrwFileHash(a);
             Assert.NotEqual(hash, IOUtilities.GetBrwFileHash(b));
 
             using (BrwFileLevel0 file = new BrwFileLevel0(a))
             {
                 Assert.Equal(hash, file.GetMeaRecInfo(0).SourceFileHashes[0]);
-                file.StoreAdditionalInformation(NewNotes("x", "", "edited later"), -1, StreamType.Null);
+                file.StoreAdditionalInformation(TestRecordings.Notes("x", "", "edited later"), -1, StreamType.Null);
                 file.SaveExperimentNotes();
             }
             Assert.Equal(hash, IOUtilities.GetBrwFileHash(a));
@@ -227,8 +206,8 @@ namespace CybeNix.Tests
         public void Brw_RecordingSplitInParts_OpensAsOne()
         {
             string part0 = Path.Combine(dir, "exp.part0.brw"), part1 = Path.Combine(dir, "exp.part1.brw");
-            WriteBrw(part0, NewRecInfo(new ApsMeaChip()), NewNotes("split", "", ""), Frames(4, 0));
-            WriteBrw(part1, NewRecInfo(new ApsMeaChip()), NewNotes("split", "", ""), Frames(3, 4));
+            WriteBrw(part0, NewRecInfo(new ApsMeaChip()), TestRecordings.Notes("split", "", ""), Frames(4, 0));
+            WriteBrw(part1, NewRecInfo(new ApsMeaChip()), TestRecordings.Notes("split", "", ""), Frames(3, 4));
             // Each file is written as part 0 of a set with an empty label; number the second one
             // 1 in its footer (flag, empty label, part number).
             using (FileStream fs = new FileStream(part1, FileMode.Open))

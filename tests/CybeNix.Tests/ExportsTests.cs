@@ -43,7 +43,7 @@ namespace CybeNix.Tests
         {
             window.Form.Invoke(new MethodInvoker(delegate
             {
-                foreach (ExperimentTabbedDocument document in Documents().ToArray())
+                foreach (ExperimentTabbedDocument document in window.Documents.ToArray())
                     document.Close();
             }));
             Directory.Delete(dir, true);
@@ -55,41 +55,20 @@ namespace CybeNix.Tests
         /// </summary>
         static string WriteRecording(string path)
         {
-            MeaRecInfo info = new MeaRecInfo(DataFileFormat.Brw, new[] { path }, new[] { "" }, 0, new ApsMeaChip(), 10000, 0, 12, -4125, 4125, -1);
-            info.SetRawStream(Chs);
-            ExpNotes notes = new ExpNotes();
-            while (notes.Count > 0)
-                notes.Remove(notes[0].Item1);
-            notes.Add("Name", "Export");
-            notes.Add("Phase", "1");
-            notes.Add("Comments", "");
-            Random random = new Random(1);
-            short[] samples = new short[NFrames * Chs.Length];
-            for (int i = 0; i < samples.Length; i++)
-                samples[i] = (short)(2048 + random.Next(-20, 21));
+            short[] samples = TestRecordings.Noise(NFrames, Chs.Length);
             for (int c = 0; c < SpikeFrames.Length; c++)
                 foreach (int frame in SpikeFrames[c])
                     for (int k = 0; k < 10; k++)
                         samples[(frame + k) * Chs.Length + c] -= (short)(400 * Math.Sin(Math.PI * k / 10.0));
-            BrwFileLevel0 file = new BrwFileLevel0(path, info, notes);
-            file.InitWriting();
-            byte[] data = new byte[samples.Length * 2];
-            Buffer.BlockCopy(samples, 0, data, 0, data.Length);
-            file.WriteRawData(0, data, NFrames);
-            file.FinishWriting();
+            TestRecordings.Write(path, Chs, samples);
             return path;
-        }
-
-        List<ExperimentTabbedDocument> Documents()
-        {
-            return (List<ExperimentTabbedDocument>)typeof(MainForm).GetField("experimentTabbedDocuments", Private).GetValue(window.Form);
         }
 
         /// <summary>Opens the file as File > Open does and gives its device control.</summary>
         DeviceControl Open(string path)
         {
-            typeof(MainForm).GetMethod("OpenFile", Private).Invoke(window.Form, new object[] { path });
-            return Documents().Last().SelectedDeviceControl;
+            window.Call("OpenFile", path);
+            return window.Documents.Last().SelectedDeviceControl;
         }
 
         static T Field<T>(object form, string name)
@@ -188,7 +167,7 @@ namespace CybeNix.Tests
             window.Form.Invoke(new MethodInvoker(delegate
             {
                 deviceControl = Open(brw);
-                typeof(MainForm).GetMethod("spikeDetectionToolStripMenuItem_Click", Private).Invoke(window.Form, new object[] { null, EventArgs.Empty });
+                window.Call("spikeDetectionToolStripMenuItem_Click", null, EventArgs.Empty);
                 window.Form.OwnedForms.OfType<PeakDetectionForm>().Single().AcceptButton.PerformClick();
                 long[] found = deviceControl.MeaResults.GetSpikesTimeStamps(Chs[0]);
                 Assert.Equal(SpikeFrames[0].Length, found.Length);
@@ -196,7 +175,7 @@ namespace CybeNix.Tests
                 interval = new TimeInterval(found[1] - 3, found[2]);
 
                 // As File > Export Results makes it.
-                ExperimentTabbedDocument document = Documents().Last();
+                ExperimentTabbedDocument document = window.Documents.Last();
                 form = new ExportResultsForm(document.PhaseInfo, deviceControl.MeaResults, deviceControl.MeaRecInfo, deviceControl.Device);
                 form.Show(window.Form);
                 Field<ComboBox>(form, "formatCombo").SelectedIndex = (int)ExportResultsFormat.Mat;

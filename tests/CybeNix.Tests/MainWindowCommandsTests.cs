@@ -41,28 +41,11 @@ namespace CybeNix.Tests
         /// </summary>
         static void WriteRecording(string path, int[] spikeFrames)
         {
-            MeaRecInfo info = new MeaRecInfo(DataFileFormat.Brw, new[] { path }, new[] { "" }, 0, new ApsMeaChip(),
-                10000, 0, 12, -4125, 4125, -1);
-            info.SetRawStream(Chs);
-            ExpNotes notes = new ExpNotes();
-            while (notes.Count > 0)
-                notes.Remove(notes[0].Item1);
-            notes.Add("Name", "Batch");
-            notes.Add("Phase", "1");
-            notes.Add("Comments", "");
-            BrwFileLevel0 file = new BrwFileLevel0(path, info, notes);
-            file.InitWriting();
-            Random random = new Random(1);
-            short[] samples = new short[10000 * Chs.Length];
-            for (int i = 0; i < samples.Length; i++)
-                samples[i] = (short)(2048 + random.Next(-20, 21));
+            short[] samples = TestRecordings.Noise(10000, Chs.Length);
             foreach (int frame in spikeFrames)
                 for (int k = 0; k < 10; k++)
                     samples[(frame + k) * Chs.Length] -= (short)(400 * Math.Sin(Math.PI * k / 10.0));
-            byte[] data = new byte[samples.Length * 2];
-            Buffer.BlockCopy(samples, 0, data, 0, data.Length);
-            file.WriteRawData(0, data, 10000);
-            file.FinishWriting();
+            TestRecordings.Write(path, Chs, samples);
         }
 
         [Fact]

@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using CybeNix.GUI.Forms;
+using CybeNix.GUI.UserControls;
 using Xunit;
 
 // The tests share the program's singletons and settings files: they run one at a time.
@@ -19,6 +22,22 @@ namespace CybeNix.Tests
         private readonly ManualResetEventSlim shown = new ManualResetEventSlim();
 
         public MainForm Form { get; private set; }
+
+        /// <summary>
+        /// The experiment documents the window holds open.
+        /// </summary>
+        public List<ExperimentTabbedDocument> Documents
+        {
+            get { return (List<ExperimentTabbedDocument>)typeof(MainForm).GetField("experimentTabbedDocuments", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Form); }
+        }
+
+        /// <summary>
+        /// Calls one of the window's own methods, as its menu and tool strips do.
+        /// </summary>
+        public void Call(string method, params object[] args)
+        {
+            typeof(MainForm).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Form, args);
+        }
 
         public MainWindowFixture()
         {

@@ -37,7 +37,7 @@ namespace CybeNix.Tests
         {
             window.Run(delegate
             {
-                foreach (ExperimentTabbedDocument document in Documents().ToArray())
+                foreach (ExperimentTabbedDocument document in window.Documents.ToArray())
                     document.Close();
             });
             Directory.Delete(dir, true);
@@ -51,20 +51,8 @@ namespace CybeNix.Tests
         Dictionary<ChCoord, long[]> WriteRecording(string path)
         {
             ChCoord[] chs = Enumerable.Range(0, 16).Select(i => new ChCoord(1 + i / 4, 1 + i % 4)).ToArray();
-            MeaRecInfo info = new MeaRecInfo(DataFileFormat.Brw, new[] { path }, new[] { "" }, 0, new ApsMeaChip(), 10000, 0, 12, -4125, 4125, -1);
-            info.SetRawStream(chs);
-            ExpNotes notes = new ExpNotes();
-            while (notes.Count > 0)
-                notes.Remove(notes[0].Item1);
-            notes.Add("Name", "");
-            notes.Add("Phase", "");
-            notes.Add("Comments", "");
-
             Dictionary<ChCoord, long[]> spikes = chs.ToDictionary(ch => ch, ch => new long[0]);
-            Random random = new Random(1);
-            short[] samples = new short[NFrames * chs.Length];
-            for (int i = 0; i < samples.Length; i++)
-                samples[i] = (short)(2048 + random.Next(-20, 21));
+            short[] samples = TestRecordings.Noise(NFrames, chs.Length);
             for (int c = 0; c < chs.Length; c += 2)
             {
                 spikes[chs[c]] = SpikeFrames.Select(f => (long)(f + 37 * c)).ToArray();
@@ -73,24 +61,8 @@ namespace CybeNix.Tests
                     samples[frame * chs.Length + c] += 400;
             }
 
-            BrwFileLevel0 file = new BrwFileLevel0(path, info, notes);
-            file.InitWriting();
-            byte[] data = new byte[samples.Length * 2];
-            Buffer.BlockCopy(samples, 0, data, 0, data.Length);
-            file.WriteRawData(0, data, NFrames);
-            file.FinishWriting();
+            TestRecordings.Write(path, chs, samples);
             return spikes;
-        }
-
-        List<ExperimentTabbedDocument> Documents()
-        {
-            return (List<ExperimentTabbedDocument>)typeof(MainForm).GetField("experimentTabbedDocuments",
-                BindingFlags.NonPublic | BindingFlags.Instance).GetValue(window.Form);
-        }
-
-        void CallMainForm(string method, params object[] args)
-        {
-            typeof(MainForm).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(window.Form, args);
         }
 
         [Fact]
@@ -103,9 +75,9 @@ namespace CybeNix.Tests
 
             window.Run(delegate
             {
-                CallMainForm("OpenFile", brw);
-                document = Documents().Last();
-                CallMainForm("spikeDetectionToolStripMenuItem_Click", null, EventArgs.Empty);
+                window.Call("OpenFile", brw);
+                document = window.Documents.Last();
+                window.Call("spikeDetectionToolStripMenuItem_Click", null, EventArgs.Empty);
                 PeakDetectionForm form = window.Form.OwnedForms.OfType<PeakDetectionForm>().Single();
                 // Detect: runs the noise evaluation and the spike detection under a modal
                 // progress form, then hands the results to the device control and closes.
@@ -116,7 +88,7 @@ namespace CybeNix.Tests
                 foreach (ChCoord ch in expected.Keys)
                     Assert.Equal(expected[ch], results.GetSpikesTimeStamps(ch));
 
-                CallMainForm("SaveResults", document, bxr);
+                window.Call("SaveResults", document, bxr);
             });
             // The results are saved on a thread of their own; the document then names the file.
             for (int i = 0; i < 100 && document.PhaseInfo.ResultsFilePath != bxr; i++)
@@ -129,8 +101,8 @@ namespace CybeNix.Tests
             window.Run(delegate
             {
                 document.Close();
-                CallMainForm("OpenFile", bxr);
-                ExperimentTabbedDocument reopened = Documents().Single();
+                window.Call("OpenFile", bxr);
+                ExperimentTabbedDocument reopened = window.Documents.Single();
                 Assert.NotSame(document, reopened);
                 Assert.Equal(new[] { brw }, reopened.PhaseInfo.SourceFilesPaths);
                 MeaResults results = reopened.SelectedDeviceControl.MeaResults;

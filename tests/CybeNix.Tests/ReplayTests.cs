@@ -87,25 +87,11 @@ namespace CybeNix.Tests
         public void Replay_DrawsTheSelectedChannelsRecordedSamplesAndStopsAtTheEnd()
         {
             string path = Path.Combine(dir, "replay.brw");
-            MeaRecInfo info = new MeaRecInfo(DataFileFormat.Brw, new[] { path }, new[] { "" }, 0, new ApsMeaChip(), 10000, 0, 12, -4125, 4125, -1);
-            info.SetRawStream(Chs);
-            // The footer reads back exactly these three notes, whatever fields the user settings name.
-            ExpNotes notes = new ExpNotes();
-            while (notes.Count > 0)
-                notes.Remove(notes[0].Item1);
-            notes.Add("Name", "");
-            notes.Add("Phase", "");
-            notes.Add("Comments", "");
-            BrwFileLevel0 file = new BrwFileLevel0(path, info, notes);
-            file.InitWriting();
             short[] samples = new short[NFrames * Chs.Length];
             for (int f = 0; f < NFrames; f++)
                 for (int c = 0; c < Chs.Length; c++)
                     samples[f * Chs.Length + c] = Sample(f, c);
-            byte[] data = new byte[samples.Length * 2];
-            Buffer.BlockCopy(samples, 0, data, 0, data.Length);
-            file.WriteRawData(0, data, NFrames);
-            file.FinishWriting();
+            TestRecordings.Write(path, Chs, samples);
 
             ExperimentTabbedDocument document = null;
             RecRepControl replayer = null;
@@ -115,7 +101,7 @@ namespace CybeNix.Tests
             {
                 window.Run(delegate
                 {
-                    typeof(MainForm).GetMethod("OpenFile", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(window.Form, new object[] { path });
+                    window.Call("OpenFile", path);
                     SandDockManager manager = ((DockableWindow)CommandsControl.Instance.Parent).Manager;
                     document = Assert.IsType<ExperimentTabbedDocument>(manager.ActiveTabbedDocument);
                     DeviceControl device = document.SelectedDeviceControl;
