@@ -110,5 +110,36 @@ namespace CybeNix.Tests
                     Assert.Equal(expected[ch], results.GetSpikesTimeStamps(ch));
             });
         }
+
+        static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        /// <summary>
+        /// A count cell of a later row of the Spike Statistics table made current, as a click
+        /// makes it, selects that row's channel (the table was refilled under the grid's current
+        /// cell, which ended the program).
+        /// </summary>
+        [Fact]
+        public void SpikeStatisticsTable_ACountCellMadeCurrent_SelectsTheRowsChannel()
+        {
+            string brw = Path.Combine(dir, "rec.brw");
+            WriteRecording(brw);
+
+            window.Run(delegate
+            {
+                window.Call("OpenFile", brw);
+                DeviceControl deviceControl = window.Documents.Last().SelectedDeviceControl;
+                window.Call("spikeDetectionToolStripMenuItem_Click", null, EventArgs.Empty);
+                window.Form.OwnedForms.OfType<PeakDetectionForm>().Single().AcceptButton.PerformClick();
+                Field<TabControl>(deviceControl, "analysisTabControl").SelectedIndex = 1;
+                Application.DoEvents();
+                DataGridView grid = Field<DataGridView>(Field<SpikeStatisticsControl>(deviceControl, "spikeStatisticsControl"), "sstDataGridView");
+
+                grid.CurrentCell = grid[1, 2];
+                Assert.Equal(new[] { (ChCoord)grid[0, 2].Value }, deviceControl.SelectedChCoords);
+            });
+        }
     }
 }

@@ -41,6 +41,8 @@ namespace CybeNix.GUI.UserControls
         private double[] isiMean;
         private double[] fr;
         private DataTable dt;
+        // True while the grid's own selection is handed to the other views.
+        private bool gridSelectionChanging;
 
         private IContainer components;
         
@@ -699,6 +701,7 @@ namespace CybeNix.GUI.UserControls
         private void sstDataGridView_SelectionChanged(object sender, System.EventArgs e)
         {
             int sstDataGridViewSelectedRows = sstDataGridView.SelectedRows.Count;
+            gridSelectionChanging = true;
             // Detached so that map changes made here do not reach
             // sstDeviceImage_ChannelsStatusChanged and alter the grid again.
             sstDeviceImage.ChannelsStatusChanged -= new DeviceImage.ChannelsStatusChangedEventHandler(sstDeviceImage_ChannelsStatusChanged);
@@ -753,6 +756,7 @@ namespace CybeNix.GUI.UserControls
                 }
             }
             sstDeviceImage.ChannelsStatusChanged += new DeviceImage.ChannelsStatusChangedEventHandler(sstDeviceImage_ChannelsStatusChanged);
+            gridSelectionChanging = false;
         }
 
         /// <summary>
@@ -832,9 +836,14 @@ namespace CybeNix.GUI.UserControls
         {
             switch (invalidationReason)
             {
-                // A user request alone does not force a redraw; any other reason does.
+                // A user request alone does not force a redraw; any other reason does, except a
+                // selection made in the grid itself.
                 case InvalidationReason.UserRequest:
                     return false;
+                // A selection made in the grid needs no refill of its table, which would drop the
+                // rows under the cell the grid is making current.
+                case InvalidationReason.selChsChanged:
+                    return !gridSelectionChanging;
                 default:
                     return true;
             }
