@@ -35,6 +35,8 @@ namespace CybeNix.Tests
             finally
             {
                 File.Delete(BWApp.UserSettingsFilePath);
+                // The defaults again, so the main window's tests do not save these values.
+                Reload<UserSettings>();
             }
         }
 
@@ -56,6 +58,7 @@ namespace CybeNix.Tests
             finally
             {
                 File.Delete(BWApp.AppPreferencesFilePath);
+                Reload<AppPreferences>();
             }
         }
     }
