@@ -3,13 +3,14 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using CybeNix.Common;
+using CybeNix.GUI.UserControls;
 
 namespace CybeNix.GUI.Forms
 {
     /// <summary>
     /// Edits the name, colour and visibility of a user cluster. The cluster is changed only when
     /// OK is pressed, and OK needs a name that none of the other clusters has (names compare
-    /// case-sensitively, as ClustersControl does).
+    /// case-insensitively, as ClustersControl and DeviceImage do).
     /// </summary>
     public class ClusterCreationForm : Form
     {
@@ -56,7 +57,7 @@ namespace CybeNix.GUI.Forms
             string name = nameTextBox.Text.Trim();
             if (name.Length == 0)
                 errorLabel.Text = "Type a name for the cluster.";
-            else if (otherClusters.Any(c => c.Name == name))
+            else if (ClustersControl.ExistClusterName(otherClusters, name))
                 errorLabel.Text = "Another cluster has this name.";
             else
                 errorLabel.Text = "";

@@ -291,11 +291,11 @@ namespace CybeNix.GUI.UserControls
 		}
 		/// <summary>
 		/// The list and table get the new entry at the same position, so list index i matches row
-		/// i. Names are compared case-sensitively.
+		/// i. Names are compared case-insensitively, as DeviceImage does.
 		/// </summary>
 		public void AddCluster(UserCluster newUserCluster, bool fireChanges)
 		{
-			bool flag = this.userClusters.Any((UserCluster c) => c.Name == newUserCluster.Name);
+			bool flag = ClustersControl.ExistClusterName(this.userClusters.ToArray(), newUserCluster.Name);
 			if (flag)
 			{
 				MessageBox.Show("List " + newUserCluster.Name + " cannot be added since another list with the same name is already defined.");
@@ -322,7 +322,7 @@ namespace CybeNix.GUI.UserControls
 		/// </summary>
 		public void InsertCluster(UserCluster newUserCluster, int index, bool fireChanges)
 		{
-			bool flag = this.userClusters.Any((UserCluster c) => c.Name == newUserCluster.Name);
+			bool flag = ClustersControl.ExistClusterName(this.userClusters.ToArray(), newUserCluster.Name);
 			if (flag)
 			{
 				MessageBox.Show("List " + newUserCluster.Name + " cannot be added since another list with the same name is already defined.");
@@ -381,8 +381,7 @@ namespace CybeNix.GUI.UserControls
 		}
 		/// <summary>
 		/// The cluster is removed from the list by reference. The grid row is found by its display
-		/// name with the marker stripped. Removing a row from the bound grid also removes the
-		/// DataRow.
+		/// name with the marker stripped, and its DataRow is removed from the bound table.
 		/// </summary>
 		private void RemoveCluster(UserCluster userCluster, bool removeRow, bool fireChanges)
 		{
@@ -395,7 +394,7 @@ namespace CybeNix.GUI.UserControls
 					bool flag = valToName == userCluster.Name;
 					if (flag)
 					{
-						this.clusterDataGridView.Rows.RemoveAt(i);
+						this.dataTables[this.theBwGuid].Rows.Remove(((DataRowView)this.clusterDataGridView.Rows[i].DataBoundItem).Row);
 						break;
 					}
 				}
@@ -950,8 +949,7 @@ namespace CybeNix.GUI.UserControls
 					bool flag3 = value is string && this.clusterDataGridView.Columns[e.ColumnIndex].Name == "nameColumn";
 					if (flag3)
 					{
-						// Duplicates are tested case-insensitively here, while AddCluster compares
-						// names case-sensitively.
+						// Duplicates are tested case-insensitively, as in AddCluster.
 						bool flag4 = this.editCellStr != (string)value && ClustersControl.ExistClusterName(this.userClusters.ToArray<UserCluster>(), (string)value);
 						if (flag4)
 						{
@@ -1023,21 +1021,30 @@ namespace CybeNix.GUI.UserControls
 			}
 		}
 		/// <summary>
-		/// The cluster at the last index of SelectedRows survives and receives the result; the
-		/// others are merged in, then deleted. Example: survivor {1,2}, others {2,3} and {4} give
+		/// The selected rows from the bottom up: the last one is the top selected row (the lowest
+		/// index), whatever order the rows were selected in.
+		/// </summary>
+		private DataGridViewRow[] GetSelectedRowsTopLast()
+		{
+			return this.clusterDataGridView.SelectedRows.Cast<DataGridViewRow>().OrderByDescending((DataGridViewRow r) => r.Index).ToArray<DataGridViewRow>();
+		}
+		/// <summary>
+		/// The top selected cluster survives and receives the result; the others are merged in,
+		/// then deleted. Example: survivor {1,2}, others {2,3} and {4} give
 		/// {1,2,3,4}, with duplicates dropped by Union.
 		/// </summary>
 		private void listsUnionToolStripItem_Click(object sender, EventArgs e)
 		{
-			bool flag = this.clusterDataGridView.SelectedRows.Count > 1;
+			DataGridViewRow[] selectedRows = this.GetSelectedRowsTopLast();
+			bool flag = selectedRows.Length > 1;
 			if (flag)
 			{
-				UserCluster firstSecondCluster = this.GetClusterFromName((string)this.clusterDataGridView.SelectedRows[this.clusterDataGridView.SelectedRows.Count - 1].Cells["nameColumn"].Value);
+				UserCluster firstSecondCluster = this.GetClusterFromName((string)selectedRows[selectedRows.Length - 1].Cells["nameColumn"].Value);
 				ChCoord[] chs = firstSecondCluster.Chs;
-				UserCluster[] array = new UserCluster[this.clusterDataGridView.SelectedRows.Count - 1];
-				for (int i = 0; i < this.clusterDataGridView.SelectedRows.Count - 1; i++)
+				UserCluster[] array = new UserCluster[selectedRows.Length - 1];
+				for (int i = 0; i < selectedRows.Length - 1; i++)
 				{
-					array[i] = this.GetClusterFromName((string)this.clusterDataGridView.SelectedRows[i].Cells["nameColumn"].Value);
+					array[i] = this.GetClusterFromName((string)selectedRows[i].Cells["nameColumn"].Value);
 					chs = chs.Union(array[i].Chs).ToArray<ChCoord>();
 				}
 				firstSecondCluster.Chs = chs;
@@ -1049,15 +1056,16 @@ namespace CybeNix.GUI.UserControls
 		/// </summary>
 		private void listsIntersectionToolStripItem_Click(object sender, EventArgs e)
 		{
-			bool flag = this.clusterDataGridView.SelectedRows.Count > 1;
+			DataGridViewRow[] selectedRows = this.GetSelectedRowsTopLast();
+			bool flag = selectedRows.Length > 1;
 			if (flag)
 			{
-				UserCluster firstSecondCluster = this.GetClusterFromName((string)this.clusterDataGridView.SelectedRows[this.clusterDataGridView.SelectedRows.Count - 1].Cells["nameColumn"].Value);
+				UserCluster firstSecondCluster = this.GetClusterFromName((string)selectedRows[selectedRows.Length - 1].Cells["nameColumn"].Value);
 				ChCoord[] chs = firstSecondCluster.Chs;
-				UserCluster[] array = new UserCluster[this.clusterDataGridView.SelectedRows.Count - 1];
-				for (int i = 0; i < this.clusterDataGridView.SelectedRows.Count - 1; i++)
+				UserCluster[] array = new UserCluster[selectedRows.Length - 1];
+				for (int i = 0; i < selectedRows.Length - 1; i++)
 				{
-					array[i] = this.GetClusterFromName((string)this.clusterDataGridView.SelectedRows[i].Cells["nameColumn"].Value);
+					array[i] = this.GetClusterFromName((string)selectedRows[i].Cells["nameColumn"].Value);
 					chs = chs.Intersect(array[i].Chs).ToArray<ChCoord>();
 				}
 				firstSecondCluster.Chs = chs;
@@ -1070,15 +1078,16 @@ namespace CybeNix.GUI.UserControls
 		/// </summary>
 		private void listsSubtractionToolStripItem_Click(object sender, EventArgs e)
 		{
-			bool flag = this.clusterDataGridView.SelectedRows.Count > 1;
+			DataGridViewRow[] selectedRows = this.GetSelectedRowsTopLast();
+			bool flag = selectedRows.Length > 1;
 			if (flag)
 			{
-				UserCluster firstSecondCluster = this.GetClusterFromName((string)this.clusterDataGridView.SelectedRows[this.clusterDataGridView.SelectedRows.Count - 1].Cells["nameColumn"].Value);
+				UserCluster firstSecondCluster = this.GetClusterFromName((string)selectedRows[selectedRows.Length - 1].Cells["nameColumn"].Value);
 				ChCoord[] chs = firstSecondCluster.Chs;
-				UserCluster[] array = new UserCluster[this.clusterDataGridView.SelectedRows.Count - 1];
-				for (int i = 0; i < this.clusterDataGridView.SelectedRows.Count - 1; i++)
+				UserCluster[] array = new UserCluster[selectedRows.Length - 1];
+				for (int i = 0; i < selectedRows.Length - 1; i++)
 				{
-					array[i] = this.GetClusterFromName((string)this.clusterDataGridView.SelectedRows[i].Cells["nameColumn"].Value);
+					array[i] = this.GetClusterFromName((string)selectedRows[i].Cells["nameColumn"].Value);
 					chs = chs.Except(array[i].Chs).ToArray<ChCoord>();
 				}
 				firstSecondCluster.Chs = chs;
@@ -1087,16 +1096,17 @@ namespace CybeNix.GUI.UserControls
 		}
 		private void listsExclusionToolStripItem_Click(object sender, EventArgs e)
 		{
-			bool flag = this.clusterDataGridView.SelectedRows.Count > 1;
+			DataGridViewRow[] selectedRows = this.GetSelectedRowsTopLast();
+			bool flag = selectedRows.Length > 1;
 			if (flag)
 			{
-				UserCluster firstSecondCluster = this.GetClusterFromName((string)this.clusterDataGridView.SelectedRows[this.clusterDataGridView.SelectedRows.Count - 1].Cells["nameColumn"].Value);
+				UserCluster firstSecondCluster = this.GetClusterFromName((string)selectedRows[selectedRows.Length - 1].Cells["nameColumn"].Value);
 				ChCoord[] chs = firstSecondCluster.Chs;
-				UserCluster[] array = new UserCluster[this.clusterDataGridView.SelectedRows.Count - 1];
+				UserCluster[] array = new UserCluster[selectedRows.Length - 1];
 				ChCoord[] array2 = firstSecondCluster.Chs;
-				for (int i = 0; i < this.clusterDataGridView.SelectedRows.Count - 1; i++)
+				for (int i = 0; i < selectedRows.Length - 1; i++)
 				{
-					array[i] = this.GetClusterFromName((string)this.clusterDataGridView.SelectedRows[i].Cells["nameColumn"].Value);
+					array[i] = this.GetClusterFromName((string)selectedRows[i].Cells["nameColumn"].Value);
 					chs = chs.Union(array[i].Chs).ToArray<ChCoord>();
 					array2 = array2.Intersect(array[i].Chs).ToArray<ChCoord>();
 				}
