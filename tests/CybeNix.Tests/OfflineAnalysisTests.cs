@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -16,13 +18,15 @@ namespace CybeNix.Tests
 {
     /// <summary>
     /// Offline analysis as the user runs it: open a recording, Analysis > Spike Detection, Save
-    /// Results As, close, and open the results file.
+    /// Results As, close, and open the results file; the spike statistics table and the clusters
+    /// of an open recording.
     /// </summary>
     [Collection("MainWindow")]
     public class OfflineAnalysisTests : IDisposable
     {
         const int NFrames = 10000;
         static readonly int[] SpikeFrames = { 1000, 4000, 7000 };
+        static readonly ChCoord[] Chs = Enumerable.Range(0, 16).Select(i => new ChCoord(1 + i / 4, 1 + i % 4)).ToArray();
 
         readonly MainWindowFixture window;
         readonly string dir = Path.Combine(Path.GetTempPath(), "cybenix-oa-" + Guid.NewGuid().ToString("N"));
@@ -50,18 +54,17 @@ namespace CybeNix.Tests
         /// </summary>
         Dictionary<ChCoord, long[]> WriteRecording(string path)
         {
-            ChCoord[] chs = Enumerable.Range(0, 16).Select(i => new ChCoord(1 + i / 4, 1 + i % 4)).ToArray();
-            Dictionary<ChCoord, long[]> spikes = chs.ToDictionary(ch => ch, ch => new long[0]);
-            short[] samples = TestRecordings.Noise(NFrames, chs.Length);
-            for (int c = 0; c < chs.Length; c += 2)
+            Dictionary<ChCoord, long[]> spikes = Chs.ToDictionary(ch => ch, ch => new long[0]);
+            short[] samples = TestRecordings.Noise(NFrames, Chs.Length);
+            for (int c = 0; c < Chs.Length; c += 2)
             {
-                spikes[chs[c]] = SpikeFrames.Select(f => (long)(f + 37 * c)).ToArray();
+                spikes[Chs[c]] = SpikeFrames.Select(f => (long)(f + 37 * c)).ToArray();
                 // Stored samples are read back flipped (4095 - value): this reads as a dip.
-                foreach (long frame in spikes[chs[c]])
-                    samples[frame * chs.Length + c] += 400;
+                foreach (long frame in spikes[Chs[c]])
+                    samples[frame * Chs.Length + c] += 400;
             }
 
-            TestRecordings.Write(path, chs, samples);
+            TestRecordings.Write(path, Chs, samples);
             return spikes;
         }
 
@@ -139,6 +142,74 @@ namespace CybeNix.Tests
 
                 grid.CurrentCell = grid[1, 2];
                 Assert.Equal(new[] { (ChCoord)grid[0, 2].Value }, deviceControl.SelectedChCoords);
+            });
+        }
+
+        static ChCoord[] Sorted(ChCoord[] chs)
+        {
+            return chs.OrderBy(c => c.Row).ThenBy(c => c.Col).ToArray();
+        }
+
+        /// <summary>
+        /// A (rows 1-2) above B (column 1), both selected: each operation keeps A, the top row,
+        /// with the result, and the grid, its table, the stored clusters and the device image agree.
+        /// </summary>
+        [Fact]
+        public void SetOperations_KeepTheTopSelectedClusterWithTheResult()
+        {
+            Tuple<string, Func<ChCoord, bool>>[] operations =
+            {
+                Tuple.Create<string, Func<ChCoord, bool>>("listsUnionToolStripItem_Click", c => c.Row <= 2 || c.Col == 1),
+                Tuple.Create<string, Func<ChCoord, bool>>("listsIntersectionToolStripItem_Click", c => c.Row <= 2 && c.Col == 1),
+                Tuple.Create<string, Func<ChCoord, bool>>("listsSubtractionToolStripItem_Click", c => c.Row <= 2 && c.Col != 1),
+                Tuple.Create<string, Func<ChCoord, bool>>("listsExclusionToolStripItem_Click", c => (c.Row <= 2) != (c.Col == 1)),
+            };
+            string brw = Path.Combine(dir, "rec.brw");
+            WriteRecording(brw);
+
+            window.Run(delegate
+            {
+                window.Call("OpenFile", brw);
+                MeaResults results = window.Documents.Last().SelectedDeviceControl.MeaResults;
+                ClustersControl clusters = ClustersControl.Instance;
+                DataGridView grid = Field<DataGridView>(clusters, "clusterDataGridView");
+                foreach (Tuple<string, Func<ChCoord, bool>> operation in operations)
+                {
+                    clusters.AddCluster(new UserCluster("A", Color.Red, Chs.Where(c => c.Row <= 2).ToArray(), true), true);
+                    clusters.AddCluster(new UserCluster("B", Color.Blue, Chs.Where(c => c.Col == 1).ToArray(), true), true);
+                    // B, then A: the order a click on A and a shift-click on B leave them in.
+                    grid.ClearSelection();
+                    grid.Rows[1].Selected = true;
+                    grid.Rows[0].Selected = true;
+
+                    typeof(ClustersControl).GetMethod(operation.Item1, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(clusters, new object[] { null, EventArgs.Empty });
+
+                    UserCluster kept = results.UserClusters.Single();
+                    Assert.Equal("A", kept.Name);
+                    Assert.Equal(Chs.Where(operation.Item2).ToArray(), Sorted(kept.Chs));
+                    Assert.Equal("A", grid.Rows.Cast<DataGridViewRow>().Single().Cells["nameColumn"].Value);
+                    Assert.Equal("A", ((DataTable)grid.DataSource).Rows.Cast<DataRow>().Single()["nameColumn"]);
+                    Assert.Equal("A", CommandsControl.Instance.DeviceImage.Clusters.Single().Name);
+                    typeof(ClustersControl).GetMethod("ClearClusters", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(clusters, null);
+                }
+            });
+        }
+
+        [Fact]
+        public void ClusterCreation_RefusesANameDifferingOnlyInCase()
+        {
+            window.Run(delegate
+            {
+                UserCluster cluster = new UserCluster();
+                using (ClusterCreationForm form = new ClusterCreationForm(ref cluster, new[] { new UserCluster("A", Color.Red) }))
+                {
+                    TextBox name = Field<TextBox>(form, "nameTextBox");
+                    Button ok = Field<Button>(form, "okButton");
+                    name.Text = "a";
+                    Assert.False(ok.Enabled);
+                    name.Text = "b";
+                    Assert.True(ok.Enabled);
+                }
             });
         }
     }
