@@ -114,6 +114,34 @@ namespace CybeNix.Tests
             });
         }
 
+        /// <summary>
+        /// Noise set by hand (Evaluate Noise, then Accept) on the first two rows only: the
+        /// detection runs on those channels and finds their spikes (it failed on the channels
+        /// without a value).
+        /// </summary>
+        [Fact]
+        public void SpikeDetection_WithTheNoiseSetByHand_FindsTheSpikesOfThoseChannels()
+        {
+            string brw = Path.Combine(dir, "rec.brw");
+            Dictionary<ChCoord, long[]> expected = WriteRecording(brw);
+
+            window.Run(delegate
+            {
+                window.Call("OpenFile", brw);
+                MeaResults results = window.Documents.Last().SelectedDeviceControl.MeaResults;
+                window.Call("spikeDetectionToolStripMenuItem_Click", null, EventArgs.Empty);
+                PeakDetectionForm form = window.Form.OwnedForms.OfType<PeakDetectionForm>().Single();
+                Dictionary<ChCoord, float[]> noise = form.OfflineEvaluateManualNoise(0, NFrames);
+                form.SetSDValues(noise.Where(n => n.Key.Row <= 2).ToDictionary(n => n.Key, n => n.Value));
+                form.AcceptButton.PerformClick();
+                Assert.True(form.IsDisposed);
+
+                Assert.Equal(Chs.Where(ch => ch.Row <= 2), results.SpikeTrains.Keys.OrderBy(ch => ch.Row).ThenBy(ch => ch.Col));
+                foreach (ChCoord ch in results.SpikeTrains.Keys)
+                    Assert.Equal(expected[ch], results.GetSpikesTimeStamps(ch));
+            });
+        }
+
         static T Field<T>(object owner, string name)
         {
             return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);

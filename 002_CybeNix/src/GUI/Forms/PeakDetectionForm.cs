@@ -191,6 +191,10 @@ namespace CybeNix.GUI.Forms
             meaResults.ProcessingParams.SpikeDetParams = spikeDetParams;
 
             ChCoord[] chs = ValidChsForNoiseEval;
+            // With the noise set by hand, the detection runs on the channels that have a value,
+            // as the online detection does.
+            if (manualNoiseValues != null)
+                chs = chs.Where(manualNoiseValues.ContainsKey).ToArray();
             List<AnalysesType> analyses = new List<AnalysesType>();
             Dictionary<AnalysesType, ChCoord[]> chsToAnalyze = new Dictionary<AnalysesType, ChCoord[]>();
             // Automatic artifact detection picks its channels among these, also with manual noise.
