@@ -358,6 +358,12 @@ namespace CybeNix.GUI.UserControls
         /// </summary>
         void MeaResults_ResultsChanged(object sender, CybeNix.DataStorage.MeaResults.ResultsChangedEventArgs e)
         {
+            // The detection raises this on its own thread: the control is drawn on the UI thread.
+            if (InvokeRequired)
+            {
+                BeginInvoke(new CybeNix.DataStorage.MeaResults.ResultsChangedEventHandler(MeaResults_ResultsChanged), sender, e);
+                return;
+            }
             if (e.AnalysesType != AnalysesType.SpikeDetection)
                 return;
             if (this.Visible)

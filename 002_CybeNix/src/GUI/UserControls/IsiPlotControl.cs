@@ -371,6 +371,12 @@ namespace CybeNix.GUI.UserControls
         /// </summary>
         private void Results_Changed(object sender, MeaResults.ResultsChangedEventArgs e)
         {
+            // The detection raises this on its own thread: the control is drawn on the UI thread.
+            if (InvokeRequired)
+            {
+                BeginInvoke(new MeaResults.ResultsChangedEventHandler(Results_Changed), sender, e);
+                return;
+            }
             // Interval histograms depend only on spike detection results.
             if (e.AnalysesType == AnalysesType.SpikeDetection)
             {

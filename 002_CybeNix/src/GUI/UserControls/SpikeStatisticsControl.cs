@@ -767,6 +767,12 @@ namespace CybeNix.GUI.UserControls
         /// <param name="e">specifies the current result type</param>
         private void MeaResults_ResultsChanged(object sender, MeaResults.ResultsChangedEventArgs e)
         {          
+            // The detection raises this on its own thread: the control is drawn on the UI thread.
+            if (InvokeRequired)
+            {
+                BeginInvoke(new MeaResults.ResultsChangedEventHandler(MeaResults_ResultsChanged), sender, e);
+                return;
+            }
             // Only peak-detection results feed this view; other analysis types are ignored.
             switch (e.AnalysesType)
             {
