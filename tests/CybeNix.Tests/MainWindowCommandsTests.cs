@@ -103,7 +103,7 @@ namespace CybeNix.Tests
         }
 
         [Fact]
-        public void Preferences_OkSavesTheRawTracesAndPlotsLineWidthsApart()
+        public void Preferences_OkSavesTheRawTracesAndPlotsLineWidthsApart_AndNotACancelledEdit()
         {
             FieldInfo instanceField = typeof(AppPreferences).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static);
             try
@@ -116,6 +116,13 @@ namespace CybeNix.Tests
                     ((NumericUpDown)typeof(PreferencesForm).GetField("_plotsLineWidthNumericUpDown", Private).GetValue(form)).Value = 1.5m;
                     ((Button)typeof(PreferencesForm).GetField("_okButton", Private).GetValue(form)).PerformClick();
                     Assert.False(form.Visible);
+
+                    // An edit cancelled is not saved by the next OK.
+                    form.Show(window.Form);
+                    ((NumericUpDown)typeof(PreferencesForm).GetField("_rawTracesWidthNumericUpDown", Private).GetValue(form)).Value = 4m;
+                    ((Button)typeof(PreferencesForm).GetField("_cancelButton", Private).GetValue(form)).PerformClick();
+                    form.Show(window.Form);
+                    ((Button)typeof(PreferencesForm).GetField("_okButton", Private).GetValue(form)).PerformClick();
                 });
 
                 // Read back from the file, as at the next start.

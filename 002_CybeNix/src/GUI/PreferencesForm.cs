@@ -2599,8 +2599,8 @@ namespace CybeNix.GUI
       this.Hide();
     }
      /// <summary>
-     /// Only hides the form. Values applied earlier stay applied. Unapplied edits stay in the
-     /// controls, since SetControls runs only in the constructor.
+     /// Only hides the form. Values applied earlier stay applied. Unapplied edits are dropped:
+     /// the controls take the preferences again when the form is shown.
      /// </summary>
      private void CancelButton_Clicked(object sender, EventArgs e)
     { 
@@ -2926,9 +2926,14 @@ namespace CybeNix.GUI
     private void PreferencesForm_VisibleChanged(object sender, EventArgs e)
     {
       // Rechecked each time the form is shown: the buffer count cannot be edited while a closed
-      // loop is mounted. Hiding leaves the last state in place until the next showing.
+      // loop is mounted. Hiding leaves the last state in place until the next showing, when the
+      // controls take the preferences again (an edit cancelled or closed is dropped).
       if (this.Visible)
+      {
         this._closedLoopNBuffersNumericUpDown.Enabled = !AcqController.IsClosedLoopMounted;
+        SetControls();
+        this._applyButton.Enabled = false;
+      }
     }
   }
 }
