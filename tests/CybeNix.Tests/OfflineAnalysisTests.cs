@@ -136,7 +136,7 @@ namespace CybeNix.Tests
                 form.AcceptButton.PerformClick();
                 Assert.True(form.IsDisposed);
 
-                Assert.Equal(Chs.Where(ch => ch.Row <= 2), results.SpikeTrains.Keys.OrderBy(ch => ch.Row).ThenBy(ch => ch.Col));
+                Assert.Equal(Chs.Where(ch => ch.Row <= 2), Sorted(results.SpikeTrains.Keys.ToArray()));
                 foreach (ChCoord ch in results.SpikeTrains.Keys)
                     Assert.Equal(expected[ch], results.GetSpikesTimeStamps(ch));
             });

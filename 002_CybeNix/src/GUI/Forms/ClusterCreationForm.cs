@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.Linq;
 using System.Windows.Forms;
 using CybeNix.Common;
 using CybeNix.GUI.UserControls;
