@@ -184,8 +184,8 @@ namespace BioCAMUSB {
 
                                 string[] HardwareID = (string[])o.GetPropertyValue("HardWareID");
                                 // Reads the four characters after "PID_" and parses them as
-                                // decimal, not hex.
-                                int PID = int.Parse(DeviceID.Substring(DeviceID.IndexOf("PID_") + 4, 4));
+                                // hex.
+                                int PID = Convert.ToInt32(DeviceID.Substring(DeviceID.IndexOf("PID_") + 4, 4), 16);
                                 Version driverVersion;
 
                                 if (HardwareID != null && HardwareID.Length != 0
