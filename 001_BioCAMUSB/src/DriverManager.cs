@@ -288,13 +288,14 @@ namespace BioCAMUSB
                     }
 
                     //parse VID and PID
-                    vid = Convert.ToInt32(lineValue.Substring(VID_PID.Length + 1, 4), 16);
-                    // The hex digits are read at fixed offsets from the start of the line, not
-                    // from where "VID_" was found: characters 5-8 give the vid and 14-17 the pid.
-                    // A line whose characters 5-8 are "04D8" and 14-17 are "0053" yields vid
+                    var vidIdx = lineValue.IndexOf(VID_PID, StringComparison.Ordinal);
+                    vid = Convert.ToInt32(lineValue.Substring(vidIdx + VID_PID.Length, 4), 16);
+                    // The hex digits are read at fixed offsets from where "VID_" was found: the
+                    // four after it give the vid and the four after the following "&PID_" the pid.
+                    // "VID_04D8&PID_0053" yields vid
                     // 0x04D8 = 1240 and pid 0x0053 = 83. A shorter line or non-hex text throws,
                     // and the method returns false.
-                    pid = Convert.ToInt32(lineValue.Substring(VID_PID.Length + 1 + 5 + 4, 4), 16);
+                    pid = Convert.ToInt32(lineValue.Substring(vidIdx + VID_PID.Length + 4 + 5, 4), 16);
                     return true;
                 }
             }
