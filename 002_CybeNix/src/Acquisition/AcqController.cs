@@ -354,9 +354,9 @@ namespace CybeNix.Acquisition {
 			ChangeAcqStatus(AcqStatus.Stop);
 		}
 		public static void Load(int nFrames) {
-			CloseAcquisitionAndRebufferResources();
-
 			if (acqStatus.IsStopped()) {
+				CloseAcquisitionAndRebufferResources();
+
 				meaDevice.AcquisitionProgressChanged -= Load_AcquisitionProgressChanged;
 				meaDevice.AcquisitionProgressChanged += Load_AcquisitionProgressChanged;
 				nFramesToBuffer = nFrames;
@@ -365,7 +365,8 @@ namespace CybeNix.Acquisition {
 				bioCam.EnableAutoSendingOff(nFrames * (long)meaRecInfo.OnRecordingGetNBytesPerAcqFrame());
 				Play();
 				// Set after Play, which has just set PlayRaw, so buffer mode replaces it.
-				ChangeAcqStatus(AcqStatus.PlayRawBufferMode);
+				if (acqStatus.IsPlaying())
+					ChangeAcqStatus(AcqStatus.PlayRawBufferMode);
 			}
 		}
 		private static void Load_AcquisitionProgressChanged(object obj, LongProgressChangedEventArgs e) {
@@ -405,7 +406,8 @@ namespace CybeNix.Acquisition {
 				// Cancel first so the worker loops waiting on the token can end; the joins below
 				// would otherwise block.
 				cancelTokenSource.Cancel();
-				bioCam.DataSendingOff();
+				if (bioCam != null)
+					bioCam.DataSendingOff();
 				if (scheduler != null)
 					scheduler.Dispose();
 				// A thread that joins itself never returns, so the join is skipped when teardown
@@ -602,8 +604,11 @@ namespace CybeNix.Acquisition {
 		private static void OnDeviceStatusChanged(object sender, BioCamDiscoverer.DeviceStatusChangedEventArgs e) {
 			if (e.IsBioCamConnected) {
 				if (e.IsBioCamNew) {
-					if (bioCam != null)
+					if (bioCam != null) {
 						Terminate(false);
+						BioCamDiscoverer.DeviceStatusChanged += OnDeviceStatusChanged;
+						BioCamDiscoverer.AcqBoardConfigurationChanged += OnAcqBoardConfigurationChanged;
+					}
 					bioCam = e.BioCam;
 					bioCam.BioChipStatusChanged	-= OnBioCamStatusChanged;
 					bioCam.BioChipStatusChanged	+= OnBioCamStatusChanged;
