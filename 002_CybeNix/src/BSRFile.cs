@@ -144,7 +144,7 @@ class BsrFile
         {
             _fsSessionResults = new FileStream(file, 
                                                FileMode.Open,
-                                               FileAccess.ReadWrite,
+                                               FileAccess.Read,
                                                FileShare.Read);
             // FileShare.Read lets other processes read the file but not write to it while it is
             // open.
@@ -241,6 +241,11 @@ class BsrFile
     /// </summary>
     public void Save()
     {
+        if (_fsSessionResults == null)
+        {
+            return;
+        }
+
         Cursor.Current = Cursors.WaitCursor;
 
         /* Create a writer to the main file */
