@@ -67,6 +67,9 @@ namespace CybeNix.Common
                             index = _minBoundIndex +
                                 (int)((double)index * cnt / _maxPts) +
                                 (int)((double)cnt / _maxPts);
+                        else if (!_isApplyHighLowLogic)
+                            index = _minBoundIndex +
+                                (int)((double)index * cnt / _maxPts);
                         if (index > 0 && _isApplyHighLowLogic)
                         {
                             _isSameInterval = !_isSameInterval;
