@@ -261,7 +261,10 @@ namespace CybeNix.DataProcessing
             try
             {
                 if (receivedData == null)
+                {
+                    AcqController.Scheduler.SignalCompletion(this.worker);
                     return;
+                }
                 // Only whole frames are kept; trailing bytes that do not fill a frame are dropped.
                 Int32 frameCount = receivedData.Length / meaMask.NBytesAcqFrame;
                 // -1 means no cap. For example, with a cap of 10000, 9500 already buffered and 800
@@ -336,8 +339,8 @@ namespace CybeNix.DataProcessing
                 long frame = startFrame;
                 while (frame < startFrame + nFrames)
                 {
-                    // Cancelling still reaches EnqueueingFinished. An exception only reports and
-                    // leaves the buffer open.
+                    // Cancelling still reaches EnqueueingFinished. An exception is reported and
+                    // also marks the buffer finished.
                     if (cancelToken.IsCancellationRequested)
                         break;
                     if (frame + frCount > startFrame + nFrames)
@@ -350,6 +353,7 @@ namespace CybeNix.DataProcessing
             catch (Exception ex)
             {
                 AppMessagesManager.Instance.AddException(ex);
+                rawBuffer.EnqueueingFinished();
             }
         }
 
