@@ -569,7 +569,7 @@ namespace CybeNix.DataProcessing
                     // Same cap of five channels as ComputeArtifactDetection: 12 StdAndMean
                     // channels add 500 steps, and 3 add 300. A StdAndMean entry in the scheduled
                     // channels is required.
-                    int nOfChsToUse = scheduledChs[deviceIndex][AnalysesType.StdAndMean].Length > 5 ? 5 : scheduledChs[deviceIndex][AnalysesType.StdAndMean].Length;
+                    int nOfChsToUse = scheduledChs[DeviceIndex][AnalysesType.StdAndMean].Length > 5 ? 5 : scheduledChs[DeviceIndex][AnalysesType.StdAndMean].Length;
                     tasks += 100 * nOfChsToUse;
                     break;
                 case AnalysesType.SpikeDetection:
@@ -1000,8 +1000,8 @@ namespace CybeNix.DataProcessing
                     }
                     if (success)
                     {
-                        // Add throws if this channel is already among the reference channels.
-                        allProcessingParams[deviceIndex].ArtifactDetParams.ReferenceChs.Add(takenChCoords[longestArrayIndex], thresholds[longestArrayIndex]);
+                        // Replaces the threshold if this channel is already among the reference channels.
+                        allProcessingParams[deviceIndex].ArtifactDetParams.ReferenceChs[takenChCoords[longestArrayIndex]] = thresholds[longestArrayIndex];
                         ArtifactTrains.Add(takenChCoords[longestArrayIndex], longestArray);
 
                         int nOfArtifacts = longestArray.Length;
