@@ -128,10 +128,22 @@ namespace CybeNix.DataStorage
             _recInfo = meaRecInfo;
             _signalAnalyzer = signalAnalyzer;
             _firstFrameToStore = startFrame;
+            lock (LOCK)
+                _finished = false;
 
             // Setup runs on a separate task, so this returns before the file exists; startFrame -1
             // means the recording starts with the first chunk stored.
-            Task.Factory.StartNew(StartDataSavingUnsafe);
+            Task.Factory.StartNew(() =>
+            {
+                try
+                {
+                    StartDataSavingUnsafe();
+                }
+                catch (Exception ex)
+                {
+                    OnFinishedStoring(new FinishedStoringEventArgs(ex.Message));
+                }
+            });
         }
 
         public void StopDataSaving()
@@ -139,9 +151,10 @@ namespace CybeNix.DataStorage
             lock (LOCK)
             {
                 _finished = true;
-                // If no chunk has been stored yet, the file is closed and deleted at once.
+                // If the file is set up but no chunk has been stored yet, it is closed and deleted
+                // at once; before the setup, the setup task sees _finished and creates no file.
                 // Otherwise only _finished is set, for the consume cycle to act on.
-                if (!_isStoring)
+                if (!_isStoring && IsSavingActive())
                     StopFileStoring();
             }
         }
@@ -214,6 +227,8 @@ namespace CybeNix.DataStorage
         {
             lock (LOCK)
             {
+                if (_finished)
+                    return;
                 if (_recInfo.IsRecRawStream)
                     _acqRawRecPartMask = _recInfo.OnRecordingGetAcqMask(_recInfo.RawRecChs);
 
@@ -301,12 +316,12 @@ namespace CybeNix.DataStorage
             
             // Stop Event
             bool startingNow = false;
+            bool stopRequested = false;
             lock (LOCK)
             {
                 if (_finished)
-                    return;
-
-                if (!_isStoring)
+                    stopRequested = true;
+                else if (!_isStoring)
                 {
                     _isStoring = true;
                     startingNow = true;
@@ -316,6 +331,13 @@ namespace CybeNix.DataStorage
                     if (_firstFrameToStore == -1)
                         _firstFrameToStore = AcqController.MeaStreamChunkStartPosition;
                 }
+            }
+
+            if (stopRequested)
+            {
+                FlushOutSpikes();
+                OnFinishedStoringSuccessfully();
+                return;
             }
 
             // Start Event
