@@ -564,18 +564,21 @@ namespace CybeNix.DataSupport
                             }
                         }
                     }
-                    // Channels not yet buffered are loaded for the whole request and added beside
-                    // the buffered ones. The buffer range is then set to the request.
+                    // Channels not yet buffered are loaded for the whole buffered range and added
+                    // beside the buffered ones. If nothing is buffered, the request range is used.
                     if (newChCoords.Length > 0)
                     {
-                        StartRawDataLoading(newChCoords, currentStartFrame, currentEndFrame - currentStartFrame);
+                        bool bufferWasEmpty = currentRawData.Count == 0;
+                        long newChsStart = bufferWasEmpty ? currentStartFrame : rawDataBufferingBeginning;
+                        long newChsEnd = bufferWasEmpty ? currentEndFrame : rawDataBufferingEnd;
+                        StartRawDataLoading(newChCoords, newChsStart, newChsEnd - newChsStart);
                         if (openRawStreamThread.IsAlive)
                             openRawStreamThread.Join();
                         if (!rawDataLoadingAborted)
                         {
                             SetRawDataChunk(RawDataMergingTypes.AddNewChs, newChCoords);
-                            rawDataBufferingBeginning = currentStartFrame;
-                            rawDataBufferingEnd = currentEndFrame;
+                            rawDataBufferingBeginning = newChsStart;
+                            rawDataBufferingEnd = newChsEnd;
                         }
                     }
                     // Drops the last loaded rows so they are not held until the next request.
@@ -620,8 +623,9 @@ namespace CybeNix.DataSupport
             }
             catch (Exception ex)
             {
-                // Any exception, including one from a device read or a missing buffered channel,
-                // is logged and reported as an unsuccessful load.
+                // Any exception, such as one from a missing buffered channel, is logged and
+                // reported as an unsuccessful load. A device read failure is logged on the loading
+                // thread and also reported as an unsuccessful load.
                 AppMessagesManager.Instance.AddException(ex);
                 if (loadingFinished != null)
                     loadingFinished(new LoadingFinishedEventArgs(null, false));
@@ -789,7 +793,19 @@ namespace CybeNix.DataSupport
             // currentDevice is read when the thread runs, not at this point. The thread is created
             // even when aborting but started only otherwise, which is why callers test IsAlive
             // before Join.
-            openRawStreamThread = new Thread(new ThreadStart(() => LoadRawDataStream(currentDevice, chCoords, duration)));
+            openRawStreamThread = new Thread(new ThreadStart(() =>
+            {
+                try
+                {
+                    LoadRawDataStream(currentDevice, chCoords, duration);
+                }
+                catch (Exception ex)
+                {
+                    // A failed read is logged and ends the load as aborted.
+                    AppMessagesManager.Instance.AddException(ex);
+                    rawDataLoadingAborted = true;
+                }
+            }));
             if (!rawDataLoadingAborted)
             {
                 openRawStreamThread.Name = "Load raw data";
