@@ -125,7 +125,12 @@ namespace CybeNix
 				catch (IOException)
 				{
 					// If the init process aborts, kill it and show the error
-					upgradeProcess.Kill();
+					try
+					{
+						upgradeProcess.Kill();
+					}
+					catch (InvalidOperationException) { }
+					catch (System.ComponentModel.Win32Exception) { }
 					MessageBox.Show("An error occurred during the initialization procedure.");
 				}
 			}
