@@ -232,8 +232,8 @@ namespace CybeNix.GUI
         }
 
         /// <summary>
-        /// The defaults depend on the source format. For MCRack, only the low and minimum values
-        /// are assigned here.
+        /// The defaults depend on the source format. For MCRack, the high and maximum values
+        /// cover the whole recording.
         /// </summary>
         private void SetXAxis(MeaRecInfo meaRecInfo)
         {
@@ -249,6 +249,8 @@ namespace CybeNix.GUI
                         xAxisLowValDisp = ConstDisplaying.GeneralFileDefaultAxisProp.X_AXIS_MIN_DISP / axisUnit;
 
                         xAxisMinVal = 0;
+                        xAxisHighValDisp = Math.Ceiling((double)(meaRecInfo.NRecFrames / axisUnit));
+                        xAxisMaxVal = xAxisHighValDisp;
                         break;
                     }
                 case DataFileFormat.Brw:
@@ -279,7 +281,7 @@ namespace CybeNix.GUI
 
         /// <summary>
         /// Public, so it can be called again to reset the Y axis for a recording. For MCRack, the
-        /// high and maximum values are not assigned here.
+        /// high and maximum values come from the general defaults.
         /// </summary>
         public void SetYAxis(MeaRecInfo meaRecInfo)
         {
@@ -295,6 +297,8 @@ namespace CybeNix.GUI
                         yAxisLowValDisp = ConstDisplaying.GeneralFileDefaultAxisProp.Y_AXIS_MIN_DISP / axisUnit;
 
                         yAxisMinVal = yAxisLowValDisp;
+                        yAxisHighValDisp = ConstDisplaying.GeneralFileDefaultAxisProp.Y_AXIS_MAX_DISP / axisUnit;
+                        yAxisMaxVal = yAxisHighValDisp;
                         break;
                     }
                 case DataFileFormat.Brw:
