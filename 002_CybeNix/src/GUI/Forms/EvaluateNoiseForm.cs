@@ -424,6 +424,7 @@ namespace CybeNix.GUI.Forms{
                 // latest values, converted to µV. The lower bound is raised to the display
                 // minimum, and the upper bound is capped at the default upper bound, not the
                 // display maximum.
+                upperBoundNumericUpDown.Value = upperBoundNumericUpDown.Maximum;
                 lowerBoundNumericUpDown.Value = lowerBoundValue >= StdAndMeanDefault.ONLINE_MANUALNOISE_DISP_RANGE_STD_MIN
                     ? (decimal)lowerBoundValue
                     : (decimal)StdAndMeanDefault.ONLINE_MANUALNOISE_DISP_RANGE_STD_MIN;
@@ -574,7 +575,7 @@ namespace CybeNix.GUI.Forms{
                 AcqController.RecRepControl.DeviceImageRefreshOnce(_startFrameDeviceImage, _nFramesBinDeviceImage);
                 AcqController.RecRepControl.GraphsRefreshOnce(_startFrameGraphs, _nFramesGraphs);
             }else {
-                long firstRawBufferFrame = _peakDetectionForm.RecRepControl.DataStreamTrackBar.Minimum;
+                long firstRawBufferFrame = 0;
                 //Compute the plotting position because the param _startFrame is the start of the evaluation frame
                 if (_nFramesBinEvaluation >= _nFramesBinDeviceImage){
                     _startFrameEvaluation = firstRawBufferFrame + bufferPosTrackBar.Value;
@@ -695,6 +696,7 @@ namespace CybeNix.GUI.Forms{
                 _peakDetectionForm.RecRepControl.DataStreamTrackBarRangeChanged -= DataStreamTrackBarRangeChanged;
                 _peakDetectionForm = null;
             }
+            CommandsControl.Instance.SelectedChannelsChanged -= SelectedChsForLayoutChanged;
             base.OnFormClosed(e);
         }
         #endregion events
