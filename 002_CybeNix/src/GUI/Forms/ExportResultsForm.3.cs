@@ -267,9 +267,10 @@ namespace CybeNix.GUI.Forms
                         int.MaxValue.ToString () + " frames (" +
                         this.meaRecInfo.FramesToSec (int.MaxValue).ToString ("0.00") + " s).";
 
-                    // NEX time stamps are int frame counts, so an interval starting past
+                    // NEX time stamps are int frame counts, so an interval starting or ending past
                     // int.MaxValue is flagged in the dry run.
-                    if (this.timeIntervals[intervalInd].Begin > int.MaxValue)
+                    if (this.timeIntervals[intervalInd].Begin > int.MaxValue ||
+                        this.timeIntervals[intervalInd].End > int.MaxValue)
                         valParams.AddInvalidInterval (outOfRangeMsg, this.timeIntervals[intervalInd], fileTag);
                 }
 
@@ -300,7 +301,7 @@ namespace CybeNix.GUI.Forms
                         var spikesFile = new FileData ();
                         spikesFile.Version = 100;
                         // The int casts depend on the dry run having flagged intervals that begin
-                        // past int.MaxValue.
+                        // or end past int.MaxValue.
                         spikesFile.Beg = (int)this.timeIntervals[intervalInd].Begin;
                         spikesFile.End = (int)this.timeIntervals[intervalInd].End;
                         // The sampling rate is the time stamp frequency, so frame indices serve
