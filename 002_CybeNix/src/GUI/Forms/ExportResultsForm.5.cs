@@ -135,7 +135,7 @@ namespace CybeNix.GUI.Forms
                         string tmpFile = CybeNix.BWApp.TempPath + Guid.NewGuid().ToString() + ".tmp";
                         // CreateNew throws if the file already exists; the GUID name keeps each
                         // run's file separate.
-                        using (FileStream stream = new FileStream(tmpFile, FileMode.CreateNew, FileAccess.ReadWrite))
+                        using (FileStream stream = new FileStream(tmpFile, FileMode.CreateNew, FileAccess.ReadWrite, FileShare.Read, 4096, FileOptions.DeleteOnClose))
                         {
                             // Building the matrix takes 75% of this interval's progress and
                             // writing takes 25%. iterationsProgress is used without a null check,
@@ -251,6 +251,7 @@ namespace CybeNix.GUI.Forms
                 int position2 = 2 * LayoutNRows * LayoutNCols * nFrames;
                 if (stream.Length < position2 + 1)
                 {
+                    stream.SetLength(position2);
                     stream.Position = position2;
                 }
 
