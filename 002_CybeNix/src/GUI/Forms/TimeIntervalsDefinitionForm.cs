@@ -497,6 +497,8 @@ namespace CybeNix.GUI.Forms
                         // Zero-length pairs are removed by index from both arrays together, which
                         // keeps them aligned.
                         var equalIdx = new List<int>();
+                        if (newBegins.Length > newEnds.Length)
+                            newBegins = (long[])Common.Utilities.ManageArrays.TrimArray(newBegins, newEnds.Length);
                         for (int i = 0; i < newBegins.Length; i++)
                             if (newBegins[i] == newEnds[i]) equalIdx.Add(i);
 
