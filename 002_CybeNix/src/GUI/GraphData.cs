@@ -300,8 +300,8 @@ namespace CybeNix.GUI
             return index;
         }
         /// <summary>
-        /// Only linkedObjects and assets are replaced by empty arrays. graphs and filteredLists
-        /// keep their length, so NGraphs and IsEmpty still count the disposed controls.
+        /// All four arrays are replaced by empty arrays after the controls are disposed, so they
+        /// stay parallel and IsEmpty is true.
         /// </summary>
         public void DisposeAll()
         {
@@ -312,6 +312,8 @@ namespace CybeNix.GUI
                 if (filteredLists[i] != null)
                 { filteredLists[i] = null; }
             }
+            graphs = new ZedGraphControl[0];
+            filteredLists = new FilteredPeakDetectedPointList[0];
             linkedObjects = new object[0];
             assets = new GraphAssets[0];
         }
@@ -322,8 +324,7 @@ namespace CybeNix.GUI
             if (index == -1)
                 throw new ArgumentException("the specified graph is not contained within GraphData.");
 
-            // After DisposeAll, linkedObjects is empty while graphs keeps its entries, so a valid
-            // graph index may not fit linkedObjects.
+            // An empty linkedObjects has no entry for any graph index.
             if (linkedObjects.Length != 0)
             {
                 if (linkedObjects[index] != null)
@@ -344,12 +345,13 @@ namespace CybeNix.GUI
         /// <param name="type">Object type</param>
         public bool IsLinkedObjectOfType(Type type)
         {
-            // This compares the element type of the array itself, not of its entries. An array
-            // created here as object[] reports typeof(object) even when it holds ChCoord items.
+            // True when the element type of the array is the given type, or when every entry is
+            // exactly of that type.
             if (linkedObjects == null || linkedObjects.Length == 0)
                 return false;
             else
-                return linkedObjects.GetType().GetElementType() == type;
+                return linkedObjects.GetType().GetElementType() == type ||
+                    linkedObjects.All(item => item != null && item.GetType() == type);
         }
         /// <summary>
         /// Whether a particular button is enabled for the active specific <see cref="AnalysisPage"/>.
