@@ -281,7 +281,7 @@ namespace CybeNix.GUI
         private int ReturnNGraphs(Control control)
         {
             // A page without graphs gives 0 here, whereas GetGraphs throws for it.
-            if (!_graphsData.ContainsKey(control)) return 0;
+            if (control == null || !_graphsData.ContainsKey(control)) return 0;
             return _graphsData[control].NGraphs;
         }
 
@@ -1078,7 +1078,7 @@ namespace CybeNix.GUI
                                         // 300 = 700.
                                         boxObj.Location.X = artifact.Start >= pane.XAxis.Scale.Min ? artifact.Start : pane.XAxis.Scale.Min;
                                         boxObj.Location.Width = artifact.End <= pane.XAxis.Scale.Max ?
-                                                                artifact.End - artifact.Start :
+                                                                artifact.End - Math.Max(artifact.Start, pane.XAxis.Scale.Min) :
                                                                 pane.XAxis.Scale.Max - Math.Max(artifact.Start, pane.XAxis.Scale.Min);
                                     }
                                 }
