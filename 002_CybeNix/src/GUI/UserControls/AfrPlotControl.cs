@@ -330,6 +330,8 @@ namespace CybeNix.GUI.UserControls
         {
             if (Visible && (DesignMode || invalidated || IsNewSettings()))
             {
+                genAnalysisSettings = UserSettings.Instance.genAnalysisSettings.Clone();
+                fraSettings = (FraSettings)UserSettings.Instance.fraSettings.Clone();
                 Redraw();
             }
         }
