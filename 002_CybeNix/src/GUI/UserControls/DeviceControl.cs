@@ -213,6 +213,7 @@ namespace CybeNix.GUI.UserControls
                 AnalysisPage ap = (st == this.replayerRawViewTabPage) ? AnalysisPage.ReplayViewRawTabPage :
                                   (st == this.spikeStatisticsTabPage) ? AnalysisPage.SpikeStatisticsTabPage :
                                   (st == this.rasterTabPage) ? AnalysisPage.RasterTabPage :
+                                  (st == this.fraTabPage) ? AnalysisPage.AfrTabPage :
                                   (st == this.isiTabPage) ? AnalysisPage.IsiTabPage : (AnalysisPage)(-1);
 
                 return ap;
@@ -386,6 +387,8 @@ namespace CybeNix.GUI.UserControls
         {
             if (disposing && (this.components != null))
                 this.components.Dispose();
+
+            CommandsControl.Instance.SelectedChannelsChanged -= new CommandsControl.SelectedChannelsChangedEventHandler(CommandsControl_SelectedChannelsChanged);
 
             base.Dispose(disposing);
             if (this.graphsHandler != null)
