@@ -800,6 +800,8 @@ namespace CybeNix.GUI.UserControls
 
             
             e.DrawString(label, font, solidbrush, drawHorStartPos, drawVerStartPos);
+            solidbrush.Dispose();
+            font.Dispose();
         }
 
         /// <summary>
@@ -918,8 +920,8 @@ namespace CybeNix.GUI.UserControls
 
                 for (int i = 0; i < selsm.Length; i++)
                 {
-                    int row = (selsm[i].Row - selsm[0].Row) / height;
-                    int col = (selsm[i].Col - selsm[0].Col) / width;
+                    int row = differentRows.Count(r => r < selsm[i].Row);
+                    int col = differentCols.Count(c => c < selsm[i].Col);
                     System.Drawing.Color actualColor = GetCellFillColor(selsm[i].Row - 1, selsm[i].Col - 1);
                     GraphicUtilities.DrawArea(returnBitmapData, col * channelWidth, (col + 1) * channelWidth - 1, row * channelHeight, (row + 1) * channelHeight - 1, actualColor);
 
