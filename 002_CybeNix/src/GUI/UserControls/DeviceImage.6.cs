@@ -730,6 +730,8 @@ namespace CybeNix.GUI.UserControls
         /// </summary>
         private void TimerTick(Object sender, EventArgs e)
         {
+            if (this.imageList.Images.Count == 0)
+                return;
             this.currImgIdx++;
             // Wraps the index. With 4 images it goes 1, 2, 3, 0, so the first tick after starting
             // shows image 1, not image 0.
