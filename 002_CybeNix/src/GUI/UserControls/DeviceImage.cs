@@ -869,7 +869,7 @@ namespace CybeNix.GUI.UserControls
             UpdateStatusColor();
             InvalidateImage();
             if (clustersChangedHandler != null)
-                clustersChangedHandler(this, new ClustersChangedEventArgs(clusters.ToArray()));
+                clustersChangedHandler(this, new ClustersChangedEventArgs(this.clusters.ToArray()));
         }
 
         /// <summary>
