@@ -67,6 +67,7 @@ namespace CybeNix.GUI.UserControls
             this.ClearClusterChannels(clusterIndex, false);
 
             clusters.RemoveAt(clusterIndex);
+            this.RebuildClusterMap();
 
             if (!refreshChMap)
                 return;
@@ -327,6 +328,7 @@ namespace CybeNix.GUI.UserControls
             // -1 only while no hit has been seen yet. Example: other clusters 0 and 2 hold the
             // channel and 1 doesn't, so the cell goes 0, stays 0, then becomes 2.
             bool chHasBeenFound = false;
+            channelIds[chCoords.Row - 1][chCoords.Col - 1] = -1;
 
             for (int i = 0; i < clusters.Count; i++)
             {
