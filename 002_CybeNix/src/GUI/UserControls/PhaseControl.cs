@@ -226,6 +226,8 @@ namespace CybeNix.GUI.UserControls
         public bool ContainsAnyResults()
         {
             bool containsResults = false;
+            if (deviceControls.Count == 0)
+                return containsResults;
             if (singleDevice)
             {
                 DeviceControl devCtl = (DeviceControl)this.Controls["deviceControl"];
@@ -255,6 +257,8 @@ namespace CybeNix.GUI.UserControls
         public bool ContainsNewResults()
         {
             bool newResultsExist = false;
+            if (deviceControls.Count == 0)
+                return newResultsExist;
             if (singleDevice)
             {
                 DeviceControl devCtl = (DeviceControl)this.Controls["deviceControl"];
