@@ -87,6 +87,7 @@ namespace CybeNix.GUI.UserControls
         void tetanusCheckBox_CheckedChanged(object sender, EventArgs e)
         {
             bool isDetectTetanus = this.tetanusCheckBox.Checked;
+            UserSettings.Instance.psaSettings.detectTetanus = isDetectTetanus;
             if (isDetectTetanus)
             {
                 this.tetanusFreqLabel.Enabled = true;
