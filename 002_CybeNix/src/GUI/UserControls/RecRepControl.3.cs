@@ -343,7 +343,7 @@ namespace CybeNix.GUI.UserControls
                     // built before being handed over.
                     this.BeginInvoke(new MethodInvoker(delegate
                                                            {
-                                DrawRawTrace(displayedData, chsToRead, chsToRead.Length / 2);
+                                DrawRawTrace(displayedData, chsToRead, displayedData.x.Length / 2);
                             }));
                 }
                 return;
@@ -389,7 +389,7 @@ namespace CybeNix.GUI.UserControls
 
                     this.BeginInvoke(new MethodInvoker(delegate
                                                            {
-                                DrawRawTrace(displayedData, chsToRead, chsToRead.Length / 2);
+                                DrawRawTrace(displayedData, chsToRead, displayedData.x.Length / 2);
                             }));
                 }
             }
