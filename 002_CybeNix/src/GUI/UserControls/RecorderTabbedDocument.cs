@@ -171,7 +171,7 @@ namespace CybeNix.GUI.UserControls
             // stored values are left as they were.
             if (recRepControl.IsInitialized)
             {
-                UserSettings.Instance.rrdSettings.minimumDisplayedVoltage = recRepControl.AxisConfiguration.XAxisLowVal;
+                UserSettings.Instance.rrdSettings.minimumDisplayedVoltage = recRepControl.AxisConfiguration.YAxisLowVal;
                 UserSettings.Instance.rrdSettings.maximumDisplayedVoltage = recRepControl.AxisConfiguration.YAxisHighVal;
                 UserSettings.Instance.rrdSettings.displayedValueVoltageUnitMeasure = recRepControl.AxisConfiguration.YAxisUnitMeasure;
                 UserSettings.Instance.rrdSettings.colorGradient =
