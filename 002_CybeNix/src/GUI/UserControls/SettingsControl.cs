@@ -390,7 +390,8 @@ namespace CybeNix.GUI.UserControls
                         // 25, so panels start at y = 25.
                         crt.Location = new Point(0, upperToolStrip.Bottom);
                         crt.Size = new Size(this.Width, crt.Height);
-                        this.Height = crt.Height + 26;
+                        if (attributes.AnalysesPages.Contains(analysisTabPage))
+                            this.Height = crt.Height + 26;
                     }
                 }
             }
