@@ -139,6 +139,10 @@ namespace CybeNix.GUI.UserControls
         /// </summary>
         private void Redraw_proc()
         {
+            // Nothing has been computed until Redraw has found peak-detection results.
+            if (chCoords == null)
+                return;
+
             // Defines the isolated clusters and adds them to the list (from user cluster addition).
             PostUserClusters(deviceControl.MeaResults.UserClusters);           
             
