@@ -21,8 +21,8 @@ namespace CybeNix.GUI.UserControls
         private bool mousePressed = false;
 
         /// <summary>
-        /// Last splitter distance seen while neither panel was collapsed, used by both buttons to
-        /// restore. It stays 0 until such a move happens.
+        /// Last splitter distance seen while neither panel was collapsed, saved on a splitter move
+        /// and when a button collapses a panel; used by both buttons to restore.
         /// </summary>
         private int prevSpDist;
 
@@ -197,14 +197,20 @@ namespace CybeNix.GUI.UserControls
                     if (base.SplitterDistance >= base.Width - base.SplitterWidth - 1)
                         base.SplitterDistance = prevSpDist;
                     else if (base.SplitterDistance > 1)
+                    {
+                        prevSpDist = base.SplitterDistance;
                         base.SplitterDistance = 1;
+                    }
                 }
                 else
                 {
                     if (base.SplitterDistance >= base.Height - base.SplitterWidth - 1)
                         base.SplitterDistance = prevSpDist;
                     else if (base.SplitterDistance > 1)
+                    {
+                        prevSpDist = base.SplitterDistance;
                         base.SplitterDistance = 1;
+                    }
                 }
             }
             else if (this.rectP2.Contains(e.Location) && wasMousePressed)
@@ -216,14 +222,20 @@ namespace CybeNix.GUI.UserControls
                     if (base.SplitterDistance <= 1)
                         base.SplitterDistance = prevSpDist;
                     else if (base.SplitterDistance < base.Width - base.SplitterWidth - 1)
+                    {
+                        prevSpDist = base.SplitterDistance;
                         base.SplitterDistance = base.Width - base.SplitterWidth - 1;
+                    }
                 }
                 else
                 {
                     if (base.SplitterDistance <= 1)
                         base.SplitterDistance = prevSpDist;
                     else if (base.SplitterDistance < base.Height - base.SplitterWidth - 1)
+                    {
+                        prevSpDist = base.SplitterDistance;
                         base.SplitterDistance = base.Height - base.SplitterWidth - 1;
+                    }
                 }
             }
             else
@@ -246,56 +258,61 @@ namespace CybeNix.GUI.UserControls
             {
                 Color colAux = hoverOnP1 ? Color.Black : arrowColor;
                 if (hoverOnP1)
-                    g.FillRectangle(new SolidBrush(Color.LightGray), rectP1);
-                g.DrawRectangle(new Pen(arrowColor), rectP1);
+                    using (SolidBrush b = new SolidBrush(Color.LightGray)) g.FillRectangle(b, rectP1);
+                using (Pen p = new Pen(arrowColor)) g.DrawRectangle(p, rectP1);
 
                 Matrix m = new Matrix();
                 m.Translate(Panel1.Width + (rectH / 2) - 2, (Panel1.Height / 2) - (rectW / 2) - 3);
                 g.Transform = m;
-                g.FillPolygon(new SolidBrush(colAux), up_right);
+                m.Dispose();
+                using (SolidBrush b = new SolidBrush(colAux)) g.FillPolygon(b, up_right);
 
                 colAux = hoverOnP2 ? Color.Black : arrowColor;
                 // Reset to identity so the second rectangle is drawn in control coordinates rather
                 // than shifted by the previous arrow's offset.
-                g.Transform = new Matrix();
+                g.ResetTransform();
                 if (hoverOnP2)
-                    g.FillRectangle(new SolidBrush(Color.LightGray), rectP2);
-                g.DrawRectangle(new Pen(arrowColor), rectP2);
+                    using (SolidBrush b = new SolidBrush(Color.LightGray)) g.FillRectangle(b, rectP2);
+                using (Pen p = new Pen(arrowColor)) g.DrawRectangle(p, rectP2);
 
                 m = new Matrix();
                 m.Translate(Panel1.Width + (rectH / 2) - 1, (Panel1.Height / 2) + (rectW / 2) - 3);
                 g.Transform = m;
-                g.FillPolygon(new SolidBrush(colAux), up_left);
+                m.Dispose();
+                using (SolidBrush b = new SolidBrush(colAux)) g.FillPolygon(b, up_left);
             }
             else
             {
                 Color colAux = hoverOnP1 ? Color.Black : arrowColor;
                 if (hoverOnP1)
-                    g.FillRectangle(new SolidBrush(Color.LightGray), rectP1);
-                g.DrawRectangle(new Pen(arrowColor), rectP1);
+                    using (SolidBrush b = new SolidBrush(Color.LightGray)) g.FillRectangle(b, rectP1);
+                using (Pen p = new Pen(arrowColor)) g.DrawRectangle(p, rectP1);
 
                 Matrix m = new Matrix();
                 m.Translate((Panel1.Width / 2) - (rectW / 2) - 3, Panel1.Height + 1);
                 g.Transform = m;
+                m.Dispose();
                 if (hoverOnP1)
-                    g.FillPolygon(new SolidBrush(Color.Black), dn_left);
+                    using (SolidBrush b = new SolidBrush(Color.Black)) g.FillPolygon(b, dn_left);
                 else
-                    g.FillPolygon(new SolidBrush(arrowColor), dn_left);
+                    using (SolidBrush b = new SolidBrush(arrowColor)) g.FillPolygon(b, dn_left);
                 
                 colAux = hoverOnP2 ? Color.Black : arrowColor;
-                g.Transform = new Matrix();
+                g.ResetTransform();
                 if (hoverOnP2)
-                    g.FillRectangle(new SolidBrush(Color.LightGray), rectP2);
-                g.DrawRectangle(new Pen(arrowColor), rectP2);
+                    using (SolidBrush b = new SolidBrush(Color.LightGray)) g.FillRectangle(b, rectP2);
+                using (Pen p = new Pen(arrowColor)) g.DrawRectangle(p, rectP2);
 
                 m = new Matrix();
                 m.Translate((Panel1.Width / 2) + (rectW / 2) - 1, Panel1.Height + 1);
                 g.Transform = m;
+                m.Dispose();
                 if (hoverOnP2)
-                    g.FillPolygon(new SolidBrush(Color.Black), left_logo);
+                    using (SolidBrush b = new SolidBrush(Color.Black)) g.FillPolygon(b, left_logo);
                 else
-                    g.FillPolygon(new SolidBrush(arrowColor), left_logo);
+                    using (SolidBrush b = new SolidBrush(arrowColor)) g.FillPolygon(b, left_logo);
             }
+            g.Dispose();
             base.OnPaint(e);
         }
         protected override void Dispose(bool disposing)
