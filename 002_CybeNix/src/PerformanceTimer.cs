@@ -61,7 +61,7 @@ static class PerformanceTimer
         else
         {
             long meanTicks = 0;
-            for (int j = 1; j < spans.Count; j++)
+            for (int j = 0; j < spans.Count; j++)
                 meanTicks += spans[j].Ticks;
             TimeSpan meanSpan = new TimeSpan(meanTicks / spans.Count);
             // spanReportForm is set only here and never cleared, so just the first lap report
