@@ -85,8 +85,8 @@ namespace TALTENIA.SchoolSoundSystem
             int ms = 0;
             if (ShowMilliseconds)
             {
-                // While milliseconds are shown, the seconds part must contain a '.'.
-                if (!int.TryParse(ss[1], out ms))
+                // A seconds part without a '.' gives 0 milliseconds.
+                if (ss.Length < 2 || !int.TryParse(ss[1], out ms))
                 {
                     ms = 0;
                 }
@@ -370,7 +370,7 @@ namespace TALTENIA.SchoolSoundSystem
 
         private void TheTimeBox_Clicked(object sender, EventArgs e)
         {
-            ValidateAndUpdateTime(); 
+            ValidateEntries(sender, e);
         }
 
         private void TheTimeBox_TextChanged(object sender, EventArgs e)
@@ -378,7 +378,7 @@ namespace TALTENIA.SchoolSoundSystem
             if (isSettingText)
             {
                 isSettingText = false;
-                ValidateAndUpdateTime();
+                ValidateEntries(sender, e);
             }
         }
 
@@ -418,7 +418,7 @@ namespace TALTENIA.SchoolSoundSystem
 
                 if (ShowMilliseconds)
                 {
-                    UpdateText(vals[0], vals[1], ssms[0], ssms[1]);
+                    UpdateText(vals[0], vals[1], ssms[0], ssms.Length > 1 ? ssms[1] : "");
                 }
                 else
                 {
@@ -446,7 +446,7 @@ namespace TALTENIA.SchoolSoundSystem
 
                 if (ShowMilliseconds)
                 {
-                    UpdateText(vals[0], vals[1], ssms[0], ssms[1]);
+                    UpdateText(vals[0], vals[1], ssms[0], ssms.Length > 1 ? ssms[1] : "");
                 }
                 else
                 {
@@ -474,7 +474,7 @@ namespace TALTENIA.SchoolSoundSystem
 
                 if (ShowMilliseconds)
                 {
-                    UpdateText(vals[0], vals[1], ssms[0], ssms[1]);
+                    UpdateText(vals[0], vals[1], ssms[0], ssms.Length > 1 ? ssms[1] : "");
                 }
                 else
                 {
@@ -507,8 +507,7 @@ namespace TALTENIA.SchoolSoundSystem
                     var vals = TheTimeBox.Text.Split(":".ToCharArray());
                     var ssms = vals[2].Split(".".ToCharArray());
 
-                    ssms[1] = value.ToString("D3");
-                    UpdateText(vals[0], vals[1], ssms[0], ssms[1]);
+                    UpdateText(vals[0], vals[1], ssms[0], value.ToString("D3"));
                 }
 
             }
