@@ -953,8 +953,8 @@ namespace CybeNixRecorder
                 return false;
             }
 
-            // Combines the two bytes as high*255 + low, the same scheme as GetFirmwareVersion.
-            UInt16 us = (UInt16)(buffer[0] * 255 + buffer[1]);
+            // Combines the two bytes as high*256 + low, matching how SetTemperatureVoltage splits the value.
+            UInt16 us = (UInt16)(buffer[0] * 256 + buffer[1]);
             temp = us;
 
             string mbl = "GetTemperatureVoltage() - Temperature reading successfull. Value : " + Convert.ToString(us);
