@@ -147,6 +147,7 @@ namespace CybeNix.Acquisition
             }
 
             // Stop the board data consumer, and wait for its termination
+            AggregateException consumerError = null;
             if (bufferCancelSource != null)
             {
                 // Tell the consumer to cancel the pending request
@@ -160,17 +161,30 @@ namespace CybeNix.Acquisition
                 catch (AggregateException ex)
                 {
                     // Cancellation shows up as OperationCanceledException and is swallowed; any
-                    // other exception, such as one thrown by a DataAcquired handler, is rethrown.
-                    ex.Flatten().Handle(e => e is OperationCanceledException);
+                    // other exception, such as one thrown by a DataAcquired handler, is rethrown
+                    // once the board is stopped.
+                    try
+                    {
+                        ex.Flatten().Handle(e => e is OperationCanceledException);
+                    }
+                    catch (AggregateException unhandled)
+                    {
+                        consumerError = unhandled;
+                    }
                 }
                 // Cleared so a second Stop does not wait on a finished task again.
                 bufferConsumerTask = null;
                 bufferCancelSource = null;
             }
             // Empty the buffer to be able to launch this->Start() again
-            buffer.RemoveAllValues(this);
+            buffer?.RemoveAllValues(this);
 
             this.StopCore();
+
+            if (consumerError != null)
+            {
+                throw consumerError;
+            }
         }
         public virtual void Close()
         {
@@ -481,7 +495,11 @@ namespace CybeNix.Acquisition
         #region Private Methods
         private void RunBufferConsumer()
         {
-            Thread.CurrentThread.Name = "ACQ - Data from AcqBoard Internal Buffer";
+            // A thread name can only be set once, so it is set only while still unnamed.
+            if (Thread.CurrentThread.Name == null)
+            {
+                Thread.CurrentThread.Name = "ACQ - Data from AcqBoard Internal Buffer";
+            }
             // Uses the same token the task was created with.
             this.ConsumeBuffer(bufferCancelSource.Token);
         }
