@@ -652,6 +652,10 @@ namespace CybeNix.Acquisition
         /// Shared by all instances, because the native library is loaded once per process.
         /// </summary>
         protected static bool isLibInitialized;
+        /// <summary>
+        /// Number of boards opened in this process; the library is released when the last one closes.
+        /// </summary>
+        protected static int nOpenBoards;
 
         public AcqBoardLeonardo(int id)
             : base(id)
@@ -730,6 +734,8 @@ namespace CybeNix.Acquisition
             }
 
             LnrdOpen(index);
+            lock (syncRootStatic)
+                nOpenBoards++;
             Int32 sn = LnrdReadSN();
             // The serial number read from the board's user key is turned into a barcode such as
             // "LEONARDO_10001" and checked against the supported list.
@@ -740,7 +746,7 @@ namespace CybeNix.Acquisition
 
             LnrdMemSettings();
 
-            // If init fails, the board is closed and the library released before the exception is
+            // If init fails, the board is closed and the library released (when no other board is open) before the exception is
             // passed on, so a later open starts from a clean state.
             try
             {
@@ -803,8 +809,8 @@ namespace CybeNix.Acquisition
 
         protected override void CloseCore()
         {
-            // The handle is reset and the library released even when the serial port was set up.
-            // Any later serial call needs SerialInitCore again.
+            // The handle is reset, and the library released once no other board is open, even when
+            // the serial port was set up. Any later serial call needs SerialInitCore again.
             LnrdClose();
 
             leonardoHandle = UInt32.MaxValue;
@@ -813,7 +819,15 @@ namespace CybeNix.Acquisition
 
             isSerialInitialized = false;
 
-            LnrdReleaseLibrary();
+            bool isLastBoard;
+            lock (syncRootStatic)
+            {
+                if (nOpenBoards > 0)
+                    nOpenBoards--;
+                isLastBoard = nOpenBoards == 0;
+            }
+            if (isLastBoard)
+                LnrdReleaseLibrary();
         }
 
         protected override void SerialInitCore(BcSerialPort bcSerialPort)
@@ -1305,7 +1319,7 @@ namespace CybeNix.Acquisition
             if (regkey != null)
             {
                 // The earlier value is saved so it can be put back. If the value was absent, the
-                // cast gives null, and that null is what is written back afterwards.
+                // cast gives null, and the value is removed again afterwards.
                 currentFwDir = (string) regkey.GetValue("firmware");
                 regkey.SetValue("firmware", fwDir);
             }
@@ -1319,7 +1333,12 @@ namespace CybeNix.Acquisition
             // The value is put back before the status is checked, so a failed init still leaves
             // the earlier setting in the registry.
             if (regkey != null)
-                regkey.SetValue("firmware", currentFwDir);
+            {
+                if (currentFwDir != null)
+                    regkey.SetValue("firmware", currentFwDir);
+                else
+                    regkey.DeleteValue("firmware", false);
+            }
             if (status == ArvooRetValueEnum.SUCCESS)
                 Log(LoggingEventType.Information, GetSuccessMessage("Setting capture parameters"),
                     "LnrdCaptureSettingsFull");
