@@ -96,7 +96,7 @@ namespace CybeNix.Acquisition
                     default: msgFilterType = bcConst.Msg_FILTER_CONST_758; break;
                 }
                 return BcSendAndCheckCommand(bcConst.Cmd_SET_FILTER_MODE, msgFilterType,
-                    acqSettings.HpCutOffFrequency == null ? bcConst.Msg_DATA_TYPE_FILTERED : bcConst.Msg_DATA_TYPE_RAW);
+                    acqSettings.HpCutOffFrequency == null ? bcConst.Msg_DATA_TYPE_RAW : bcConst.Msg_DATA_TYPE_FILTERED);
             }            
             return base.BcSetFilterParams(hpCutOffFrequency, bcFrameRate);
         }
