@@ -141,8 +141,8 @@ namespace CybeNix.Acquisition
             _calibratorTask = new Task(Run);
             _dataReceivedEvent = new AutoResetEvent(false);
             _readEndEvent = new AutoResetEvent(false);
-            _calibratorTask.Start();
             _calibrate = true;
+            _calibratorTask.Start();
         }
 
         public void Disable()
@@ -156,6 +156,7 @@ namespace CybeNix.Acquisition
             {
                 _dataReceivedEvent.Set();
                 _calibratorTask.Wait();
+                _readEndEvent.Set();
                 _calibratorTask = null;
                 _dataReceivedEvent.Dispose();
                 _dataReceivedEvent = null;
@@ -177,7 +178,8 @@ namespace CybeNix.Acquisition
 
             lock (_lock)
             {
-                StopCalibration();
+                if (_pressUpDownArrowTask != null && !_pressUpDownArrowTask.IsCompleted && Task.CurrentId != _pressUpDownArrowTask.Id)
+                    CalibrationWaitEnd();
                 StartCalibShortPoint();
             }
             return true;
@@ -257,7 +259,10 @@ namespace CybeNix.Acquisition
                     {
                         //found value between min and max saturation
                         if (++nReachReads == MID_SATURATED_REACH_COUNTER)
+                        {
                             reached = true;
+                            nReachReads = 0;
+                        }
                     }
                     else
                         nReachReads = 0;
