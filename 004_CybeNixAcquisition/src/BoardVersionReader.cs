@@ -140,12 +140,12 @@ internal static class BoardVersionReader
                 msg_bc[0] != BcConst.Imm_HW_FW_VERSION_HEADER[0] ||
                 msg_bc[1] != BcConst.Imm_HW_FW_VERSION_HEADER[1])
                 return false;
-            // Each field is built from two bytes, high byte first, and stays within 0 to 65280, so
+            // Each field is built from two bytes, high byte first, and stays within 0 to 65535, so
             // the Version constructor never sees a negative part.
-            int major = msg_bc[2] * 255 + msg_bc[3];
-            int minor = msg_bc[4] * 255 + msg_bc[5];
-            int build = msg_bc[6] * 255 + msg_bc[7];
-            int revision = msg_bc[8] * 255 + msg_bc[9];
+            int major = msg_bc[2] * 256 + msg_bc[3];
+            int minor = msg_bc[4] * 256 + msg_bc[5];
+            int build = msg_bc[6] * 256 + msg_bc[7];
+            int revision = msg_bc[8] * 256 + msg_bc[9];
             version = new Version(major, minor, build, revision);
             Logger.Log(LoggingEventType.Information,
                 "BioCAM Firmware Version: " + version.Major + "." +
