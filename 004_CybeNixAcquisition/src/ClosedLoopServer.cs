@@ -46,7 +46,9 @@ namespace CybeNix.Acquisition
                 // needed (at least) if you power-off your MEA and then power-on it. Then you don't need to restart Wv->
                 m_currentBuffer = 0;
                 // The header, and so the map size, is rebuilt on every mount; the map itself is
-                // created only when none exists, so an earlier, smaller map is kept.
+                // created only when none exists, and an earlier map too small for the new ring is released first.
+                if (m_accessor != null && m_accessor.Capacity < SharedHeader.DataOffset + (long)(8 + acqSettings.AcqDataChunkLength) * acqSettings.ClosedLoopNBuffers)
+                    Unmount();
                 FillConnectionData(acqSettings.ClosedLoopNBuffers);
                 if (m_memoryMappedFile == null)
                 {
