@@ -201,6 +201,26 @@ namespace CybeNix.Common
                     return None;
                 if (!Char.IsDigit(s, 0))
                 {
+                    int rowStart = 0;
+                    while (!Char.IsDigit(s, rowStart))
+                        rowStart++;
+                    int rowEnd = rowStart;
+                    while (rowEnd < s.Length && Char.IsDigit(s, rowEnd))
+                        rowEnd++;
+                    int colStart = rowEnd;
+                    while (colStart < s.Length && !Char.IsDigit(s, colStart))
+                        colStart++;
+                    if (colStart < s.Length)
+                    {
+                        int colEnd = colStart;
+                        while (colEnd < s.Length && Char.IsDigit(s, colEnd))
+                            colEnd++;
+                        if (rowStart > 0 && s[rowStart - 1] == '-')
+                            rowStart--;
+                        if (colStart > rowEnd + 1 && s[colStart - 1] == '-')
+                            colStart--;
+                        return new ChCoord(Convert.ToInt32(s.Substring(rowStart, rowEnd - rowStart)), Convert.ToInt32(s.Substring(colStart, colEnd - colStart)));
+                    }
                     var chtemp = s.Where(a => Char.IsDigit(a));
                     return new ChCoord(Convert.ToInt32(new string(chtemp.ToArray(), 0, chtemp.Count() / 2)), Convert.ToInt32(new string(chtemp.ToArray(), chtemp.Count() / 2, chtemp.Count() / 2)));
                 }
