@@ -20,6 +20,8 @@ namespace CybeNix.Common
                 do
                 {
                     s = tr.ReadLine();
+                    if (s == null)
+                        return null;
                     // The comment is stripped before trimming, so a line holding only a comment
                     // becomes empty and is skipped.
                     s = Regex.Replace(s, "##.*", "");
