@@ -258,7 +258,7 @@ namespace CybeNix.Common
             // For a value that is not a single named member, such as a combination of flags,
             // ToString gives no field name, so field may be null.
             FieldInfo field = value.GetType().GetField(description);
-            var attribute = (DescriptionAttribute)Attribute.GetCustomAttribute(field, typeof(DescriptionAttribute));
+            var attribute = field == null ? null : (DescriptionAttribute)Attribute.GetCustomAttribute(field, typeof(DescriptionAttribute));
             if (attribute != null)
                 description = attribute.Description;
             return description;
