@@ -20,7 +20,7 @@ namespace CybeNix.Common
             }
         }
 
-        public LimitedQueue(int limit) : base(limit)
+        public LimitedQueue(int limit) : base(limit == -1 ? 0 : limit)
         {
             Limit = limit;
         }
