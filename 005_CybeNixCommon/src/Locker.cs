@@ -13,7 +13,7 @@ namespace CybeNix.Common
                 // Created on first read, then the same instance is returned each time.
                 if (lockerObj == null)
                 {
-                    lockerObj = new object();
+                    System.Threading.Interlocked.CompareExchange(ref lockerObj, new object(), null);
                 }
                 return lockerObj;
             }
