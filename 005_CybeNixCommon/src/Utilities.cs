@@ -1192,24 +1192,45 @@ namespace CybeNix.Common
 				int[] jointIndexes = newIndexes1.Concat(newIndexes2).ToArray();
 
 				// Coordinates are sorted by their lookup-table positions. Afterwards each original
-				// element records its slot in the joined array. A coordinate present in both
-				// inputs is matched to chCoords1 first, so the later entries for the same
-				// coordinate overwrite earlier ones in indexes1, and indexes2 keeps 0 for those
-				// entries.
+				// element records its slot in the joined array. Each joined entry takes the first
+				// unassigned matching element, in chCoords1 first and then in chCoords2.
 				Array.Sort(jointIndexes, jointChCoords);
+				bool[] taken1 = new bool[chs1.Count];
+				bool[] taken2 = new bool[chs2.Count];
 				index = 0;
 				for (int i = 0; i < jointChCoords.Length; i++)
 				{
-					if (chs1.Contains(jointChCoords[i]))
-						indexes1[chs1.IndexOf(jointChCoords[i])] = index;
-					else if (chs2.Contains(jointChCoords[i]))
-						indexes2[chs2.IndexOf(jointChCoords[i])] = index;
+					int k = FindFree(chs1, taken1, jointChCoords[i]);
+					if (k >= 0)
+					{
+						taken1[k] = true;
+						indexes1[k] = index;
+					}
+					else
+					{
+						k = FindFree(chs2, taken2, jointChCoords[i]);
+						if (k >= 0)
+						{
+							taken2[k] = true;
+							indexes2[k] = index;
+						}
+					}
 
 					index++;
 				}
 
 				return jointChCoords;
 
+			}
+
+			private static int FindFree(List<ChCoord> list, bool[] taken, ChCoord ch)
+			{
+				for (int k = 0; k < list.Count; k++)
+				{
+					if (!taken[k] && EqualityComparer<ChCoord>.Default.Equals(list[k], ch))
+						return k;
+				}
+				return -1;
 			}
 
 			public static ChCoord[] GetLastChannelsCoords(ChCoord[] chCoordsList, int numberOfChCoords)
