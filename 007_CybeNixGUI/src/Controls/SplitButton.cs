@@ -956,6 +956,8 @@ namespace CybeNix.GUI.Controls
         private void mainButton_MouseUp(object sender, MouseEventArgs e)
         {
             _mainDown = false;
+            if (ActAsComboBox)
+                _arrowDown = false;
             UpdateColor();
         }
 
@@ -1148,14 +1150,17 @@ namespace CybeNix.GUI.Controls
 
             protected override void RemoveItem(int index)
             {
+                this[index].PropertyChanged -= item_PropertyChanged;
                 base.RemoveItem(index);
                 _splitButton.RemoveButton(index);
             }
 
             protected override void SetItem(int index, SplitButtonItem item)
             {
+                this[index].PropertyChanged -= item_PropertyChanged;
                 base.SetItem(index, item);
                 _splitButton.UpdateButton(index, item);
+                item.PropertyChanged += item_PropertyChanged;
             }
 
             protected override void ClearItems()
