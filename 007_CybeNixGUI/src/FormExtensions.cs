@@ -40,13 +40,24 @@ namespace CybeNix.GUI
             // Picks a dim color that contrasts with the owner: white over a dark back color and
             // black over a light one.
             ownerDimForm.BackColor = owner.BackColor.GetBrightness() < 0.5 ? Color.White : Color.Black;
-            form.FormClosed += (s, args) => ownerDimForm.Close();
+            FormClosedEventHandler closedHandler = (s, args) => ownerDimForm.Close();
+            form.FormClosed += closedHandler;
             // Keeps the dim layer hidden whenever the dialog itself is hidden.
-            form.VisibleChanged += (s, args) => ownerDimForm.Visible = form.Visible;
+            EventHandler visibleHandler = (s, args) => ownerDimForm.Visible = form.Visible;
+            form.VisibleChanged += visibleHandler;
 
             // The dim form must be shown before ShowDialog, which blocks until the dialog closes.
             ownerDimForm.Show();
-            return form.ShowDialog(owner);
+            try
+            {
+                return form.ShowDialog(owner);
+            }
+            finally
+            {
+                form.FormClosed -= closedHandler;
+                form.VisibleChanged -= visibleHandler;
+                ownerDimForm.Close();
+            }
         }
     }
 }
