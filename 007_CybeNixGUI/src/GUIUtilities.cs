@@ -688,7 +688,7 @@ namespace CybeNix.GUI
 
             //If there's a control, take its bounds, else the size of all the screens
             if (control != null)
-                bounds = control.Bounds;
+                bounds = control.Parent != null ? control.Parent.RectangleToScreen(control.Bounds) : control.Bounds;
             else
             {
                 // Starting from the primary screen, the size is extended to the right and bottom
