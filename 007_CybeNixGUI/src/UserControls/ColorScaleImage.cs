@@ -552,6 +552,7 @@ namespace CybeNix.GUI.UserControls
                 }
                 bitmap.UnlockBits(bitmapData);
                 graphics.DrawImage(bitmap, new Point(0, 0));
+                bitmap.Dispose();
 
                 // The button shows only while the mouse is over the control or its menu and no
                 // drag is in progress.
@@ -568,9 +569,11 @@ namespace CybeNix.GUI.UserControls
                         _colorBackButton.G,
                         _colorBackButton.B);
 
-                    graphics.FillRectangle(new SolidBrush(_colorBackButton), _rectangle);
+                    using (SolidBrush brush = new SolidBrush(_colorBackButton))
+                        graphics.FillRectangle(brush, _rectangle);
 
-                    graphics.DrawRectangle(new Pen(_colorShapeButton), _rectangle);
+                    using (Pen pen = new Pen(_colorShapeButton))
+                        graphics.DrawRectangle(pen, _rectangle);
 
                     // Centers the 8x4 triangle horizontally inside the button rectangle and
                     // vertically in the control. Assigning graphics.Transform changes all later
@@ -580,8 +583,10 @@ namespace CybeNix.GUI.UserControls
                         + ((_rectangle.Right - _rectangle.Left) - 8) / 2 + 1, 
                         (this.Height - 4) / 2);
                     graphics.Transform = matrix;
+                    matrix.Dispose();
 
-                    graphics.FillPolygon(new SolidBrush(_colorShapeButton), _customizationButtonPolygon);
+                    using (SolidBrush brush = new SolidBrush(_colorShapeButton))
+                        graphics.FillPolygon(brush, _customizationButtonPolygon);
                 }
             }
             else // Horizontal Scale ---
@@ -604,12 +609,13 @@ namespace CybeNix.GUI.UserControls
                                         _expScaleFactor);
 
                     GraphicUtilities.DrawVerticalLine(bitmapData,
-                        this.Width - x, 0, bitmapData.Height - 1,
+                        this.Width - 1 - x, 0, bitmapData.Height - 1,
                         color);
                 }
 
                 bitmap.UnlockBits(bitmapData);
                 graphics.DrawImage(bitmap, new Point(0, 0));
+                bitmap.Dispose();
 
                 if (!_isExpScaleMouseOn && _isExpScaleChanging
                  && _showCutomizationButton)
@@ -622,17 +628,21 @@ namespace CybeNix.GUI.UserControls
                         _colorBackButton.G,
                         _colorBackButton.B);
 
-                    graphics.FillRectangle(new SolidBrush(_colorBackButton), _rectangle);
+                    using (SolidBrush brush = new SolidBrush(_colorBackButton))
+                        graphics.FillRectangle(brush, _rectangle);
 
-                    graphics.DrawRectangle(new Pen(_colorShapeButton), _rectangle);
+                    using (Pen pen = new Pen(_colorShapeButton))
+                        graphics.DrawRectangle(pen, _rectangle);
 
                     Matrix matrix = new Matrix();
                     matrix.Translate(_rectangle.Left
                         + ((_rectangle.Right - _rectangle.Left) - 8) / 2 + 1,
                         (this.Height - 4) / 2);
                     graphics.Transform = matrix;
+                    matrix.Dispose();
 
-                    graphics.FillPolygon(new SolidBrush(_colorShapeButton), _customizationButtonPolygon);
+                    using (SolidBrush brush = new SolidBrush(_colorShapeButton))
+                        graphics.FillPolygon(brush, _customizationButtonPolygon);
                 }
             }
         }
