@@ -199,7 +199,7 @@ namespace CybeNix.DataProcessing
                 // also runs for rows without channels, where x is empty.
                 int[] y = Functions.DiffBetweenAdjacentElements(x.ToArray<int>());
                 int[] z = Functions.FindOverThreshold(y, 1, true);
-                if (z.Length > 1) { return false; }
+                if (z.Length > 0) { return false; }
             }
 
             // for columns
@@ -239,7 +239,7 @@ namespace CybeNix.DataProcessing
 
                 int[] y = Functions.DiffBetweenAdjacentElements(x.ToArray<int>());
                 int[] z = Functions.FindOverThreshold(y, 1, true);
-                if (z.Length > 1) { return false; }
+                if (z.Length > 0) { return false; }
             }
 
             return true;
