@@ -2170,12 +2170,12 @@ namespace CybeNix.DataProcessing
             count = 0;
 
             int idx;
-            // The counted range is [minVal, maxVal - remainder]. In the example above maxVal
-            // becomes 20 and the cut is 17, so 17 goes into bin 3 and 18 to 23 are not counted.
-            int cMax = maxVal - tmpMizer;
+            // The counted range is [minVal, maxVal). In the example above maxVal
+            // becomes 20, so 19 goes into bin 3 and 20 to 23 are not counted.
+            int cMax = maxVal;
             for (int i = 0; i < data.Length; ++i)
             {
-                if (data[i] >= minVal && data[i] <= cMax)
+                if (data[i] >= minVal && data[i] < cMax)
                 {
                     idx = data[i] - minVal;
                     // Integer division maps an offset to its bin. An offset of 12 with binSize 5
@@ -2215,12 +2215,12 @@ namespace CybeNix.DataProcessing
             count = 0;
 
             double idx;
-            // Values up to maxVal minus the leftover are counted, and anything above that is
+            // Values below maxVal are counted, and anything at or above it is
             // ignored.
-            double cMax = maxVal - tmpVal;
+            double cMax = maxVal;
             for (int i = 0; i < data.Length; ++i)
             {
-                if (data[i] >= minVal && data[i] <= cMax)
+                if (data[i] >= minVal && data[i] < cMax)
                 {
                     idx = data[i] - minVal;
                     hist[(int)(idx / binSize)]++;
@@ -2262,12 +2262,12 @@ namespace CybeNix.DataProcessing
             count = 0;
 
             double idx;
-            double cMax = maxVal - tmpVal;
+            double cMax = maxVal;
             for (int j = 0; j < data.Length; j++)
             {
                 for (int i = 0; i < data[j].Length; ++i)
                 {
-                    if (data[j][i] >= minVal && data[j][i] <= cMax)
+                    if (data[j][i] >= minVal && data[j][i] < cMax)
                     {
                         idx = data[j][i] - minVal;
                         hist[(int)(idx / binSize)]++;
@@ -2337,9 +2337,9 @@ namespace CybeNix.DataProcessing
             while (sortedIdx < sortedData.Length)
             {
                 cData = sortedData[sortedIdx] - offset;
-                // The scan stops at the first value above the cut. Because the data is sorted, no
+                // The scan stops at the first value at or above maxVal. Because the data is sorted, no
                 // later value can fall into a bin.
-                if (cData > (maxVal - tmpVal))
+                if (cData >= maxVal)
                     break;
                 //if the data is in the right range
                 if (cData < amount + binSize)
@@ -2427,8 +2427,16 @@ namespace CybeNix.DataProcessing
                             continue;
                         }
 
-                        // When the current value is not inside the current interval, the next
-                        // interval is tried, and the same value is tested again.
+                        // A value in the gap before the current interval belongs to no bin and is
+                        // skipped.
+                        if (sortedData[dataIdx] < intervals[intervalIdx].Begin)
+                        {
+                            ++dataIdx;
+                            continue;
+                        }
+
+                        // When the current value lies at or after the current interval's End, the
+                        // next interval is tried, and the same value is tested again.
                         intervalIdx++;
                     }
                 }
@@ -3284,6 +3292,7 @@ namespace CybeNix.DataProcessing
             //Creates a new datastructure with of which the keys are in increasing order in the tree, this
             //is done for the sake of simplicity and not in the sake of speed!
             SortedDictionary<long, Char> starts = new SortedDictionary<long, char>();
+            SortedDictionary<long, int> depthChange = new SortedDictionary<long, int>();
 
             //Fills the newly created dictionary with the new key values.
             //Ensures the uniqueness of the key values in the dictionary by checking if there is a key already
@@ -3292,13 +3301,17 @@ namespace CybeNix.DataProcessing
             {
                 foreach (Artifact art in train.Value)
                 {
-                    // The key is the time point, so only the first marker recorded at a given time
-                    // is kept. An artifact starting exactly where another ends keeps whichever
-                    // marker was added first, and the dictionary order decides that.
+                    // The key is the time point, so each time is kept once; its marker is set
+                    // again below from the depth summed in depthChange.
                     if (!starts.ContainsKey(art.Start))
                         starts.Add(art.Start, 's');
                     if (!starts.ContainsKey(art.End))
                         starts.Add(art.End, 'e');
+                    int d;
+                    depthChange.TryGetValue(art.Start, out d);
+                    depthChange[art.Start] = d + 1;
+                    depthChange.TryGetValue(art.End, out d);
+                    depthChange[art.End] = d - 1;
                 }
             }
             
@@ -3308,6 +3321,16 @@ namespace CybeNix.DataProcessing
             char[] vals = new char[starts.Values.Count];
             starts.Keys.CopyTo(keys, 0);
             starts.Values.CopyTo(vals, 0);
+
+            // A marker is 'e' only where the covered span ends. All other markers are set to 's'
+            // so that markers inside a covered span are dropped by the run merge below.
+            int depth = 0;
+            for (int i = 0; i < keys.Length; ++i)
+            {
+                int before = depth;
+                depth += depthChange[keys[i]];
+                vals[i] = (before > 0 && depth == 0) ? 'e' : 's';
+            }
 
             //Joins overlapping artifacts by removing the inner markers of consecutive equal markers.
             ArrayList times = new ArrayList(keys.Length);

@@ -28,10 +28,10 @@ namespace CybeNix.Tests
         public void Functions_HistogramsCountEachValueInItsBin()
         {
             int count;
-            // 0..23 in bins of 5: four bins, the leftover above 17 is not counted.
+            // 0..23 in bins of 5: four bins, the leftover 20..23 is not counted.
             double[] hist = Functions.Histogram(new[] { 0, 4, 5, 12, 17, 18, 23 }, 0, 23, 5, false, out count);
-            Assert.Equal(new double[] { 2, 1, 1, 1 }, hist);
-            Assert.Equal(5, count);
+            Assert.Equal(new double[] { 2, 1, 1, 2 }, hist);
+            Assert.Equal(6, count);
 
             Interval[] bins = Functions.GenerateIntervals(0d, 30d, 10d, 5d);
             double[] sorted = { -1, 0, 9.9, 10, 25, 29.9, 30 };
