@@ -55,10 +55,13 @@ namespace CybeNix.DataProcessing.Scheduling
             else
             {
                // On a restart the previous loop is stopped and awaited before the state is
-               // replaced; the wait happens while holding syncRoot.
+               // replaced; syncRoot is released during the wait so the old loop can exit.
                StopDataReceiving();
                // Wait for the child task to finish (if one exists and it is still running).
+               Monitor.Exit(syncRoot);
+               lockTaken = false;
                autoGoOffWhenReceiverStopped.WaitOne();
+               Monitor.Enter(syncRoot, ref lockTaken);
                autoGoOffWhenReceiverStopped = new AutoResetEvent(false);
 
             }
