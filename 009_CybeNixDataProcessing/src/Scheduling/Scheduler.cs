@@ -354,25 +354,32 @@ namespace CybeNix.DataProcessing.Scheduling
                     if (!rendezvousSignals[follower])
                     {
                         // Leaves resourceLock around SignalAndWait so the partner can enter and
-                        // reach the barrier. The dictionary is read without the lock meanwhile,
-                        // and the lock is taken again before the enumeration continues.
-                        foreach (var pair in rendezvous.Keys)
+                        // reach the barrier. A snapshot of the keys is enumerated, and the lock
+                        // is taken again before the enumeration continues.
+                        foreach (var pair in rendezvous.Keys.ToArray())
                             if (pair.Item1 == follower || pair.Item2 == follower)
                             {
+                                if (disposed)
+                                    return;
+                                if (!rendezvous.ContainsKey(pair))
+                                    continue;
+                                var meeting = rendezvous[pair];
                                 Monitor.Exit(resourceLock);
                                 try
                                 {
-                                    rendezvous[pair].Item1.SignalAndWait(rendezvous[pair].Item2.Token);
+                                    meeting.Item1.SignalAndWait(meeting.Item2.Token);
                                 }
                                 catch (OperationCanceledException)
                                 {
                                     Monitor.Enter(resourceLock);
                                     return;
                                 }
+                                Monitor.Enter(resourceLock);
+                                if (disposed || !rendezvousSignals.ContainsKey(follower))
+                                    return;
                                 // Marks the meeting as done for this cycle; RequestToStart clears
                                 // the mark.
                                 rendezvousSignals[follower] = true;
-                                Monitor.Enter(resourceLock);
                             }
                     }
                 }
