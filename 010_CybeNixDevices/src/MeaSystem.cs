@@ -27,7 +27,7 @@ namespace CybeNix.Devices
 		
 		/// <summary>
 		/// Rebuilds a system from the packed value: the provider comes from the bits above 16, and
-		/// the model is set only for _melreVan. For any other provider, Model stays unset.
+		/// the model is built only for _melreVan. For any other provider, Model is MeaModelBase.Unknown.
 		/// </summary>
 		public static MeaSystem FromBinary(int value)
 		{
@@ -37,6 +37,8 @@ namespace CybeNix.Devices
 			
 			if(result.Provider == MeaProvider._melreVan)
 				result.Model = new MeaModel3Brain{ MeaId = meaId };
+			else
+				result.Model = MeaModelBase.Unknown;
 			
 			return result;
 		}
