@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Drawing;
+using System.Globalization;
 using CybeNix.Common;
 
 namespace CybeNix.DataStorage
@@ -144,6 +145,7 @@ namespace CybeNix.DataStorage
             clusterList = defaultClusters;
             FileStream fileStream = new FileStream(fileName, FileMode.Open, FileAccess.Read);
             StreamReader sr = new StreamReader(fileStream);
+            try
             {
                 {
 
@@ -207,8 +209,7 @@ namespace CybeNix.DataStorage
 
                         for (int i = 0; i < noOfLists; i++)
                         {
-                            // A failure partway leaves clusterList partly filled and the file
-                            // still open.
+                            // A failure partway leaves clusterList partly filled.
                             clusterList[i] = readCluster(sr, currentClusterType);
                         }
                     }
@@ -217,10 +218,13 @@ namespace CybeNix.DataStorage
                         clusterList = defaultClusters;
                     }
                 }
-                sr.Close();
-                fileStream.Close();
 
                 return;
+            }
+            finally
+            {
+                sr.Close();
+                fileStream.Close();
             }
         }
 
@@ -261,7 +265,11 @@ namespace CybeNix.DataStorage
             Color clusterColour;
             // Color.FromName does not throw on unknown names; it returns a colour with zero ARGB
             // values.
-            clusterColour = Color.FromName(CodeTextFileUtil.GetValue(CodeTextFileUtil.ReadNextLine(sr)));
+            string colourName = CodeTextFileUtil.GetValue(CodeTextFileUtil.ReadNextLine(sr));
+            clusterColour = Color.FromName(colourName);
+            int argb;
+            if (!clusterColour.IsKnownColor && int.TryParse(colourName, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out argb))
+                clusterColour = Color.FromArgb(argb);
 
             switch (clusterType)
             {
