@@ -1366,7 +1366,7 @@ namespace CybeNix.DataStorage
             if (this.burstTrains.ContainsKey(chCoordTmp))
             {
                 Burst[] burstTr = this.burstTrains[chCoordTmp];
-                burstCount = burstTr.Length;
+                burstCount = burstTr.Length > 0 ? burstTr.Length : 1;
                 if (burstTr.Length > 0)
                 {
                     //Burt duration in ticks
