@@ -542,10 +542,8 @@ namespace Queues {
             long startingDataNumber;
 
             lock (syncRoot) {
-                // Starts nValues back from the newest value. After an abort the wait returns early
-                // and count may be smaller than nValues, so this start can fall before the oldest
-                // value held.
-                startingDataNumber = lastEnqueuedDataNumber + 1 - nValues;
+                // Starts nValues back from the newest value, but never before the oldest value held.
+                startingDataNumber = Math.Max(lastEnqueuedDataNumber + 1 - nValues, lastEnqueuedDataNumber + 1 - count);
             }
 
             return DequeueValues(consumer, startingDataNumber, nValues, out valuesOver, msTimeout);
@@ -667,7 +665,7 @@ namespace Queues {
 
             long startingDataNumber;
             lock (syncRoot) {
-                startingDataNumber = lastEnqueuedDataNumber + 1 - nValues;
+                startingDataNumber = Math.Max(lastEnqueuedDataNumber + 1 - nValues, lastEnqueuedDataNumber + 1 - count);
             }
 
             return GetValues(startingDataNumber, nValues, out valuesOver, msTimeout);
@@ -980,9 +978,16 @@ namespace Queues {
                 // gives 2 copied to slots 6 and 7 and 3 to slots 0 to 2, leaving head at 3.
                 int firstCopySize = size - head;
                 int secondCopySize = valuesSize - firstCopySize;
+                int sourceIndex = 0;
+                if (secondCopySize > size) { // only the last size values can remain in the buffer
+                    sourceIndex = valuesSize - size;
+                    head = (head + sourceIndex % size) % size;
+                    firstCopySize = size - head;
+                    secondCopySize = size - firstCopySize;
+                }
 
-                Array.Copy(values, 0, buffer, head, firstCopySize);                 // completing this copy cycle
-                Array.Copy(values, firstCopySize, buffer, 0, secondCopySize);       // copying compementary data            
+                Array.Copy(values, sourceIndex, buffer, head, firstCopySize);                 // completing this copy cycle
+                Array.Copy(values, sourceIndex + firstCopySize, buffer, 0, secondCopySize);       // copying compementary data            
                 head = secondCopySize;                                              // positioning head
             }
             #endregion
