@@ -49,6 +49,7 @@ namespace Queues
         private CancellationToken cancelToken;
         private readonly Object syncRoot = new Object();
         private ManualResetEventSlim mres = new ManualResetEventSlim(false);
+        private ManualResetEventSlim spaceMres = new ManualResetEventSlim(false);
         private ReaderWriterLockSlim rwls = new ReaderWriterLockSlim();
 
         /// <summary>
@@ -435,8 +436,10 @@ namespace Queues
                         {
                             // Reset before Wait so only a Set after this point ends the wait; the
                             // loop re-checks free space after every wakeup.
-                            mres.Reset();
-                            try { mres.Wait(msTimeout[0], cancelToken); }                            
+                            spaceMres.Reset();
+                            if (size - _count >= values.Length)
+                                break;
+                            try { spaceMres.Wait(msTimeout[0], cancelToken); }
                             catch (OperationCanceledException) { return;  }
                             // The elapsed time is measured from the first wait, so the timeout
                             // bounds the whole call and not each wakeup.
@@ -503,7 +506,7 @@ namespace Queues
             try
             {
                 // Last nValues numbers: with last number 20 and nValues 5, reading starts at 16.
-                firstDataNumber = _lastEnqueuedDataNumber + 1 - nValues;
+                firstDataNumber = Math.Max(_lastEnqueuedDataNumber + 1 - nValues, _lastEnqueuedDataNumber + 1 - _count);
             }
             finally { rwls.ExitReadLock(); }
 
@@ -589,7 +592,7 @@ namespace Queues
             long firstDataNumber;
             try
             {
-                firstDataNumber = _lastEnqueuedDataNumber + 1 - nValues;
+                firstDataNumber = Math.Max(_lastEnqueuedDataNumber + 1 - nValues, _lastEnqueuedDataNumber + 1 - _count);
             }
             finally { rwls.ExitReadLock(); }
 
@@ -677,6 +680,7 @@ namespace Queues
             while (nValues > _count && !enqueueingFinished)
             {
                 mres.Reset();
+                if (nValues <= _count || enqueueingFinished) break;
                 // Cancellation propagates as OperationCanceledException to the callers, which
                 // return an empty array.
                 mres.Wait(msTimeout[0], cancelToken);
@@ -705,6 +709,8 @@ namespace Queues
             while (lastRequestedDataNumber > _lastEnqueuedDataNumber && !enqueueingFinished)
             {
                 mres.Reset();
+                if (lastRequestedDataNumber <= _lastEnqueuedDataNumber || enqueueingFinished)
+                    break;
                 mres.Wait(msTimeout[0], cancelToken);
                 if (msTimeout[0] != -1)
                     if ((DateTime.Now.Subtract(start).TotalMilliseconds > msTimeout[0]) && (lastRequestedDataNumber > _lastEnqueuedDataNumber) && !enqueueingFinished)
@@ -921,16 +927,19 @@ namespace Queues
                     minDataNumber = firstDataNumberToDequeue[key];
             
 
-            // Everything from the slowest consumer's position onward is kept for reading.
+            // Everything from the slowest consumer's position onward is kept for reading, up to
+            // the array length.
             _count = (int)(_lastEnqueuedDataNumber - minDataNumber + 1); // actual data inside the queue
+            if (_count > size)
+                _count = size;
             _tail = _head - _count; // updating the tail pointer in the array (last valid available data)
 
             if (_tail < 0) // circularity exceeded
                 _tail = size + _tail;
 
             // if in blocking mode signals the producer by inducing a change in the flag the consume process is waiting for
-            if (IsBlockingOverrun && size - _count >= enqueueSignal)            
-                mres.Set();            
+            if (IsBlockingOverrun && size - _count >= enqueueSignal)
+                spaceMres.Set();
         }
 
         /// <summary>
