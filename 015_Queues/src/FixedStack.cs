@@ -11,8 +11,8 @@ namespace Queues
     public class FixedStack<T>
     {
         /// <summary>
-        /// Push compares Count against this value with equality only, so a zero or negative
-        /// capacity never triggers the drop of the bottom item.
+        /// Push drops bottom items while Count is at or above a positive capacity, so a capacity
+        /// lowered below Count takes effect on the next Push.
         /// </summary>
         private int maxCapacity;
         private TwoWayStack<T> items;
@@ -48,6 +48,7 @@ namespace Queues
             // Dropping the bottom item before the push keeps Count at most maxCapacity; with
             // capacity 3 holding a,b,c, pushing d leaves b,c,d.
             if (Count == maxCapacity) { items.PopBottom(); }
+            while (maxCapacity > 0 && Count >= maxCapacity) { items.PopBottom(); }
             items.PushTop(item);
         }
 
