@@ -99,7 +99,9 @@ namespace Queues
         
         public T[] QueueValuesMux {
             get {
-                return this.GetValuesMuxCB(this.lastEnqueuedDataNumber - this.count + 1, this.count);
+                lock (this.syncRoot) {
+                    return this.GetValuesMuxCB(this.lastEnqueuedDataNumber - this.count + 1, this.count);
+                }
             }
         }
         
@@ -452,6 +454,7 @@ namespace Queues
         public T[][] DequeueValues (long startingDataNumber, int nValues, out bool valuesOver, params int[] msTimeout) {
             try {
                 T[][] reqValues = this.GetValues(startingDataNumber, nValues, out valuesOver, msTimeout);
+                if (reqValues.Length == 0) return reqValues;
                 this.RemoveValues(startingDataNumber + reqValues[0].Length - 1);
                 return reqValues;
             }
@@ -463,6 +466,7 @@ namespace Queues
         public T[][] DequeueValues (long startingDataNumber, int nValues, int[] queueIndexes, out bool valuesOver, params int[] msTimeout) {
             try {
                 T[][] reqValues = this.GetValues(startingDataNumber, nValues, queueIndexes, out valuesOver, msTimeout);
+                if (reqValues.Length == 0) return reqValues;
                 this.RemoveValues(startingDataNumber + reqValues[0].Length - 1);
                 return reqValues;
             }
@@ -514,7 +518,7 @@ namespace Queues
             }
             long startingDataNumber;
             lock (this.syncRoot) {
-                startingDataNumber = this.lastEnqueuedDataNumber + 1 - nValues;
+                startingDataNumber = Math.Max(this.lastEnqueuedDataNumber + 1 - nValues, this.lastEnqueuedDataNumber + 1 - this.count);
             }
             return this.DequeueValues(consumer, startingDataNumber, nValues, out valuesOver, msTimeout);
         }
@@ -536,7 +540,7 @@ namespace Queues
             }
             long startingDataNumber;
             lock (this.syncRoot) {
-                startingDataNumber = this.lastEnqueuedDataNumber + 1 - nValues;
+                startingDataNumber = Math.Max(this.lastEnqueuedDataNumber + 1 - nValues, this.lastEnqueuedDataNumber + 1 - this.count);
             }
             return this.DequeueValues(consumer, startingDataNumber, nValues, queueIndexes, out valuesOver, msTimeout);
         }
@@ -583,6 +587,7 @@ namespace Queues
 
             try {
                 T[][] reqValues = this.GetValues(startingDataNumber, nValues, out valuesOver, msTimeout);
+                if (reqValues.Length == 0) return reqValues;
                 this.RemoveValues(consumer, startingDataNumber + reqValues[0].Length - 1);
                 return reqValues;
             }
@@ -600,6 +605,7 @@ namespace Queues
 
             try {
                 T[][] reqValues = this.GetValues(startingDataNumber, nValues, queueIndexes, out valuesOver, msTimeout);
+                if (reqValues.Length == 0) return reqValues;
                 this.RemoveValues(consumer, startingDataNumber + reqValues[0].Length - 1);
                 return reqValues;
             }
@@ -813,7 +819,7 @@ namespace Queues
             }
             long startingDataNumber;
             lock (this.syncRoot) {
-                startingDataNumber = this.lastEnqueuedDataNumber + 1 - nValues;
+                startingDataNumber = Math.Max(this.lastEnqueuedDataNumber + 1 - nValues, this.lastEnqueuedDataNumber + 1 - this.count);
             }
             return this.GetValues(startingDataNumber, nValues, out valuesOver, msTimeout);
         }
@@ -830,7 +836,7 @@ namespace Queues
             }
             long startingDataNumber;
             lock (this.syncRoot) {
-                startingDataNumber = this.lastEnqueuedDataNumber + 1 - nValues;
+                startingDataNumber = Math.Max(this.lastEnqueuedDataNumber + 1 - nValues, this.lastEnqueuedDataNumber + 1 - this.count);
             }
             return this.GetValues(startingDataNumber, nValues, queueIndexes, out valuesOver, msTimeout);
         }
@@ -1230,12 +1236,10 @@ namespace Queues
                     }
                 });
                 // The second part restarts at slot 0, while its source index continues after the
-                // first nValuesEnd samples. Source samples are indexed relative to i, so the
-                // offset nValuesEnd must already be folded into the i * nQueues term by the
-                // caller's layout.
+                // first nValuesEnd samples, so the source index is offset by nValuesEnd.
                 Parallel.For(0, nValuesBegin, this.po, i => {
                     for (int ix = 0; ix < this.nQueues; ix++) {
-                        this.buffer[ix][i] = values[i * this.nQueues + ix];
+                        this.buffer[ix][i] = values[(nValuesEnd + i) * this.nQueues + ix];
                     }
                 });
                 this.head = nValuesBegin;
