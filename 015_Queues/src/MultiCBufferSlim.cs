@@ -60,7 +60,7 @@ namespace Queues {
 
                 // Each queue's values are placed one block after another: queue i starts at i *
                 // count.
-                for (int i = 0; i < nQueues; i++) Array.Copy(GetValuesCB(initDataNumber, nReqValues, i)[0], 0, reqValues, i * _count, _count);
+                for (int i = 0; i < nQueues; i++) Array.Copy(GetValuesCB(initDataNumber, nReqValues, i)[0], 0, reqValues, i * nReqValues, nReqValues);
                 return reqValues;
             }
         }
@@ -273,12 +273,12 @@ namespace Queues {
                     if (msTimeout.Length == 0) msTimeout = new int[] { -1 };
                     DateTime initTime = DateTime.Now;
 
-                    // The free space is checked again after each wake, since the event is
-                    // manual-reset and shared by readers and writers.
+                    // The free space is checked again after each wake and after each reset.
                     while (queueSize - _count < values[0].Length) {
-                        mres.Reset();
+                        spaceMres.Reset();
+                        if (queueSize - _count >= values[0].Length) break;
                         try {
-                            mres.Wait(msTimeout[0], cancelToken);
+                            spaceMres.Wait(msTimeout[0], cancelToken);
                         } catch(OperationCanceledException) { return; }
                         // The timeout is measured from the first wait over all wakes, not per
                         // wait.
@@ -304,9 +304,10 @@ namespace Queues {
                     DateTime initTime = DateTime.Now;
 
                     while (queueSize - _count < nValuesPerQueue) {
-                        mres.Reset();
+                        spaceMres.Reset();
+                        if (queueSize - _count >= nValuesPerQueue) break;
                         try {
-                            mres.Wait(msTimeout[0], cancelToken);
+                            spaceMres.Wait(msTimeout[0], cancelToken);
                         } catch (OperationCanceledException) { return; }
                         if (msTimeout[0] != -1) { if (DateTime.Now.Subtract(initTime).TotalMilliseconds > msTimeout[0] && queueSize - _count < nValuesPerQueue) throw new QueueTimeoutException(); }
                     }
@@ -357,7 +358,7 @@ namespace Queues {
             try {
                 // Starts nValues before the end, skipping anything the consumer has not read, and
                 // then removes up to the newest value.
-                startingDataNumber = _lastEnqueuedDataNumber + 1 - nValues;
+                startingDataNumber = Math.Max(_lastEnqueuedDataNumber + 1 - nValues, _lastEnqueuedDataNumber + 1 - _count);
             } finally { rwls.ExitReadLock(); }
 
             return DequeueValues(consumer, startingDataNumber, nValues, out valuesOver, msTimeout);
@@ -372,7 +373,7 @@ namespace Queues {
             long startingDataNumber;
             rwls.EnterReadLock();
             try {
-                startingDataNumber = _lastEnqueuedDataNumber + 1 - nValues;
+                startingDataNumber = Math.Max(_lastEnqueuedDataNumber + 1 - nValues, _lastEnqueuedDataNumber + 1 - _count);
             } finally { rwls.ExitReadLock(); }
 
             return DequeueValues(consumer, startingDataNumber, nValues, queueIndexes, out valuesOver, msTimeout);
@@ -537,7 +538,7 @@ namespace Queues {
             try {
                 // Same start as for a dequeue, but nothing is removed, so the consumer's position
                 // does not move.
-                startingDataNumber = _lastEnqueuedDataNumber + 1 - nValues;
+                startingDataNumber = Math.Max(_lastEnqueuedDataNumber + 1 - nValues, _lastEnqueuedDataNumber + 1 - _count);
             } finally { rwls.ExitReadLock(); }
 
             return GetValues(consumer, startingDataNumber, nValues, out valuesOver, msTimeout);
@@ -552,7 +553,7 @@ namespace Queues {
             long startingDataNumber;
             rwls.EnterReadLock();
             try {
-                startingDataNumber = _lastEnqueuedDataNumber + 1 - nValues;
+                startingDataNumber = Math.Max(_lastEnqueuedDataNumber + 1 - nValues, _lastEnqueuedDataNumber + 1 - _count);
             } finally { rwls.ExitReadLock(); }
 
             return GetValues(consumer, startingDataNumber, nValues, queueIndexes, out valuesOver, msTimeout);
@@ -639,9 +640,10 @@ namespace Queues {
             DateTime initTime = DateTime.Now;
 
             while (nValues > _count && !enqueueingFinished) {
-                // The event is reset before each wait, so only a Set after this point wakes the
-                // thread; a Set just before the Reset is lost until the next one.
+                // The event is reset before each wait and the condition is checked again after
+                // the reset, so a Set just before the Reset is not lost.
                 mres.Reset();
+                if (nValues <= _count || enqueueingFinished) break;
                 mres.Wait(msTimeout[0], cancelToken);
                 // The timeout only counts as expired if the condition still fails, so data that
                 // arrives right at the deadline is still returned. A timeout of -1 waits without
@@ -658,6 +660,7 @@ namespace Queues {
 
             while (lastRequestedDataNumber > _lastEnqueuedDataNumber && !enqueueingFinished) {
                 mres.Reset();
+                if (lastRequestedDataNumber <= _lastEnqueuedDataNumber || enqueueingFinished) break;
                 mres.Wait(msTimeout[0], cancelToken);
                 if (msTimeout[0] != -1) { if ((DateTime.Now.Subtract(initTime).TotalMilliseconds > msTimeout[0]) && lastRequestedDataNumber > _lastEnqueuedDataNumber && !enqueueingFinished) throw new QueueTimeoutException(); }
             }
@@ -826,11 +829,10 @@ namespace Queues {
                 Parallel.For(0, nValuesEnd, po, delegate(int i) {
                     for (int j = 0; j < nQueues; j++) buffer[j][_head + i] = values[(i * nQueues) + j];
                 });
-                // The wrapped part goes to slots from 0 on while reading input from its start, so
-                // this relies on nValuesEnd being zero here or the input offset matching the
-                // index.
+                // The wrapped part goes to slots from 0 on, reading input from time index
+                // nValuesEnd on.
                 Parallel.For(0, nValuesBegin, po, delegate(int i) {
-                    for (int j = 0; j < nQueues; j++) buffer[j][i] = values[(i * nQueues) + j];
+                    for (int j = 0; j < nQueues; j++) buffer[j][i] = values[((nValuesEnd + i) * nQueues) + j];
                 });
                 auxHead = nValuesBegin;
             }
@@ -1007,7 +1009,7 @@ namespace Queues {
 
             // Wakes producers blocked on a full buffer only once at least enqueueSignal slots are
             // free, not on every single removal.
-            if (IsBlockingOverrun && queueSize - _count >= enqueueSignal) mres.Set();
+            if (IsBlockingOverrun && queueSize - _count >= enqueueSignal) spaceMres.Set();
         }
         private void UpdateDequeueSignal() {
             // Resets to int.MaxValue before taking the minimum, so the smallest per-consumer
@@ -1030,6 +1032,7 @@ namespace Queues {
         private Dictionary<object, long> firstDataNumberToDequeue;
         private Dictionary<object, int> dequeueSignals;
         private ManualResetEventSlim mres = new ManualResetEventSlim(false);
+        private ManualResetEventSlim spaceMres = new ManualResetEventSlim(false);
         private volatile int enqueueSignal;
         private volatile int dequeueSignal;
         private ReaderWriterLockSlim rwls = new ReaderWriterLockSlim();
