@@ -12,9 +12,9 @@ namespace FwFTPClient
         /// </summary>
         public override string ToString()
         {
-            // Throws NullReferenceException when Version is null, as it is on Empty and on any
+            // Version may be null, as it is on Empty and on any
             // instance created without setting it; ReleaseDate then defaults to DateTime.MinValue.
-            return "V. " + Version.ToString() + " of " + ReleaseDate.ToShortDateString();
+            return "V. " + Version + " of " + ReleaseDate.ToShortDateString();
         }
 
         /// <summary>
