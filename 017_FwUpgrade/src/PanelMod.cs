@@ -23,7 +23,7 @@ namespace FwUpgrade
         protected override void OnPaint(System.Windows.Forms.PaintEventArgs e)
         {
             base.OnPaint(e);
-            e.Graphics.DrawRectangle(new Pen(new SolidBrush(colorBorder), 2), e.ClipRectangle);
+            e.Graphics.DrawRectangle(new Pen(new SolidBrush(colorBorder), 2), this.ClientRectangle);
         }
         #endregion
 
