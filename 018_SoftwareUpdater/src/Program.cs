@@ -400,6 +400,8 @@ namespace SoftwareUpdater
                 psi.RedirectStandardOutput = true;
                 psi.Arguments = string.Format("\"{0}\"", ApplicationPath);
                 Process p = Process.Start(psi);
+                p.BeginOutputReadLine();
+                p.BeginErrorReadLine();
                 p.WaitForExit();
             }
         }
