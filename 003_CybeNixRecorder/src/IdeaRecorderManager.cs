@@ -608,10 +608,10 @@ namespace CybeNixRecorder
                 return false;
             }
 
-            var major = buffer[0] * 255 + buffer[1];
-            var minor = buffer[2] * 255 + buffer[3];
-            var build = buffer[4] * 255 + buffer[5];
-            var revision = buffer[6] * 255 + buffer[7];
+            var major = buffer[0] * 256 + buffer[1];
+            var minor = buffer[2] * 256 + buffer[3];
+            var build = buffer[4] * 256 + buffer[5];
+            var revision = buffer[6] * 256 + buffer[7];
             var bl = new Version(major, minor, build, revision);
             version = bl;
 
