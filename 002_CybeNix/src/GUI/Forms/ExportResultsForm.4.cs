@@ -45,7 +45,7 @@ namespace CybeNix.GUI.Forms {
 					// Beg and End are stored as int in the file, so frames above Int32.MaxValue
 					// can't be represented there.
 					string errorMessage = "The NEX file can't accept spikes which exceed " + Int32.MaxValue + " frames (" + meaRecInfo.FramesToSec(Int32.MaxValue).ToString("0.00") + " s).";
-					if (timeIntervals[i].Begin > Int32.MaxValue) {
+					if (timeIntervals[i].Begin > Int32.MaxValue || timeIntervals[i].End > Int32.MaxValue) {
 						testParams.AddInvalidInterval(errorMessage, timeIntervals[i], exportId);
 					}
 				}
