@@ -722,7 +722,7 @@ namespace CybeNix.GUI.Forms
 
 						// CreateNew with a fresh Guid name means this never reuses an existing
 						// file. The file acts as the backing buffer for the 3D matrix.
-						using(FileStream fileBuffer = new FileStream(tempPath, FileMode.CreateNew, FileAccess.ReadWrite)) {
+						using(FileStream fileBuffer = new FileStream(tempPath, FileMode.CreateNew, FileAccess.ReadWrite, FileShare.Read, 4096, FileOptions.DeleteOnClose)) {
 							// Progress is split 95/5 between filling the buffer and writing the
 							// .mat file.
 							childNestedProgress.SetNextShare(95);
