@@ -988,7 +988,7 @@ namespace CybeNix.GUI.Controls
 
             if (Checked)
             {
-                e.Graphics.DrawRectangle(new Pen(_borderCheckedColor), new Rectangle(e.ClipRectangle.Location, new Size(e.ClipRectangle.Width - 1, e.ClipRectangle.Height - 1)));
+                e.Graphics.DrawRectangle(new Pen(_borderCheckedColor), new Rectangle(0, 0, mainButton.Width - 1, mainButton.Height - 1));
             }
 
             if (mainButton.Image != null)
