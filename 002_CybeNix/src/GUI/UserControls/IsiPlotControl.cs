@@ -361,9 +361,14 @@ namespace CybeNix.GUI.UserControls
         private void IsiPlotControl_VisibleChanged(object sender, EventArgs e)
         {
             // Redraws on becoming visible only if data was invalidated while hidden or settings
-            // differ from the last snapshots. Redraw itself never updates the snapshots.
+            // differ from the last snapshots. Redraw itself never updates the snapshots, so they
+            // are taken here.
             if (Visible == true && !DesignMode && (invalidated || IsDeviceSettingsDifferent() == true))
+            {
+                lastGenAnalysisSettings = (GenAnalysisSettings)UserSettings.Instance.genAnalysisSettings.Clone();
+                lastIsiSettings = (IsiSettings)UserSettings.Instance.isiSettings.Clone();
                 Redraw();
+            }
         }
 
         /// <summary>

@@ -767,7 +767,7 @@ namespace CybeNix.GUI.UserControls
 		private bool SettingsChanged()
 		{
 			// Until both snapshots are taken this returns true, so every visibility change
-			// redraws. mrRasSettings is set only by OnSettingsChanged.
+			// redraws. The snapshots are taken by the settings handlers and on a redraw when shown.
 			if( mrGenAnalysisSettings == null || !mrGenAnalysisSettings.SettingsEqual( UserSettings.Instance.genAnalysisSettings ) || mrRasSettings == null || !mrRasSettings.SettingsEqual( UserSettings.Instance.rasSettings ) )
 				return true;
 			else
@@ -777,7 +777,11 @@ namespace CybeNix.GUI.UserControls
 		private void OnTabPageVisibleChanged( object sender, System.EventArgs e )
 		{
 			if( this.Visible && !this.DesignMode && ( invalidated || SettingsChanged() ) )
+			{
+				mrGenAnalysisSettings			= (GenAnalysisSettings)UserSettings.Instance.genAnalysisSettings.Clone();
+				mrRasSettings					= (RasSettings)UserSettings.Instance.rasSettings.Clone();
 				Redraw();
+			}
 		}
 
 		private void OnZedControlMouseClick( object sender, MouseEventArgs e )

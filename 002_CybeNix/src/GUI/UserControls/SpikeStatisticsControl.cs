@@ -640,6 +640,7 @@ namespace CybeNix.GUI.UserControls
                 // values.
                 if (invalidated)
                 {
+                    settings = (SstSettings)UserSettings.Instance.sstSettings.Clone();
                     Redraw();
                 }
                 else if (settings == null || !settings.SettingsEqual(UserSettings.Instance.sstSettings))
