@@ -221,6 +221,7 @@ namespace CybeNix.GUI.UserControls
         {
             if (disposing)
             {
+                CommandsControl.Instance.SelectedChannelsChanged -= new CommandsControl.SelectedChannelsChangedEventHandler(OnSelectedChannelsChanged);
                 if (components != null)
                 {
                     components.Dispose();
