@@ -22,6 +22,7 @@ namespace CybeNix.Tests
             readonly Queue<byte> replies = new Queue<byte>();
             public readonly List<byte[]> Commands = new List<byte[]>();
             public BcDataProtocol Protocol;
+            public Func<byte[], byte[]> Reply = command => new[] { BcConst.Instance.Cmd_ACK_DONE };
             bool isOpen;
 
             public LoopbackBoard() : base(0) { }
@@ -41,7 +42,8 @@ namespace CybeNix.Tests
             protected override void SerialWriteCore(params byte[] data)
             {
                 Commands.Add(data);
-                replies.Enqueue(BcConst.Instance.Cmd_ACK_DONE);
+                foreach (byte reply in Reply(data))
+                    replies.Enqueue(reply);
             }
             protected override void SerialReadCore(out byte[] data) => SerialReadCore(out data, replies.Count);
             protected override void SerialReadCore(out byte[] data, int maxLength)
@@ -145,6 +147,96 @@ namespace CybeNix.Tests
                 chunkIndex = -1;
             }
             bioCam.Close();
+        }
+
+        [Fact]
+        public void BioCam_ReadsTheBoardsVersionHighByteFirst()
+        {
+            var board = new LoopbackBoard();
+            board.Reply = command =>
+                command.SequenceEqual(BcConst.Imm_GET_HW_VERSION) ? new byte[] { (byte)'2', (byte)'3', 2, 0 } :
+                command.SequenceEqual(BcConst.Imm_GET_FW_VERSION) ? new byte[] { (byte)'2', (byte)'3', 0, 1, 1, 44, 0, 0, 0, 0 } :
+                new[] { BcConst.Instance.Cmd_ACK_DONE };
+            board.Open();
+            var bioCam = new BioCam2();
+            Assert.True(bioCam.Initialize(board));
+            Assert.Equal(new Version(1, 300, 0, 0), bioCam.BioCamVersion.Firmware);
+            bioCam.Close();
+        }
+
+        [Fact]
+        public void Board_AHandlerFailureIsReportedOnce_AndTheBoardStops()
+        {
+            var board = new LoopbackBoard();
+            board.Open();
+            board.InitAcq(new BcDataProtocol(true, true, 1, 1));
+            var handled = new ManualResetEventSlim();
+            board.DataAcquired += (s, e) => { handled.Set(); throw new InvalidOperationException("handler"); };
+            board.Start();
+            board.Acquire(new byte[2]);
+            Assert.True(handled.Wait(5000));
+            Assert.Throws<AggregateException>(() => board.Stop());
+            board.Stop();
+        }
+
+        [Fact]
+        public void Calibration_EndsWhenTheAcquisitionStops()
+        {
+            var board = new LoopbackBoard();
+            board.Open();
+            var bioCam = new BioCam2();
+            Assert.True(bioCam.Initialize(board, new BioCamVersion(new Version(2, 0), new Version(1, 0, 0, 0))));
+            bioCam.SetAcqSettings(new AcqSettings { Roi = TwoRowsRoi });
+            var completed = new ManualResetEventSlim();
+            bioCam.ReferenceOffsetCalibrationCompleted += (s, e) => completed.Set();
+            Assert.True(bioCam.Start());
+            bioCam.StartReferenceOffsetCalibration();
+            var watch = Stopwatch.StartNew();
+            while (bioCam.ReferenceOffset < -3 && watch.ElapsedMilliseconds < 5000)
+                Thread.Sleep(10);
+            Thread.Sleep(50);
+            Assert.True(bioCam.Stop());
+            Assert.True(completed.Wait(5000));
+            bioCam.Close();
+        }
+
+        [Fact]
+        public void ClosedLoop_MountedAgainWithMoreBuffers_TakesEveryChunk()
+        {
+            var settings = new AcqSettings { Roi = TwoRowsRoi };
+            new BioCam2().ComputeAcqFrameRate(settings);
+            settings.EnableClosedLoopMode = true;
+            settings.ClosedLoopNBuffers = 2;
+            var server = new ClosedLoopServer();
+            server.Mount(settings);
+            settings.ClosedLoopNBuffers = 8;
+            server.Mount(settings);
+            var chunk = new byte[settings.AcqDataChunkLength];
+            for (int i = 0; i < 8; i++)
+                server.SendData(i, chunk);
+            Assert.Equal(1, server.ClosedLoopStatus.IterationSoFar);
+            server.Unmount();
+        }
+
+        [Fact]
+        public void DataReceiver_StartedAgainWhileReceiving_EndsTheFirstLoop()
+        {
+            var cancel = new CancellationTokenSource();
+            var receiver = new LastChunkReceiver();
+            var first = new DataTransferProtocol<byte>(cancel.Token, false, 4);
+            var second = new DataTransferProtocol<byte>(cancel.Token, false, 4);
+            first.AddTarget(receiver);
+            second.AddTarget(receiver);
+            var started = new[] { new AutoResetEvent(false), new AutoResetEvent(false) };
+            var loop1 = new Thread(() => receiver.StartDataReceiving(started[0], first)) { IsBackground = true };
+            loop1.Start();
+            Assert.True(started[0].WaitOne(5000));
+            var loop2 = new Thread(() => receiver.StartDataReceiving(started[1], second)) { IsBackground = true };
+            loop2.Start();
+            Assert.True(started[1].WaitOne(5000));
+            Assert.True(loop1.Join(5000));
+            cancel.Cancel();
+            Assert.True(loop2.Join(5000));
         }
 
         [Fact]

@@ -42,6 +42,14 @@ namespace CybeNix.Tests
         }
 
         [Fact]
+        public void ChCoord_FromString_ReadsRowAndColumnOfAnyLength()
+        {
+            Assert.Equal(new ChCoord(1, 12), ChCoord.FromString("Ch 1_12"));
+            Assert.Equal(new ChCoord(12, 5), ChCoord.FromString("Ch 12_5"));
+            Assert.Equal(new ChCoord(1, 5), ChCoord.FromString("Ch 01_05"));
+        }
+
+        [Fact]
         public void TimeIntervals_AreEqualByBoundsAndSortByBegin()
         {
             var intervals = new List<TimeInterval> { new TimeInterval(50, 60), new TimeInterval(0, 10), new TimeInterval(0, 5) };

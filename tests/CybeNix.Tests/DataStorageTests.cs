@@ -3,10 +3,13 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
 using CybeNix.Acquisition;
 using CybeNix.Common;
 using CybeNix.DataProcessing;
 using CybeNix.DataStorage;
+using CybeNix.DataSupport;
 using CybeNix.Devices;
 using Xunit;
 
@@ -108,6 +111,29 @@ namespace CybeNix.Tests
             {
                 Assert.Equal(new short[] { 4095 - 7, 4095 - 2048 }, file.GetRawDigitalData(0, new[] { Chs[1] }, 0, 2)[0]);
                 Assert.Equal(0d, file.GetRawAnalogData(0, new[] { Chs[1] }, 1, 1)[0][0]);
+            }
+        }
+
+        [Fact]
+        public void ChunkLoader_AChannelAddedToTheBufferedOnes_ComesBackOverTheRequestedFrames()
+        {
+            string path = Path.Combine(dir, "rec.brw");
+            TestRecordings.Write(path, Chs, TestRecordings.Noise(4000, Chs.Length));
+            using (ISrcMeaFile file = IOUtilities.LoadBrwSourceMeaDataFile(path))
+            {
+                var loader = new ChunkLoader<short>(new Device(0, file));
+                object finished = null;
+                var done = new AutoResetEvent(false);
+                loader.LoadingFinished += e => { finished = e; done.Set(); };
+                loader.StartLoading(new[] { Chs[0] }, 0, 4000);
+                Assert.True(done.WaitOne(10000));
+                loader.StartLoading(new[] { Chs[0], Chs[1] }, 1000, 2000);
+                Assert.True(done.WaitOne(10000));
+                var data = (Dictionary<ChCoord, short[]>)finished.GetType()
+                    .GetProperty("ChannelData", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(finished);
+                short[][] expected = file.GetRawDigitalData(0, new[] { Chs[0], Chs[1] }, 1000, 1000);
+                Assert.Equal(expected[0], data[Chs[0]]);
+                Assert.Equal(expected[1], data[Chs[1]]);
             }
         }
 

@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using CybeNix.Common;
+using CybeNix.Configurations;
 using CybeNix.DataStorage;
 using CybeNix.Devices;
 using CybeNix.GUI.Forms;
@@ -162,9 +163,25 @@ namespace CybeNix.Tests
             {
                 window.Call("OpenFile", brw);
                 DeviceControl deviceControl = window.Documents.Last().SelectedDeviceControl;
+                TabControl tabs = Field<TabControl>(deviceControl, "analysisTabControl");
+                // Before any detection, a setting of the shown table changed with the settings
+                // linked has nothing to draw.
+                ToolStripButton link = Field<ToolStripButton>(SettingsControl.Instance, "linkSettingsToolStripButton");
+                tabs.SelectedIndex = 1;
+                Application.DoEvents();
+                link.Checked = true;
+                try
+                {
+                    SettingsControl.Instance.OnSettingsChanged(null, UserSettings.Instance.sstSettings);
+                }
+                finally
+                {
+                    link.Checked = false;
+                }
+                tabs.SelectedIndex = 0;
                 window.Call("spikeDetectionToolStripMenuItem_Click", null, EventArgs.Empty);
                 window.Form.OwnedForms.OfType<PeakDetectionForm>().Single().AcceptButton.PerformClick();
-                Field<TabControl>(deviceControl, "analysisTabControl").SelectedIndex = 1;
+                tabs.SelectedIndex = 1;
                 Application.DoEvents();
                 DataGridView grid = Field<DataGridView>(Field<SpikeStatisticsControl>(deviceControl, "spikeStatisticsControl"), "sstDataGridView");
 
