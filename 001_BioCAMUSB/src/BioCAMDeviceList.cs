@@ -374,8 +374,8 @@ namespace BioCAMUSB {
 
 
             if (this.bioCAMs != null) {
-                foreach (BioCAM bOund in this.bioCAMs) {
-                    bOund.Dispose();
+                foreach (BioCAM bioCAM in this.bioCAMs) {
+                    bioCAM.Dispose();
                 }
             }
 

@@ -55,7 +55,7 @@ namespace BioCAMUSB
                     lineValue = lineValue.Substring(driverVerKey.Length + 1, lineValue.Length - driverVerKey.Length - 1);
 
                     //validate
-                    var v = DriverVer.Parse(lineValue);
+                    DriverVer.Parse(lineValue);
                     // The raw directive text is returned, not the parsed value. Parse only acts as
                     // a check, and a bad directive ends in the catch with an empty string.
                     return lineValue;
@@ -326,7 +326,7 @@ namespace BioCAMUSB
                     // inner characters. guid keeps this text even when Guid.Parse then fails and
                     // false is returned.
                     guid = lineValue.Substring(keyIdx + GUIDkey.Length + 2, lineValue.Length - keyIdx - GUIDkey.Length - 4);
-                    var g = Guid.Parse(guid);
+                    Guid.Parse(guid);
                     return true;
                 }
             }

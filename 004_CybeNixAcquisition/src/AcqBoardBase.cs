@@ -251,8 +251,8 @@ namespace CybeNix.Acquisition
         public virtual void SerialWaitForMsgReady(int nBytes)
         {
             // Counts 10 bit times per byte, plus 40 bits of margin.
-            var encodset = (nBytes * 10);
-            var encodageEstimated = encodset + 40;
+            var encodage = (nBytes * 10);
+            var encodageEstimated = encodage + 40;
             // Time in ms; e.g. 100 bytes at 115200 baud gives 1040 bits, about 9.03 ms, rounded up
             // to a 10 ms sleep.
             var transmitionTime = encodageEstimated * 1000.0 / AcquisitionExtensions.ToBaudRate(this.bcSerialPort.BaudRate);

@@ -1140,7 +1140,7 @@ namespace CybeNix.Acquisition
             settings.PercCam2buffers = 0;
             settings.PercMIPSbuffers = 0;
             settings.nLeonardoBuffers = 500;
-            settings.nHostBuffers = 10;
+            settings.nHostBuffers = MAX_N_HOST_BUFFER;
             settings.size = Marshal.SizeOf(settings);
 
             ArvooRetValueEnum status;

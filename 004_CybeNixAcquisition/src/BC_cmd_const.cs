@@ -47,8 +47,8 @@ namespace CybeNix.Acquisition
         /// Shared default instance; subclasses such as BcConstLegacy override the virtual codes and
         /// must be created separately.
         /// </summary>
-        public static BcConst Instance { get { return ei; } }
-        private static readonly BcConst ei = new BcConst();
+        public static BcConst Instance { get { return instance; } }
+        private static readonly BcConst instance = new BcConst();
 
         #region BC commands
 

@@ -174,18 +174,18 @@ namespace CybeNix.Acquisition
                 throw new ArgumentException("Invalid position within the chip tag");
             // Rounds the end of the written range up to the last byte of its 8-byte page, e.g.
             // fromPos 10 with 3 bytes gives 15.
-            int toPol = (int)(Math.Ceiling((fromPos + bytes.Length) / 8.0) * 8.0) - 1;  // One less than the next multiple of 8                     
+            int toPos = (int)(Math.Ceiling((fromPos + bytes.Length) / 8.0) * 8.0) - 1;  // One less than the next multiple of 8                     
             int rm;
             // rm keeps the offset of the caller's data inside the page read back below, e.g.
             // fromPos 10 becomes 8 with rm 2.
             fromPos = Math.DivRem(fromPos, 8, out rm) * 8; // Move back to the beginning of the EEPROM page
-            int n = toPol - fromPos + 1;
+            int n = toPos - fromPos + 1;
             if (!this.BcSendAndCheckCommand(bcConst.Cmd_CHIP_TAG_RESET))
                 return false;
             byte[] buffer;
             // The whole page span is read first so that bytes around the caller's data are written
             // back unchanged.
-            if (!this.BcSendAndCheckCommandAndGetMessage(new byte[] { bcConst.Cmd_CHIP_TAG_READ, (byte)fromPos, (byte)toPol }, out buffer, toPol - fromPos + 1))
+            if (!this.BcSendAndCheckCommandAndGetMessage(new byte[] { bcConst.Cmd_CHIP_TAG_READ, (byte)fromPos, (byte)toPos }, out buffer, toPos - fromPos + 1))
                 return false;
             if (!this.BcSendAndCheckCommand(bcConst.Cmd_CHIP_TAG_RESET))
                 return false;
@@ -209,7 +209,7 @@ namespace CybeNix.Acquisition
             if (!this.BcSendAndCheckCommand(bcConst.Cmd_CHIP_TAG_RESET))
                 return false;
             byte[] buffer2;
-            if (!this.BcSendAndCheckCommandAndGetMessage(new byte[] { bcConst.Cmd_CHIP_TAG_READ, (byte)fromPos, (byte)toPol }, out buffer2, toPol - fromPos + 1))
+            if (!this.BcSendAndCheckCommandAndGetMessage(new byte[] { bcConst.Cmd_CHIP_TAG_READ, (byte)fromPos, (byte)toPos }, out buffer2, toPos - fromPos + 1))
                 return false;
             // Compares the full page span read back with what was sent, so a mismatch anywhere in
             // the span fails the write.

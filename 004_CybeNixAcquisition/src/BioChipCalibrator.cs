@@ -426,7 +426,7 @@ namespace CybeNix.Acquisition
                     {
                         waitFreqTicks = 0;
                         if (CheckAvgSaturationChange(_queue.ToArray().Average()))
-                            OnAvgSaturationCompleted(new EventArgs<double>(_avgSat));
+                            OnAvgSaturationChanged(new EventArgs<double>(_avgSat));
                     }
                 }
 
@@ -471,7 +471,7 @@ namespace CybeNix.Acquisition
             if (handler != null)
                 handler(this, e);
         }
-        protected virtual void OnAvgSaturationCompleted(EventArgs<double> e)
+        protected virtual void OnAvgSaturationChanged(EventArgs<double> e)
         {
             var handler = AvgSaturationChanged;
             if (handler != null)

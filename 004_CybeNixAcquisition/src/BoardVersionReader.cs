@@ -13,9 +13,9 @@ internal static class BoardVersionReader
     /// Flushes OS-side serial port buffers by writing the BioCAM reset message.
     /// </summary>
     /// <param name="cybeNixBoard">The acquisiton device.</param>
-    /// <param name="portName">The serial port name.</param>
+    /// <param name="bcSerialPort">The serial port settings.</param>
     public static void ResetSerial(IAcqBoard cybeNixBoard,
-        BcSerialPort portName)
+        BcSerialPort bcSerialPort)
     {
         cybeNixBoard.SerialWrite(BcConst.Imm_RESET_SERIAL);
         cybeNixBoard.SerialWaitForMsgReady(BcConst.Imm_RESET_SERIAL.Length);
@@ -31,7 +31,7 @@ internal static class BoardVersionReader
     /// <param name="version">The BioCAM version.</param>
     /// <returns>True if the version was successfully detected.</returns>
     public static bool TryReadBoardVersion(IAcqBoard cybeNixBoard,
-        BcSerialPort portName, out BioCamVersion version)
+        BcSerialPort bcSerialPort, out BioCamVersion version)
     {
         // Callers get Empty on every failure path, including when the lock is busy.
         version = BioCamVersion.Empty;
@@ -48,13 +48,13 @@ internal static class BoardVersionReader
             // not logged as traffic.
             cybeNixBoard.IsMsgLoggingEnabled = false;
             // Initialize serial port and flush buffers.
-            if (portName != BcSerialPort.Empty)
+            if (bcSerialPort != BcSerialPort.Empty)
             {
-                try { cybeNixBoard.SerialInit(portName); }
+                try { cybeNixBoard.SerialInit(bcSerialPort); }
                 catch { return false; }
                 // A freshly opened port may still hold stale bytes, which would corrupt the first
                 // version reply if they were not flushed.
-                ResetSerial(cybeNixBoard, portName);
+                ResetSerial(cybeNixBoard, bcSerialPort);
             }
             // Request version from board.
             if (!TryGetHardwareVersion(cybeNixBoard, out hw))
