@@ -100,7 +100,7 @@ class BsrFile
     /// </summary>
     private PhaseInfo[] _phaseSourceFiles;      /**< Local array of the phase infos */
 
-    private SessionHeader _storediteFormat;   /**< Object containing the different elements that represent the file's header format */
+    private SessionHeader _sessionHeader;   /**< Object containing the different elements that represent the file's header format */
     #endregion
 
     #region accessors
@@ -167,7 +167,7 @@ class BsrFile
         }
 
         /* Make sure the current phase index is initialized */
-        _storediteFormat.CurrentPhaseIndex = 0;
+        _sessionHeader.CurrentPhaseIndex = 0;
     }
 
     /// <summary>
@@ -207,12 +207,12 @@ class BsrFile
         _phaseSourceFiles = phasefiles;
 
         /* Set up default needed parameters */
-        _storediteFormat.FormatVersion = BsrFile.MinimumFormatVersion;
+        _sessionHeader.FormatVersion = BsrFile.MinimumFormatVersion;
         // "R" is the RFC1123 date pattern.
-        _storediteFormat.CreatedOn = Environment.OSVersion.Platform + ", " + "CREATED on: " + DateTime.Now.ToString("R");
-        _storediteFormat.PhaseCount = (short)phasefiles.Length;
+        _sessionHeader.CreatedOn = Environment.OSVersion.Platform + ", " + "CREATED on: " + DateTime.Now.ToString("R");
+        _sessionHeader.PhaseCount = (short)phasefiles.Length;
 
-        _storediteFormat.PhaseOffsets = new Dictionary<short, long>();
+        _sessionHeader.PhaseOffsets = new Dictionary<short, long>();
 
         /* Initialize Elements declarations */
         this.SetUpPhaseElementsDeclarations();
@@ -228,10 +228,10 @@ class BsrFile
         // Both kinds are written with weight 100. ReadPhaseDataSetDescriptor reads the fields only
         // when the weight is at least 100, so lowering the PhaseInfo weight would make saved
         // blocks unreadable.
-        _storediteFormat.ElementWeights = new Dictionary<ElementKind, short>();
+        _sessionHeader.ElementWeights = new Dictionary<ElementKind, short>();
 
-        _storediteFormat.ElementWeights[ElementKind.FileHeader] = 100;
-        _storediteFormat.ElementWeights[ElementKind.PhaseInfo] = 100;
+        _sessionHeader.ElementWeights[ElementKind.FileHeader] = 100;
+        _sessionHeader.ElementWeights[ElementKind.PhaseInfo] = 100;
     }
 
     /// <summary>
@@ -249,13 +249,13 @@ class BsrFile
         Cursor.Current = Cursors.WaitCursor;
 
         /* Create a writer to the main file */
-        BinaryWriter _memebsr = new BinaryWriter(_fsSessionResults);
+        BinaryWriter _bsrWriter = new BinaryWriter(_fsSessionResults);
 
         // The finally block closes the file, so an instance can be saved only once. Exceptions are
         // logged and not rethrown, which leaves a partly written file.
         try
         {
-            SaveHeaderInfo(_memebsr);
+            SaveHeaderInfo(_bsrWriter);
 
             // Each pass writes a FileHeader element with length 0 and then its PhaseInfo element,
             // then patches that FileHeader's length in place. The seek goes to the recorded offset
@@ -263,20 +263,20 @@ class BsrFile
             // two Int16 fields. The patched value counts the PhaseInfo header plus its payload, so
             // a 500-byte payload gives 32 + 500 = 532. ProcessDataSetsElements compares against
             // exactly this value, so these steps must stay in this order.
-            for (_storediteFormat.CurrentPhaseIndex = 0; _storediteFormat.CurrentPhaseIndex < _storediteFormat.PhaseCount; _storediteFormat.CurrentPhaseIndex++)
+            for (_sessionHeader.CurrentPhaseIndex = 0; _sessionHeader.CurrentPhaseIndex < _sessionHeader.PhaseCount; _sessionHeader.CurrentPhaseIndex++)
             {
                 /* Dataset descriptor, source file info */
-                this.SavePhaseInfo(_storediteFormat.CurrentPhaseIndex, _memebsr);
+                this.SavePhaseInfo(_sessionHeader.CurrentPhaseIndex, _bsrWriter);
 
                 /* Update the DataBlock length including the respective descriptor */
                 /* Get the end of the datablock */
                 long _currentPos = _fsSessionResults.Position;
                 /* Return to the length field of the datablock header */
-                _fsSessionResults.Seek(_storediteFormat.PhaseOffsets[_storediteFormat.CurrentPhaseIndex]
+                _fsSessionResults.Seek(_sessionHeader.PhaseOffsets[_sessionHeader.CurrentPhaseIndex]
                                         - DataElement.HeaderSize
                                         + DataElement.LengthFieldOffset, SeekOrigin.Begin);
                 /* Over write the lenght of the data block */
-                _memebsr.Write((_currentPos - _storediteFormat.PhaseOffsets[_storediteFormat.CurrentPhaseIndex]));
+                _bsrWriter.Write((_currentPos - _sessionHeader.PhaseOffsets[_sessionHeader.CurrentPhaseIndex]));
                 /* Return back the position in file to the data blocks end */
                 _fsSessionResults.Position = _currentPos;
             }
@@ -291,7 +291,7 @@ class BsrFile
             _fsSessionResults.Close();
 
             /* Close the writer */
-            _memebsr.Close();
+            _bsrWriter.Close();
 
             Cursor.Current = Cursors.Default;
         }
@@ -321,9 +321,9 @@ class BsrFile
 
         // The order marker, version, CreatedOn, PhaseCount must match the reads in
         // InitializeBSRFormat.
-        _memwriter.Write(_storediteFormat.FormatVersion);
-        DataStorageSupport.WriteText(_storediteFormat.CreatedOn, _memwriter);
-        _memwriter.Write(_storediteFormat.PhaseCount);
+        _memwriter.Write(_sessionHeader.FormatVersion);
+        DataStorageSupport.WriteText(_sessionHeader.CreatedOn, _memwriter);
+        _memwriter.Write(_sessionHeader.PhaseCount);
 
         /* Over the byte array */
         _memhdr.Position = 0;
@@ -341,30 +341,30 @@ class BsrFile
     /// Writes the data corresponding to a phase source (BNR/ZES) file descriptor
     /// </summary>
     /// <param name="phaseIndex">The index of the information to save from the array</param>
-    /// <param name="memebsr">A writer to the main file</param>
-    private void SavePhaseInfo(short phaseIndex, BinaryWriter memebsr)
+    /// <param name="bsrWriter">A writer to the main file</param>
+    private void SavePhaseInfo(short phaseIndex, BinaryWriter bsrWriter)
     {
         // The length is written as 0 here and is overwritten by Save once the end of the block is
         // known. The FileHeader kind is -1, and that value is what stops the reader's inner loop
         // over PhaseInfo elements.
-        DataElement _phaseInfoHeader = new DataElement(ElementKind.FileHeader, _storediteFormat.ElementWeights[ElementKind.FileHeader], 0);
+        DataElement _phaseInfoHeader = new DataElement(ElementKind.FileHeader, _sessionHeader.ElementWeights[ElementKind.FileHeader], 0);
 
         /* Save phase info header */
-        memebsr.Write(_phaseInfoHeader.ToBytes());
+        bsrWriter.Write(_phaseInfoHeader.ToBytes());
 
         // Both Save's length patch and the reader's length check measure from this position, just
         // after the FileHeader element.
-        _storediteFormat.PhaseOffsets[phaseIndex] = memebsr.BaseStream.Position;
+        _sessionHeader.PhaseOffsets[phaseIndex] = bsrWriter.BaseStream.Position;
 
-        this.SavePhaseInfoBlock(phaseIndex, memebsr);
+        this.SavePhaseInfoBlock(phaseIndex, bsrWriter);
     }
 
     /// <summary>
     /// Saves the information block of a phase
     /// </summary>
     /// <param name="phaseIndex">The index of the information to save from the array</param>
-    /// <param name="memebsr">The stream to locate the source data storage place</param>
-    private void SavePhaseInfoBlock(short phaseIndex, BinaryWriter memebsr)
+    /// <param name="bsrWriter">The stream to locate the source data storage place</param>
+    private void SavePhaseInfoBlock(short phaseIndex, BinaryWriter bsrWriter)
     {
         /* ------------ OPEN MEMOTY connect to the respective stream -------- */
         MemoryStream _memStream = new MemoryStream();
@@ -419,18 +419,18 @@ class BsrFile
 
         /* Proceed to write the header */
         DataElement _header = new DataElement(ElementKind.PhaseInfo,
-                _storediteFormat.ElementWeights[ElementKind.PhaseInfo],
+                _sessionHeader.ElementWeights[ElementKind.PhaseInfo],
                 _memStream.Length);
 
         // The header holds only the payload length and must come before the payload, because the
         // reader loads exactly that many bytes and requires all of them to be consumed.
-        memebsr.Write(_header.ToBytes());
+        bsrWriter.Write(_header.ToBytes());
 
         /* Over the mem stream */
         _memStream.Position = 0;
 
         // copy the contents to the main file
-        _memStream.CopyTo(memebsr.BaseStream);
+        _memStream.CopyTo(bsrWriter.BaseStream);
 
         // dispose the memory stream
         _memStream.Close();
@@ -473,27 +473,27 @@ class BsrFile
             return;
         }
 
-        _storediteFormat.FormatVersion = _headerVersion;
+        _sessionHeader.FormatVersion = _headerVersion;
 
         /* Check for special cases */
-        switch (_storediteFormat.FormatVersion)
+        switch (_sessionHeader.FormatVersion)
         {
             /* ===================================================================== */
             case MinimumFormatVersion:
             // Every accepted version goes through this branch, so versions above 100 are read with
             // the same layout.
             default:
-                _storediteFormat.CreatedOn = DataStorageSupport.ReadText(_brSessionResults);
-                _storediteFormat.PhaseCount = _brSessionResults.ReadInt16();
+                _sessionHeader.CreatedOn = DataStorageSupport.ReadText(_brSessionResults);
+                _sessionHeader.PhaseCount = _brSessionResults.ReadInt16();
 
                 break;
         }
 
         /* Get the pos of the header */
-        _storediteFormat.DataStart = fsIn.Position;
+        _sessionHeader.DataStart = fsIn.Position;
 
         /* Now. set up the dictionary index for subsequent referencing */
-        _storediteFormat.PhaseOffsets = new Dictionary<short, long>();
+        _sessionHeader.PhaseOffsets = new Dictionary<short, long>();
 
         this.SetUpPhaseElementsDeclarations();
     }
@@ -514,13 +514,13 @@ class BsrFile
                 // This is the same offset Save recorded, just after the FileHeader element. The
                 // length check below measures from here, so a 500-byte payload must end 532 bytes
                 // later.
-                _storediteFormat.PhaseOffsets[_storediteFormat.CurrentPhaseIndex] = _fsSessionResults.Position;
+                _sessionHeader.PhaseOffsets[_sessionHeader.CurrentPhaseIndex] = _fsSessionResults.Position;
 
                 // The index comes from CurrentPhaseIndex. If the file holds more phase elements
                 // than the header's PhaseCount, this goes past the array and Load aborts.
-                _phaseSourceFiles[_storediteFormat.CurrentPhaseIndex] = new PhaseInfo();
+                _phaseSourceFiles[_sessionHeader.CurrentPhaseIndex] = new PhaseInfo();
 
-                this.InstanciateAndReadDataSet(_storediteFormat.CurrentPhaseIndex);
+                this.InstanciateAndReadDataSet(_sessionHeader.CurrentPhaseIndex);
 
                 break;
 
@@ -529,13 +529,13 @@ class BsrFile
         }
 
         /* Check the data lenght integrity */
-        if ((_fsSessionResults.Position - _storediteFormat.PhaseOffsets[_storediteFormat.CurrentPhaseIndex]) != _datain.Length)
+        if ((_fsSessionResults.Position - _sessionHeader.PhaseOffsets[_sessionHeader.CurrentPhaseIndex]) != _datain.Length)
         {
             throw new Exception("The file seems to be corrupted");
         }
 
         // Move on to the next dataset
-        _storediteFormat.CurrentPhaseIndex++;
+        _sessionHeader.CurrentPhaseIndex++;
     }
 
     /// <summary>
@@ -582,7 +582,7 @@ class BsrFile
     {
         // Reading the payload into its own stream moves the file past exactly Length bytes, so a
         // misread field can't shift where the following element starts.
-        BinaryReader _memfileebsr = ConvertToMemoryStreamBinaryReader(phHeader);
+        BinaryReader _memReader = ConvertToMemoryStreamBinaryReader(phHeader);
 
         const int MAX_ELE_VAL = 100;
 
@@ -590,29 +590,29 @@ class BsrFile
         // passes the final check only if its length is 0.
         if (phHeader.Weight >= MAX_ELE_VAL)
         {
-            _phaseSourceFiles[currentDataSetIndex].PhaseNumber = _memfileebsr.ReadInt16();
+            _phaseSourceFiles[currentDataSetIndex].PhaseNumber = _memReader.ReadInt16();
 
             // Get the cString echo info
-            char[] _nchr = _memfileebsr.ReadChars((int)BsrFile.PhaseNameLength);
+            char[] _nchr = _memReader.ReadChars(BsrFile.PhaseNameLength);
 
             // Decode the char array
             _phaseSourceFiles[currentDataSetIndex].PhaseName = CybeNix.DataStorage.DataStorageSupport.ReadText(_nchr);
 
             // Get the cString echo info
-            _nchr = _memfileebsr.ReadChars((int)BsrFile.ResultsPathLength);
+            _nchr = _memReader.ReadChars(BsrFile.ResultsPathLength);
 
             // Decode the char array
             _phaseSourceFiles[currentDataSetIndex].ResultsFilePath = CybeNix.DataStorage.DataStorageSupport.ReadText(_nchr);
 
-            _phaseSourceFiles[currentDataSetIndex].ResultsFileHash = _memfileebsr.ReadString();
+            _phaseSourceFiles[currentDataSetIndex].ResultsFileHash = _memReader.ReadString();
 
-            _phaseSourceFiles[currentDataSetIndex].FilesFormat = (DataFileFormat)_memfileebsr.ReadInt32();
+            _phaseSourceFiles[currentDataSetIndex].FilesFormat = (DataFileFormat)_memReader.ReadInt32();
 
-            int _nsources = (int)_memfileebsr.ReadInt32();
+            int _nsources = _memReader.ReadInt32();
             // Every ReadString entry needs at least one byte for its length prefix, so a count
             // above the remaining bytes can't be valid. Rejecting it here stops a corrupt count
             // from allocating huge arrays.
-            if (_nsources < 0 || _nsources > _memfileebsr.BaseStream.Length - _memfileebsr.BaseStream.Position)
+            if (_nsources < 0 || _nsources > _memReader.BaseStream.Length - _memReader.BaseStream.Position)
             {
                 throw new FileLoadException("The phase info DataElement contains an invalid number of source files.");
             }
@@ -620,20 +620,20 @@ class BsrFile
             int _i;
             for (_i = 0; _i < _nsources; _i++)
             {
-                _sorcpath[_i] = _memfileebsr.ReadString();
+                _sorcpath[_i] = _memReader.ReadString();
             }
             _phaseSourceFiles[currentDataSetIndex].SourceFilesPaths = _sorcpath;
 
             string[] _sorchash = new string[_nsources];
             for (_i = 0; _i < _nsources; _i++)
             {
-                _sorchash[_i] = _memfileebsr.ReadString();
+                _sorchash[_i] = _memReader.ReadString();
             }
             _phaseSourceFiles[currentDataSetIndex].SourceFilesHashes = _sorchash;
 
 
             // Devices data
-            _phaseSourceFiles[currentDataSetIndex].NumberOfDevices = _memfileebsr.ReadInt16();
+            _phaseSourceFiles[currentDataSetIndex].NumberOfDevices = _memReader.ReadInt16();
             int _numdevs = _phaseSourceFiles[currentDataSetIndex].NumberOfDevices;
             // NumberOfDevices comes from ReadInt16, so it can't exceed 32767 and only negative
             // values need rejecting here.
@@ -646,9 +646,9 @@ class BsrFile
             string[] _devsnames = new string[_numdevs];
             for (_i = 0; _i < _phaseSourceFiles[currentDataSetIndex].NumberOfDevices; _i++)
             {
-                _devs[_i] = _memfileebsr.ReadInt32();
+                _devs[_i] = _memReader.ReadInt32();
                 // Get the cString echo info
-                _nchr = _memfileebsr.ReadChars((int)BsrFile.PhaseNameLength);
+                _nchr = _memReader.ReadChars(BsrFile.PhaseNameLength);
                 _devsnames[_i] = DataStorageSupport.ReadText(_nchr);
             }
 
@@ -658,7 +658,7 @@ class BsrFile
 
         // The memory stream holds exactly Length bytes, so this requires the payload to be read to
         // its last byte.
-        if (_memfileebsr.BaseStream.Position != phHeader.Length)
+        if (_memReader.BaseStream.Position != phHeader.Length)
         {
             throw new FileLoadException("The phase info DataElement has not been read successfully.");
         }
@@ -698,7 +698,7 @@ class BsrFile
         ProcessResult _result = ProcessResult.Successful;
 
         /* Create the array of phase source files */
-        _phaseSourceFiles = new PhaseInfo[_storediteFormat.PhaseCount];
+        _phaseSourceFiles = new PhaseInfo[_sessionHeader.PhaseCount];
 
         /* Move stream to the source file info beginning */
         if (_fsSessionResults != null)

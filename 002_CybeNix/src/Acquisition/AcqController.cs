@@ -28,7 +28,7 @@ namespace CybeNix.Acquisition {
 		static AcqStatus acqStatus;
 
 		// Private fields
-		static bool settingsChanged = false;
+		static bool pipelineBuilt = false;
 		static RecMode recMode;
 		static bool sucessfullyCompleted = false;
 
@@ -65,9 +65,9 @@ namespace CybeNix.Acquisition {
 					return -1;
 			}
 		}
-		public static int ChNFramesMaxCapacity { get { return msToChNFramesMaxCapacity; } }
+		public static int ChNFramesMaxCapacity { get { return chNFramesMaxCapacity; } }
 		public static double ChMsMaxCapacity { get {
-				return msToChNFramesMaxCapacity / meaRecInfo.SamplingRate * 1000;
+				return chNFramesMaxCapacity / meaRecInfo.SamplingRate * 1000;
 				
 			}
 		}
@@ -190,7 +190,7 @@ namespace CybeNix.Acquisition {
 			// Buffer capacity is five seconds of frames, rounded up to an even count. At 20,001
 			// Hz, 5 × rate = 100,005, giving 100,006 frames. It must be set before the pipeline is
 			// rebuilt below, because MountBuffer takes this capacity.
-			msToChNFramesMaxCapacity = Functions.NearestMultipleUp(2, (int)Math.Round(5 * meaRecInfo.SamplingRate));
+			chNFramesMaxCapacity = Functions.NearestMultipleUp(2, (int)Math.Round(5 * meaRecInfo.SamplingRate));
 			CloseAcquisitionAndRebufferResources();
 		}
 		public static void SetAcqSettingsOnline(AcqSettingsOnline acqSettingsOnline) {
@@ -344,7 +344,7 @@ namespace CybeNix.Acquisition {
 					meaRecInfo.OnRecordingSpikeStreamEnabledState(false);
 				}
 				// Re-arms the few-channels warning so it can appear once in the next acquisition.
-				preferencesForceInvert = true;
+				fewChannelsWarningArmed = true;
 			} else {
 				// No action required
 				return;
@@ -402,7 +402,7 @@ namespace CybeNix.Acquisition {
 			PreparePipeline();
 		}
 		static void UnbufferResources() {
-			if (settingsChanged) {
+			if (pipelineBuilt) {
 				// Cancel first so the worker loops waiting on the token can end; the joins below
 				// would otherwise block.
 				cancelTokenSource.Cancel();
@@ -424,15 +424,15 @@ namespace CybeNix.Acquisition {
 					if (Thread.CurrentThread != fillBufferThr)
 						fillBufferThr.Join();
 				}
-				settingsChanged = false;
+				pipelineBuilt = false;
 			}
 		}
 		static void PreparePipeline() {
-			// This flag means the pipeline is built and running, not that settings changed.
+			// This flag means the pipeline is built and running.
 			// PreparePipeline builds only while it is false and sets it last; UnbufferResources
 			// tears down only while it is true and clears it. Calling either twice in a row does
 			// nothing the second time.
-			if (!settingsChanged) {
+			if (!pipelineBuilt) {
 				cancelTokenSource = new CancellationTokenSource();
 				scheduler = new Scheduler(bioCam.SWorker);
 
@@ -470,7 +470,7 @@ namespace CybeNix.Acquisition {
 				signalAnalyzer.NoiseEvaluationFinished += OnNoiseEvaluationCompleated;
 				signalAnalyzer.SpikeAnalysisCycleCompleted -= recRepControl.SignalAnalyzer_SpikeAnalysisCycleCompleted;
 				signalAnalyzer.SpikeAnalysisCycleCompleted += recRepControl.SignalAnalyzer_SpikeAnalysisCycleCompleted;
-				meaDevice.MountBuffer(msToChNFramesMaxCapacity, cancelTokenSource.Token);
+				meaDevice.MountBuffer(chNFramesMaxCapacity, cancelTokenSource.Token);
 
 				// Acquisition threads starts
 				AutoResetEvent readyEvent = new AutoResetEvent(false);
@@ -512,11 +512,11 @@ namespace CybeNix.Acquisition {
 
 				// Wait for fillBufferThr to be ready
 				readyEvent.WaitOne();
-				settingsChanged = true;
+				pipelineBuilt = true;
 			}
 		}
 
-		static bool preferencesForceInvert = true;
+		static bool fewChannelsWarningArmed = true;
 		private static void OnMeaAcqProgressChanged(object sender, LongProgressChangedEventArgs e) {
 			AcquisitionProgressChanged?.Invoke(typeof(AcqController), e);
 		}
@@ -679,11 +679,11 @@ namespace CybeNix.Acquisition {
 				if (e.BaseStdMean.Count == 0)
 					BottomToolStripManager.Instance.ShowLabel("No valid channels for performing spike detection", true);
 				else
-				if (preferencesForceInvert && AppPreferences.Instance.warningPrompts.informOnFewSuitableChannelsForSpikeDetection && e.BaseStdMean.Count < meaRecInfo.SpikeNRecChs / 2) {
+				if (fewChannelsWarningArmed && AppPreferences.Instance.warningPrompts.informOnFewSuitableChannelsForSpikeDetection && e.BaseStdMean.Count < meaRecInfo.SpikeNRecChs / 2) {
 					MainForm.Instance.ShowMessageForm("Warning", "Few channels are suitable for spike detection", "Only " + e.BaseStdMean.Count + " channels have noise level in a valid range and will be used for spike detection." + Environment.NewLine + "This might indicate a wrongly connected or a faulty chip.", BWMessageIcon.FatalError, BWMessageButtons.OK, true, (r) => {
 						AppPreferences.Instance.warningPrompts.informOnFewSuitableChannelsForSpikeDetection = r.PromptNextTime;
 					});
-					preferencesForceInvert = false;
+					fewChannelsWarningArmed = false;
 				}
 				BottomToolStripManager.Instance.ShowLabel("Number of valid channels: " + e.BaseStdMean.Count, true);
 				// Re-sends the unchanged status so listeners refresh after noise evaluation.
@@ -699,6 +699,6 @@ namespace CybeNix.Acquisition {
 
 		static readonly object acqControllerLock = new object();
 
-		static int msToChNFramesMaxCapacity; // 5 sec data
+		static int chNFramesMaxCapacity; // 5 sec data
 	}
 }

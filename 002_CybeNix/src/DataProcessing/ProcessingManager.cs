@@ -368,7 +368,7 @@ namespace CybeNix.DataProcessing
                                     // to be skipped or the process has been cancelled
                                     if (AnalysisPerformed != null)
                                     {
-                                        AnalysisPerformed(new AnalysisPerformedEventArgs((byte)threadIndex, AnalysesType.ArtifactDetection,
+                                        AnalysisPerformed(new AnalysisPerformedEventArgs(threadIndex, AnalysesType.ArtifactDetection,
                                             ProcessResult.UserAborted));
                                     }
                                 }
@@ -424,7 +424,7 @@ namespace CybeNix.DataProcessing
 
                 if (AnalysisPerformed != null)
                 {
-                    AnalysisPerformed(new AnalysisPerformedEventArgs((byte)threadIndex, AnalysesType.Unknown,
+                    AnalysisPerformed(new AnalysisPerformedEventArgs(threadIndex, AnalysesType.Unknown,
                         ProcessResult.UnableToAccomplish, ex));
                 }
             }
@@ -574,7 +574,7 @@ namespace CybeNix.DataProcessing
                     break;
                 case AnalysesType.SpikeDetection:
                     // A fixed count, whatever the number of channels or the recording length.
-                    tasks = 16777216; break;
+                    tasks = ConstAlgorithms.SpikeDetDefault.NUMBER_OF_STEPS; break;
                 case AnalysesType.SpikeSorting:
                     // Throws if the scheduled channels have no SpikeSorting entry.
                     tasks = scheduledChs[DeviceIndex][AnalysesType.SpikeSorting].Length; break;
@@ -599,11 +599,11 @@ namespace CybeNix.DataProcessing
                 {
                     if (cancelSource.IsCancellationRequested)
                     {
-                        AnalysisPerformed(new AnalysisPerformedEventArgs((byte)threadIndex, analysesType, ProcessResult.UserAborted));
+                        AnalysisPerformed(new AnalysisPerformedEventArgs(threadIndex, analysesType, ProcessResult.UserAborted));
                     }
                     else
                     {
-                        AnalysisPerformed(new AnalysisPerformedEventArgs((byte)threadIndex, analysesType, ProcessResult.Successful));
+                        AnalysisPerformed(new AnalysisPerformedEventArgs(threadIndex, analysesType, ProcessResult.Successful));
                     }
                 }
             }
@@ -862,7 +862,7 @@ namespace CybeNix.DataProcessing
             double NewFramesStd, _NewFramesMean;
             NewFramesStd = Functions.StandardDeviationdAndMean(newData, numberOfFrames, out _NewFramesMean);
 
-            updatedMean = (double)(prevMean * (1 - updateRate) + _NewFramesMean * updateRate);
+            updatedMean = prevMean * (1 - updateRate) + _NewFramesMean * updateRate;
             return prevStd * (1 - updateRate) + NewFramesStd * updateRate;
         }
         #endregion
@@ -966,7 +966,7 @@ namespace CybeNix.DataProcessing
                     for (int ii = 0; ii < takenChCoords.Length; ii++)
                     {
                         float std = allMeaResults[deviceIndex].GetChannelStd(takenChCoords[ii]);
-                        thresholds[ii] = (float)allMeaResults[deviceIndex].GetChannelMean(takenChCoords[ii]) + std * 70f;
+                        thresholds[ii] = (float)allMeaResults[deviceIndex].GetChannelMean(takenChCoords[ii]) + std * ConstAlgorithms.ArtifactDetDefault.AUTO_ARTIFACT_DETECTION_STD_DEV_FACTOR;
                         // Pads each artifact by 0.5 ms before and 1 ms after, converted to frames
                         // at the recording's sampling rate.
                         artifacts[ii] = ArtifactDetection(chData[takenChCoords[ii]], allMeaResults[deviceIndex].GetChannelMean(takenChCoords[ii]), thresholds[ii], std,
@@ -1206,7 +1206,7 @@ namespace CybeNix.DataProcessing
                         break;
                     if (((data[index + forwardBackCounter] >= data[index + forwardBackCounter - 1] && data[index + forwardBackCounter] > data[index + forwardBackCounter + 1]) ||
                         (data[index + forwardBackCounter] <= data[index + forwardBackCounter - 1] && data[index + forwardBackCounter] < data[index + forwardBackCounter + 1])) &&
-                         Math.Abs(data[index + forwardBackCounter] - mean) < chStd * 3)
+                         Math.Abs(data[index + forwardBackCounter] - mean) < chStd * ConstAlgorithms.ArtifactDetDefault.STD_FACTOR_FOR_ARTIFACT_ZONE)
                     {
                         break;
                     }
@@ -1228,7 +1228,7 @@ namespace CybeNix.DataProcessing
                         break;
                     if (((data[index + forwardBackCounter] > data[index + forwardBackCounter - 1] && data[index + forwardBackCounter] >= data[index + forwardBackCounter + 1]) ||
                         (data[index + forwardBackCounter] < data[index + forwardBackCounter - 1] && data[index + forwardBackCounter] <= data[index + forwardBackCounter + 1])) &&
-                        Math.Abs(data[index + forwardBackCounter] - mean) < chStd * 3)
+                        Math.Abs(data[index + forwardBackCounter] - mean) < chStd * ConstAlgorithms.ArtifactDetDefault.STD_FACTOR_FOR_ARTIFACT_ZONE)
                     {
                         break;
                     }

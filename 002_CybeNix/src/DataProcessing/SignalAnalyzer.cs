@@ -202,7 +202,7 @@ namespace CybeNix.DataProcessing
                             // uses.
                             int bufferSize = (int)(ConstAlgorithms.StdAndMeanDefault.BIN_SIZE_MS / 1000.0 * samplingRate);
 
-                            spikeDetector.InitAllAlgoButQbd(ConstAlgorithms.SpikeDetDefault.SKIP_SAMPLES_WHEN_SATURATION, spikeDetSettings.Params.StdDevFactor, (byte)(int)assignRule,
+                            spikeDetector.InitAllAlgoButQbd(ConstAlgorithms.SpikeDetDefault.SKIP_SAMPLES_WHEN_SATURATION, spikeDetSettings.Params.StdDevFactor, (byte)assignRule,
                                 bufferSize, // for the rolling buffer used to refresh noise info in realtime during acq., that always means plotting
                                 ConstAlgorithms.SpikeDetDefault.UPDATE_RATE_FOR_NOISE_INFO);
                         }
@@ -826,7 +826,7 @@ namespace CybeNix.DataProcessing
                 }
 
                 if (!isAcquisition)
-                    OnStepForwardOnAnalysis(new ProcessingManager.StepForwardOnAnalysisEventArgs(0, AnalysesType.SpikeDetection, (int)(streamPos * 16777216L / device.MeaRecInfo.NRecFrames)));
+                    OnStepForwardOnAnalysis(new ProcessingManager.StepForwardOnAnalysisEventArgs(0, AnalysesType.SpikeDetection, (int)(streamPos * ConstAlgorithms.SpikeDetDefault.NUMBER_OF_STEPS / device.MeaRecInfo.NRecFrames)));
                 break;
             }
         }

@@ -568,9 +568,9 @@ namespace CybeNix.DataStorage
         /// </summary>
         public void UpdatePhaseName(string phaseName)
         {
-            if (phaseName.Length > 64)
+            if (phaseName.Length > BsrFile.PhaseNameLength)
             {
-                MessageBox.Show("phase Name length should be smaller than " + 64 + " characters");
+                MessageBox.Show("phase Name length should be smaller than " + BsrFile.PhaseNameLength + " characters");
                 return;
             }
             this.phaseName = phaseName;

@@ -938,7 +938,7 @@ namespace CybeNix.DataSupport
             int carrierSize = (int)Math.Floor(104857600.0 / dim);
             carrierSize = Math.Min(carrierSize, 1000);
 
-            loadIntervals = Functions.GenerateIntervals(beginning, beginning + duration, (long)carrierSize, new long[0]);
+            loadIntervals = Functions.GenerateIntervals(beginning, beginning + duration, carrierSize, new long[0]);
 
             // The number of intervals is the number of progress steps reported for this sub-load.
             return loadIntervals.Length;

@@ -22,8 +22,8 @@ namespace CybeNix.DevelopingTools
         public StopWatchReportForm(TimeSpan meanTime, TimeSpan[] splitTimes)
         {
             InitializeComponent();
-            elapsedTimeLabel.Text = "Mean Elapsed Time: " + GuiUtilities.GetDurationString((TimeSpan)meanTime);
-            for(int i= 0; i < splitTimes.Length; i++) splitTimesListBox.Items.Add(GuiUtilities.GetDurationString((TimeSpan)splitTimes[i]));
+            elapsedTimeLabel.Text = "Mean Elapsed Time: " + GuiUtilities.GetDurationString(meanTime);
+            for(int i= 0; i < splitTimes.Length; i++) splitTimesListBox.Items.Add(GuiUtilities.GetDurationString(splitTimes[i]));
             splitTimesListBox.Size = new Size(elapsedTimeLabel.Width, splitTimesListBox.Height);
 
             // The list box width is matched to the label first, so the form width based on the
