@@ -147,7 +147,7 @@ namespace CybeNix.GUI
             get
             {
                 int axisUnit = GetYAxisUnitConversionFactor();
-                return (double)(yAxisLowValDisp * axisUnit);
+                return yAxisLowValDisp * axisUnit;
             }
         }
         public double YAxisHighVal

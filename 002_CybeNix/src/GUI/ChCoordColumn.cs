@@ -100,14 +100,14 @@ namespace CybeNix.GUI
         /// </summary>
         public override object Clone()
         {
-            var dataGridView = base.Clone() as DataGridViewChCoordColumn;
+            var column = base.Clone() as DataGridViewChCoordColumn;
 
-            if (dataGridView != null)
+            if (column != null)
             {
-                dataGridView.DefaultChCoord = m_coord;
+                column.DefaultChCoord = m_coord;
             }
 
-            return dataGridView;
+            return column;
         }
     }
 }

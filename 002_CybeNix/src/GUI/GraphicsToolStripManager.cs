@@ -40,7 +40,7 @@ namespace CybeNix.GUI
         private GraphicsToolStripManager()
         {
             // Must be assigned before _InitializeToolStrip, which adds the items to this strip.
-            _binStrip = MainForm.Instance.GraphToolStrip;
+            _toolStrip = MainForm.Instance.GraphToolStrip;
 
             _InitializeToolStrip();
             // Runs after the button exists so that its first text matches its unchecked state.
@@ -53,7 +53,7 @@ namespace CybeNix.GUI
 
         #region Fields
 
-        private ToolStrip _binStrip;
+        private ToolStrip _toolStrip;
         public enum Buttons
         {
             hideAdornments,
@@ -94,7 +94,7 @@ namespace CybeNix.GUI
 
         private void _InitializeToolStrip()
         {
-            this._binStrip.Visible = true;
+            this._toolStrip.Visible = true;
 
             //
             // hideAdornmentsToolStripButton
@@ -181,7 +181,7 @@ namespace CybeNix.GUI
             this.showArtifactEventsToolStripButton.Size = new System.Drawing.Size(23, 22);
             this.showArtifactEventsToolStripButton.Text = "Show Artifact Events";
 
-            this._binStrip.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this._toolStrip.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
                 grphsArrangementToolstripLabel,
                 graphsArrangementToolStripComboBox,
                 hideAdornmentsToolStripButton,

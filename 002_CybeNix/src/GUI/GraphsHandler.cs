@@ -1464,11 +1464,9 @@ namespace CybeNix.GUI
                 // try, it is reported to AppMessagesManager and not rethrown.
                 if (_graphsData[control].IsEmpty) return;
 
-                AxisConfiguration axesConfig = axisConfig;
-
                 // The property setter is used here, not the field, so _conversionFactor is
                 // recomputed for the new X unit before the tick steps below are derived from it.
-                AxisConfiguration = axesConfig;
+                AxisConfiguration = axisConfig;
 
                 GraphData graphData = _graphsData[control];
                 for (int i = 0; i < graphData.Graphs.Length; i++)

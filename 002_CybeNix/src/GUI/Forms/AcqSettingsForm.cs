@@ -197,11 +197,11 @@ namespace CybeNix.GUI.Forms
                 switch ((CalibrationInterval)calibrationComboBox.SelectedValue)
                 {
                     case CalibrationInterval.Short:
-                        return 40F;
+                        return ApsMeaChipInfo.DEFAULT_SHORT_CALIBRATION_INTERVAL_MS;
                     case CalibrationInterval.Normal:
-                        return 150F;
+                        return ApsMeaChipInfo.DEFAULT_NORMAL_CALIBRATION_INTERVAL_MS;
                     default:
-                        return 400F;
+                        return ApsMeaChipInfo.DEFAULT_LONG_CALIBRATION_INTERVAL_MS;
                 }
             }
         }
@@ -1294,7 +1294,7 @@ namespace CybeNix.GUI.Forms
                     samplingRateTextBox.Text = acqSettings.SamplingRate.ToString("0,0", System.Globalization.CultureInfo.InvariantCulture);
 
                     // update hp cut off freq allowed values
-                    hpCutOffFreqNumericUpDown.Maximum = Math.Floor((decimal)(double)acqSettings.SamplingRate / 2);
+                    hpCutOffFreqNumericUpDown.Maximum = Math.Floor((decimal)acqSettings.SamplingRate / 2);
                 }
             }
             else

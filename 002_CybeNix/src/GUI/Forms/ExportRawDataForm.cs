@@ -1151,7 +1151,7 @@ namespace CybeNix.GUI.Forms
 								// a 64x64 layout, the channel at Row 2, Col 3 in frame 5 is
 								// element 1 + 2*64 + 5*4096 = 20609, which is byte offset 164872.
 								// Electrodes not in chsCoords are never written.
-								long position = fileBuffer.Position =
+								fileBuffer.Position =
 									8 * ((chsCoords[i].Row - 1) + (chsCoords[i].Col - 1) * nRows + (exportedSamples + k) * nRows * nCols);
 								byte[] tmp = BitConverter.GetBytes(data[i][k]);
 								fileBuffer.Write(tmp, 0, tmp.Length);
@@ -1177,7 +1177,7 @@ namespace CybeNix.GUI.Forms
 						for(int i = 0; i < chsCoords.Length; i++) {
 							// Same column-major layout as the Voltage branch, with 2 bytes per ADC
 							// sample. For example, element 20609 is at byte offset 41218.
-							long position = fileBuffer.Position =
+							fileBuffer.Position =
 								2 * ((chsCoords[i].Row - 1) + (chsCoords[i].Col - 1) * nRows + (exportedSamples + k) * nRows * nCols);
 							byte[] tmp = BitConverter.GetBytes(data[i][k]);
 							fileBuffer.Write(tmp, 0, tmp.Length);

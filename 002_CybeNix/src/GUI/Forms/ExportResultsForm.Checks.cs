@@ -26,14 +26,14 @@ namespace CybeNix.GUI.Forms
 				bool allInvalid = inIntervals.Except(test.InvalidIntervals).Count() == 0;
 				if (allInvalid)
 				{
-					string empty = string.Empty;
+					string message = string.Empty;
 					if (inIntervals.Length == 1)
 					{
-						empty = test.InvalidIntervalsByReason.Keys.ToArray()[0];
+						message = test.InvalidIntervalsByReason.Keys.ToArray()[0];
 					}
 					else if (test.InvalidIntervalsByReason.Keys.Count == 1)
 					{
-						empty = test.InvalidIntervalsByReason.Keys.ToArray()[0] + " All the chosen intervals do not comply with this requirement.";
+						message = test.InvalidIntervalsByReason.Keys.ToArray()[0] + " All the chosen intervals do not comply with this requirement.";
 					}
 					else
 					{
@@ -44,9 +44,9 @@ namespace CybeNix.GUI.Forms
 							stringBuilder.Append(Environment.NewLine);
 							stringBuilder.Append(item);
 						}
-						empty = stringBuilder.ToString();
+						message = stringBuilder.ToString();
 					}
-					MessageForm.Show("Warning", "The exporting can not continue", empty, BWMessageIcon.Warning, BWMessageButtons.OK);
+					MessageForm.Show("Warning", "The exporting can not continue", message, BWMessageIcon.Warning, BWMessageButtons.OK);
 					outIntervals = new TimeInterval[0];
 					return false;
 				}

@@ -100,7 +100,7 @@ namespace CybeNix.GUI.Forms
             zgc.Visible = false;
             // Caps the preview at 30 s of frames. At 10000 Hz that is 300000 frames, unless the
             // recording is shorter.
-            numberOfPoints = Math.Min(device.MeaRecInfo.NRecFrames, (long)(samplingRate * 30));
+            numberOfPoints = Math.Min(device.MeaRecInfo.NRecFrames, (long)(samplingRate * ConstAlgorithms.ArtifactDetDefault.MAX_SECONDS_OF_RAW_PREVIEW));
             // The maximum is in seconds: 300000 / 10000 = 30.0.
             showIntervalNumericUpDown.Maximum = (decimal)(numberOfPoints / samplingRate);
             // Changing Value raises ValueChanged, which may already start a load. The Update call
