@@ -101,7 +101,7 @@ namespace CybeNix.GUI.UserControls
 			// These stay disabled while the modeless form is open; OnNoiseFormClosed is what
 			// enables them again.
 			this.acqWindow.Enabled = false;
-			this.colorScaleGroupBox.Enabled = false;
+			this.controlsGroupBox.Enabled = false;
 			evaluateNoiseForm.Show();
 		}
 
@@ -115,7 +115,7 @@ namespace CybeNix.GUI.UserControls
 		
 		void OnNoiseFormClosed(object sender, FormClosedEventArgs e)
 		{	
-			this.colorScaleGroupBox.Enabled = true;
+			this.controlsGroupBox.Enabled = true;
 			this.acqWindow.Enabled = true;
 			
 			if((bool)(((EvaluateNoiseForm)sender).Tag))//the evaluate noise form in this case was opened from AcqSettingsForm and not PeakDetectionForm
@@ -201,13 +201,13 @@ namespace CybeNix.GUI.UserControls
 				return;
 			try
 			{
-				if(followCheckBox.Enabled && followCheckBox.Checked)
+				if(tempOnOffCheckBox.Enabled && tempOnOffCheckBox.Checked)
 				{
 					// SetTemperature runs before subscribing. If it throws, no handler is attached
 					// and the icon switches to the error state.
 					AcqController.BioCam.SetTemperature((double)TemperatureInput.Value);
 					AcqController.BioCam.BioChipTemperatureChanged += this.OnBioChipTemperatureChanged;
-					followCheckBox.Text = "On";
+					tempOnOffCheckBox.Text = "On";
 					
 					controlPanel.Enabled = true;
 				}
@@ -215,7 +215,7 @@ namespace CybeNix.GUI.UserControls
 				{
 					AcqController.BioCam.DisableTemperatureControl();
 					AcqController.BioCam.BioChipTemperatureChanged -= this.OnBioChipTemperatureChanged;
-					followCheckBox.Text = "Off";
+					tempOnOffCheckBox.Text = "Off";
 					controlPanel.Enabled = false;
 				}
 			}
@@ -382,7 +382,7 @@ namespace CybeNix.GUI.UserControls
 			deviceImage.Location = new Point(margin, margin);
 			// The height leaves room for the color scale plus three margins: top, between the two,
 			// and bottom. A 400x300 window with a 20 px scale gives at most 388x262.
-			deviceImage.MaximumSize = new Size(analysisWindow.Width - 2 * margin, analysisWindow.Height - colorScaleImage.Height - 3 * margin);
+			deviceImage.MaximumSize = new Size(imageDeviceDockableWindow.Width - 2 * margin, imageDeviceDockableWindow.Height - colorScaleImage.Height - 3 * margin);
 			// The drawn size (RealHeight, RealWidth) is used instead of the control size, so the
 			// scale sits right under the image and matches its width.
 			colorScaleImage.Location = new Point(deviceImage.Left, deviceImage.Top + deviceImage.RealHeight + margin);
@@ -567,32 +567,32 @@ namespace CybeNix.GUI.UserControls
 			DockControl dockControl = e.DockControl;
 			
 			if(dockControl == this.notesWindow)
-				graphContextMenu.Show(this.notesWindow, e.Position);
+				commentsContextMenuStrip.Show(this.notesWindow, e.Position);
 				
 			if(e.DockControl == acqWindow)
-				channelContextMenu.Show(this.acqWindow, e.Position);
+				settingsContextMenuStrip1.Show(this.acqWindow, e.Position);
 		}
 		
 		private void OnNotesMenuOpening(object sender, System.ComponentModel.CancelEventArgs e)
 		{
 			bool userInputEnabled = this.CheckableMenuItem.Enabled;
 			// A disabled toggle is treated as checked, which keeps the notes read-only.
-			bool isParamsChecked = userInputEnabled ? CheckableMenuItem.Checked : true;
+			bool isLocked = userInputEnabled ? CheckableMenuItem.Checked : true;
 			
-			moveBackMenuItem.Enabled = !isParamsChecked;
-			// Move forward and remove also need a selected note field.
-			moveForwardMenuItem.Enabled = removeMenuItem.Enabled = !isParamsChecked && !(selectedNoteIndex == -1);
+			addFieldToolStripMenuItem.Enabled = !isLocked;
+			// Rename and delete also need a selected note field.
+			renameFieldToolStripMenuItem.Enabled = removeMenuItem.Enabled = !isLocked && !(selectedNoteIndex == -1);
 		}
 		
 		private void SetNotesReadOnly(object sender, System.EventArgs e)
 		{
 			bool userInputEnabled = this.CheckableMenuItem.Enabled;
-			bool isParamsChecked = userInputEnabled ? CheckableMenuItem.Checked : true;
+			bool isLocked = userInputEnabled ? CheckableMenuItem.Checked : true;
 			
 			foreach(Control c in notesWindow.Controls)
 			{
 				if(c is TextBox)
-					((TextBox)c).ReadOnly = isParamsChecked;
+					((TextBox)c).ReadOnly = isLocked;
 			}
 		}
 		

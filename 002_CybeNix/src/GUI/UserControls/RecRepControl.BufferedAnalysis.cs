@@ -196,7 +196,7 @@ namespace CybeNix.GUI.UserControls
                             device.AnalogToDigital(axisConfiguration.YAxisHighVal, out dispMaxBoundADu);
                             Parallel.For(0, channelStateHolder.channelCoords.Length,
                                 parallelOptions, new DeviceImageRefreshState { OwnerControl = this,
-                                Samples = data, Gain = dispMinBoundADu }.ComputeVariance);
+                                Samples = data, MinScale = dispMinBoundADu }.ComputeVariance);
                         }
                     }
                     break;
@@ -229,13 +229,13 @@ namespace CybeNix.GUI.UserControls
                 deviceImage.SetDisplayedValues(channelStateHolder.samples);
 
                 // Since we didn't refresh for the images with potential displayed, we must also ignore the spike events
-                if (recordingInfo.IsSetSpikeStream && channelStateHolder.rawValues != null)
+                if (recordingInfo.IsSetSpikeStream && channelStateHolder.spikeChTags != null)
                 {
                     // Refresh device image spike detection edges
-                    deviceImage.SpikeDetectionEdgesUpdate(device.MeaRecInfo.MeaChip.CreateVirtualLayout(channelStateHolder.rawValues));
-                    // rawValues is set by the spike-analysis handler and cleared here, so edges
+                    deviceImage.SpikeDetectionEdgesUpdate(device.MeaRecInfo.MeaChip.CreateVirtualLayout(channelStateHolder.spikeChTags));
+                    // spikeChTags is set by the spike-analysis handler and cleared here, so edges
                     // are updated once per reported spike batch.
-                    channelStateHolder.rawValues = null;
+                    channelStateHolder.spikeChTags = null;
                 }
             }
         }
@@ -511,7 +511,7 @@ namespace CybeNix.GUI.UserControls
             {
                 // This hands the tags to DeviceImageRefreshOnce, which clears the field after
                 // updating spike edges.
-                channelStateHolder.rawValues = e.ChTags;
+                channelStateHolder.spikeChTags = e.ChTags;
 
                 for (int i = 0; i < e.ChTags.Length; i++)
                 {

@@ -34,12 +34,12 @@ namespace CybeNix.GUI.UserControls
         private sealed class MoveStreamClosure
         {
             public RecRepControl OwnerControl;
-            public bool RestartStream;
-            public bool KeepPosition;
+            public bool Backward;
+            public bool Faster;
 
             public void MoveStreamNow()
             {
-                OwnerControl.MoveStream(RestartStream, KeepPosition);
+                OwnerControl.MoveStream(Backward, Faster);
             }
         }
 
@@ -50,16 +50,16 @@ namespace CybeNix.GUI.UserControls
 
             public void ApplyAmplitudeBias()
             {
-                // The bias readout is updated only while the charts menu item is checked.
+                // The bias readout is updated only while the online statistics menu item is checked.
                 // Otherwise the event is dropped.
-                if (!OwnerControl.chartsMenuItem.Checked)
+                if (!OwnerControl.onlineStatisticsToolStripMenuItem.Checked)
                     return;
 
                 OwnerControl.valueTextBox.Text = BiasArgs.Value.ToString("0.0") + " ‰";
                 double offset = AcqController.BioCam.ReferenceOffset;
                 OwnerControl.debugLabel.Text = "Ampl. bias = " + offset.ToString("0.0");
 
-                TrackBar trackBar = OwnerControl.zoomTrackBar;
+                TrackBar trackBar = OwnerControl.calibrationTrackBar;
                 // Maps a reference offset of -600..0 onto the bar's span, measured from zero. With
                 // Minimum 0 and Maximum 100, an offset of -300 gives 300 * 100 / 600 = 50. Results
                 // outside the range are clamped below.
@@ -79,9 +79,9 @@ namespace CybeNix.GUI.UserControls
 
             public void ApplyCompletion()
             {
-                OwnerControl.exportSplitButton.ReadOnly = false;
-                OwnerControl.zoomTrackBar.Enabled = true;
-                OwnerControl.exportSplitButton.CurrentButtonImage = CybeNix.Properties.Resources.fwr;
+                OwnerControl.calibrationSplitButton.ReadOnly = false;
+                OwnerControl.calibrationTrackBar.Enabled = true;
+                OwnerControl.calibrationSplitButton.CurrentButtonImage = CybeNix.Properties.Resources.fwr;
                 if (CompletedArgs.Error != null)
                     BottomToolStripManager.Instance.ShowLabel(CompletedArgs.Error.Message, true);
             }
@@ -101,22 +101,22 @@ namespace CybeNix.GUI.UserControls
                 RecRepControl owner = OwnerControl;
 
                 CommandsControl.Instance.SetCapabilities(owner.GetCapabilities());
-                owner.colorScaleGroupBox.Enabled = true;
+                owner.controlsGroupBox.Enabled = true;
                 owner.Enabled = true;
 
                 if (AcqController.BioCam != null)
                 {
                     // Calibration is checked first, so a chip that supports both calibration and
-                    // chip type gets the export button. If it supports neither, visibility is left
+                    // chip type gets the calibration button. If it supports neither, visibility is left
                     // as it was.
                     if (AcqController.BioCam.DoesSupportFunc(BioCamFunc.ProgrammableReferenceOffset))
                     {
-                        ((Control)owner.exportSplitButton).Visible = true;
+                        ((Control)owner.calibrationSplitButton).Visible = true;
                         ((Control)owner.biochipButton).Visible = false;
                     }
                     else if (AcqController.BioCam.DoesSupportFunc(BioCamFunc.FixedReferenceOffsetOnOff))
                     {
-                        ((Control)owner.exportSplitButton).Visible = false;
+                        ((Control)owner.calibrationSplitButton).Visible = false;
                         ((Control)owner.biochipButton).Visible = true;
                     }
                 }
@@ -125,30 +125,30 @@ namespace CybeNix.GUI.UserControls
                 {
                     ((Control)owner.playButton).Enabled = true;
                     owner.playButton.Checked = false;
-                    ((Control)owner.replayButton).Enabled = false;
-                    ((Control)owner.spikesButton).Enabled = true;
-                    owner.spikesButton.Checked = false;
-                    owner.spikesButton.Items["raw"].Enabled = owner.recordingInfo.IsSetRawStream;
+                    ((Control)owner.stopSplitButton).Enabled = false;
+                    ((Control)owner.recSplitButton).Enabled = true;
+                    owner.recSplitButton.Checked = false;
+                    owner.recSplitButton.Items["raw"].Enabled = owner.recordingInfo.IsSetRawStream;
                     if (AcqController.CanPerformSignalnalysis)
                     {
-                        owner.legendPictureBox.Visible = false;
-                        owner.spikesButton.Items["spikes"].Enabled = owner.recordingInfo.IsSetSpikeStream;
+                        owner.waitPictureBox.Visible = false;
+                        owner.recSplitButton.Items["spikes"].Enabled = owner.recordingInfo.IsSetSpikeStream;
                         // The raw plus spikes view needs both streams set.
-                        owner.spikesButton.Items["rawspikes"].Enabled = owner.recordingInfo.IsSetRawStream && owner.recordingInfo.IsSetSpikeStream;
-                        ((Control)owner.forwardSplitButton).Enabled = owner.recordingInfo.IsSetSpikeStream;
+                        owner.recSplitButton.Items["rawspikes"].Enabled = owner.recordingInfo.IsSetRawStream && owner.recordingInfo.IsSetSpikeStream;
+                        ((Control)owner.showSpkSplitButton).Enabled = owner.recordingInfo.IsSetSpikeStream;
                     }
                     else
                     {
-                        owner.legendPictureBox.Visible = false;
-                        owner.spikesButton.Checked = false;
-                        owner.spikesButton.Items["spikes"].Enabled = false;
-                        owner.spikesButton.Items["rawspikes"].Enabled = false;
-                        ((Control)owner.forwardSplitButton).Visible = true;
-                        owner.forwardSplitButton.Checked = false;
-                        ((Control)owner.forwardSplitButton).Enabled = false;
+                        owner.waitPictureBox.Visible = false;
+                        owner.recSplitButton.Checked = false;
+                        owner.recSplitButton.Items["spikes"].Enabled = false;
+                        owner.recSplitButton.Items["rawspikes"].Enabled = false;
+                        ((Control)owner.showSpkSplitButton).Visible = true;
+                        owner.showSpkSplitButton.Checked = false;
+                        ((Control)owner.showSpkSplitButton).Enabled = false;
                     }
                     ((Control)owner.biochipButton).Enabled = true;
-                    ((Control)owner.exportSplitButton).Enabled = false;
+                    ((Control)owner.calibrationSplitButton).Enabled = false;
                     ((Control)owner.colorButton).Enabled = true;
                     // In the stopped state the closed-loop button is unlocked again, undoing
                     // LockClosedLoopButton.
@@ -160,32 +160,32 @@ namespace CybeNix.GUI.UserControls
                 {
                     owner.playButton.Checked = true;
                     ((Control)owner.playButton).Enabled = false;
-                    ((Control)owner.replayButton).Enabled = true;
-                    ((Control)owner.spikesButton).Enabled = false;
-                    // While a protocol runs, the spikes button mirrors whether recording is in
+                    ((Control)owner.stopSplitButton).Enabled = true;
+                    ((Control)owner.recSplitButton).Enabled = false;
+                    // While a protocol runs, the record button mirrors whether recording is in
                     // progress.
-                    owner.spikesButton.Checked = Status.IsRecording();
+                    owner.recSplitButton.Checked = Status.IsRecording();
                     if (!owner.recordingInfo.IsRecSpikeStream)
                     {
-                        owner.legendPictureBox.Visible = false;
-                        ((Control)owner.forwardSplitButton).Visible = true;
-                        ((Control)owner.forwardSplitButton).Enabled = false;
-                        owner.forwardSplitButton.Checked = false;
+                        owner.waitPictureBox.Visible = false;
+                        ((Control)owner.showSpkSplitButton).Visible = true;
+                        ((Control)owner.showSpkSplitButton).Enabled = false;
+                        owner.showSpkSplitButton.Checked = false;
                     }
                     else if (!AcqController.CanPerformSignalnalysis)
                     {
-                        owner.legendPictureBox.Visible = true;
-                        ((Control)owner.forwardSplitButton).Visible = false;
+                        owner.waitPictureBox.Visible = true;
+                        ((Control)owner.showSpkSplitButton).Visible = false;
                     }
                     else
                     {
-                        owner.legendPictureBox.Visible = false;
-                        ((Control)owner.forwardSplitButton).Visible = true;
-                        ((Control)owner.forwardSplitButton).Enabled = false;
-                        owner.forwardSplitButton.Checked = true;
+                        owner.waitPictureBox.Visible = false;
+                        ((Control)owner.showSpkSplitButton).Visible = true;
+                        ((Control)owner.showSpkSplitButton).Enabled = false;
+                        owner.showSpkSplitButton.Checked = true;
                     }
                     ((Control)owner.biochipButton).Enabled = false;
-                    ((Control)owner.exportSplitButton).Enabled = false;
+                    ((Control)owner.calibrationSplitButton).Enabled = false;
                     ((Control)owner.colorButton).Enabled = false;
                     LockClosedLoopButton();
                 }
@@ -193,38 +193,38 @@ namespace CybeNix.GUI.UserControls
                 {
                     owner.playButton.Checked = false;
                     ((Control)owner.playButton).Enabled = false;
-                    ((Control)owner.replayButton).Enabled = true;
-                    ((Control)owner.spikesButton).Enabled = true;
-                    owner.spikesButton.Checked = false;
-                    owner.spikesButton.Items["raw"].Enabled = owner.recordingInfo.IsSetRawStream;
+                    ((Control)owner.stopSplitButton).Enabled = true;
+                    ((Control)owner.recSplitButton).Enabled = true;
+                    owner.recSplitButton.Checked = false;
+                    owner.recSplitButton.Items["raw"].Enabled = owner.recordingInfo.IsSetRawStream;
                     if (AcqController.CanPerformSignalnalysis)
                     {
-                        owner.legendPictureBox.Visible = false;
-                        owner.spikesButton.Items["rawspikes"].Enabled = owner.recordingInfo.IsSetRawStream && owner.recordingInfo.IsSetSpikeStream;
-                        owner.spikesButton.Items["spikes"].Enabled = owner.recordingInfo.IsSetSpikeStream;
-                        ((Control)owner.forwardSplitButton).Visible = true;
-                        ((Control)owner.forwardSplitButton).Enabled = true;
+                        owner.waitPictureBox.Visible = false;
+                        owner.recSplitButton.Items["rawspikes"].Enabled = owner.recordingInfo.IsSetRawStream && owner.recordingInfo.IsSetSpikeStream;
+                        owner.recSplitButton.Items["spikes"].Enabled = owner.recordingInfo.IsSetSpikeStream;
+                        ((Control)owner.showSpkSplitButton).Visible = true;
+                        ((Control)owner.showSpkSplitButton).Enabled = true;
                     }
                     else if (owner.recordingInfo.IsSetSpikeStream)
                     {
-                        owner.legendPictureBox.Visible = true;
-                        owner.spikesButton.Items["rawspikes"].Enabled = false;
-                        owner.spikesButton.Items["spikes"].Enabled = false;
-                        ((Control)owner.forwardSplitButton).Visible = false;
-                        owner.forwardSplitButton.Checked = false;
-                        ((Control)owner.forwardSplitButton).Enabled = false;
+                        owner.waitPictureBox.Visible = true;
+                        owner.recSplitButton.Items["rawspikes"].Enabled = false;
+                        owner.recSplitButton.Items["spikes"].Enabled = false;
+                        ((Control)owner.showSpkSplitButton).Visible = false;
+                        owner.showSpkSplitButton.Checked = false;
+                        ((Control)owner.showSpkSplitButton).Enabled = false;
                     }
                     else
                     {
-                        owner.legendPictureBox.Visible = false;
-                        owner.spikesButton.Items["rawspikes"].Enabled = false;
-                        owner.spikesButton.Items["spikes"].Enabled = false;
-                        ((Control)owner.forwardSplitButton).Visible = true;
-                        owner.forwardSplitButton.Checked = false;
-                        ((Control)owner.forwardSplitButton).Enabled = false;
+                        owner.waitPictureBox.Visible = false;
+                        owner.recSplitButton.Items["rawspikes"].Enabled = false;
+                        owner.recSplitButton.Items["spikes"].Enabled = false;
+                        ((Control)owner.showSpkSplitButton).Visible = true;
+                        owner.showSpkSplitButton.Checked = false;
+                        ((Control)owner.showSpkSplitButton).Enabled = false;
                     }
                     ((Control)owner.biochipButton).Enabled = true;
-                    ((Control)owner.exportSplitButton).Enabled = true;
+                    ((Control)owner.calibrationSplitButton).Enabled = true;
                     ((Control)owner.colorButton).Enabled = false;
                     LockClosedLoopButton();
                 }
@@ -232,15 +232,15 @@ namespace CybeNix.GUI.UserControls
                 {
                     owner.playButton.Checked = false;
                     ((Control)owner.playButton).Enabled = false;
-                    ((Control)owner.replayButton).Enabled = true;
-                    ((Control)owner.spikesButton).Enabled = true;
-                    owner.spikesButton.Checked = true;
-                    owner.legendPictureBox.Visible = false;
-                    ((Control)owner.forwardSplitButton).Visible = true;
-                    owner.forwardSplitButton.Checked = false;
-                    ((Control)owner.forwardSplitButton).Enabled = AcqController.CanPerformSignalnalysis;
+                    ((Control)owner.stopSplitButton).Enabled = true;
+                    ((Control)owner.recSplitButton).Enabled = true;
+                    owner.recSplitButton.Checked = true;
+                    owner.waitPictureBox.Visible = false;
+                    ((Control)owner.showSpkSplitButton).Visible = true;
+                    owner.showSpkSplitButton.Checked = false;
+                    ((Control)owner.showSpkSplitButton).Enabled = AcqController.CanPerformSignalnalysis;
                     ((Control)owner.biochipButton).Enabled = false;
-                    ((Control)owner.exportSplitButton).Enabled = false;
+                    ((Control)owner.calibrationSplitButton).Enabled = false;
                     ((Control)owner.colorButton).Enabled = false;
                     LockClosedLoopButton();
                 }
@@ -248,14 +248,14 @@ namespace CybeNix.GUI.UserControls
                 {
                     owner.playButton.Checked = false;
                     ((Control)owner.playButton).Enabled = false;
-                    ((Control)owner.replayButton).Enabled = true;
-                    ((Control)owner.spikesButton).Enabled = true;
-                    owner.spikesButton.Checked = true;
-                    ((Control)owner.forwardSplitButton).Visible = true;
-                    owner.forwardSplitButton.Checked = true;
-                    ((Control)owner.forwardSplitButton).Enabled = false;
+                    ((Control)owner.stopSplitButton).Enabled = true;
+                    ((Control)owner.recSplitButton).Enabled = true;
+                    owner.recSplitButton.Checked = true;
+                    ((Control)owner.showSpkSplitButton).Visible = true;
+                    owner.showSpkSplitButton.Checked = true;
+                    ((Control)owner.showSpkSplitButton).Enabled = false;
                     ((Control)owner.biochipButton).Enabled = false;
-                    ((Control)owner.exportSplitButton).Enabled = false;
+                    ((Control)owner.calibrationSplitButton).Enabled = false;
                     ((Control)owner.colorButton).Enabled = false;
                     LockClosedLoopButton();
                 }
@@ -278,7 +278,7 @@ namespace CybeNix.GUI.UserControls
 
         private sealed class DeviceImageRefreshState
         {
-            public double Gain;
+            public double MinScale;
             public short[][] Samples;
             public RecRepControl OwnerControl;
 
@@ -287,7 +287,7 @@ namespace CybeNix.GUI.UserControls
                 // Row and Col are 1-based, hence the -1. The index selects both the coordinate and
                 // the sample row, so Samples and channelCoords must be in the same order.
                 OwnerControl.channelStateHolder.samples[OwnerControl.channelStateHolder.channelCoords[index].Row - 1][OwnerControl.channelStateHolder.channelCoords[index].Col - 1] =
-                    Functions.SimpleVariance(Samples[index], (double)UserSettings.Instance.rrdSettings.varianceGain, Gain, true, 0d);
+                    Functions.SimpleVariance(Samples[index], (double)UserSettings.Instance.rrdSettings.varianceGain, MinScale, true, 0d);
             }
 
             public void ComputePotential(int index)
@@ -405,12 +405,12 @@ namespace CybeNix.GUI.UserControls
         {
             public RecRepControl OwnerControl;
             public double Time;
-            public long Elapsed;
-            public long Total;
+            public long FileLength;
+            public long DiskFreeSpace;
 
             public void RefreshTimeDetail()
             {
-                OwnerControl.UpdateTimeDisplay(Time, Elapsed, Total);
+                OwnerControl.UpdateTimeDisplay(Time, FileLength, DiskFreeSpace);
             }
         }
 
@@ -615,11 +615,11 @@ namespace CybeNix.GUI.UserControls
                 // hold at least one entry.
                 CommandsControl.Instance.FileName = IOUtilities.GetNextRecProgressiveFileName(IOUtilities.GetFileNameFromPath(OwnerControl.recordingInfo.SourceFilePaths[0], false));
                 OwnerControl.loadProgressBar.Value = 0;
-                OwnerControl.frequencyLabel.Text = "Elapsed: --:--:--.-";
-                OwnerControl.loadLabel.Text = "Remaining: --:--:--.-";
-                OwnerControl.rawLabel.Text = "File Length : --";
-                OwnerControl.channelLabel.Text = "Free Space: --";
-                OwnerControl.channelLabel.ForeColor = Color.Black;
+                OwnerControl.elapsedTimeLabel.Text = "Elapsed: --:--:--.-";
+                OwnerControl.remainingTimeLabel.Text = "Remaining: --:--:--.-";
+                OwnerControl.fileLengthLabel.Text = "File Length : --";
+                OwnerControl.diskFreeSpaceLabel.Text = "Free Space: --";
+                OwnerControl.diskFreeSpaceLabel.ForeColor = Color.Black;
                 ((OrderedDictionary<string, string>)OwnerControl.experimentNotes).ResetValues();
                 OwnerControl.ClearNotes(OwnerControl.experimentNotes, false);
             }

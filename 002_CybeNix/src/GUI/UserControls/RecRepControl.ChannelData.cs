@@ -16,7 +16,7 @@ namespace CybeNix.GUI.UserControls
     {
         #region Private struct: ChannelData
         /// <summary>
-        /// Groups per-channel coordinates, indices, samples and raw values. Its fields are arrays,
+        /// Groups per-channel coordinates, indices, samples and spike channel tags. Its fields are arrays,
         /// so copying the struct shares the same arrays rather than duplicating them.
         /// </summary>
         private struct ChannelData
@@ -24,7 +24,7 @@ namespace CybeNix.GUI.UserControls
             public ChCoord[] channelCoords;
             public int[] channelIndices;
             public double[][] samples;
-            public ushort[] rawValues;
+            public ushort[] spikeChTags;
         }
         #endregion //Private struct: ChannelData
     }

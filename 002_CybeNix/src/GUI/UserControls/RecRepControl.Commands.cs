@@ -144,8 +144,8 @@ namespace CybeNix.GUI.UserControls
                 var elapsedTime = new DateTime(1978, 12, 7, 0, 0, 0).AddSeconds(recordingTime);
                 var remainingTime = new DateTime(1978, 12, 7, 0, 0, 0).AddSeconds(recordingInfo.RecDurationSec - (recordingTime));
 
-                frequencyLabel.Text = "Elapsed: " + elapsedTime.ToString("HH:mm:ss.f");
-                loadLabel.Text = "Remaining: " + remainingTime.ToString("HH:mm:ss.f");
+                elapsedTimeLabel.Text = "Elapsed: " + elapsedTime.ToString("HH:mm:ss.f");
+                remainingTimeLabel.Text = "Remaining: " + remainingTime.ToString("HH:mm:ss.f");
 
                 // The bar uses a 0 to 1000 scale and is updated only while time is within the
                 // duration, e.g. 30 s of 120 s gives 250.
@@ -167,8 +167,8 @@ namespace CybeNix.GUI.UserControls
                 var elapsedTime = new DateTime(1978, 12, 7, 0, 0, 0).AddSeconds(recordingTime);
                 var remainingTime = new DateTime(1978, 12, 7, 0, 0, 0).AddSeconds(recordingInfo.RecDurationSec - recordingTime);
 
-                frequencyLabel.Text = "Elapsed: " + elapsedTime.ToString("HH:mm:ss.f");
-                loadLabel.Text = "Remaining: " + remainingTime.ToString("HH:mm:ss.f");
+                elapsedTimeLabel.Text = "Elapsed: " + elapsedTime.ToString("HH:mm:ss.f");
+                remainingTimeLabel.Text = "Remaining: " + remainingTime.ToString("HH:mm:ss.f");
 
                 if (BWApp.IsDebugVersion)
                 {
@@ -181,26 +181,26 @@ namespace CybeNix.GUI.UserControls
 
                     // Samples so far divided by wall-clock seconds, e.g. 10 s at 20000 Hz over
                     // 10.1 s gives 19801.98.
-                    rawLabel.Text = "Real Freq: " +
+                    fileLengthLabel.Text = "Real Freq: " +
                                     (recordingTime*recordingInfo.SamplingRate/
                                      DateTime.Now.Subtract(tstart).TotalSeconds).ToString("#.00");
                 }
                 else
                 {
                     // The "fs" format specifier is handled by FileSizeFormatProvider.
-                    rawLabel.Text = String.Format(new FileSizeFormatProvider(), "File Length: {0:fs}", fileLenght);
+                    fileLengthLabel.Text = String.Format(new FileSizeFormatProvider(), "File Length: {0:fs}", fileLenght);
                 }
 
-                channelLabel.Text = String.Format(new FileSizeFormatProvider(), "Free Space: {0:fs}", diskFreeSpace);
+                diskFreeSpaceLabel.Text = String.Format(new FileSizeFormatProvider(), "Free Space: {0:fs}", diskFreeSpace);
 
                 // Turns red below 1 GiB (1073741824 bytes); the L suffix makes the product a long.
                 if (diskFreeSpace < 1024*1024*1024L)
                 {
-                    channelLabel.ForeColor = Color.Red;
+                    diskFreeSpaceLabel.ForeColor = Color.Red;
                 }
                 else
                 {
-                    channelLabel.ForeColor = Color.Black;
+                    diskFreeSpaceLabel.ForeColor = Color.Black;
                 }
 
                 if (recordingTime <= recordingInfo.RecDurationSec)
@@ -432,11 +432,11 @@ namespace CybeNix.GUI.UserControls
             }
         }
 
-        private void OnModeButtonClicked(object sender, SplitButton.ClickEventArgs e)
+        private void OnPlayButtonClicked(object sender, SplitButton.ClickEventArgs e)
         {
-            bool openForm = e.Id == "play";
+            bool isPlay = e.Id == "play";
 
-            if (openForm)
+            if (isPlay)
             {
                 protocolDockWindow.Close();
 
@@ -446,7 +446,7 @@ namespace CybeNix.GUI.UserControls
                 {
                     //Start acqusitition
                     AcqController.Play();
-                    if (forwardSplitButton.Checked)
+                    if (showSpkSplitButton.Checked)
                         AcqController.SpikesOn();
                 }
                 else if (userMode == UserControlModes.Offline)
@@ -498,13 +498,13 @@ namespace CybeNix.GUI.UserControls
                 switch (protocolContext.Protocol.RecMode)
                 {
                     case RecMode.Raw:
-                        spikesButton.SelectedButtonId = "raw";
+                        recSplitButton.SelectedButtonId = "raw";
                         break;
                     case RecMode.Spk:
-                        spikesButton.SelectedButtonId = "spikes";
+                        recSplitButton.SelectedButtonId = "spikes";
                         break;
                     default:
-                        spikesButton.SelectedButtonId = "rawspikes";
+                        recSplitButton.SelectedButtonId = "rawspikes";
                         break;
                 }
 
@@ -562,8 +562,8 @@ namespace CybeNix.GUI.UserControls
 
         private void OnRecordButtonClicked(object sender, SplitButton.ClickEventArgs e)
         {
-            // When spikesButton is checked, a click turns recording off instead of starting it.
-            if (spikesButton.Checked)
+            // When recSplitButton is checked, a click turns recording off instead of starting it.
+            if (recSplitButton.Checked)
             {
                 AcqController.RecOff();
                 return;
@@ -621,11 +621,11 @@ namespace CybeNix.GUI.UserControls
         {
             // During calibration the bias trackbar is disabled so no manual bias is sent
             // meanwhile.
-            exportSplitButton.ReadOnly = true;
-            zoomTrackBar.Enabled = false;
+            calibrationSplitButton.ReadOnly = true;
+            calibrationTrackBar.Enabled = false;
 
             AcqController.BioCam.StartReferenceOffsetCalibration();
-            exportSplitButton.CurrentButtonImage = CybeNix.Properties.Resources.ConnecAmpGO_22x22;
+            calibrationSplitButton.CurrentButtonImage = CybeNix.Properties.Resources.ConnecAmpGO_22x22;
         }
 
         private void OnBiasScrollChanged(object sender, EventArgs e)
@@ -640,7 +640,7 @@ namespace CybeNix.GUI.UserControls
                 {
                     // Maps the trackbar onto the bias: with Minimum 0 and Maximum 100, value 50
                     // gives -300 and the range is -600 to 0; the value is not offset by Minimum.
-                    double newValue = -600d + (double) zoomTrackBar.Value/(zoomTrackBar.Maximum - zoomTrackBar.Minimum)*600;
+                    double newValue = -600d + (double) calibrationTrackBar.Value/(calibrationTrackBar.Maximum - calibrationTrackBar.Minimum)*600;
                     AcqController.BioCam.SetReferenceOffset( newValue );
                     debugLabel.Text = "Ampl. bias = " + newValue.ToString("0.0");
                 }

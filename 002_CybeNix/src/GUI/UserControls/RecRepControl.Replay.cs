@@ -31,9 +31,9 @@ namespace CybeNix.GUI.UserControls
         {
             while (isReplaying)
             {
-                // Stepping pauses while isClosing is set, which happens while the frame slider is
+                // Stepping pauses while isDraggingFrameSlider is set, which happens while the frame slider is
                 // being dragged. The loop keeps sleeping, so the pause does not busy-spin.
-                if (!isClosing)
+                if (!isDraggingFrameSlider)
                 {
                     // The second MoveStream argument is true only while Shift is held.
                     if (Keyboard.GetKeyState(System.Windows.Forms.Keys.ShiftKey).IsPressed)
@@ -181,7 +181,7 @@ namespace CybeNix.GUI.UserControls
                 {
                     this.recRepDockWindow.Open();
                     playButton.Enabled = false;
-                    replayButton.Enabled = true;
+                    stopSplitButton.Enabled = true;
                     pauseButton.Enabled = false;
                     stopButton.Enabled = true;
                     SettingsControl.Instance.RrdPanel.RecRepMode = true;
@@ -191,7 +191,7 @@ namespace CybeNix.GUI.UserControls
                 {
                     this.recRepDockWindow.Open();
                     playButton.Enabled = true;
-                    replayButton.Enabled = false;
+                    stopSplitButton.Enabled = false;
                     pauseButton.Enabled = false;
                     stopButton.Enabled = true;
                     SettingsControl.Instance.RrdPanel.RecRepMode = true;
@@ -203,7 +203,7 @@ namespace CybeNix.GUI.UserControls
                 {
                     this.recRepDockWindow.Close();
                     playButton.Enabled = false;
-                    replayButton.Enabled = false;
+                    stopSplitButton.Enabled = false;
                     pauseButton.Enabled = true;
                     stopButton.Enabled = false;
                     SettingsControl.Instance.RrdPanel.RecRepMode = false;
@@ -212,7 +212,7 @@ namespace CybeNix.GUI.UserControls
             }
         }
 
-        private void OnPlayClicked(object sender, SplitButton.ClickEventArgs e)
+        private void OnPlaybackModeClicked(object sender, SplitButton.ClickEventArgs e)
         {
             // The graphs' mode is switched before the status change and the redraw, so the redraw
             // uses replay mode.
@@ -222,7 +222,7 @@ namespace CybeNix.GUI.UserControls
             ((DeviceControl)Tag).RecRepControl.Redraw();
         }
 
-        private void OnStopClicked(object sender, SplitButton.ClickEventArgs e)
+        private void OnZoomModeClicked(object sender, SplitButton.ClickEventArgs e)
         {
             graphsHandler.RecRepMode = false;
             // Replay is stopped before switching to the full view and redrawing.
@@ -254,9 +254,9 @@ namespace CybeNix.GUI.UserControls
 
         private void OnFrameSliderMouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
         {
-            // Setting isClosing pauses ReplayLoop's stepping while the user drags, and it lets
+            // Setting isDraggingFrameSlider pauses ReplayLoop's stepping while the user drags, and it lets
             // MouseMove keep following the pointer until MouseUp clears it.
-            isClosing = true;
+            isDraggingFrameSlider = true;
 
             // Maps the click's pixel X to a slider value, leaving a 12-pixel margin at each end of
             // the track. For example, with Minimum 0, Maximum 1000 and Width 224, the usable width
@@ -275,14 +275,14 @@ namespace CybeNix.GUI.UserControls
 
         private void OnFrameSliderMouseUp(object sender, System.Windows.Forms.MouseEventArgs e)
         {
-            isClosing = false;
+            isDraggingFrameSlider = false;
         }
 
         private void OnFrameSliderMouseMove(object sender, System.Windows.Forms.MouseEventArgs e)
         {
             // Dragging only applies between MouseDown and MouseUp. Plain hovering over the slider
             // changes nothing.
-            if (!isClosing) return;
+            if (!isDraggingFrameSlider) return;
 
             int newValue = (int)((double)frameTrackBar.Minimum + (double)
                 (e.X - 12) * ((double)frameTrackBar.Maximum - (double)frameTrackBar.Minimum) /
@@ -294,12 +294,12 @@ namespace CybeNix.GUI.UserControls
             frameTrackBar.Value = newValue;
         }
 
-        private void OnZoomSliderChanged(object sender, EventArgs e)
+        private void OnSpeedSliderChanged(object sender, EventArgs e)
         {
-            UpdateZoomTooltip();
+            UpdateSpeedTooltip();
         }
 
-        private void ClampZoomSlider(object sender, EventArgs e)
+        private void SnapSpeedSlider(object sender, EventArgs e)
         {
             int snapRange = 20;
 
@@ -309,12 +309,12 @@ namespace CybeNix.GUI.UserControls
                 speedTrackBar.Value = 0;
         }
 
-        private void OnZoomSliderLeave(object sender, EventArgs e)
+        private void OnSpeedSliderLeave(object sender, EventArgs e)
         {
             toolTip.Hide(speedTrackBar);
         }
 
-        private void UpdateZoomTooltip()
+        private void UpdateSpeedTooltip()
         {
             double baseValue = PlaybackSpeedFactor;
             string basePower = "0.";
@@ -350,9 +350,9 @@ namespace CybeNix.GUI.UserControls
                     int w = recRepDockWindow.Width - stopButton.Right - 2 * hdist;
 
                     speedTrackBar.Size = new Size(w / 3, 45);
-                    zoomLabel.Location = new Point(
-                       speedTrackBar.Left + speedTrackBar.Width / 2 - zoomLabel.Width / 2,
-                       zoomLabel.Top);
+                    speedLabel.Location = new Point(
+                       speedTrackBar.Left + speedTrackBar.Width / 2 - speedLabel.Width / 2,
+                       speedLabel.Top);
 
                     frameTrackBar.Location = new Point(speedTrackBar.Right + hdist, speedTrackBar.Top);
                     // The frame slider fills whatever is left after the speed slider, the loop
@@ -369,9 +369,9 @@ namespace CybeNix.GUI.UserControls
                 if (speedTrackBar.Width != 100)
                 {
                     speedTrackBar.Size = new Size(100, 45);
-                    zoomLabel.Location = new Point(
-                       speedTrackBar.Left + speedTrackBar.Width / 2 - zoomLabel.Width / 2,
-                       zoomLabel.Top);
+                    speedLabel.Location = new Point(
+                       speedTrackBar.Left + speedTrackBar.Width / 2 - speedLabel.Width / 2,
+                       speedLabel.Top);
                 }
 
                 frameTrackBar.Location = new Point(speedTrackBar.Right + hdist, speedTrackBar.Top);
@@ -382,16 +382,16 @@ namespace CybeNix.GUI.UserControls
 
             // The left and right labels sit 6 px inside the frame slider's ends, and the centre
             // label is centred on it.
-            leftLabel.Location = new Point(
+            dataStreamStartLabel.Location = new Point(
                frameTrackBar.Left + 6,
-               leftLabel.Top);
+               dataStreamStartLabel.Top);
 
-            highValueLabel.Location = new Point(
-               frameTrackBar.Right - 6 - highValueLabel.Width,
-               highValueLabel.Top);
+            dataStreamEndLabel.Location = new Point(
+               frameTrackBar.Right - 6 - dataStreamEndLabel.Width,
+               dataStreamEndLabel.Top);
 
-            centerLabel.Location = new Point(
-               frameTrackBar.Left + frameTrackBar.Width / 2 - centerLabel.Width / 2, centerLabel.Top);
+            dataStreamPositionLabel.Location = new Point(
+               frameTrackBar.Left + frameTrackBar.Width / 2 - dataStreamPositionLabel.Width / 2, dataStreamPositionLabel.Top);
         }
 
         #endregion
@@ -514,8 +514,8 @@ namespace CybeNix.GUI.UserControls
                 // Without a licence, both spike entries are disabled.
                 if (!BWApp.IsLicensed)
                 {
-                    spikesButton.Items["spikes"].Enabled = false;
-                    spikesButton.Items["rawspikes"].Enabled = false;
+                    recSplitButton.Items["spikes"].Enabled = false;
+                    recSplitButton.Items["rawspikes"].Enabled = false;
                 }
 
                 toolTip = new ToolTip();
@@ -529,7 +529,7 @@ namespace CybeNix.GUI.UserControls
                 this.recRepDockWindow.Close();
                 this.protocolDockWindow.Close();
 
-                toolTip.SetToolTip(this.legendPictureBox, "Computing the standard deviation of the noise...");
+                toolTip.SetToolTip(this.waitPictureBox, "Computing the standard deviation of the noise...");
 
                 ChCoord[] chCoords = Devices.ApsMeaChipInfo.CreateFullChsArray();
                 // Recording info starts with the full channel array, and its destination path and
@@ -700,10 +700,10 @@ namespace CybeNix.GUI.UserControls
                         GraphicsToolStripManager.Buttons.hideAdornments),
                     this.deviceImage.ChannelLabelingConvention, MeaFamily.Idea);
 
-                chartsMenuItem.Visible = BWApp.IsDebugVersion || BWApp.IsBetaVersion;
+                onlineStatisticsToolStripMenuItem.Visible = BWApp.IsDebugVersion || BWApp.IsBetaVersion;
                 debugLabel.Visible = BWApp.IsDebugVersion || BWApp.IsBetaVersion;
 
-                this.chartsDockWindow.Close();
+                this.onlineStatDockableWindow.Close();
 
                 if (Environment.Is64BitProcess)
                 {
@@ -723,7 +723,7 @@ namespace CybeNix.GUI.UserControls
                     TemperatureInput.Minimum = 28;
                     TemperatureInput.Maximum = 40;
 
-                    followCheckBox.Checked = true;
+                    tempOnOffCheckBox.Checked = true;
 
                     // bioCam is non-null here because a null BioCAM returned false above in the
                     // same 64-bit branch.

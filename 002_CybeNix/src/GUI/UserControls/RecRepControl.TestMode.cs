@@ -56,7 +56,7 @@ namespace CybeNix.GUI.UserControls
             // Shows frames per millisecond: frames received before this batch, divided by the time
             // since the first batch. For example, batches of 10 frames with the second arriving at
             // 100 ms give (20 - 10) / 100 = 0.1.
-            frequencyLabel.Text = "Av. Freq: " + ((debugNReceivedFrames - nReceivedFramesN) / (double)frameStopwatch.ElapsedMilliseconds).ToString("#.####");
+            elapsedTimeLabel.Text = "Av. Freq: " + ((debugNReceivedFrames - nReceivedFramesN) / (double)frameStopwatch.ElapsedMilliseconds).ToString("#.####");
         }
 
 
@@ -124,21 +124,21 @@ namespace CybeNix.GUI.UserControls
         }
 
         // Apply the test mode settings
-        void OnSyncAcqSettingsClicked(object sender, EventArgs e)
+        void OnTestModeToggled(object sender, EventArgs e)
         {
             ApplyTestModeSettings();
         }
 
-        // show the charts window
-        void OnRawTabToggled(object sender, EventArgs e)
+        // show the online statistics window
+        void OnOnlineStatisticsToggled(object sender, EventArgs e)
         {
-            if (chartsMenuItem.Checked)
+            if (onlineStatisticsToolStripMenuItem.Checked)
             {
-                chartsDockWindow.Open();
+                onlineStatDockableWindow.Open();
             }
             else
             {
-                chartsDockWindow.Close();
+                onlineStatDockableWindow.Close();
             }
         }
 
@@ -146,17 +146,15 @@ namespace CybeNix.GUI.UserControls
 
         private void ApplyTestModeSettings()
         {
-            IBioCam curBioCam = AcqController.BioCam;
-
-            bool showDeviceImage = channelMenuItem.Checked;
-            if (showDeviceImage)
+            bool testMode = testModeToolStripMenuItem.Checked;
+            if (testMode)
             {
                 bool bHardwareTestMode = true;
                 acqSettingsOnline.TestMode = bHardwareTestMode;
                 AcqController.SetAcqSettingsOnline(acqSettingsOnline);
                 // Saves the current image mode before replacing it, so turning test mode off can
                 // restore it.
-                channelMenuItem.Tag = RrdPanel.Instance.DeviceImageDisplayedValue;
+                testModeToolStripMenuItem.Tag = RrdPanel.Instance.DeviceImageDisplayedValue;
                 RrdPanel.Instance.DeviceImageDisplayedValue = DeviceImageDisplayedValue.Potential;
                 // Returns early so the restore below runs only when test mode is off.
                 return;
@@ -168,9 +166,9 @@ namespace CybeNix.GUI.UserControls
             AcqController.SetAcqSettingsOnline(acqSettingsOnline);
 
             // Restores only if a mode was saved earlier; a null Tag skips this step.
-            if (channelMenuItem.Tag is DeviceImageDisplayedValue)
+            if (testModeToolStripMenuItem.Tag is DeviceImageDisplayedValue)
             {
-                RrdPanel.Instance.DeviceImageDisplayedValue = (DeviceImageDisplayedValue)channelMenuItem.Tag;
+                RrdPanel.Instance.DeviceImageDisplayedValue = (DeviceImageDisplayedValue)testModeToolStripMenuItem.Tag;
             }
         }
 

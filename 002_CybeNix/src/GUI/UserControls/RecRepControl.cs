@@ -62,7 +62,7 @@ namespace CybeNix.GUI.UserControls
         private bool preserveZoom;
         private ToolTip toolTip;
         private bool isReplaying = false;
-        private bool isClosing = false;
+        private bool isDraggingFrameSlider = false;
         private Thread replayerThread;
         private AcqProtocol acqProtocol;    //the currently used protocol
         private ExpNotes experimentNotes;
@@ -97,44 +97,44 @@ namespace CybeNix.GUI.UserControls
         //-Designer members
         private IContainer components;
         private SandDockManager sandDockManager;
-        private DockableWindow analysisWindow;
+        private DockableWindow imageDeviceDockableWindow;
         private DockableWindow acqWindow;
         private DockContainer dockContainer;
         private DeviceImage deviceImage;
-        private GroupBox deviceGroupBox;
-        private System.Windows.Forms.Label frequencyLabel;
+        private GroupBox timingsGroupBox;
+        private System.Windows.Forms.Label elapsedTimeLabel;
         private ProgressBar loadProgressBar;
-        private System.Windows.Forms.Label loadLabel;
-        private GroupBox colorScaleGroupBox;
+        private System.Windows.Forms.Label remainingTimeLabel;
+        private GroupBox controlsGroupBox;
         private ColorScaleImage colorScaleImage;
         private Panel graphsPanel;
         private DockableWindow recRepDockWindow;
-        private System.Windows.Forms.Label centerLabel;
-        private System.Windows.Forms.Label highValueLabel;
-        private System.Windows.Forms.Label leftLabel;
+        private System.Windows.Forms.Label dataStreamPositionLabel;
+        private System.Windows.Forms.Label dataStreamEndLabel;
+        private System.Windows.Forms.Label dataStreamStartLabel;
         private TrackBar speedTrackBar;
         private TrackBar frameTrackBar;
-        private System.Windows.Forms.Label zoomLabel;
+        private System.Windows.Forms.Label speedLabel;
         private DockContainer trackDockContainer;
         private DockableWindow notesWindow;
-        private ContextMenuStrip graphContextMenu;
+        private ContextMenuStrip commentsContextMenuStrip;
         private ToolStripMenuItem CheckableMenuItem;
-        private ToolStripMenuItem moveBackMenuItem;
-        private ToolStripMenuItem moveForwardMenuItem;
+        private ToolStripMenuItem addFieldToolStripMenuItem;
+        private ToolStripMenuItem renameFieldToolStripMenuItem;
         private ToolStripMenuItem removeMenuItem;
         private DockableWindow controlWindow;
         private NumericUpDown TemperatureInput;
         private TextBox debugTextBox;
-        private CheckBox followCheckBox;
+        private CheckBox tempOnOffCheckBox;
         private CheckBox loopCheckBox;
-        private System.Windows.Forms.Label rawLabel;
-        private System.Windows.Forms.Label channelLabel;
-        private ContextMenuStrip channelContextMenu;
-        private ToolStripMenuItem channelMenuItem;
+        private System.Windows.Forms.Label fileLengthLabel;
+        private System.Windows.Forms.Label diskFreeSpaceLabel;
+        private ContextMenuStrip settingsContextMenuStrip1;
+        private ToolStripMenuItem testModeToolStripMenuItem;
         private ContextMenuStrip optionsContextMenu;
-        private DockableWindow chartsDockWindow;
-        private ToolStripMenuItem chartsMenuItem;
-        private System.Windows.Forms.Label statusLabel;
+        private DockableWindow onlineStatDockableWindow;
+        private ToolStripMenuItem onlineStatisticsToolStripMenuItem;
+        private System.Windows.Forms.Label tempLabel;
         private DynamicPictureBox dynamicPictureBox;
         private Panel controlPanel;
         private DockableWindow protocolDockWindow;
@@ -142,18 +142,18 @@ namespace CybeNix.GUI.UserControls
         private SplitButton playButton;
         private SplitButton pauseButton;
         private SplitButton stopButton;
-        private SplitButton replayButton;
-        private SplitButton forwardSplitButton;
-        private SplitButton spikesButton;
-        private PictureBox legendPictureBox;
+        private SplitButton stopSplitButton;
+        private SplitButton showSpkSplitButton;
+        private SplitButton recSplitButton;
+        private PictureBox waitPictureBox;
         private SplitButton colorButton;
         private SplitButton biochipButton;
         private SplitButton closedLoopButton;
-        private SplitButton exportSplitButton;
+        private SplitButton calibrationSplitButton;
         private TextBox valueTextBox;
-        private System.Windows.Forms.Label unitLabel;
+        private System.Windows.Forms.Label onlineStatAgSatLabel;
         private System.Windows.Forms.Label debugLabel;
-        private TrackBar zoomTrackBar;
+        private TrackBar calibrationTrackBar;
 
         //PUBLIC PROPERTIES
         public CybeNix.DataProcessing.Scheduling.SWorker DeviceImageRefreshSWorker
@@ -368,8 +368,8 @@ namespace CybeNix.GUI.UserControls
 
         private void OnLoadingStarts(ChunkLoader<double>.LoadingStartsEventArgs e)
         {
-            // The progress bar runs from 0 to the loader's total steps, cast to int.
-            BottomToolStripManager.Instance.InitializeProgressBar(0, (int)e.TotalSteps);
+            // The progress bar runs from 0 to the loader's total steps.
+            BottomToolStripManager.Instance.InitializeProgressBar(0, e.TotalSteps);
         }
 
         private void OnRawButtonClicked(object sender, BottomToolStripManager.ButtonClickedEventArgs e)
@@ -514,17 +514,17 @@ namespace CybeNix.GUI.UserControls
                 // subscription are set up. Redraw then reports that no raw data is linked.
                 if (device != null)
                 {
-                    spikesButton.Visible = false;
-                    forwardSplitButton.Visible = false;
-                    legendPictureBox.Visible = false;
+                    recSplitButton.Visible = false;
+                    showSpkSplitButton.Visible = false;
+                    waitPictureBox.Visible = false;
                     biochipButton.Visible = false;
-                    exportSplitButton.Visible = false;
+                    calibrationSplitButton.Visible = false;
                     closedLoopButton.Visible = false;
                     colorButton.Visible = false;
-                    channelLabel.Visible = false;
-                    rawLabel.Visible = false;
+                    diskFreeSpaceLabel.Visible = false;
+                    fileLengthLabel.Visible = false;
                     //status
-                    deviceGroupBox.Size = new Size(deviceGroupBox.Width, 55);
+                    timingsGroupBox.Size = new Size(timingsGroupBox.Width, 55);
                     //DeviceImage
                     deviceImage.ChangeLayoutDimensions(meaRecInfo.MeaChip.LayoutNRows, meaRecInfo.MeaChip.LayoutNCols);
                     //mark all recorded channels
@@ -551,10 +551,10 @@ namespace CybeNix.GUI.UserControls
                     CheckableMenuItem.Enabled = device.ISourceMea as BrwFileLevel0 == null ? false : true;
 
                     acqWindow.ShowOptions = false;
-                    channelMenuItem.Visible = false;
-                    chartsMenuItem.Visible = false;
+                    testModeToolStripMenuItem.Visible = false;
+                    onlineStatisticsToolStripMenuItem.Visible = false;
 
-                    chartsDockWindow.Close();
+                    onlineStatDockableWindow.Close();
 
                     //tooltip
                     toolTip = new ToolTip();
@@ -597,9 +597,9 @@ namespace CybeNix.GUI.UserControls
             // of 50000 gives a LargeChange of 500 and a tick every 1000.
             frameTrackBar.LargeChange = frameTrackBar.Maximum / 100;
             frameTrackBar.TickFrequency = frameTrackBar.Maximum / 50;
-            centerLabel.Text = "Data Stream Position [" + InfoAttribute.GetText(axisConfiguration.XAxisUnitMeasure) + "]";
-            leftLabel.Text = axisConfiguration.XAxisLowValDispText;
-            highValueLabel.Text = axisConfiguration.XAxisHighValDispText;
+            dataStreamPositionLabel.Text = "Data Stream Position [" + InfoAttribute.GetText(axisConfiguration.XAxisUnitMeasure) + "]";
+            dataStreamStartLabel.Text = axisConfiguration.XAxisLowValDispText;
+            dataStreamEndLabel.Text = axisConfiguration.XAxisHighValDispText;
             OnPositionChanged(EventArgs.Empty);
         }
 

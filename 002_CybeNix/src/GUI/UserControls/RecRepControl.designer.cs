@@ -26,81 +26,81 @@ namespace CybeNix.GUI.UserControls
             TD.SandDock.DockingRules protocolDockingRules = new TD.SandDock.DockingRules();
             this.sandDockManager = new TD.SandDock.SandDockManager();
             this.acqWindow = new TD.SandDock.DockableWindow();
-            this.deviceGroupBox = new System.Windows.Forms.GroupBox();
-            this.rawLabel = new System.Windows.Forms.Label();
-            this.channelLabel = new System.Windows.Forms.Label();
-            this.frequencyLabel = new System.Windows.Forms.Label();
+            this.timingsGroupBox = new System.Windows.Forms.GroupBox();
+            this.fileLengthLabel = new System.Windows.Forms.Label();
+            this.diskFreeSpaceLabel = new System.Windows.Forms.Label();
+            this.elapsedTimeLabel = new System.Windows.Forms.Label();
             this.loadProgressBar = new System.Windows.Forms.ProgressBar();
-            this.loadLabel = new System.Windows.Forms.Label();
-            this.colorScaleGroupBox = new System.Windows.Forms.GroupBox();
-            this.exportSplitButton = new CybeNix.GUI.Controls.SplitButton();
+            this.remainingTimeLabel = new System.Windows.Forms.Label();
+            this.controlsGroupBox = new System.Windows.Forms.GroupBox();
+            this.calibrationSplitButton = new CybeNix.GUI.Controls.SplitButton();
             this.closedLoopButton = new CybeNix.GUI.Controls.SplitButton();
             this.biochipButton = new CybeNix.GUI.Controls.SplitButton();
             this.colorButton = new CybeNix.GUI.Controls.SplitButton();
             this.optionsContextMenu = new System.Windows.Forms.ContextMenuStrip(this.components);
-            this.forwardSplitButton = new CybeNix.GUI.Controls.SplitButton();
-            this.legendPictureBox = new System.Windows.Forms.PictureBox();
-            this.spikesButton = new CybeNix.GUI.Controls.SplitButton();
-            this.replayButton = new CybeNix.GUI.Controls.SplitButton();
+            this.showSpkSplitButton = new CybeNix.GUI.Controls.SplitButton();
+            this.waitPictureBox = new System.Windows.Forms.PictureBox();
+            this.recSplitButton = new CybeNix.GUI.Controls.SplitButton();
+            this.stopSplitButton = new CybeNix.GUI.Controls.SplitButton();
             this.stopButton = new CybeNix.GUI.Controls.SplitButton();
             this.pauseButton = new CybeNix.GUI.Controls.SplitButton();
             this.playButton = new CybeNix.GUI.Controls.SplitButton();
             this.dockContainer = new TD.SandDock.DockContainer();
-            this.analysisWindow = new TD.SandDock.DockableWindow();
+            this.imageDeviceDockableWindow = new TD.SandDock.DockableWindow();
             this.colorScaleImage = new CybeNix.GUI.UserControls.ColorScaleImage();
             this.deviceImage = new CybeNix.GUI.UserControls.DeviceImage();
-            this.chartsDockWindow = new TD.SandDock.DockableWindow();
-            this.zoomTrackBar = new System.Windows.Forms.TrackBar();
+            this.onlineStatDockableWindow = new TD.SandDock.DockableWindow();
+            this.calibrationTrackBar = new System.Windows.Forms.TrackBar();
             this.debugLabel = new System.Windows.Forms.Label();
             this.valueTextBox = new System.Windows.Forms.TextBox();
-            this.unitLabel = new System.Windows.Forms.Label();
+            this.onlineStatAgSatLabel = new System.Windows.Forms.Label();
             this.controlWindow = new TD.SandDock.DockableWindow();
             this.controlPanel = new System.Windows.Forms.Panel();
             this.dynamicPictureBox = new CybeNix.GUI.UserControls.DynamicPictureBox();
             this.debugTextBox = new System.Windows.Forms.TextBox();
             this.TemperatureInput = new System.Windows.Forms.NumericUpDown();
-            this.statusLabel = new System.Windows.Forms.Label();
-            this.followCheckBox = new System.Windows.Forms.CheckBox();
+            this.tempLabel = new System.Windows.Forms.Label();
+            this.tempOnOffCheckBox = new System.Windows.Forms.CheckBox();
             this.notesWindow = new TD.SandDock.DockableWindow();
-            this.graphContextMenu = new System.Windows.Forms.ContextMenuStrip(this.components);
+            this.commentsContextMenuStrip = new System.Windows.Forms.ContextMenuStrip(this.components);
             this.CheckableMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.moveBackMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.moveForwardMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.addFieldToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.renameFieldToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.removeMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.graphsPanel = new System.Windows.Forms.Panel();
             this.recRepDockWindow = new TD.SandDock.DockableWindow();
             this.loopCheckBox = new System.Windows.Forms.CheckBox();
-            this.zoomLabel = new System.Windows.Forms.Label();
-            this.centerLabel = new System.Windows.Forms.Label();
-            this.highValueLabel = new System.Windows.Forms.Label();
-            this.leftLabel = new System.Windows.Forms.Label();
+            this.speedLabel = new System.Windows.Forms.Label();
+            this.dataStreamPositionLabel = new System.Windows.Forms.Label();
+            this.dataStreamEndLabel = new System.Windows.Forms.Label();
+            this.dataStreamStartLabel = new System.Windows.Forms.Label();
             this.speedTrackBar = new System.Windows.Forms.TrackBar();
             this.frameTrackBar = new System.Windows.Forms.TrackBar();
             this.trackDockContainer = new TD.SandDock.DockContainer();
             this.protocolDockWindow = new TD.SandDock.DockableWindow();
             this.acqProtocolControl = new CybeNix.GUI.UserControls.AcqProtocolControl();
-            this.channelContextMenu = new System.Windows.Forms.ContextMenuStrip(this.components);
-            this.channelMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.chartsMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.settingsContextMenuStrip1 = new System.Windows.Forms.ContextMenuStrip(this.components);
+            this.testModeToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.onlineStatisticsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.acqWindow.SuspendLayout();
-            this.deviceGroupBox.SuspendLayout();
-            this.colorScaleGroupBox.SuspendLayout();
-            ((System.ComponentModel.ISupportInitialize)(this.legendPictureBox)).BeginInit();
+            this.timingsGroupBox.SuspendLayout();
+            this.controlsGroupBox.SuspendLayout();
+            ((System.ComponentModel.ISupportInitialize)(this.waitPictureBox)).BeginInit();
             this.dockContainer.SuspendLayout();
-            this.analysisWindow.SuspendLayout();
-            this.chartsDockWindow.SuspendLayout();
-            ((System.ComponentModel.ISupportInitialize)(this.zoomTrackBar)).BeginInit();
+            this.imageDeviceDockableWindow.SuspendLayout();
+            this.onlineStatDockableWindow.SuspendLayout();
+            ((System.ComponentModel.ISupportInitialize)(this.calibrationTrackBar)).BeginInit();
             this.controlWindow.SuspendLayout();
             this.controlPanel.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.dynamicPictureBox)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.TemperatureInput)).BeginInit();
-            this.graphContextMenu.SuspendLayout();
+            this.commentsContextMenuStrip.SuspendLayout();
             this.recRepDockWindow.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.speedTrackBar)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.frameTrackBar)).BeginInit();
             this.trackDockContainer.SuspendLayout();
             this.protocolDockWindow.SuspendLayout();
-            this.channelContextMenu.SuspendLayout();
+            this.settingsContextMenuStrip1.SuspendLayout();
             this.SuspendLayout();
             // 
             // sandDockManager
@@ -115,8 +115,8 @@ namespace CybeNix.GUI.UserControls
             // 
             this.acqWindow.AllowClose = false;
             this.acqWindow.BackColor = System.Drawing.Color.GhostWhite;
-            this.acqWindow.Controls.Add(this.deviceGroupBox);
-            this.acqWindow.Controls.Add(this.colorScaleGroupBox);
+            this.acqWindow.Controls.Add(this.timingsGroupBox);
+            this.acqWindow.Controls.Add(this.controlsGroupBox);
             commandDockingRules.AllowDockBottom = false;
             commandDockingRules.AllowDockLeft = true;
             commandDockingRules.AllowDockRight = false;
@@ -133,46 +133,46 @@ namespace CybeNix.GUI.UserControls
             // 
             // timingsGroupBox
             // 
-            this.deviceGroupBox.Controls.Add(this.rawLabel);
-            this.deviceGroupBox.Controls.Add(this.channelLabel);
-            this.deviceGroupBox.Controls.Add(this.frequencyLabel);
-            this.deviceGroupBox.Controls.Add(this.loadProgressBar);
-            this.deviceGroupBox.Controls.Add(this.loadLabel);
-            this.deviceGroupBox.Dock = System.Windows.Forms.DockStyle.Top;
-            this.deviceGroupBox.Location = new System.Drawing.Point(0, 59);
-            this.deviceGroupBox.Name = "timingsGroupBox";
-            this.deviceGroupBox.Size = new System.Drawing.Size(328, 72);
-            this.deviceGroupBox.TabIndex = 26;
-            this.deviceGroupBox.TabStop = false;
-            this.deviceGroupBox.Text = "Timings";
+            this.timingsGroupBox.Controls.Add(this.fileLengthLabel);
+            this.timingsGroupBox.Controls.Add(this.diskFreeSpaceLabel);
+            this.timingsGroupBox.Controls.Add(this.elapsedTimeLabel);
+            this.timingsGroupBox.Controls.Add(this.loadProgressBar);
+            this.timingsGroupBox.Controls.Add(this.remainingTimeLabel);
+            this.timingsGroupBox.Dock = System.Windows.Forms.DockStyle.Top;
+            this.timingsGroupBox.Location = new System.Drawing.Point(0, 59);
+            this.timingsGroupBox.Name = "timingsGroupBox";
+            this.timingsGroupBox.Size = new System.Drawing.Size(328, 72);
+            this.timingsGroupBox.TabIndex = 26;
+            this.timingsGroupBox.TabStop = false;
+            this.timingsGroupBox.Text = "Timings";
             // 
             // fileLengthLabel
             // 
-            this.rawLabel.AutoSize = true;
-            this.rawLabel.Location = new System.Drawing.Point(4, 34);
-            this.rawLabel.Name = "fileLengthLabel";
-            this.rawLabel.Size = new System.Drawing.Size(71, 13);
-            this.rawLabel.TabIndex = 5;
-            this.rawLabel.Text = "File Length: --";
+            this.fileLengthLabel.AutoSize = true;
+            this.fileLengthLabel.Location = new System.Drawing.Point(4, 34);
+            this.fileLengthLabel.Name = "fileLengthLabel";
+            this.fileLengthLabel.Size = new System.Drawing.Size(71, 13);
+            this.fileLengthLabel.TabIndex = 5;
+            this.fileLengthLabel.Text = "File Length: --";
             // 
             // diskFreeSpaceLabel
             // 
-            this.channelLabel.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
-            this.channelLabel.AutoSize = true;
-            this.channelLabel.Location = new System.Drawing.Point(211, 34);
-            this.channelLabel.Name = "diskFreeSpaceLabel";
-            this.channelLabel.Size = new System.Drawing.Size(86, 13);
-            this.channelLabel.TabIndex = 4;
-            this.channelLabel.Text = "Free Space: --    ";
+            this.diskFreeSpaceLabel.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
+            this.diskFreeSpaceLabel.AutoSize = true;
+            this.diskFreeSpaceLabel.Location = new System.Drawing.Point(211, 34);
+            this.diskFreeSpaceLabel.Name = "diskFreeSpaceLabel";
+            this.diskFreeSpaceLabel.Size = new System.Drawing.Size(86, 13);
+            this.diskFreeSpaceLabel.TabIndex = 4;
+            this.diskFreeSpaceLabel.Text = "Free Space: --    ";
             // 
             // elapsedTimeLabel
             // 
-            this.frequencyLabel.AutoSize = true;
-            this.frequencyLabel.Location = new System.Drawing.Point(3, 17);
-            this.frequencyLabel.Name = "elapsedTimeLabel";
-            this.frequencyLabel.Size = new System.Drawing.Size(81, 13);
-            this.frequencyLabel.TabIndex = 3;
-            this.frequencyLabel.Text = "Elapsed: --:--:--.-";
+            this.elapsedTimeLabel.AutoSize = true;
+            this.elapsedTimeLabel.Location = new System.Drawing.Point(3, 17);
+            this.elapsedTimeLabel.Name = "elapsedTimeLabel";
+            this.elapsedTimeLabel.Size = new System.Drawing.Size(81, 13);
+            this.elapsedTimeLabel.TabIndex = 3;
+            this.elapsedTimeLabel.Text = "Elapsed: --:--:--.-";
             // 
             // progressBar
             // 
@@ -188,71 +188,71 @@ namespace CybeNix.GUI.UserControls
             // 
             // remainingTimeLabel
             // 
-            this.loadLabel.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
-            this.loadLabel.AutoSize = true;
-            this.loadLabel.Location = new System.Drawing.Point(211, 17);
-            this.loadLabel.Name = "remainingTimeLabel";
-            this.loadLabel.Size = new System.Drawing.Size(117, 13);
-            this.loadLabel.TabIndex = 1;
-            this.loadLabel.Text = "Remaining: --:--:--.-        ";
+            this.remainingTimeLabel.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
+            this.remainingTimeLabel.AutoSize = true;
+            this.remainingTimeLabel.Location = new System.Drawing.Point(211, 17);
+            this.remainingTimeLabel.Name = "remainingTimeLabel";
+            this.remainingTimeLabel.Size = new System.Drawing.Size(117, 13);
+            this.remainingTimeLabel.TabIndex = 1;
+            this.remainingTimeLabel.Text = "Remaining: --:--:--.-        ";
             // 
             // controlsGroupBox
             // 
-            this.colorScaleGroupBox.Controls.Add(this.exportSplitButton);
-            this.colorScaleGroupBox.Controls.Add(this.closedLoopButton);
-            this.colorScaleGroupBox.Controls.Add(this.biochipButton);
-            this.colorScaleGroupBox.Controls.Add(this.colorButton);
-            this.colorScaleGroupBox.Controls.Add(this.forwardSplitButton);
-            this.colorScaleGroupBox.Controls.Add(this.legendPictureBox);
-            this.colorScaleGroupBox.Controls.Add(this.spikesButton);
-            this.colorScaleGroupBox.Controls.Add(this.replayButton);
-            this.colorScaleGroupBox.Controls.Add(this.stopButton);
-            this.colorScaleGroupBox.Controls.Add(this.pauseButton);
-            this.colorScaleGroupBox.Controls.Add(this.playButton);
-            this.colorScaleGroupBox.Dock = System.Windows.Forms.DockStyle.Top;
-            this.colorScaleGroupBox.Location = new System.Drawing.Point(0, 0);
-            this.colorScaleGroupBox.Name = "controlsGroupBox";
-            this.colorScaleGroupBox.Size = new System.Drawing.Size(328, 59);
-            this.colorScaleGroupBox.TabIndex = 25;
-            this.colorScaleGroupBox.TabStop = false;
-            this.colorScaleGroupBox.Text = "Controls";
+            this.controlsGroupBox.Controls.Add(this.calibrationSplitButton);
+            this.controlsGroupBox.Controls.Add(this.closedLoopButton);
+            this.controlsGroupBox.Controls.Add(this.biochipButton);
+            this.controlsGroupBox.Controls.Add(this.colorButton);
+            this.controlsGroupBox.Controls.Add(this.showSpkSplitButton);
+            this.controlsGroupBox.Controls.Add(this.waitPictureBox);
+            this.controlsGroupBox.Controls.Add(this.recSplitButton);
+            this.controlsGroupBox.Controls.Add(this.stopSplitButton);
+            this.controlsGroupBox.Controls.Add(this.stopButton);
+            this.controlsGroupBox.Controls.Add(this.pauseButton);
+            this.controlsGroupBox.Controls.Add(this.playButton);
+            this.controlsGroupBox.Dock = System.Windows.Forms.DockStyle.Top;
+            this.controlsGroupBox.Location = new System.Drawing.Point(0, 0);
+            this.controlsGroupBox.Name = "controlsGroupBox";
+            this.controlsGroupBox.Size = new System.Drawing.Size(328, 59);
+            this.controlsGroupBox.TabIndex = 25;
+            this.controlsGroupBox.TabStop = false;
+            this.controlsGroupBox.Text = "Controls";
             // 
             // calibrationSplitButton
             // 
-            this.exportSplitButton.ActAsComboBox = false;
-            this.exportSplitButton.ArrowColor = System.Drawing.Color.DarkGray;
-            this.exportSplitButton.ArrowHoverColor = System.Drawing.Color.DeepSkyBlue;
-            this.exportSplitButton.AutoCheck = false;
-            this.exportSplitButton.BackCheckedColor = System.Drawing.Color.Gainsboro;
-            this.exportSplitButton.BackColor = System.Drawing.Color.GhostWhite;
-            this.exportSplitButton.BackDownColor = System.Drawing.Color.DeepSkyBlue;
-            this.exportSplitButton.BackHoverColor = System.Drawing.Color.LightGray;
-            this.exportSplitButton.BorderCheckedColor = System.Drawing.Color.DeepSkyBlue;
-            this.exportSplitButton.Checked = false;
-            this.exportSplitButton.CurrentButtonDisabledImage = null;
-            this.exportSplitButton.CurrentButtonEnabled = true;
-            this.exportSplitButton.CurrentButtonImage = global::CybeNix.Properties.Resources.fwr;
-            this.exportSplitButton.CurrentButtonText = "";
-            this.exportSplitButton.CurrentButtonToolTipText = "Perform chip calibration";
-            this.exportSplitButton.Cursor = System.Windows.Forms.Cursors.Hand;
-            this.exportSplitButton.CustomContextMenuStrip = null;
-            this.exportSplitButton.ForeDisabledColor = System.Drawing.Color.LightGray;
-            this.exportSplitButton.ForeDownColor = System.Drawing.Color.White;
+            this.calibrationSplitButton.ActAsComboBox = false;
+            this.calibrationSplitButton.ArrowColor = System.Drawing.Color.DarkGray;
+            this.calibrationSplitButton.ArrowHoverColor = System.Drawing.Color.DeepSkyBlue;
+            this.calibrationSplitButton.AutoCheck = false;
+            this.calibrationSplitButton.BackCheckedColor = System.Drawing.Color.Gainsboro;
+            this.calibrationSplitButton.BackColor = System.Drawing.Color.GhostWhite;
+            this.calibrationSplitButton.BackDownColor = System.Drawing.Color.DeepSkyBlue;
+            this.calibrationSplitButton.BackHoverColor = System.Drawing.Color.LightGray;
+            this.calibrationSplitButton.BorderCheckedColor = System.Drawing.Color.DeepSkyBlue;
+            this.calibrationSplitButton.Checked = false;
+            this.calibrationSplitButton.CurrentButtonDisabledImage = null;
+            this.calibrationSplitButton.CurrentButtonEnabled = true;
+            this.calibrationSplitButton.CurrentButtonImage = global::CybeNix.Properties.Resources.fwr;
+            this.calibrationSplitButton.CurrentButtonText = "";
+            this.calibrationSplitButton.CurrentButtonToolTipText = "Perform chip calibration";
+            this.calibrationSplitButton.Cursor = System.Windows.Forms.Cursors.Hand;
+            this.calibrationSplitButton.CustomContextMenuStrip = null;
+            this.calibrationSplitButton.ForeDisabledColor = System.Drawing.Color.LightGray;
+            this.calibrationSplitButton.ForeDownColor = System.Drawing.Color.White;
             calibrateItem.Enabled = true;
             calibrateItem.Id = "calibrate";
             calibrateItem.Image = global::CybeNix.Properties.Resources.fwr;
             calibrateItem.Text = "";
             calibrateItem.ToolTipText = "Perform chip calibration";
-            this.exportSplitButton.Items.Add(calibrateItem);
-            this.exportSplitButton.Location = new System.Drawing.Point(239, 21);
-            this.exportSplitButton.Name = "calibrationSplitButton";
-            this.exportSplitButton.ReadOnly = false;
-            this.exportSplitButton.SelectedButtonId = "calibrate";
-            this.exportSplitButton.ShowSplit = true;
-            this.exportSplitButton.Size = new System.Drawing.Size(29, 24);
-            this.exportSplitButton.TabIndex = 46;
-            this.exportSplitButton.UseCustomContextMenu = false;
-            this.exportSplitButton.Click += new System.EventHandler<CybeNix.GUI.Controls.SplitButton.ClickEventArgs>(this.OnCalibrationButtonClicked);
+            this.calibrationSplitButton.Items.Add(calibrateItem);
+            this.calibrationSplitButton.Location = new System.Drawing.Point(239, 21);
+            this.calibrationSplitButton.Name = "calibrationSplitButton";
+            this.calibrationSplitButton.ReadOnly = false;
+            this.calibrationSplitButton.SelectedButtonId = "calibrate";
+            this.calibrationSplitButton.ShowSplit = true;
+            this.calibrationSplitButton.Size = new System.Drawing.Size(29, 24);
+            this.calibrationSplitButton.TabIndex = 46;
+            this.calibrationSplitButton.UseCustomContextMenu = false;
+            this.calibrationSplitButton.Click += new System.EventHandler<CybeNix.GUI.Controls.SplitButton.ClickEventArgs>(this.OnCalibrationButtonClicked);
             // 
             // closedLoopSplitButton
             // 
@@ -379,71 +379,71 @@ namespace CybeNix.GUI.UserControls
             // 
             // showSpkSplitButton
             // 
-            this.forwardSplitButton.ActAsComboBox = false;
-            this.forwardSplitButton.ArrowColor = System.Drawing.Color.DarkGray;
-            this.forwardSplitButton.ArrowHoverColor = System.Drawing.Color.DeepSkyBlue;
-            this.forwardSplitButton.AutoCheck = true;
-            this.forwardSplitButton.BackCheckedColor = System.Drawing.Color.Gainsboro;
-            this.forwardSplitButton.BackColor = System.Drawing.Color.GhostWhite;
-            this.forwardSplitButton.BackDownColor = System.Drawing.Color.DeepSkyBlue;
-            this.forwardSplitButton.BackHoverColor = System.Drawing.Color.LightGray;
-            this.forwardSplitButton.BorderCheckedColor = System.Drawing.Color.DeepSkyBlue;
-            this.forwardSplitButton.Checked = false;
-            this.forwardSplitButton.CurrentButtonDisabledImage = null;
-            this.forwardSplitButton.CurrentButtonEnabled = true;
-            this.forwardSplitButton.CurrentButtonImage = global::CybeNix.Properties.Resources.fwj;
-            this.forwardSplitButton.CurrentButtonText = "";
-            this.forwardSplitButton.CurrentButtonToolTipText = "Show spikes";
-            this.forwardSplitButton.Cursor = System.Windows.Forms.Cursors.Hand;
-            this.forwardSplitButton.CustomContextMenuStrip = null;
-            this.forwardSplitButton.ForeDisabledColor = System.Drawing.Color.LightGray;
-            this.forwardSplitButton.ForeDownColor = System.Drawing.Color.White;
+            this.showSpkSplitButton.ActAsComboBox = false;
+            this.showSpkSplitButton.ArrowColor = System.Drawing.Color.DarkGray;
+            this.showSpkSplitButton.ArrowHoverColor = System.Drawing.Color.DeepSkyBlue;
+            this.showSpkSplitButton.AutoCheck = true;
+            this.showSpkSplitButton.BackCheckedColor = System.Drawing.Color.Gainsboro;
+            this.showSpkSplitButton.BackColor = System.Drawing.Color.GhostWhite;
+            this.showSpkSplitButton.BackDownColor = System.Drawing.Color.DeepSkyBlue;
+            this.showSpkSplitButton.BackHoverColor = System.Drawing.Color.LightGray;
+            this.showSpkSplitButton.BorderCheckedColor = System.Drawing.Color.DeepSkyBlue;
+            this.showSpkSplitButton.Checked = false;
+            this.showSpkSplitButton.CurrentButtonDisabledImage = null;
+            this.showSpkSplitButton.CurrentButtonEnabled = true;
+            this.showSpkSplitButton.CurrentButtonImage = global::CybeNix.Properties.Resources.fwj;
+            this.showSpkSplitButton.CurrentButtonText = "";
+            this.showSpkSplitButton.CurrentButtonToolTipText = "Show spikes";
+            this.showSpkSplitButton.Cursor = System.Windows.Forms.Cursors.Hand;
+            this.showSpkSplitButton.CustomContextMenuStrip = null;
+            this.showSpkSplitButton.ForeDisabledColor = System.Drawing.Color.LightGray;
+            this.showSpkSplitButton.ForeDownColor = System.Drawing.Color.White;
             showSpikesItem.Enabled = true;
             showSpikesItem.Id = "playback";
             showSpikesItem.Image = global::CybeNix.Properties.Resources.fwj;
             showSpikesItem.Text = "";
             showSpikesItem.ToolTipText = "Show spikes";
-            this.forwardSplitButton.Items.Add(showSpikesItem);
-            this.forwardSplitButton.Location = new System.Drawing.Point(159, 21);
-            this.forwardSplitButton.Name = "showSpkSplitButton";
-            this.forwardSplitButton.ReadOnly = false;
-            this.forwardSplitButton.SelectedButtonId = "playback";
-            this.forwardSplitButton.ShowSplit = true;
-            this.forwardSplitButton.Size = new System.Drawing.Size(29, 24);
-            this.forwardSplitButton.TabIndex = 39;
-            this.forwardSplitButton.UseCustomContextMenu = false;
-            this.forwardSplitButton.Click += new System.EventHandler<CybeNix.GUI.Controls.SplitButton.ClickEventArgs>(this.OnSpikesButtonClicked);
+            this.showSpkSplitButton.Items.Add(showSpikesItem);
+            this.showSpkSplitButton.Location = new System.Drawing.Point(159, 21);
+            this.showSpkSplitButton.Name = "showSpkSplitButton";
+            this.showSpkSplitButton.ReadOnly = false;
+            this.showSpkSplitButton.SelectedButtonId = "playback";
+            this.showSpkSplitButton.ShowSplit = true;
+            this.showSpkSplitButton.Size = new System.Drawing.Size(29, 24);
+            this.showSpkSplitButton.TabIndex = 39;
+            this.showSpkSplitButton.UseCustomContextMenu = false;
+            this.showSpkSplitButton.Click += new System.EventHandler<CybeNix.GUI.Controls.SplitButton.ClickEventArgs>(this.OnSpikesButtonClicked);
             // 
             // waitPictureBox
             // 
-            this.legendPictureBox.Image = global::CybeNix.Properties.Resources.fyv;
-            this.legendPictureBox.Location = new System.Drawing.Point(160, 21);
-            this.legendPictureBox.Name = "waitPictureBox";
-            this.legendPictureBox.Size = new System.Drawing.Size(39, 24);
-            this.legendPictureBox.TabIndex = 41;
-            this.legendPictureBox.TabStop = false;
+            this.waitPictureBox.Image = global::CybeNix.Properties.Resources.fyv;
+            this.waitPictureBox.Location = new System.Drawing.Point(160, 21);
+            this.waitPictureBox.Name = "waitPictureBox";
+            this.waitPictureBox.Size = new System.Drawing.Size(39, 24);
+            this.waitPictureBox.TabIndex = 41;
+            this.waitPictureBox.TabStop = false;
             // 
             // recSplitButton
             // 
-            this.spikesButton.ActAsComboBox = false;
-            this.spikesButton.ArrowColor = System.Drawing.Color.DarkGray;
-            this.spikesButton.ArrowHoverColor = System.Drawing.Color.DeepSkyBlue;
-            this.spikesButton.AutoCheck = false;
-            this.spikesButton.BackCheckedColor = System.Drawing.Color.Gainsboro;
-            this.spikesButton.BackColor = System.Drawing.Color.GhostWhite;
-            this.spikesButton.BackDownColor = System.Drawing.Color.DeepSkyBlue;
-            this.spikesButton.BackHoverColor = System.Drawing.Color.LightGray;
-            this.spikesButton.BorderCheckedColor = System.Drawing.Color.DeepSkyBlue;
-            this.spikesButton.Checked = false;
-            this.spikesButton.CurrentButtonDisabledImage = null;
-            this.spikesButton.CurrentButtonEnabled = true;
-            this.spikesButton.CurrentButtonImage = global::CybeNix.Properties.Resources.fxz;
-            this.spikesButton.CurrentButtonText = "";
-            this.spikesButton.CurrentButtonToolTipText = "Record raw data";
-            this.spikesButton.Cursor = System.Windows.Forms.Cursors.Hand;
-            this.spikesButton.CustomContextMenuStrip = null;
-            this.spikesButton.ForeDisabledColor = System.Drawing.Color.LightGray;
-            this.spikesButton.ForeDownColor = System.Drawing.Color.White;
+            this.recSplitButton.ActAsComboBox = false;
+            this.recSplitButton.ArrowColor = System.Drawing.Color.DarkGray;
+            this.recSplitButton.ArrowHoverColor = System.Drawing.Color.DeepSkyBlue;
+            this.recSplitButton.AutoCheck = false;
+            this.recSplitButton.BackCheckedColor = System.Drawing.Color.Gainsboro;
+            this.recSplitButton.BackColor = System.Drawing.Color.GhostWhite;
+            this.recSplitButton.BackDownColor = System.Drawing.Color.DeepSkyBlue;
+            this.recSplitButton.BackHoverColor = System.Drawing.Color.LightGray;
+            this.recSplitButton.BorderCheckedColor = System.Drawing.Color.DeepSkyBlue;
+            this.recSplitButton.Checked = false;
+            this.recSplitButton.CurrentButtonDisabledImage = null;
+            this.recSplitButton.CurrentButtonEnabled = true;
+            this.recSplitButton.CurrentButtonImage = global::CybeNix.Properties.Resources.fxz;
+            this.recSplitButton.CurrentButtonText = "";
+            this.recSplitButton.CurrentButtonToolTipText = "Record raw data";
+            this.recSplitButton.Cursor = System.Windows.Forms.Cursors.Hand;
+            this.recSplitButton.CustomContextMenuStrip = null;
+            this.recSplitButton.ForeDisabledColor = System.Drawing.Color.LightGray;
+            this.recSplitButton.ForeDownColor = System.Drawing.Color.White;
             rawItem.Enabled = true;
             rawItem.Id = "raw";
             rawItem.Image = global::CybeNix.Properties.Resources.fxz;
@@ -459,55 +459,55 @@ namespace CybeNix.GUI.UserControls
             rawSpikesItem.Image = global::CybeNix.Properties.Resources.fya;
             rawSpikesItem.Text = "";
             rawSpikesItem.ToolTipText = "Record both raw and spikes data (might depend on current ROI settings)";
-            this.spikesButton.Items.Add(rawItem);
-            this.spikesButton.Items.Add(spikesItem);
-            this.spikesButton.Items.Add(rawSpikesItem);
-            this.spikesButton.Location = new System.Drawing.Point(82, 21);
-            this.spikesButton.Name = "recSplitButton";
-            this.spikesButton.ReadOnly = false;
-            this.spikesButton.SelectedButtonId = "raw";
-            this.spikesButton.ShowSplit = true;
-            this.spikesButton.Size = new System.Drawing.Size(74, 24);
-            this.spikesButton.TabIndex = 40;
-            this.spikesButton.UseCustomContextMenu = false;
-            this.spikesButton.Click += new System.EventHandler<CybeNix.GUI.Controls.SplitButton.ClickEventArgs>(this.OnRecordButtonClicked);
+            this.recSplitButton.Items.Add(rawItem);
+            this.recSplitButton.Items.Add(spikesItem);
+            this.recSplitButton.Items.Add(rawSpikesItem);
+            this.recSplitButton.Location = new System.Drawing.Point(82, 21);
+            this.recSplitButton.Name = "recSplitButton";
+            this.recSplitButton.ReadOnly = false;
+            this.recSplitButton.SelectedButtonId = "raw";
+            this.recSplitButton.ShowSplit = true;
+            this.recSplitButton.Size = new System.Drawing.Size(74, 24);
+            this.recSplitButton.TabIndex = 40;
+            this.recSplitButton.UseCustomContextMenu = false;
+            this.recSplitButton.Click += new System.EventHandler<CybeNix.GUI.Controls.SplitButton.ClickEventArgs>(this.OnRecordButtonClicked);
             // 
             // stopSplitButton
             // 
-            this.replayButton.ActAsComboBox = false;
-            this.replayButton.ArrowColor = System.Drawing.Color.DarkGray;
-            this.replayButton.ArrowHoverColor = System.Drawing.Color.DeepSkyBlue;
-            this.replayButton.AutoCheck = false;
-            this.replayButton.BackCheckedColor = System.Drawing.Color.Gainsboro;
-            this.replayButton.BackColor = System.Drawing.Color.GhostWhite;
-            this.replayButton.BackDownColor = System.Drawing.Color.DeepSkyBlue;
-            this.replayButton.BackHoverColor = System.Drawing.Color.LightGray;
-            this.replayButton.BorderCheckedColor = System.Drawing.Color.DeepSkyBlue;
-            this.replayButton.Checked = false;
-            this.replayButton.CurrentButtonDisabledImage = null;
-            this.replayButton.CurrentButtonEnabled = true;
-            this.replayButton.CurrentButtonImage = global::CybeNix.Properties.Resources.fyr;
-            this.replayButton.CurrentButtonText = "";
-            this.replayButton.CurrentButtonToolTipText = "Stop acquisition";
-            this.replayButton.Cursor = System.Windows.Forms.Cursors.Hand;
-            this.replayButton.CustomContextMenuStrip = null;
-            this.replayButton.ForeDisabledColor = System.Drawing.Color.LightGray;
-            this.replayButton.ForeDownColor = System.Drawing.Color.White;
+            this.stopSplitButton.ActAsComboBox = false;
+            this.stopSplitButton.ArrowColor = System.Drawing.Color.DarkGray;
+            this.stopSplitButton.ArrowHoverColor = System.Drawing.Color.DeepSkyBlue;
+            this.stopSplitButton.AutoCheck = false;
+            this.stopSplitButton.BackCheckedColor = System.Drawing.Color.Gainsboro;
+            this.stopSplitButton.BackColor = System.Drawing.Color.GhostWhite;
+            this.stopSplitButton.BackDownColor = System.Drawing.Color.DeepSkyBlue;
+            this.stopSplitButton.BackHoverColor = System.Drawing.Color.LightGray;
+            this.stopSplitButton.BorderCheckedColor = System.Drawing.Color.DeepSkyBlue;
+            this.stopSplitButton.Checked = false;
+            this.stopSplitButton.CurrentButtonDisabledImage = null;
+            this.stopSplitButton.CurrentButtonEnabled = true;
+            this.stopSplitButton.CurrentButtonImage = global::CybeNix.Properties.Resources.fyr;
+            this.stopSplitButton.CurrentButtonText = "";
+            this.stopSplitButton.CurrentButtonToolTipText = "Stop acquisition";
+            this.stopSplitButton.Cursor = System.Windows.Forms.Cursors.Hand;
+            this.stopSplitButton.CustomContextMenuStrip = null;
+            this.stopSplitButton.ForeDisabledColor = System.Drawing.Color.LightGray;
+            this.stopSplitButton.ForeDownColor = System.Drawing.Color.White;
             stopItem.Enabled = true;
             stopItem.Id = "playback";
             stopItem.Image = global::CybeNix.Properties.Resources.fyr;
             stopItem.Text = "";
             stopItem.ToolTipText = "Stop acquisition";
-            this.replayButton.Items.Add(stopItem);
-            this.replayButton.Location = new System.Drawing.Point(50, 21);
-            this.replayButton.Name = "stopSplitButton";
-            this.replayButton.ReadOnly = false;
-            this.replayButton.SelectedButtonId = "playback";
-            this.replayButton.ShowSplit = true;
-            this.replayButton.Size = new System.Drawing.Size(29, 24);
-            this.replayButton.TabIndex = 38;
-            this.replayButton.UseCustomContextMenu = false;
-            this.replayButton.Click += new System.EventHandler<CybeNix.GUI.Controls.SplitButton.ClickEventArgs>(this.OnStopButtonClicked);
+            this.stopSplitButton.Items.Add(stopItem);
+            this.stopSplitButton.Location = new System.Drawing.Point(50, 21);
+            this.stopSplitButton.Name = "stopSplitButton";
+            this.stopSplitButton.ReadOnly = false;
+            this.stopSplitButton.SelectedButtonId = "playback";
+            this.stopSplitButton.ShowSplit = true;
+            this.stopSplitButton.Size = new System.Drawing.Size(29, 24);
+            this.stopSplitButton.TabIndex = 38;
+            this.stopSplitButton.UseCustomContextMenu = false;
+            this.stopSplitButton.Click += new System.EventHandler<CybeNix.GUI.Controls.SplitButton.ClickEventArgs>(this.OnStopButtonClicked);
             // 
             // zoomModeSplitButton
             // 
@@ -544,7 +544,7 @@ namespace CybeNix.GUI.UserControls
             this.stopButton.Size = new System.Drawing.Size(27, 24);
             this.stopButton.TabIndex = 37;
             this.stopButton.UseCustomContextMenu = false;
-            this.stopButton.Click += new System.EventHandler<CybeNix.GUI.Controls.SplitButton.ClickEventArgs>(this.OnStopClicked);
+            this.stopButton.Click += new System.EventHandler<CybeNix.GUI.Controls.SplitButton.ClickEventArgs>(this.OnZoomModeClicked);
             // 
             // playBackSplitButton
             // 
@@ -581,7 +581,7 @@ namespace CybeNix.GUI.UserControls
             this.pauseButton.Size = new System.Drawing.Size(27, 24);
             this.pauseButton.TabIndex = 36;
             this.pauseButton.UseCustomContextMenu = false;
-            this.pauseButton.Click += new System.EventHandler<CybeNix.GUI.Controls.SplitButton.ClickEventArgs>(this.OnPlayClicked);
+            this.pauseButton.Click += new System.EventHandler<CybeNix.GUI.Controls.SplitButton.ClickEventArgs>(this.OnPlaybackModeClicked);
             // 
             // playSplitButton
             // 
@@ -625,24 +625,24 @@ namespace CybeNix.GUI.UserControls
             this.playButton.Size = new System.Drawing.Size(40, 24);
             this.playButton.TabIndex = 35;
             this.playButton.UseCustomContextMenu = false;
-            this.playButton.Click += new System.EventHandler<CybeNix.GUI.Controls.SplitButton.ClickEventArgs>(this.OnModeButtonClicked);
+            this.playButton.Click += new System.EventHandler<CybeNix.GUI.Controls.SplitButton.ClickEventArgs>(this.OnPlayButtonClicked);
             // 
             // dockContainer
             // 
             this.dockContainer.ContentSize = 328;
-            this.dockContainer.Controls.Add(this.analysisWindow);
+            this.dockContainer.Controls.Add(this.imageDeviceDockableWindow);
             this.dockContainer.Controls.Add(this.acqWindow);
-            this.dockContainer.Controls.Add(this.chartsDockWindow);
+            this.dockContainer.Controls.Add(this.onlineStatDockableWindow);
             this.dockContainer.Controls.Add(this.controlWindow);
             this.dockContainer.Controls.Add(this.notesWindow);
             this.dockContainer.Dock = System.Windows.Forms.DockStyle.Left;
             this.dockContainer.LayoutSystem = new TD.SandDock.SplitLayoutSystem(new System.Drawing.SizeF(250F, 400F), System.Windows.Forms.Orientation.Horizontal, new TD.SandDock.LayoutSystemBase[] {
             new TD.SandDock.ControlLayoutSystem(new System.Drawing.SizeF(250F, 691.5756F), new TD.SandDock.DockControl[] {
-                        this.analysisWindow}, this.analysisWindow),
+                        this.imageDeviceDockableWindow}, this.imageDeviceDockableWindow),
             new TD.SandDock.ControlLayoutSystem(new System.Drawing.SizeF(250F, 331.4546F), new TD.SandDock.DockControl[] {
                         this.acqWindow}, this.acqWindow),
             new TD.SandDock.ControlLayoutSystem(new System.Drawing.SizeF(250F, 269.6866F), new TD.SandDock.DockControl[] {
-                        this.chartsDockWindow}, this.chartsDockWindow),
+                        this.onlineStatDockableWindow}, this.onlineStatDockableWindow),
             new TD.SandDock.ControlLayoutSystem(new System.Drawing.SizeF(250F, 228.5479F), new TD.SandDock.DockControl[] {
                         this.controlWindow}, this.controlWindow),
             new TD.SandDock.ControlLayoutSystem(new System.Drawing.SizeF(250F, 356.7206F), new TD.SandDock.DockControl[] {
@@ -655,25 +655,25 @@ namespace CybeNix.GUI.UserControls
             // 
             // imageDeviceDockableWindow
             // 
-            this.analysisWindow.AllowClose = false;
-            this.analysisWindow.BackColor = System.Drawing.Color.GhostWhite;
-            this.analysisWindow.Controls.Add(this.colorScaleImage);
-            this.analysisWindow.Controls.Add(this.deviceImage);
+            this.imageDeviceDockableWindow.AllowClose = false;
+            this.imageDeviceDockableWindow.BackColor = System.Drawing.Color.GhostWhite;
+            this.imageDeviceDockableWindow.Controls.Add(this.colorScaleImage);
+            this.imageDeviceDockableWindow.Controls.Add(this.deviceImage);
             imageDeviceDockingRules.AllowDockBottom = false;
             imageDeviceDockingRules.AllowDockLeft = true;
             imageDeviceDockingRules.AllowDockRight = false;
             imageDeviceDockingRules.AllowDockTop = false;
             imageDeviceDockingRules.AllowFloat = false;
             imageDeviceDockingRules.AllowTab = false;
-            this.analysisWindow.DockingRules = imageDeviceDockingRules;
-            analysisWindow.Guid = new System.Guid("9821329f-ed68-4c52-86ee-1a6a5651100b");
-            this.analysisWindow.Location = new System.Drawing.Point(0, 23);
-            this.analysisWindow.Name = "imageDeviceDockableWindow";
-            this.analysisWindow.ShowOptions = false;
-            this.analysisWindow.Size = new System.Drawing.Size(328, 255);
-            this.analysisWindow.TabIndex = 0;
-            this.analysisWindow.Text = "Camera View";
-            this.analysisWindow.SizeChanged += new System.EventHandler(this.OnLayoutChanged);
+            this.imageDeviceDockableWindow.DockingRules = imageDeviceDockingRules;
+            imageDeviceDockableWindow.Guid = new System.Guid("9821329f-ed68-4c52-86ee-1a6a5651100b");
+            this.imageDeviceDockableWindow.Location = new System.Drawing.Point(0, 23);
+            this.imageDeviceDockableWindow.Name = "imageDeviceDockableWindow";
+            this.imageDeviceDockableWindow.ShowOptions = false;
+            this.imageDeviceDockableWindow.Size = new System.Drawing.Size(328, 255);
+            this.imageDeviceDockableWindow.TabIndex = 0;
+            this.imageDeviceDockableWindow.Text = "Camera View";
+            this.imageDeviceDockableWindow.SizeChanged += new System.EventHandler(this.OnLayoutChanged);
             // 
             // colorScaleImage
             // 
@@ -720,31 +720,31 @@ namespace CybeNix.GUI.UserControls
             // 
             // onlineStatDockableWindow
             // 
-            this.chartsDockWindow.AllowClose = false;
-            this.chartsDockWindow.Controls.Add(this.zoomTrackBar);
-            this.chartsDockWindow.Controls.Add(this.debugLabel);
-            this.chartsDockWindow.Controls.Add(this.valueTextBox);
-            this.chartsDockWindow.Controls.Add(this.unitLabel);
-            chartsDockWindow.Guid = new System.Guid("68e69ee0-fa0b-4a2b-a5ab-e4ffa80c7a82");
-            this.chartsDockWindow.Location = new System.Drawing.Point(0, 478);
-            this.chartsDockWindow.Name = "onlineStatDockableWindow";
-            this.chartsDockWindow.ShowOptions = false;
-            this.chartsDockWindow.Size = new System.Drawing.Size(328, 71);
-            this.chartsDockWindow.TabIndex = 0;
-            this.chartsDockWindow.Text = "Online Statistics";
+            this.onlineStatDockableWindow.AllowClose = false;
+            this.onlineStatDockableWindow.Controls.Add(this.calibrationTrackBar);
+            this.onlineStatDockableWindow.Controls.Add(this.debugLabel);
+            this.onlineStatDockableWindow.Controls.Add(this.valueTextBox);
+            this.onlineStatDockableWindow.Controls.Add(this.onlineStatAgSatLabel);
+            onlineStatDockableWindow.Guid = new System.Guid("68e69ee0-fa0b-4a2b-a5ab-e4ffa80c7a82");
+            this.onlineStatDockableWindow.Location = new System.Drawing.Point(0, 478);
+            this.onlineStatDockableWindow.Name = "onlineStatDockableWindow";
+            this.onlineStatDockableWindow.ShowOptions = false;
+            this.onlineStatDockableWindow.Size = new System.Drawing.Size(328, 71);
+            this.onlineStatDockableWindow.TabIndex = 0;
+            this.onlineStatDockableWindow.Text = "Online Statistics";
             // 
             // calibrationTrackBar
             // 
-            this.zoomTrackBar.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
+            this.calibrationTrackBar.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
                         | System.Windows.Forms.AnchorStyles.Right)));
-            this.zoomTrackBar.AutoSize = false;
-            this.zoomTrackBar.Location = new System.Drawing.Point(7, 36);
-            this.zoomTrackBar.Maximum = 1000;
-            this.zoomTrackBar.Name = "calibrationTrackBar";
-            this.zoomTrackBar.Size = new System.Drawing.Size(318, 24);
-            this.zoomTrackBar.TabIndex = 9;
-            this.zoomTrackBar.TickFrequency = 10;
-            this.zoomTrackBar.Scroll += new System.EventHandler(this.OnBiasScrollChanged);
+            this.calibrationTrackBar.AutoSize = false;
+            this.calibrationTrackBar.Location = new System.Drawing.Point(7, 36);
+            this.calibrationTrackBar.Maximum = 1000;
+            this.calibrationTrackBar.Name = "calibrationTrackBar";
+            this.calibrationTrackBar.Size = new System.Drawing.Size(318, 24);
+            this.calibrationTrackBar.TabIndex = 9;
+            this.calibrationTrackBar.TickFrequency = 10;
+            this.calibrationTrackBar.Scroll += new System.EventHandler(this.OnBiasScrollChanged);
             // 
             // onlineStatOffsetLabel
             // 
@@ -765,18 +765,18 @@ namespace CybeNix.GUI.UserControls
             // 
             // onlineStatAgSatLabel
             // 
-            this.unitLabel.AutoSize = true;
-            this.unitLabel.Location = new System.Drawing.Point(4, 13);
-            this.unitLabel.Name = "onlineStatAgSatLabel";
-            this.unitLabel.Size = new System.Drawing.Size(137, 13);
-            this.unitLabel.TabIndex = 4;
-            this.unitLabel.Text = "BioChip average saturation:";
+            this.onlineStatAgSatLabel.AutoSize = true;
+            this.onlineStatAgSatLabel.Location = new System.Drawing.Point(4, 13);
+            this.onlineStatAgSatLabel.Name = "onlineStatAgSatLabel";
+            this.onlineStatAgSatLabel.Size = new System.Drawing.Size(137, 13);
+            this.onlineStatAgSatLabel.TabIndex = 4;
+            this.onlineStatAgSatLabel.Text = "BioChip average saturation:";
             // 
             // tempControlDockableWindow
             // 
             this.controlWindow.AllowClose = false;
             this.controlWindow.Controls.Add(this.controlPanel);
-            this.controlWindow.Controls.Add(this.followCheckBox);
+            this.controlWindow.Controls.Add(this.tempOnOffCheckBox);
             this.controlWindow.FloatingSize = new System.Drawing.Size(270, 30);
             controlWindow.Guid = new System.Guid("8972fb60-1c31-4720-9437-a1a981f2750c");
             this.controlWindow.Location = new System.Drawing.Point(0, 600);
@@ -791,7 +791,7 @@ namespace CybeNix.GUI.UserControls
             this.controlPanel.Controls.Add(this.dynamicPictureBox);
             this.controlPanel.Controls.Add(this.debugTextBox);
             this.controlPanel.Controls.Add(this.TemperatureInput);
-            this.controlPanel.Controls.Add(this.statusLabel);
+            this.controlPanel.Controls.Add(this.tempLabel);
             this.controlPanel.Location = new System.Drawing.Point(70, 3);
             this.controlPanel.Name = "tempPanel";
             this.controlPanel.Size = new System.Drawing.Size(200, 27);
@@ -851,25 +851,25 @@ namespace CybeNix.GUI.UserControls
             // 
             // tempLabel
             // 
-            this.statusLabel.AutoSize = true;
-            this.statusLabel.Location = new System.Drawing.Point(83, 6);
-            this.statusLabel.Name = "tempLabel";
-            this.statusLabel.Size = new System.Drawing.Size(46, 13);
-            this.statusLabel.TabIndex = 4;
-            this.statusLabel.Text = "Set [°C]:";
+            this.tempLabel.AutoSize = true;
+            this.tempLabel.Location = new System.Drawing.Point(83, 6);
+            this.tempLabel.Name = "tempLabel";
+            this.tempLabel.Size = new System.Drawing.Size(46, 13);
+            this.tempLabel.TabIndex = 4;
+            this.tempLabel.Text = "Set [°C]:";
             // 
             // tempOnOffCheckBox
             // 
-            this.followCheckBox.Appearance = System.Windows.Forms.Appearance.Button;
-            this.followCheckBox.Location = new System.Drawing.Point(3, 4);
-            this.followCheckBox.Name = "tempOnOffCheckBox";
-            this.followCheckBox.Size = new System.Drawing.Size(53, 23);
-            this.followCheckBox.TabIndex = 0;
-            this.followCheckBox.Text = "Off";
-            this.followCheckBox.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
-            this.followCheckBox.UseVisualStyleBackColor = true;
-            this.followCheckBox.CheckedChanged += new System.EventHandler(this.OnTemperatureControlToggled);
-            this.followCheckBox.EnabledChanged += new System.EventHandler(this.OnTemperatureControlToggled);
+            this.tempOnOffCheckBox.Appearance = System.Windows.Forms.Appearance.Button;
+            this.tempOnOffCheckBox.Location = new System.Drawing.Point(3, 4);
+            this.tempOnOffCheckBox.Name = "tempOnOffCheckBox";
+            this.tempOnOffCheckBox.Size = new System.Drawing.Size(53, 23);
+            this.tempOnOffCheckBox.TabIndex = 0;
+            this.tempOnOffCheckBox.Text = "Off";
+            this.tempOnOffCheckBox.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+            this.tempOnOffCheckBox.UseVisualStyleBackColor = true;
+            this.tempOnOffCheckBox.CheckedChanged += new System.EventHandler(this.OnTemperatureControlToggled);
+            this.tempOnOffCheckBox.EnabledChanged += new System.EventHandler(this.OnTemperatureControlToggled);
             // 
             // notesDockableWindow
             // 
@@ -883,14 +883,14 @@ namespace CybeNix.GUI.UserControls
             // 
             // commentsContextMenuStrip
             // 
-            this.graphContextMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.commentsContextMenuStrip.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.CheckableMenuItem,
-            this.moveBackMenuItem,
-            this.moveForwardMenuItem,
+            this.addFieldToolStripMenuItem,
+            this.renameFieldToolStripMenuItem,
             this.removeMenuItem});
-            this.graphContextMenu.Name = "commentsContextMenuStrip";
-            this.graphContextMenu.Size = new System.Drawing.Size(155, 92);
-            this.graphContextMenu.Opening += new System.ComponentModel.CancelEventHandler(this.OnNotesMenuOpening);
+            this.commentsContextMenuStrip.Name = "commentsContextMenuStrip";
+            this.commentsContextMenuStrip.Size = new System.Drawing.Size(155, 92);
+            this.commentsContextMenuStrip.Opening += new System.ComponentModel.CancelEventHandler(this.OnNotesMenuOpening);
             // 
             // lockedToolStripMenuItem
             // 
@@ -902,17 +902,17 @@ namespace CybeNix.GUI.UserControls
             // 
             // addFieldToolStripMenuItem
             // 
-            this.moveBackMenuItem.Name = "addFieldToolStripMenuItem";
-            this.moveBackMenuItem.Size = new System.Drawing.Size(154, 22);
-            this.moveBackMenuItem.Text = "Add Field...";
-            this.moveBackMenuItem.Click += new System.EventHandler(this.OnAddNoteFieldClick);
+            this.addFieldToolStripMenuItem.Name = "addFieldToolStripMenuItem";
+            this.addFieldToolStripMenuItem.Size = new System.Drawing.Size(154, 22);
+            this.addFieldToolStripMenuItem.Text = "Add Field...";
+            this.addFieldToolStripMenuItem.Click += new System.EventHandler(this.OnAddNoteFieldClick);
             // 
             // renameFieldToolStripMenuItem
             // 
-            this.moveForwardMenuItem.Name = "renameFieldToolStripMenuItem";
-            this.moveForwardMenuItem.Size = new System.Drawing.Size(154, 22);
-            this.moveForwardMenuItem.Text = "Rename Field...";
-            this.moveForwardMenuItem.Click += new System.EventHandler(this.OnRenameNoteFieldClick);
+            this.renameFieldToolStripMenuItem.Name = "renameFieldToolStripMenuItem";
+            this.renameFieldToolStripMenuItem.Size = new System.Drawing.Size(154, 22);
+            this.renameFieldToolStripMenuItem.Text = "Rename Field...";
+            this.renameFieldToolStripMenuItem.Click += new System.EventHandler(this.OnRenameNoteFieldClick);
             // 
             // deleteFieldToolStripMenuItem
             // 
@@ -935,10 +935,10 @@ namespace CybeNix.GUI.UserControls
             this.recRepDockWindow.AllowClose = false;
             this.recRepDockWindow.BackColor = System.Drawing.Color.White;
             this.recRepDockWindow.Controls.Add(this.loopCheckBox);
-            this.recRepDockWindow.Controls.Add(this.zoomLabel);
-            this.recRepDockWindow.Controls.Add(this.centerLabel);
-            this.recRepDockWindow.Controls.Add(this.highValueLabel);
-            this.recRepDockWindow.Controls.Add(this.leftLabel);
+            this.recRepDockWindow.Controls.Add(this.speedLabel);
+            this.recRepDockWindow.Controls.Add(this.dataStreamPositionLabel);
+            this.recRepDockWindow.Controls.Add(this.dataStreamEndLabel);
+            this.recRepDockWindow.Controls.Add(this.dataStreamStartLabel);
             this.recRepDockWindow.Controls.Add(this.speedTrackBar);
             this.recRepDockWindow.Controls.Add(this.frameTrackBar);
             replayerDockingRules.AllowDockBottom = true;
@@ -969,47 +969,47 @@ namespace CybeNix.GUI.UserControls
             // 
             // speedLabel
             // 
-            this.zoomLabel.AutoSize = true;
-            this.zoomLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 7.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.zoomLabel.ForeColor = System.Drawing.SystemColors.GrayText;
-            this.zoomLabel.Location = new System.Drawing.Point(36, 41);
-            this.zoomLabel.Name = "speedLabel";
-            this.zoomLabel.Size = new System.Drawing.Size(38, 13);
-            this.zoomLabel.TabIndex = 12;
-            this.zoomLabel.Text = "Speed";
+            this.speedLabel.AutoSize = true;
+            this.speedLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 7.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.speedLabel.ForeColor = System.Drawing.SystemColors.GrayText;
+            this.speedLabel.Location = new System.Drawing.Point(36, 41);
+            this.speedLabel.Name = "speedLabel";
+            this.speedLabel.Size = new System.Drawing.Size(38, 13);
+            this.speedLabel.TabIndex = 12;
+            this.speedLabel.Text = "Speed";
             // 
             // dataStreamPositionLabel
             // 
-            this.centerLabel.AutoSize = true;
-            this.centerLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 7.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.centerLabel.ForeColor = System.Drawing.SystemColors.GrayText;
-            this.centerLabel.Location = new System.Drawing.Point(428, 41);
-            this.centerLabel.Name = "dataStreamPositionLabel";
-            this.centerLabel.Size = new System.Drawing.Size(106, 13);
-            this.centerLabel.TabIndex = 11;
-            this.centerLabel.Text = "Data Stream Position";
+            this.dataStreamPositionLabel.AutoSize = true;
+            this.dataStreamPositionLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 7.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.dataStreamPositionLabel.ForeColor = System.Drawing.SystemColors.GrayText;
+            this.dataStreamPositionLabel.Location = new System.Drawing.Point(428, 41);
+            this.dataStreamPositionLabel.Name = "dataStreamPositionLabel";
+            this.dataStreamPositionLabel.Size = new System.Drawing.Size(106, 13);
+            this.dataStreamPositionLabel.TabIndex = 11;
+            this.dataStreamPositionLabel.Text = "Data Stream Position";
             // 
             // dataStreamEndLabel
             // 
-            this.highValueLabel.AutoSize = true;
-            this.highValueLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 7.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.highValueLabel.ForeColor = System.Drawing.SystemColors.GrayText;
-            this.highValueLabel.Location = new System.Drawing.Point(834, 41);
-            this.highValueLabel.Name = "dataStreamEndLabel";
-            this.highValueLabel.Size = new System.Drawing.Size(13, 13);
-            this.highValueLabel.TabIndex = 10;
-            this.highValueLabel.Text = "0";
+            this.dataStreamEndLabel.AutoSize = true;
+            this.dataStreamEndLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 7.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.dataStreamEndLabel.ForeColor = System.Drawing.SystemColors.GrayText;
+            this.dataStreamEndLabel.Location = new System.Drawing.Point(834, 41);
+            this.dataStreamEndLabel.Name = "dataStreamEndLabel";
+            this.dataStreamEndLabel.Size = new System.Drawing.Size(13, 13);
+            this.dataStreamEndLabel.TabIndex = 10;
+            this.dataStreamEndLabel.Text = "0";
             // 
             // dataStreamStartLabel
             // 
-            this.leftLabel.AutoSize = true;
-            this.leftLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 7.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.leftLabel.ForeColor = System.Drawing.SystemColors.GrayText;
-            this.leftLabel.Location = new System.Drawing.Point(117, 41);
-            this.leftLabel.Name = "dataStreamStartLabel";
-            this.leftLabel.Size = new System.Drawing.Size(13, 13);
-            this.leftLabel.TabIndex = 9;
-            this.leftLabel.Text = "0";
+            this.dataStreamStartLabel.AutoSize = true;
+            this.dataStreamStartLabel.Font = new System.Drawing.Font("Microsoft Sans Serif", 7.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.dataStreamStartLabel.ForeColor = System.Drawing.SystemColors.GrayText;
+            this.dataStreamStartLabel.Location = new System.Drawing.Point(117, 41);
+            this.dataStreamStartLabel.Name = "dataStreamStartLabel";
+            this.dataStreamStartLabel.Size = new System.Drawing.Size(13, 13);
+            this.dataStreamStartLabel.TabIndex = 9;
+            this.dataStreamStartLabel.Text = "0";
             // 
             // speedTrackBar
             // 
@@ -1023,9 +1023,9 @@ namespace CybeNix.GUI.UserControls
             this.speedTrackBar.TabIndex = 8;
             this.speedTrackBar.TickFrequency = 50;
             this.speedTrackBar.TickStyle = System.Windows.Forms.TickStyle.Both;
-            this.speedTrackBar.Scroll += new System.EventHandler(this.ClampZoomSlider);
-            this.speedTrackBar.ValueChanged += new System.EventHandler(this.OnZoomSliderChanged);
-            this.speedTrackBar.MouseLeave += new System.EventHandler(this.OnZoomSliderLeave);
+            this.speedTrackBar.Scroll += new System.EventHandler(this.SnapSpeedSlider);
+            this.speedTrackBar.ValueChanged += new System.EventHandler(this.OnSpeedSliderChanged);
+            this.speedTrackBar.MouseLeave += new System.EventHandler(this.OnSpeedSliderLeave);
             // 
             // dataStreamTrackBar
             // 
@@ -1093,27 +1093,27 @@ namespace CybeNix.GUI.UserControls
             // 
             // settingsContextMenuStrip1
             // 
-            this.channelContextMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.channelMenuItem,
-            this.chartsMenuItem});
-            this.channelContextMenu.Name = "commentsContextMenuStrip";
-            this.channelContextMenu.Size = new System.Drawing.Size(159, 48);
+            this.settingsContextMenuStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.testModeToolStripMenuItem,
+            this.onlineStatisticsToolStripMenuItem});
+            this.settingsContextMenuStrip1.Name = "commentsContextMenuStrip";
+            this.settingsContextMenuStrip1.Size = new System.Drawing.Size(159, 48);
             // 
             // testModeToolStripMenuItem
             // 
-            this.channelMenuItem.CheckOnClick = true;
-            this.channelMenuItem.Name = "testModeToolStripMenuItem";
-            this.channelMenuItem.Size = new System.Drawing.Size(158, 22);
-            this.channelMenuItem.Text = "Test Mode";
-            this.channelMenuItem.CheckedChanged += new System.EventHandler(this.OnSyncAcqSettingsClicked);
+            this.testModeToolStripMenuItem.CheckOnClick = true;
+            this.testModeToolStripMenuItem.Name = "testModeToolStripMenuItem";
+            this.testModeToolStripMenuItem.Size = new System.Drawing.Size(158, 22);
+            this.testModeToolStripMenuItem.Text = "Test Mode";
+            this.testModeToolStripMenuItem.CheckedChanged += new System.EventHandler(this.OnTestModeToggled);
             // 
             // onlineStatisticsToolStripMenuItem
             // 
-            this.chartsMenuItem.CheckOnClick = true;
-            this.chartsMenuItem.Name = "onlineStatisticsToolStripMenuItem";
-            this.chartsMenuItem.Size = new System.Drawing.Size(158, 22);
-            this.chartsMenuItem.Text = "Online Statistics";
-            this.chartsMenuItem.CheckedChanged += new System.EventHandler(this.OnRawTabToggled);
+            this.onlineStatisticsToolStripMenuItem.CheckOnClick = true;
+            this.onlineStatisticsToolStripMenuItem.Name = "onlineStatisticsToolStripMenuItem";
+            this.onlineStatisticsToolStripMenuItem.Size = new System.Drawing.Size(158, 22);
+            this.onlineStatisticsToolStripMenuItem.Text = "Online Statistics";
+            this.onlineStatisticsToolStripMenuItem.CheckedChanged += new System.EventHandler(this.OnOnlineStatisticsToggled);
             // 
             // RecRepControl
             // 
@@ -1126,28 +1126,28 @@ namespace CybeNix.GUI.UserControls
             this.Size = new System.Drawing.Size(1213, 837);
             this.VisibleChanged += new System.EventHandler(this.OnVisibleChanged);
             this.acqWindow.ResumeLayout(false);
-            this.deviceGroupBox.ResumeLayout(false);
-            this.deviceGroupBox.PerformLayout();
-            this.colorScaleGroupBox.ResumeLayout(false);
-            ((System.ComponentModel.ISupportInitialize)(this.legendPictureBox)).EndInit();
+            this.timingsGroupBox.ResumeLayout(false);
+            this.timingsGroupBox.PerformLayout();
+            this.controlsGroupBox.ResumeLayout(false);
+            ((System.ComponentModel.ISupportInitialize)(this.waitPictureBox)).EndInit();
             this.dockContainer.ResumeLayout(false);
-            this.analysisWindow.ResumeLayout(false);
-            this.chartsDockWindow.ResumeLayout(false);
-            this.chartsDockWindow.PerformLayout();
-            ((System.ComponentModel.ISupportInitialize)(this.zoomTrackBar)).EndInit();
+            this.imageDeviceDockableWindow.ResumeLayout(false);
+            this.onlineStatDockableWindow.ResumeLayout(false);
+            this.onlineStatDockableWindow.PerformLayout();
+            ((System.ComponentModel.ISupportInitialize)(this.calibrationTrackBar)).EndInit();
             this.controlWindow.ResumeLayout(false);
             this.controlPanel.ResumeLayout(false);
             this.controlPanel.PerformLayout();
             ((System.ComponentModel.ISupportInitialize)(this.dynamicPictureBox)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.TemperatureInput)).EndInit();
-            this.graphContextMenu.ResumeLayout(false);
+            this.commentsContextMenuStrip.ResumeLayout(false);
             this.recRepDockWindow.ResumeLayout(false);
             this.recRepDockWindow.PerformLayout();
             ((System.ComponentModel.ISupportInitialize)(this.speedTrackBar)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.frameTrackBar)).EndInit();
             this.trackDockContainer.ResumeLayout(false);
             this.protocolDockWindow.ResumeLayout(false);
-            this.channelContextMenu.ResumeLayout(false);
+            this.settingsContextMenuStrip1.ResumeLayout(false);
             this.ResumeLayout(false);
         }
     }
