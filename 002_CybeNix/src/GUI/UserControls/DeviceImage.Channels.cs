@@ -77,7 +77,7 @@ namespace CybeNix.GUI.UserControls
         /// <param name="action">The action to perform, will be one of the following: Create, Destroy, Record, Unrecord, Stimulate, Unstimulate, Select, Deselect.</param>
         private void ApplyChannelAction(ChCoord[] channels, Actions action)
         {
-            ChannelStatus eventText = ChannelStatus.Unknown;
+            ChannelStatus eventStatus = ChannelStatus.Unknown;
 
             ArrayList successCoordsArrayList = new ArrayList();
 
@@ -103,7 +103,7 @@ namespace CybeNix.GUI.UserControls
                     {
                         #region === Create ===
                         case Actions.Create:
-                            eventText = ChannelStatus.Created;
+                            eventStatus = ChannelStatus.Created;
 
                             if (IsChannelPresent(row, col) == false)
                             {
@@ -115,7 +115,7 @@ namespace CybeNix.GUI.UserControls
 
                         #region === Destroy ===
                         case Actions.Destroy:
-                            eventText = ChannelStatus.NonExistent;
+                            eventStatus = ChannelStatus.NonExistent;
 
                             // Destroying clears every other flag too, so a non-existent channel is
                             // never left recorded, stimulated, selectable or selected.
@@ -133,7 +133,7 @@ namespace CybeNix.GUI.UserControls
 
                         #region === Record ===
                         case Actions.Record:
-                            eventText = ChannelStatus.Recorded;
+                            eventStatus = ChannelStatus.Recorded;
 
                             if (this.IsChannelPresent(row, col) && this.IsChannelRecorded(row, col) == false)
                             {
@@ -145,7 +145,7 @@ namespace CybeNix.GUI.UserControls
 
                         #region === Un Record ===
                         case Actions.Unrecord:
-                            eventText = ChannelStatus.Created;
+                            eventStatus = ChannelStatus.Created;
 
                             if (this.IsChannelRecorded(row, col) == true)
                             {
@@ -157,7 +157,7 @@ namespace CybeNix.GUI.UserControls
 
                         #region === Select ===
                         case Actions.Select:
-                            eventText = ChannelStatus.Selected;
+                            eventStatus = ChannelStatus.Selected;
 
                             // Selection needs the channel to exist, to be selectable and not to be
                             // selected already.
@@ -174,7 +174,7 @@ namespace CybeNix.GUI.UserControls
 
                         #region === Deselect ===
                         case Actions.Deselect:
-                            eventText = ChannelStatus.Recorded;
+                            eventStatus = ChannelStatus.Recorded;
                             if ((this.IsChannelSelected(row, col) == true))
                             {
                                 successfullyAppliedTarget = true;
@@ -186,7 +186,7 @@ namespace CybeNix.GUI.UserControls
 
                         #region === Stimulate ===
                         case Actions.Stimulate:
-                            eventText = ChannelStatus.Stimulated;
+                            eventStatus = ChannelStatus.Stimulated;
                             if (this.IsChannelPresent(row, col))
                             {
                                 successfullyAppliedTarget = true;
@@ -197,7 +197,7 @@ namespace CybeNix.GUI.UserControls
 
                         #region === Unstimulate ===
                         case Actions.Unstimulate:
-                            eventText = ChannelStatus.Created;
+                            eventStatus = ChannelStatus.Created;
                             if (this.IsChannelPresent(row, col) && this.IsChannelStimulated(row, col))
                             {
                                 successfullyAppliedTarget = true;
@@ -223,7 +223,7 @@ namespace CybeNix.GUI.UserControls
             // keep their input order.
             if (successCoordsArray.Length > 0) // If there's a change make the event.
             {
-                ChannelsStatusChangedEventArgs ea = new ChannelsStatusChangedEventArgs(successCoordsArray, eventText);
+                ChannelsStatusChangedEventArgs ea = new ChannelsStatusChangedEventArgs(successCoordsArray, eventStatus);
                 OnChannelsStatusChanged(ea);
             }
 
@@ -368,9 +368,9 @@ namespace CybeNix.GUI.UserControls
 
         private void AddToSelection(ChCoord[] channels)
         {
-            allCoords = ManageChCoords.ChCoordsUnion(allCoords, channels);
+            lastSelectedCoords = ManageChCoords.ChCoordsUnion(lastSelectedCoords, channels);
             // Only the last maxSelectableChannels coordinates of the union are kept.
-            allCoords = ManageChCoords.GetLastChannelsCoords(allCoords, maxSelectableChannels);
+            lastSelectedCoords = ManageChCoords.GetLastChannelsCoords(lastSelectedCoords, maxSelectableChannels);
         }
 
         /// <summary>
@@ -401,16 +401,16 @@ namespace CybeNix.GUI.UserControls
             if (maxSelectableChannels > -1) // If maxSelectableChannels is set, the number of channels to select
                                             // is limited
             {
-                // The selection is first merged into allCoords and trimmed to the last
+                // The selection is first merged into lastSelectedCoords and trimmed to the last
                 // maxSelectableChannels entries. Channels that were selected but fell out of that
-                // list are then deselected before allCoords is selected. Deselecting first keeps
+                // list are then deselected before lastSelectedCoords is selected. Deselecting first keeps
                 // the grid from ever holding more than the limit.
                 AddToSelection(chCoords);
-                chCoords = ManageChCoords.SubtractChCoords(GetSelectedChannelCoords(), allCoords);
+                chCoords = ManageChCoords.SubtractChCoords(GetSelectedChannelCoords(), lastSelectedCoords);
                 DeselectChannels(chCoords);
-                // Channels in allCoords that are already selected fail the not-yet-selected check
+                // Channels in lastSelectedCoords that are already selected fail the not-yet-selected check
                 // in ApplyChannelAction. The event therefore lists only the newly selected ones.
-                ApplyChannelAction(allCoords, Actions.Select);
+                ApplyChannelAction(lastSelectedCoords, Actions.Select);
             }
             else
             {
@@ -434,9 +434,9 @@ namespace CybeNix.GUI.UserControls
         /// <param name="chCoords">Coordinates of channels to deselect.</param>
         public void DeselectChannels(ChCoord[] chCoords)
         {
-            // The channels are removed from allCoords before the grid flags change, so the bounded
+            // The channels are removed from lastSelectedCoords before the grid flags change, so the bounded
             // selection history stays in step with what is shown.
-            allCoords = ManageChCoords.SubtractChCoords(allCoords, chCoords);            
+            lastSelectedCoords = ManageChCoords.SubtractChCoords(lastSelectedCoords, chCoords);            
             ApplyChannelAction(chCoords, Actions.Deselect);
         }
         #endregion
@@ -1020,7 +1020,7 @@ namespace CybeNix.GUI.UserControls
             // show on the next paint. The timestamp starts the 500 ms display window used by
             // DrawSpikeEdges.
             activeChannelMask = spikeDetectionEdgeArrayTemp;
-            creationTime = DateTime.Now;
+            spikeEdgesTime = DateTime.Now;
         }
 
         /// <summary>
@@ -1035,7 +1035,7 @@ namespace CybeNix.GUI.UserControls
             //if too old data -- do not show
             var currentTime = DateTime.Now;
             var spanToTooLongActionsInMilliseconds = 500;
-            var spanToTooLongActions = currentTime.Subtract(creationTime);
+            var spanToTooLongActions = currentTime.Subtract(spikeEdgesTime);
 
             // Activity older than 500 ms is dropped. Clearing the mask makes later paints skip
             // this step until SpikeDetectionEdgesUpdate supplies a new one.

@@ -218,30 +218,30 @@ namespace CybeNix.GUI.UserControls
             // deviceLayoutDefinitionContextMenuStrip
             //
             this.deviceLayoutMenu = new System.Windows.Forms.ContextMenuStrip(this.components);
-            this.channelMenuSelect = new System.Windows.Forms.ToolStripMenuItem();
-            this.channelMenuDeselect = new System.Windows.Forms.ToolStripMenuItem();
-            this.clusterMenuSeparator = new System.Windows.Forms.ToolStripSeparator();
-            this.channelMenuHighlight = new System.Windows.Forms.ToolStripMenuItem();
-            this.channelMenuClear = new System.Windows.Forms.ToolStripMenuItem();
+            this.createAllChannelsItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.destroyAllChannelsItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.layoutSeparator = new System.Windows.Forms.ToolStripSeparator();
+            this.loadLayoutItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.saveLayoutItem = new System.Windows.Forms.ToolStripMenuItem();
             //
             // activeChannelDefinitionContextMenuStrip
             //
             this.activeChannelMenu = new System.Windows.Forms.ContextMenuStrip(this.components);
-            this.clusterMenuAdd = new System.Windows.Forms.ToolStripMenuItem();
-            this.clusterMenuEdit = new System.Windows.Forms.ToolStripMenuItem();
+            this.recordAllChannelsItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.unrecordAllChannelsItem = new System.Windows.Forms.ToolStripMenuItem();
             this.recordClusterItem = new System.Windows.Forms.ToolStripMenuItem();
             this.unrecordClusterItem = new System.Windows.Forms.ToolStripMenuItem();
             this.recordSeparator = new System.Windows.Forms.ToolStripSeparator();
-            this.clusterMenuRemove = new System.Windows.Forms.ToolStripMenuItem();
-            this.clusterMenuClearAll = new System.Windows.Forms.ToolStripMenuItem();
+            this.loadRecordedChannelsItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.saveRecordedChannelsItem = new System.Windows.Forms.ToolStripMenuItem();
             //
             // channelLabelingContextMenuStrip
             //
-            this.areaContextMenu = new System.Windows.Forms.ContextMenuStrip(this.components);
-            this.areaMenuSelect = new System.Windows.Forms.ToolStripMenuItem();
-            this.areaMenuDeselect = new System.Windows.Forms.ToolStripMenuItem();
-            this.areaMenuHighlight = new System.Windows.Forms.ToolStripMenuItem();
-            this.areaMenuClear = new System.Windows.Forms.ToolStripMenuItem();
+            this.channelLabelingMenu = new System.Windows.Forms.ContextMenuStrip(this.components);
+            this.changeChannelLabelingItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.matrixCoordinatesItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.multiChannelSystemsItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.noneLabelingItem = new System.Windows.Forms.ToolStripMenuItem();
             //
             // recordedChannelSelectionContextMenuStrip
             //
@@ -253,14 +253,14 @@ namespace CybeNix.GUI.UserControls
             // channelSelectionContextMenuStrip
             //
             this.selectionMenu = new System.Windows.Forms.ContextMenuStrip(this.components);
-            this.colorMenuRed = new System.Windows.Forms.ToolStripMenuItem();
-            this.colorMenuGreen = new System.Windows.Forms.ToolStripMenuItem();
+            this.selectAllChannelsItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.deselectAllChannelsItem = new System.Windows.Forms.ToolStripMenuItem();
             this.selectionInverseItem = new System.Windows.Forms.ToolStripMenuItem();
             this.selectClusterItem = new System.Windows.Forms.ToolStripMenuItem();
             this.deselectClusterItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.colorMenuSeparator1 = new System.Windows.Forms.ToolStripSeparator();
-            this.colorMenuReset = new System.Windows.Forms.ToolStripMenuItem();
-            this.colorMenuSeparator2 = new System.Windows.Forms.ToolStripSeparator();
+            this.selectionSeparator1 = new System.Windows.Forms.ToolStripSeparator();
+            this.selectionLoadLayoutItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.selectionSeparator2 = new System.Windows.Forms.ToolStripSeparator();
             //
             // imageToolStripMenuItem
             //
@@ -269,23 +269,23 @@ namespace CybeNix.GUI.UserControls
             this.imageSaveSizeCombo = new System.Windows.Forms.ToolStripComboBox();
             this.imageSaveItem = new System.Windows.Forms.ToolStripMenuItem();
             this.imageSeparator = new System.Windows.Forms.ToolStripSeparator();
-            this.numberingMenuZeroBased = new System.Windows.Forms.ToolStripMenuItem();
-            this.numberingMenuOneBased = new System.Windows.Forms.ToolStripMenuItem();
-            this.numberingMenuSpiral = new System.Windows.Forms.ToolStripMenuItem();
-            this.numberingMenuCustom = new System.Windows.Forms.ToolStripMenuItem();
+            this.rotateItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.rotate90ClockwiseItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.rotate90CounterClockwiseItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.rotate180Item = new System.Windows.Forms.ToolStripMenuItem();
             this.flipItem = new System.Windows.Forms.ToolStripMenuItem();
             this.flipHorizontalItem = new System.Windows.Forms.ToolStripMenuItem();
             this.flipVerticalItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.numberingMenuColumnMajor = new System.Windows.Forms.ToolStripMenuItem();
+            this.restoreItem = new System.Windows.Forms.ToolStripMenuItem();
             //
             // stimulationContextMenuStrip
             //
             this.stimulationMenu = new System.Windows.Forms.ContextMenuStrip(this.components);
-            this.sizeMenuSmall = new System.Windows.Forms.ToolStripMenuItem();
-            this.sizeMenuMedium = new System.Windows.Forms.ToolStripMenuItem();
+            this.stimulateAllChannelsItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.unstimulateAllChannelsItem = new System.Windows.Forms.ToolStripMenuItem();
             this.stimulateClusterItem = new System.Windows.Forms.ToolStripMenuItem();
             this.unstimulateClusterItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.sizeMenuSeparator1 = new System.Windows.Forms.ToolStripSeparator();
+            this.stimulationSeparator = new System.Windows.Forms.ToolStripSeparator();
             this.loadStimulationItem = new System.Windows.Forms.ToolStripMenuItem();
             this.saveStimulationItem = new System.Windows.Forms.ToolStripMenuItem();
             //
@@ -296,7 +296,7 @@ namespace CybeNix.GUI.UserControls
             this.Name = "DeviceImage";
             this.Cursor = Cursors.Hand;
             this.DoubleBuffered = true;
-            this.Resize += new System.EventHandler(this.OnLayoutCommandClick);
+            this.Resize += new System.EventHandler(this.OnResizeToFit);
             this.MouseLeave += new System.EventHandler(this.OnToolTipHide);
             this.MouseDown += new System.Windows.Forms.MouseEventHandler(this.OnMouseDownStartSelection);
             this.MouseClick += new System.Windows.Forms.MouseEventHandler(this.OnMouseUpShowContextMenu);
@@ -307,56 +307,56 @@ namespace CybeNix.GUI.UserControls
 
             deviceLayoutMenu.SuspendLayout();
             activeChannelMenu.SuspendLayout();
-            areaContextMenu.SuspendLayout();
+            channelLabelingMenu.SuspendLayout();
             clustersMenu.SuspendLayout();
             selectionMenu.SuspendLayout();
             stimulationMenu.SuspendLayout();
             this.SuspendLayout();
 
             // deviceLayoutDefinitionContextMenuStrip
-            this.deviceLayoutMenu.Items.AddRange(new ToolStripItem[] { this.channelMenuSelect, this.channelMenuDeselect, this.clusterMenuSeparator, this.channelMenuHighlight, this.channelMenuClear });
+            this.deviceLayoutMenu.Items.AddRange(new ToolStripItem[] { this.createAllChannelsItem, this.destroyAllChannelsItem, this.layoutSeparator, this.loadLayoutItem, this.saveLayoutItem });
             this.deviceLayoutMenu.Name = "deviceLayoutDefinitionContextMenuStrip";
             this.deviceLayoutMenu.Size = new System.Drawing.Size(180, 98);
-            this.deviceLayoutMenu.Opening += new System.ComponentModel.CancelEventHandler(this.OnEmptyMenuOpeningTwo);
+            this.deviceLayoutMenu.Opening += new System.ComponentModel.CancelEventHandler(this.OnDeviceLayoutMenuOpening);
             // createAllChannelsToolStripMenuItem
-            this.channelMenuSelect.Name = "createAllChannelsToolStripMenuItem";
-            this.channelMenuSelect.Size = new System.Drawing.Size(179, 22);
-            this.channelMenuSelect.Text = "Create all channels";
-            this.channelMenuSelect.Click += new System.EventHandler(this.OnCreateAllChannelsClick);
+            this.createAllChannelsItem.Name = "createAllChannelsToolStripMenuItem";
+            this.createAllChannelsItem.Size = new System.Drawing.Size(179, 22);
+            this.createAllChannelsItem.Text = "Create all channels";
+            this.createAllChannelsItem.Click += new System.EventHandler(this.OnCreateAllChannelsClick);
             // destroyAllChannelsToolStripMenuItem
-            this.channelMenuDeselect.Name = "destroyAllChannelsToolStripMenuItem";
-            this.channelMenuDeselect.Size = new System.Drawing.Size(179, 22);
-            this.channelMenuDeselect.Text = "Destroy all channels";
-            this.channelMenuDeselect.Click += new System.EventHandler(this.OnDestroyAllChannelsClick);
+            this.destroyAllChannelsItem.Name = "destroyAllChannelsToolStripMenuItem";
+            this.destroyAllChannelsItem.Size = new System.Drawing.Size(179, 22);
+            this.destroyAllChannelsItem.Text = "Destroy all channels";
+            this.destroyAllChannelsItem.Click += new System.EventHandler(this.OnDestroyAllChannelsClick);
             // toolStripSeparator3
-            this.clusterMenuSeparator.Name = "toolStripSeparator3";
-            this.clusterMenuSeparator.Size = new System.Drawing.Size(176, 6);
+            this.layoutSeparator.Name = "toolStripSeparator3";
+            this.layoutSeparator.Size = new System.Drawing.Size(176, 6);
             // loadDeviceLayoutToolStripMenuItem
-            this.channelMenuHighlight.Name = "loadLayoutToolStripMenuItem";
-            this.channelMenuHighlight.Size = new System.Drawing.Size(179, 22);
-            this.channelMenuHighlight.Text = "Load MEA layout";
-            this.channelMenuHighlight.Click += new System.EventHandler(this.OnEmptyEventOne);
+            this.loadLayoutItem.Name = "loadLayoutToolStripMenuItem";
+            this.loadLayoutItem.Size = new System.Drawing.Size(179, 22);
+            this.loadLayoutItem.Text = "Load MEA layout";
+            this.loadLayoutItem.Click += new System.EventHandler(this.OnLoadItemClick);
             // saveLayoutToolStripMenuItem
-            this.channelMenuClear.Name = "saveLayoutToolStripMenuItem";
-            this.channelMenuClear.Size = new System.Drawing.Size(179, 22);
-            this.channelMenuClear.Text = "Save MEA layout";
-            this.channelMenuClear.Click += new System.EventHandler(this.OnEmptyEventTwo);
+            this.saveLayoutItem.Name = "saveLayoutToolStripMenuItem";
+            this.saveLayoutItem.Size = new System.Drawing.Size(179, 22);
+            this.saveLayoutItem.Text = "Save MEA layout";
+            this.saveLayoutItem.Click += new System.EventHandler(this.OnSaveItemClick);
 
             // activeChannelDefinitionContextMenuStrip
-            this.activeChannelMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] { this.clusterMenuAdd, this.clusterMenuEdit, this.recordClusterItem, this.unrecordClusterItem, this.recordSeparator, this.clusterMenuRemove, this.clusterMenuClearAll });
+            this.activeChannelMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] { this.recordAllChannelsItem, this.unrecordAllChannelsItem, this.recordClusterItem, this.unrecordClusterItem, this.recordSeparator, this.loadRecordedChannelsItem, this.saveRecordedChannelsItem });
             this.activeChannelMenu.Name = "activeChannelDefinitionContextMenuStrip";
             this.activeChannelMenu.Size = new System.Drawing.Size(201, 142);
             this.activeChannelMenu.Opening += new System.ComponentModel.CancelEventHandler(this.OnRecordMenuOpening);
             // recordAllChannelsToolStripMenuItem
-            this.clusterMenuAdd.Name = "recordAllChannelsToolStripMenuItem1";
-            this.clusterMenuAdd.Size = new System.Drawing.Size(200, 22);
-            this.clusterMenuAdd.Text = "Record all channels";
-            this.clusterMenuAdd.Click += new System.EventHandler(this.OnRecordAllChannelsClick);
+            this.recordAllChannelsItem.Name = "recordAllChannelsToolStripMenuItem1";
+            this.recordAllChannelsItem.Size = new System.Drawing.Size(200, 22);
+            this.recordAllChannelsItem.Text = "Record all channels";
+            this.recordAllChannelsItem.Click += new System.EventHandler(this.OnRecordAllChannelsClick);
             // unrecordAllChannelsToolStripMenuItem
-            this.clusterMenuEdit.Name = "unrecordAllChannelsToolStripMenuItem";
-            this.clusterMenuEdit.Size = new System.Drawing.Size(200, 22);
-            this.clusterMenuEdit.Text = "Unrecord all channels";
-            this.clusterMenuEdit.Click += new System.EventHandler(this.OnUnrecordAllChannelsClick);
+            this.unrecordAllChannelsItem.Name = "unrecordAllChannelsToolStripMenuItem";
+            this.unrecordAllChannelsItem.Size = new System.Drawing.Size(200, 22);
+            this.unrecordAllChannelsItem.Text = "Unrecord all channels";
+            this.unrecordAllChannelsItem.Click += new System.EventHandler(this.OnUnrecordAllChannelsClick);
             // recordClusterToolStripMenuItem
             this.recordClusterItem.Name = "recordClusterToolStripMenuItem";
             this.recordClusterItem.Size = new System.Drawing.Size(200, 22);
@@ -369,52 +369,52 @@ namespace CybeNix.GUI.UserControls
             this.recordSeparator.Name = "toolStripSeparator8";
             this.recordSeparator.Size = new System.Drawing.Size(197, 6);
             // loadRecordChsToolStripMenuItem
-            this.clusterMenuRemove.Name = "loadMEALayoutToolStripMenuItem";
-            this.clusterMenuRemove.Size = new System.Drawing.Size(200, 22);
-            this.clusterMenuRemove.Text = "Load recorded channels";
-            this.clusterMenuRemove.Click += new System.EventHandler(this.OnEmptyEventOne);
+            this.loadRecordedChannelsItem.Name = "loadMEALayoutToolStripMenuItem";
+            this.loadRecordedChannelsItem.Size = new System.Drawing.Size(200, 22);
+            this.loadRecordedChannelsItem.Text = "Load recorded channels";
+            this.loadRecordedChannelsItem.Click += new System.EventHandler(this.OnLoadItemClick);
             // saveRecordChsToolStripMenuItem
-            this.clusterMenuClearAll.Name = "saveRecordedChannelsToolStripMenuItem";
-            this.clusterMenuClearAll.Size = new System.Drawing.Size(200, 22);
-            this.clusterMenuClearAll.Text = "Save recorded channels";
-            this.clusterMenuClearAll.Click += new System.EventHandler(this.OnEmptyEventTwo);
+            this.saveRecordedChannelsItem.Name = "saveRecordedChannelsToolStripMenuItem";
+            this.saveRecordedChannelsItem.Size = new System.Drawing.Size(200, 22);
+            this.saveRecordedChannelsItem.Text = "Save recorded channels";
+            this.saveRecordedChannelsItem.Click += new System.EventHandler(this.OnSaveItemClick);
 
             // channelLabelingContextMenuStrip
-            this.areaContextMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.areaMenuSelect});
-            this.areaContextMenu.Name = "channelLabelingContextMenuStrip";
-            this.areaContextMenu.Size = new System.Drawing.Size(206, 26);
+            this.channelLabelingMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.changeChannelLabelingItem});
+            this.channelLabelingMenu.Name = "channelLabelingContextMenuStrip";
+            this.channelLabelingMenu.Size = new System.Drawing.Size(206, 26);
             // changeChannelLabelingToolStripMenuItem
-            this.areaMenuSelect.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.areaMenuDeselect,
-            this.areaMenuHighlight,
-            this.areaMenuClear});
-            this.areaMenuSelect.Name = "changeChannelLabelingToolStripMenuItem";
-            this.areaMenuSelect.Size = new System.Drawing.Size(205, 22);
-            this.areaMenuSelect.Text = "Change channel labeling";
+            this.changeChannelLabelingItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.matrixCoordinatesItem,
+            this.multiChannelSystemsItem,
+            this.noneLabelingItem});
+            this.changeChannelLabelingItem.Name = "changeChannelLabelingToolStripMenuItem";
+            this.changeChannelLabelingItem.Size = new System.Drawing.Size(205, 22);
+            this.changeChannelLabelingItem.Text = "Change channel labeling";
             // matrixCoordinatesToolStripMenuItem
-            this.areaMenuDeselect.Name = "matrixCoordinatesToolStripMenuItem";
-            this.areaMenuDeselect.Size = new System.Drawing.Size(195, 22);
-            this.areaMenuDeselect.Text = "Matrix coordinates";
-            this.areaMenuDeselect.Click += new System.EventHandler(this.OnSetLabelingConventionTwoClick);
+            this.matrixCoordinatesItem.Name = "matrixCoordinatesToolStripMenuItem";
+            this.matrixCoordinatesItem.Size = new System.Drawing.Size(195, 22);
+            this.matrixCoordinatesItem.Text = "Matrix coordinates";
+            this.matrixCoordinatesItem.Click += new System.EventHandler(this.OnMatrixLabelingClick);
             // multiChannelSystemsToolStripMenuItem
-            this.areaMenuHighlight.Name = "multiChannelSystemsToolStripMenuItem";
-            this.areaMenuHighlight.Size = new System.Drawing.Size(195, 22);
-            this.areaMenuHighlight.Text = "Multi Channel Systems";
-            this.areaMenuHighlight.Click += new System.EventHandler(this.OnSetLabelingConventionOneClick);
+            this.multiChannelSystemsItem.Name = "multiChannelSystemsToolStripMenuItem";
+            this.multiChannelSystemsItem.Size = new System.Drawing.Size(195, 22);
+            this.multiChannelSystemsItem.Text = "Multi Channel Systems";
+            this.multiChannelSystemsItem.Click += new System.EventHandler(this.OnMultiChannelSystemsLabelingClick);
             // noneToolStripMenuItem
-            this.areaMenuClear.Checked = true;
-            this.areaMenuClear.CheckState = System.Windows.Forms.CheckState.Checked;
-            this.areaMenuClear.Name = "noneToolStripMenuItem";
-            this.areaMenuClear.Size = new System.Drawing.Size(195, 22);
-            this.areaMenuClear.Text = "None";
-            this.areaMenuClear.Click += new System.EventHandler(this.OnSetLabelingConventionZeroClick);
+            this.noneLabelingItem.Checked = true;
+            this.noneLabelingItem.CheckState = System.Windows.Forms.CheckState.Checked;
+            this.noneLabelingItem.Name = "noneToolStripMenuItem";
+            this.noneLabelingItem.Size = new System.Drawing.Size(195, 22);
+            this.noneLabelingItem.Text = "None";
+            this.noneLabelingItem.Click += new System.EventHandler(this.OnNoLabelingClick);
 
             // recordedChannelSelectionContextMenuStrip
             this.clustersMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] { this.loadClustersItem, this.saveClustersItem });
             this.clustersMenu.Name = "recordedChannelSelectionContextMenuStrip";
             this.clustersMenu.Size = new System.Drawing.Size(144, 48);
-            this.clustersMenu.Opening += new System.ComponentModel.CancelEventHandler(this.OnEmptyMenuOpeningOne);
+            this.clustersMenu.Opening += new System.ComponentModel.CancelEventHandler(this.OnClustersMenuOpening);
             // loadClustersToolStripMenuItem
             this.loadClustersItem.Name = "loadClustersToolStripMenuItem";
             this.loadClustersItem.Size = new System.Drawing.Size(143, 22);
@@ -431,28 +431,28 @@ namespace CybeNix.GUI.UserControls
 
             // channelSelectionContextMenuStrip
             this.selectionMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.colorMenuRed,
-            this.colorMenuGreen,
+            this.selectAllChannelsItem,
+            this.deselectAllChannelsItem,
             this.selectionInverseItem,
             this.selectClusterItem,
             this.deselectClusterItem,
-            this.colorMenuSeparator1,
-            this.colorMenuReset,
-            this.colorMenuSeparator2,
+            this.selectionSeparator1,
+            this.selectionLoadLayoutItem,
+            this.selectionSeparator2,
             this.imageItem});
             this.selectionMenu.Name = "recordedChannelSelectionContextMenuStrip";
             this.selectionMenu.Size = new System.Drawing.Size(184, 170);
-            this.selectionMenu.Opening += new System.ComponentModel.CancelEventHandler(this.OnClustersMenuOpening);
+            this.selectionMenu.Opening += new System.ComponentModel.CancelEventHandler(this.OnSelectionMenuOpening);
             // selectAllChannelsToolStripMenuItem
-            this.colorMenuRed.Name = "selectAllChannelsToolStripMenuItem";
-            this.colorMenuRed.Size = new System.Drawing.Size(183, 22);
-            this.colorMenuRed.Text = "Select all channels";
-            this.colorMenuRed.Click += new System.EventHandler(this.OnSelectAllChannelsClick);
+            this.selectAllChannelsItem.Name = "selectAllChannelsToolStripMenuItem";
+            this.selectAllChannelsItem.Size = new System.Drawing.Size(183, 22);
+            this.selectAllChannelsItem.Text = "Select all channels";
+            this.selectAllChannelsItem.Click += new System.EventHandler(this.OnSelectAllChannelsClick);
             // deselectAllChannelsToolStripMenuItem
-            this.colorMenuGreen.Name = "deselectAllChannelsToolStripMenuItem";
-            this.colorMenuGreen.Size = new System.Drawing.Size(183, 22);
-            this.colorMenuGreen.Text = "Deselect all channels";
-            this.colorMenuGreen.Click += new System.EventHandler(this.OnDeselectAllChannelsClick);
+            this.deselectAllChannelsItem.Name = "deselectAllChannelsToolStripMenuItem";
+            this.deselectAllChannelsItem.Size = new System.Drawing.Size(183, 22);
+            this.deselectAllChannelsItem.Text = "Deselect all channels";
+            this.deselectAllChannelsItem.Click += new System.EventHandler(this.OnDeselectAllChannelsClick);
             // selectionInverseToolStripMenuItem
             this.selectionInverseItem.Name = "selectionInverseToolStripMenuItem";
             this.selectionInverseItem.Size = new System.Drawing.Size(183, 22);
@@ -467,23 +467,23 @@ namespace CybeNix.GUI.UserControls
             this.deselectClusterItem.Size = new System.Drawing.Size(183, 22);
             this.deselectClusterItem.Text = "Deselect cluster";
             // toolStripSeparator1
-            this.colorMenuSeparator1.Name = "toolStripSeparator1";
-            this.colorMenuSeparator1.Size = new System.Drawing.Size(180, 6);
+            this.selectionSeparator1.Name = "toolStripSeparator1";
+            this.selectionSeparator1.Size = new System.Drawing.Size(180, 6);
             // loadDeviceLayoutToolStripMenuItem
-            this.colorMenuReset.Name = "loadLayoutToolStripMenuItem1";
-            this.colorMenuReset.Size = new System.Drawing.Size(183, 22);
-            this.colorMenuReset.Text = "Load MEA layout";
-            this.colorMenuReset.Click += new System.EventHandler(this.OnEmptyEventOne);
+            this.selectionLoadLayoutItem.Name = "loadLayoutToolStripMenuItem1";
+            this.selectionLoadLayoutItem.Size = new System.Drawing.Size(183, 22);
+            this.selectionLoadLayoutItem.Text = "Load MEA layout";
+            this.selectionLoadLayoutItem.Click += new System.EventHandler(this.OnLoadItemClick);
             // toolStripSeparator2
-            this.colorMenuSeparator2.Name = "toolStripSeparator2";
-            this.colorMenuSeparator2.Size = new System.Drawing.Size(180, 6);
+            this.selectionSeparator2.Name = "toolStripSeparator2";
+            this.selectionSeparator2.Size = new System.Drawing.Size(180, 6);
             // imageToolStripMenuItem
             this.imageItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.saveMenuItem,
             this.imageSeparator,
-            this.numberingMenuZeroBased,
+            this.rotateItem,
             this.flipItem,
-            this.numberingMenuColumnMajor});
+            this.restoreItem});
             this.imageItem.Name = "imageToolStripMenuItem";
             this.imageItem.Size = new System.Drawing.Size(183, 22);
             this.imageItem.Text = "Image";
@@ -506,28 +506,28 @@ namespace CybeNix.GUI.UserControls
             this.imageSeparator.Name = "toolStripSeparator6";
             this.imageSeparator.Size = new System.Drawing.Size(149, 6);
             // rotateToolStripMenuItem
-            this.numberingMenuZeroBased.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.numberingMenuOneBased,
-            this.numberingMenuSpiral,
-            this.numberingMenuCustom});
-            this.numberingMenuZeroBased.Name = "rotateToolStripMenuItem";
-            this.numberingMenuZeroBased.Size = new System.Drawing.Size(152, 22);
-            this.numberingMenuZeroBased.Text = "Rotate";
+            this.rotateItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.rotate90ClockwiseItem,
+            this.rotate90CounterClockwiseItem,
+            this.rotate180Item});
+            this.rotateItem.Name = "rotateToolStripMenuItem";
+            this.rotateItem.Size = new System.Drawing.Size(152, 22);
+            this.rotateItem.Text = "Rotate";
             // rotate90ClockwiseToolStripMenuItem
-            this.numberingMenuOneBased.Name = "rotate90ClockwiseToolStripMenuItem";
-            this.numberingMenuOneBased.Size = new System.Drawing.Size(186, 22);
-            this.numberingMenuOneBased.Text = "90° clockwise";
-            this.numberingMenuOneBased.Click += new System.EventHandler(this.RotateRight);
+            this.rotate90ClockwiseItem.Name = "rotate90ClockwiseToolStripMenuItem";
+            this.rotate90ClockwiseItem.Size = new System.Drawing.Size(186, 22);
+            this.rotate90ClockwiseItem.Text = "90° clockwise";
+            this.rotate90ClockwiseItem.Click += new System.EventHandler(this.RotateRight);
             // rotate90CounterClockwiseToolStripMenuItem
-            this.numberingMenuSpiral.Name = "rotate90CounterClockwiseToolStripMenuItem";
-            this.numberingMenuSpiral.Size = new System.Drawing.Size(186, 22);
-            this.numberingMenuSpiral.Text = "90° counterclockwise";
-            this.numberingMenuSpiral.Click += new System.EventHandler(this.RotateLeft);
+            this.rotate90CounterClockwiseItem.Name = "rotate90CounterClockwiseToolStripMenuItem";
+            this.rotate90CounterClockwiseItem.Size = new System.Drawing.Size(186, 22);
+            this.rotate90CounterClockwiseItem.Text = "90° counterclockwise";
+            this.rotate90CounterClockwiseItem.Click += new System.EventHandler(this.RotateLeft);
             // rotate180ToolStripMenuItem
-            this.numberingMenuCustom.Name = "rotate180ToolStripMenuItem";
-            this.numberingMenuCustom.Size = new System.Drawing.Size(186, 22);
-            this.numberingMenuCustom.Text = "180°";
-            this.numberingMenuCustom.Click += new System.EventHandler(this.Rotate180);
+            this.rotate180Item.Name = "rotate180ToolStripMenuItem";
+            this.rotate180Item.Size = new System.Drawing.Size(186, 22);
+            this.rotate180Item.Text = "180°";
+            this.rotate180Item.Click += new System.EventHandler(this.Rotate180);
             // flipToolStripMenuItem
             this.flipItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.flipHorizontalItem,
@@ -546,26 +546,26 @@ namespace CybeNix.GUI.UserControls
             this.flipVerticalItem.Text = "Vertical";
             this.flipVerticalItem.Click += new System.EventHandler(this.FlipVertical);
             // restoreToolStripMenuItem
-            this.numberingMenuColumnMajor.Name = "restoreToolStripMenuItem";
-            this.numberingMenuColumnMajor.Size = new System.Drawing.Size(152, 22);
-            this.numberingMenuColumnMajor.Text = "Restore";
-            this.numberingMenuColumnMajor.Click += new System.EventHandler(this.ResetTransform);
+            this.restoreItem.Name = "restoreToolStripMenuItem";
+            this.restoreItem.Size = new System.Drawing.Size(152, 22);
+            this.restoreItem.Text = "Restore";
+            this.restoreItem.Click += new System.EventHandler(this.ResetTransform);
 
             // stimulationContextMenuStrip
-            this.stimulationMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] { this.sizeMenuSmall, this.sizeMenuMedium, this.stimulateClusterItem, this.unstimulateClusterItem, this.sizeMenuSeparator1, this.loadStimulationItem, this.saveStimulationItem });
+            this.stimulationMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] { this.stimulateAllChannelsItem, this.unstimulateAllChannelsItem, this.stimulateClusterItem, this.unstimulateClusterItem, this.stimulationSeparator, this.loadStimulationItem, this.saveStimulationItem });
             this.stimulationMenu.Name = "activeChannelDefinitionContextMenuStrip";
             this.stimulationMenu.Size = new System.Drawing.Size(214, 142);
             this.stimulationMenu.Opening += new System.ComponentModel.CancelEventHandler(this.OnStimulateMenuOpening);
             // stimulateAllChannelsToolStripMenuItem
-            this.sizeMenuSmall.Name = "stimulateAllChannelsToolStripMenuItem";
-            this.sizeMenuSmall.Size = new System.Drawing.Size(213, 22);
-            this.sizeMenuSmall.Text = "Stimulate all channels";
-            this.sizeMenuSmall.Click += new System.EventHandler(this.OnStimulateAllChannelsClick);
+            this.stimulateAllChannelsItem.Name = "stimulateAllChannelsToolStripMenuItem";
+            this.stimulateAllChannelsItem.Size = new System.Drawing.Size(213, 22);
+            this.stimulateAllChannelsItem.Text = "Stimulate all channels";
+            this.stimulateAllChannelsItem.Click += new System.EventHandler(this.OnStimulateAllChannelsClick);
             // unstimulateAllChannelsToolStripMenuItem
-            this.sizeMenuMedium.Name = "unstimulateAllChannelsToolStripMenuItem";
-            this.sizeMenuMedium.Size = new System.Drawing.Size(213, 22);
-            this.sizeMenuMedium.Text = "Unstimulate all channels";
-            this.sizeMenuMedium.Click += new System.EventHandler(this.OnUnstimulateAllChannelsClick);
+            this.unstimulateAllChannelsItem.Name = "unstimulateAllChannelsToolStripMenuItem";
+            this.unstimulateAllChannelsItem.Size = new System.Drawing.Size(213, 22);
+            this.unstimulateAllChannelsItem.Text = "Unstimulate all channels";
+            this.unstimulateAllChannelsItem.Click += new System.EventHandler(this.OnUnstimulateAllChannelsClick);
             // stimulateClusterToolStripMenuItem
             this.stimulateClusterItem.Name = "stimulateClusterToolStripMenuItem";
             this.stimulateClusterItem.Size = new System.Drawing.Size(213, 22);
@@ -575,22 +575,22 @@ namespace CybeNix.GUI.UserControls
             this.unstimulateClusterItem.Size = new System.Drawing.Size(213, 22);
             this.unstimulateClusterItem.Text = "Unstimulate cluster";
             // toolStripSeparator4
-            this.sizeMenuSeparator1.Name = "toolStripSeparator4";
-            this.sizeMenuSeparator1.Size = new System.Drawing.Size(210, 6);
+            this.stimulationSeparator.Name = "toolStripSeparator4";
+            this.stimulationSeparator.Size = new System.Drawing.Size(210, 6);
             // loadStimulationChannelsToolStripMenuItem
             this.loadStimulationItem.Name = "loadStimulationChannelsToolStripMenuItem";
             this.loadStimulationItem.Size = new System.Drawing.Size(213, 22);
             this.loadStimulationItem.Text = "Load stimulation channels";
-            this.loadStimulationItem.Click += new System.EventHandler(this.OnEmptyEventThree);
+            this.loadStimulationItem.Click += new System.EventHandler(this.OnLoadStimulationChannelsClick);
             // saveStimulationChannelsToolStripMenuItem
             this.saveStimulationItem.Name = "saveStimulationChannelsToolStripMenuItem";
             this.saveStimulationItem.Size = new System.Drawing.Size(213, 22);
             this.saveStimulationItem.Text = "Save stimulation channels";
-            this.saveStimulationItem.Click += new System.EventHandler(this.OnEmptyEventFour);
+            this.saveStimulationItem.Click += new System.EventHandler(this.OnSaveStimulationChannelsClick);
 
             deviceLayoutMenu.ResumeLayout(false);
             activeChannelMenu.ResumeLayout(false);
-            areaContextMenu.ResumeLayout(false);
+            channelLabelingMenu.ResumeLayout(false);
             clustersMenu.ResumeLayout(false);
             selectionMenu.ResumeLayout(false);
             stimulationMenu.ResumeLayout(false);

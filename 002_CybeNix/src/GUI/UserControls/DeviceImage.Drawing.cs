@@ -56,29 +56,29 @@ namespace CybeNix.GUI.UserControls
         }
 
         /// <summary>
-        /// Despite their names, numberOfColumns and numberOfRows are the pixel width and height of
-        /// one cell here, while columnCount and rowCount give the grid size. Eight columns of 10
-        /// pixels make an 80-pixel image, or 81 with the edge.
+        /// chWidth and chHeight are the pixel width and height of one cell, while columnCount
+        /// and rowCount give the grid size. Eight columns of 10 pixels make an 80-pixel image, or
+        /// 81 with the edge.
         /// </summary>
-        private Bitmap BuildDeviceBitmap(int numberOfRows, int numberOfColumns, bool drawEdge)
+        private Bitmap BuildDeviceBitmap(int chHeight, int chWidth, bool drawEdge)
         {
             Bitmap bitmap;
 
             // The outer edge is only added in narrow-channel layouts, and only when drawEdge is
             // set.
-            bool drawSelectedChFrame = HasNarrowChannels();
+            bool hasNarrowChannels = HasNarrowChannels();
 
-            if (drawSelectedChFrame)
+            if (hasNarrowChannels)
             {
                 // The extra pixel column and row hold the outer edge. They also hold the bottom
                 // and right lines that DrawCellBorder puts one pixel past the last cell.
                 if (drawEdge)
-                    bitmap = new Bitmap(numberOfColumns * columnCount + 1, numberOfRows * rowCount + 1, PixelFormat.Format32bppArgb);
+                    bitmap = new Bitmap(chWidth * columnCount + 1, chHeight * rowCount + 1, PixelFormat.Format32bppArgb);
                 else
-                    bitmap = new Bitmap(numberOfColumns * columnCount, numberOfRows * rowCount, PixelFormat.Format32bppArgb);
+                    bitmap = new Bitmap(chWidth * columnCount, chHeight * rowCount, PixelFormat.Format32bppArgb);
             }
             else
-                bitmap = new Bitmap(numberOfColumns * columnCount, numberOfRows * rowCount, PixelFormat.Format32bppArgb);
+                bitmap = new Bitmap(chWidth * columnCount, chHeight * rowCount, PixelFormat.Format32bppArgb);
 
             BitmapData data = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
 
@@ -94,12 +94,12 @@ namespace CybeNix.GUI.UserControls
                     // channelColors.
                     channelColors[chRow][chCol] = color;
 
-                    GraphicUtilities.DrawArea(data, chCol * numberOfColumns, (chCol + 1) * numberOfColumns - 1,
-                                                    chRow * numberOfRows, (chRow + 1) * numberOfRows - 1, color);
+                    GraphicUtilities.DrawArea(data, chCol * chWidth, (chCol + 1) * chWidth - 1,
+                                                    chRow * chHeight, (chRow + 1) * chHeight - 1, color);
                 }
             }
 
-            if (drawSelectedChFrame && drawEdge)
+            if (hasNarrowChannels && drawEdge)
             {
                 GraphicUtilities.DrawRectangle(data, 0, data.Width - 1, 0, data.Height - 1, Color.LightGray);
             }
@@ -549,9 +549,6 @@ namespace CybeNix.GUI.UserControls
 
         private void DrawHighlightFrame(Bitmap bitmap)
         {
-            int chHeight = ChannelHeight;
-            int chWidth = ChannelWidth ;
-
             BitmapData data = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
             
             Rectangle rect = GetClampedRectangle(selectionStart, selectionEnd);
@@ -683,20 +680,20 @@ namespace CybeNix.GUI.UserControls
 
             // All three items are cleared first so that at most one stays checked.
             // UserDefined leaves none checked.
-            areaMenuClear.Checked = false;
-            areaMenuDeselect.Checked = false;
-            areaMenuHighlight.Checked = false;
+            noneLabelingItem.Checked = false;
+            matrixCoordinatesItem.Checked = false;
+            multiChannelSystemsItem.Checked = false;
 
             switch (convention)
             {
                 case ChLabelingConventions.None:
-                    areaMenuClear.Checked = true;
+                    noneLabelingItem.Checked = true;
                     break;
                 case ChLabelingConventions.Matrix:
-                    areaMenuDeselect.Checked = true;
+                    matrixCoordinatesItem.Checked = true;
                     break;
                 case ChLabelingConventions.MultiChannelSystems:
-                    areaMenuHighlight.Checked = true;
+                    multiChannelSystemsItem.Checked = true;
                     break;
                 case ChLabelingConventions.UserDefined:
                     break;

@@ -178,19 +178,19 @@ namespace CybeNix.GUI.UserControls
 			}
 		}
 
-		private void OnEmptyEventOne(object sender, EventArgs e)
+		private void OnLoadItemClick(object sender, EventArgs e)
 		{
 		}
 
-		private void OnEmptyEventTwo(object sender, EventArgs e)
+		private void OnSaveItemClick(object sender, EventArgs e)
 		{
 		}
 
-		private void OnEmptyEventThree(object sender, EventArgs e)
+		private void OnLoadStimulationChannelsClick(object sender, EventArgs e)
 		{
 		}
 
-		private void OnEmptyEventFour(object sender, EventArgs e)
+		private void OnSaveStimulationChannelsClick(object sender, EventArgs e)
 		{
 		}
 
@@ -553,7 +553,7 @@ namespace CybeNix.GUI.UserControls
 												// Set by the mouse-move handler when the drag
 												// overlaps another cluster. The cluster is then left
 												// as it was instead of being emptied.
-												if (this.isLayoutChanging)
+												if (this.isOverlappingCluster)
 												{
 													break;
 												}
@@ -563,9 +563,9 @@ namespace CybeNix.GUI.UserControls
 											{
 												// Except drops channels already in the edited
 												// cluster. It also removes duplicates from the drag.
-												chCoords1 = chCoords1.Except(this.GetChannelsByIds(new int[] { this.clusters.Count - 1 })).ToArray();
+												chCoords1 = chCoords1.Except(this.GetChannelsExcludingIds(new int[] { this.clusters.Count - 1 })).ToArray();
 											}
-											if (this.clusterDefinitionMode == DeviceImage.ClusterDefinitionModes.AvoidOverlappingAndUnsquaredArea && this.isLayoutChanging)
+											if (this.clusterDefinitionMode == DeviceImage.ClusterDefinitionModes.AvoidOverlappingAndUnsquaredArea && this.isOverlappingCluster)
 											{
 												break;
 											}
@@ -651,7 +651,7 @@ namespace CybeNix.GUI.UserControls
 			// Reset on every move and set again only while the dragged rectangle meets another
 			// cluster's rectangle. The mouse-up handler reads it to leave the edited cluster
 			// unchanged.
-			this.isLayoutChanging = false;
+			this.isOverlappingCluster = false;
 			if (this.drawOverlay && this.userMode == DeviceImage.UserModes.ClustersDefinition && this.clusterDefinitionMode == DeviceImage.ClusterDefinitionModes.AvoidOverlappingAndUnsquaredArea)
 			{
 				var rectangle = this.GetClampedRectangle(this.selectionStart, this.selectionEnd);
@@ -660,7 +660,7 @@ namespace CybeNix.GUI.UserControls
 				if (this.IntersectsAnyRectangle(rectangle, this.GetClusterRectanglesExcluding(new int[] { this.clusters.Count - 1 })))
 				{
 					this.Cursor = Cursors.No;
-					this.isLayoutChanging = true;
+					this.isOverlappingCluster = true;
 				}
 				else
 				{
@@ -766,22 +766,22 @@ namespace CybeNix.GUI.UserControls
 			this.Invalidate();
 		}
 
-		private void OnLayoutCommandClick(object sender, EventArgs e)
+		private void OnResizeToFit(object sender, EventArgs e)
 		{
 			this.ResizeToFit();
 		}
 
-		private void OnSetLabelingConventionTwoClick(object sender, EventArgs e)
+		private void OnMatrixLabelingClick(object sender, EventArgs e)
 		{
 			this.SetLabelingConvention(ChLabelingConventions.Matrix);
 		}
 
-		private void OnSetLabelingConventionOneClick(object sender, EventArgs e)
+		private void OnMultiChannelSystemsLabelingClick(object sender, EventArgs e)
 		{
 			this.SetLabelingConvention(ChLabelingConventions.MultiChannelSystems);
 		}
 
-		private void OnSetLabelingConventionZeroClick(object sender, EventArgs e)
+		private void OnNoLabelingClick(object sender, EventArgs e)
 		{
 			this.SetLabelingConvention(ChLabelingConventions.None);
 		}
@@ -860,11 +860,11 @@ namespace CybeNix.GUI.UserControls
 			menuItem.DropDownItems.AddRange(toolStripMenuItems);
 		}
 
-		private void OnEmptyMenuOpeningOne(object sender, CancelEventArgs e)
+		private void OnClustersMenuOpening(object sender, CancelEventArgs e)
 		{
 		}
 
-		private void OnClustersMenuOpening(object sender, CancelEventArgs e)
+		private void OnSelectionMenuOpening(object sender, CancelEventArgs e)
 		{
 			this.PopulateClusterMenu(this.selectClusterItem, new EventHandler(this.OnSelectClusterChannelsClick));
 			this.PopulateClusterMenu(this.deselectClusterItem, new EventHandler(this.OnDeselectClusterChannelsClick));
@@ -882,7 +882,7 @@ namespace CybeNix.GUI.UserControls
 			this.PopulateClusterMenu(this.unstimulateClusterItem, new EventHandler(this.OnUnstimulateClusterChannelsClick));
 		}
 
-		private void OnEmptyMenuOpeningTwo(object sender, CancelEventArgs e)
+		private void OnDeviceLayoutMenuOpening(object sender, CancelEventArgs e)
 		{
 		}
 

@@ -84,8 +84,8 @@ namespace CybeNix.GUI.UserControls
 		}
 		private void RaiseSelectedChannelsChanged()
 		{
-            // isUpdating is cleared before the handlers run, and even when nobody is subscribed.
-            this.isUpdating = false;
+            // selectionChanged is cleared before the handlers run, and even when nobody is subscribed.
+            this.selectionChanged = false;
 			if(this.selectedChannelsChangedHandler != null)
 			{
 				this.selectedChannelsChangedHandler(this, new DeviceImage.SelectedChannelsChangedEventArgs(this.GetSelectedChannelCoords()));

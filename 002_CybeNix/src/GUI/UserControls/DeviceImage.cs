@@ -419,7 +419,7 @@ namespace CybeNix.GUI.UserControls
         private ColorScaleImage.ColorDef colorDefinition = new ColorScaleImage.ColorDef();
         private Point lastMouseLocation = new Point(0, 0);
 
-        private DateTime creationTime = DateTime.Now;
+        private DateTime spikeEdgesTime = DateTime.Now;
         private Color highlightColor = Color.Yellow;
         private Color highlight2Color = Color.Cyan;
 
@@ -430,8 +430,8 @@ namespace CybeNix.GUI.UserControls
         private bool[][] channelSelectable;
         private bool[][] channelHighlighted;
         private bool[][] channelHighlighted2;
-        private ChCoord[] allCoords;
-        private bool isUpdating;
+        private ChCoord[] lastSelectedCoords;
+        private bool selectionChanged;
         private ChCoord[] highlightedCoords;
         private ChCoord[] highlightedCoords2;
         private short[][] gridValues;
@@ -443,7 +443,7 @@ namespace CybeNix.GUI.UserControls
         private Point selectionStart;
         private Point selectionEnd;
         private bool drawOverlay;
-        private bool isLayoutChanging;
+        private bool isOverlappingCluster;
         private ChannelsNumbersMappings numberingScheme;
         private Color[][] channelColors;
         private Size lastSize;
@@ -456,21 +456,21 @@ namespace CybeNix.GUI.UserControls
 
         private IContainer components;
         private ContextMenuStrip deviceLayoutMenu;
-        private ToolStripMenuItem channelMenuSelect;
-        private ToolStripMenuItem channelMenuDeselect;
-        private ToolStripMenuItem channelMenuHighlight;
-        private ToolStripMenuItem channelMenuClear;
+        private ToolStripMenuItem createAllChannelsItem;
+        private ToolStripMenuItem destroyAllChannelsItem;
+        private ToolStripMenuItem loadLayoutItem;
+        private ToolStripMenuItem saveLayoutItem;
         private ContextMenuStrip activeChannelMenu;
-        private ToolStripMenuItem clusterMenuAdd;
-        private ToolStripMenuItem clusterMenuEdit;
-        private ToolStripMenuItem clusterMenuRemove;
-        private ToolStripMenuItem clusterMenuClearAll;
-        private ToolStripSeparator clusterMenuSeparator;
-        private ContextMenuStrip areaContextMenu;
-        private ToolStripMenuItem areaMenuSelect;
-        private ToolStripMenuItem areaMenuDeselect;
-        private ToolStripMenuItem areaMenuHighlight;
-        private ToolStripMenuItem areaMenuClear;
+        private ToolStripMenuItem recordAllChannelsItem;
+        private ToolStripMenuItem unrecordAllChannelsItem;
+        private ToolStripMenuItem loadRecordedChannelsItem;
+        private ToolStripMenuItem saveRecordedChannelsItem;
+        private ToolStripSeparator layoutSeparator;
+        private ContextMenuStrip channelLabelingMenu;
+        private ToolStripMenuItem changeChannelLabelingItem;
+        private ToolStripMenuItem matrixCoordinatesItem;
+        private ToolStripMenuItem multiChannelSystemsItem;
+        private ToolStripMenuItem noneLabelingItem;
         private ContextMenuStrip clustersMenu;
         private ToolStripMenuItem loadClustersItem;
         private ToolStripMenuItem saveClustersItem;
@@ -478,29 +478,29 @@ namespace CybeNix.GUI.UserControls
         private ToolStripMenuItem recordClusterItem;
         private ToolStripMenuItem unrecordClusterItem;
         private ToolStripSeparator recordSeparator;
-        private ToolStripMenuItem colorMenuRed;
-        private ToolStripMenuItem colorMenuGreen;
+        private ToolStripMenuItem selectAllChannelsItem;
+        private ToolStripMenuItem deselectAllChannelsItem;
         private ToolStripMenuItem selectClusterItem;
         private ToolStripMenuItem deselectClusterItem;
-        private ToolStripSeparator colorMenuSeparator1;
-        private ToolStripMenuItem colorMenuReset;
-        private ToolStripSeparator colorMenuSeparator2;
+        private ToolStripSeparator selectionSeparator1;
+        private ToolStripMenuItem selectionLoadLayoutItem;
+        private ToolStripSeparator selectionSeparator2;
         private ContextMenuStrip selectionMenu;
         private ToolStripMenuItem imageItem;
-        private ToolStripMenuItem numberingMenuColumnMajor;
-        private ToolStripMenuItem numberingMenuZeroBased;
-        private ToolStripMenuItem numberingMenuOneBased;
-        private ToolStripMenuItem numberingMenuSpiral;
-        private ToolStripMenuItem numberingMenuCustom;
+        private ToolStripMenuItem restoreItem;
+        private ToolStripMenuItem rotateItem;
+        private ToolStripMenuItem rotate90ClockwiseItem;
+        private ToolStripMenuItem rotate90CounterClockwiseItem;
+        private ToolStripMenuItem rotate180Item;
         private ToolStripMenuItem flipItem;
         private ToolStripMenuItem flipHorizontalItem;
         private ToolStripMenuItem flipVerticalItem;
         private ContextMenuStrip stimulationMenu;
-        private ToolStripMenuItem sizeMenuSmall;
-        private ToolStripMenuItem sizeMenuMedium;
+        private ToolStripMenuItem stimulateAllChannelsItem;
+        private ToolStripMenuItem unstimulateAllChannelsItem;
         private ToolStripMenuItem stimulateClusterItem;
         private ToolStripMenuItem unstimulateClusterItem;
-        private ToolStripSeparator sizeMenuSeparator1;
+        private ToolStripSeparator stimulationSeparator;
         private ToolStripMenuItem loadStimulationItem;
         private ToolStripMenuItem saveStimulationItem;
         private ToolStripMenuItem selectionInverseItem;
@@ -654,7 +654,7 @@ namespace CybeNix.GUI.UserControls
             }
         }
 
-        private List<ChCoord> GetChannelsByIds(params int[] ids)
+        private List<ChCoord> GetChannelsExcludingIds(params int[] ids)
         {
             List<ChCoord> coords = new List<ChCoord>();
             for (int row = 0; row < rowCount; row++)

@@ -526,47 +526,47 @@ namespace CybeNix.GUI.UserControls
 
             ChCoord chCoords = this.GetChannelCoord(point.X, point.Y);                
             string cluName = GetClusterNameAt(chCoords);
-            string title;
-            string strChInfo;
+            string caption;
+            string heading;
 
-            // The variable names cross over below: strChInfo becomes the tooltip heading and title
-            // becomes its body text. Example: a channel in cluster "A" with label L gives heading
-            // L and body "A". A channel without a cluster gives an empty heading and body L. When
-            // the label isn't shown, the body is just the cluster name.
+            // heading is the tooltip heading and caption its body text. Example: a channel in
+            // cluster "A" with label L gives heading L and body "A". A channel without a cluster
+            // gives an empty heading and body L. When the label isn't shown, the body is just the
+            // cluster name.
             if (IsChannelEditable(chCoords.Row-1, chCoords.Col-1))
             {
                 if (cluName != "")
                 {
-                    strChInfo = ManageChCoords.GetChannelLabel(this.labelingConventions, chCoords.Row - 1, chCoords.Col - 1);
-                    title = cluName;
+                    heading = ManageChCoords.GetChannelLabel(this.labelingConventions, chCoords.Row - 1, chCoords.Col - 1);
+                    caption = cluName;
                 }
                 else
                 {
-                    strChInfo = "";
-                    title = ManageChCoords.GetChannelLabel(this.labelingConventions, chCoords.Row - 1, chCoords.Col - 1);
+                    heading = "";
+                    caption = ManageChCoords.GetChannelLabel(this.labelingConventions, chCoords.Row - 1, chCoords.Col - 1);
                 }
             }
             else
             {
-                strChInfo = "";
-                title = cluName;
+                heading = "";
+                caption = cluName;
             }
 
             if (showingToolTipHandler != null)
             {
-                ShowingToolTipEventArgs e = new ShowingToolTipEventArgs(toolTip, title, chCoords);
+                ShowingToolTipEventArgs e = new ShowingToolTipEventArgs(toolTip, caption, chCoords);
 
                 showingToolTipHandler(this, e);
 
-                // A handler may set Title; null keeps strChInfo as the heading. The body always
+                // A handler may set Title; null keeps heading. The body always
                 // comes from e.Caption.
-                this.toolTip.ToolTipTitle = e.Title != null ? e.Title : strChInfo;
+                this.toolTip.ToolTipTitle = e.Title != null ? e.Title : heading;
                 this.toolTip.SetToolTip(this, e.Caption);
             }
             else
             {
-                this.toolTip.ToolTipTitle = strChInfo;
-                this.toolTip.SetToolTip(this, title);
+                this.toolTip.ToolTipTitle = heading;
+                this.toolTip.SetToolTip(this, caption);
             }
         }
 
@@ -785,7 +785,7 @@ namespace CybeNix.GUI.UserControls
                 this.gridValues[i] = new short[columnCount];
             }
 
-            this.allCoords = new ChCoord[0];
+            this.lastSelectedCoords = new ChCoord[0];
 
             this.DestroyAllChannels();
 
@@ -975,11 +975,9 @@ namespace CybeNix.GUI.UserControls
         /// <param name="channelStatus">The channel status.</param>
         private void SetChannelStatusAt(int rowIndex, int colIndex, ChannelStatus channelStatus)
         {
-            // When the control is not modifiable the call is ignored, and isUpdating is left
+            // When the control is not modifiable the call is ignored, and selectionChanged is left
             // untouched.
-            bool isRecordAndStimulateStatus = this.isModifiable;
-
-            if (isRecordAndStimulateStatus)
+            if (this.isModifiable)
             {
                 bool before = this.channelSelected[rowIndex][colIndex];
 
@@ -1032,10 +1030,10 @@ namespace CybeNix.GUI.UserControls
                         break;
                 }
 
-                // isUpdating is true only if this call changed the selected flag.
+                // selectionChanged is true only if this call changed the selected flag.
                 // SetChannelsStatus overwrites it for each coordinate, so after a batch it
                 // reflects only the last coordinate.
-                this.isUpdating = (before != this.channelSelected[rowIndex][colIndex]);
+                this.selectionChanged = (before != this.channelSelected[rowIndex][colIndex]);
             }
         }
 
