@@ -59,7 +59,7 @@ namespace CybeNix.GUI.UserControls
             deviceControl.MeaResults.ResultsChanged += new CybeNix.DataStorage.MeaResults.ResultsChangedEventHandler(MeaResults_ResultsChanged);
         }
 
-        void RasterPlot()
+        void PerChannelPlot()
         {
             ZedGraphControl newZgc;
             GraphPane newMasterPane;
@@ -478,7 +478,7 @@ namespace CybeNix.GUI.UserControls
 				switch(UserSettings.Instance.genAnalysisSettings.plotType)
 				{
 					case PlotType.PerChannel:
-						RasterPlot();
+						PerChannelPlot();
 						break;
 					case PlotType.Cumulative:
 						HistogramPlot();

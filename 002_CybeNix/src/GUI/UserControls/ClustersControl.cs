@@ -629,7 +629,7 @@ namespace CybeNix.GUI.UserControls
 		{
 			this.UpdateControls();
 		}
-		private void NewListToolStripMenuItem_Click(object sender, EventArgs e)
+		private void newListToolStripButton_Click(object sender, EventArgs e)
 		{
 			this.CreateNewCluster("", new ChCoord[0]);
 		}
@@ -641,9 +641,9 @@ namespace CybeNix.GUI.UserControls
 		{
 			this.RemoveChsToSelectedLists(CommandsControl.Instance.GetSelectedChannels());
 		}
-		private void newListToolStripButton_Click(object sender, EventArgs e)
+		private void newListToolStripMenuItem_Click(object sender, EventArgs e)
 		{
-			this.NewListToolStripMenuItem_Click(sender, e);
+			this.newListToolStripButton_Click(sender, e);
 		}
 		private void duplicateListToolStripMenuItem_Click(object sender, EventArgs e)
 		{
@@ -1039,15 +1039,15 @@ namespace CybeNix.GUI.UserControls
 			bool flag = selectedRows.Length > 1;
 			if (flag)
 			{
-				UserCluster firstSecondCluster = this.GetClusterFromName((string)selectedRows[selectedRows.Length - 1].Cells["nameColumn"].Value);
-				ChCoord[] chs = firstSecondCluster.Chs;
+				UserCluster survivor = this.GetClusterFromName((string)selectedRows[selectedRows.Length - 1].Cells["nameColumn"].Value);
+				ChCoord[] chs = survivor.Chs;
 				UserCluster[] array = new UserCluster[selectedRows.Length - 1];
 				for (int i = 0; i < selectedRows.Length - 1; i++)
 				{
 					array[i] = this.GetClusterFromName((string)selectedRows[i].Cells["nameColumn"].Value);
 					chs = chs.Union(array[i].Chs).ToArray<ChCoord>();
 				}
-				firstSecondCluster.Chs = chs;
+				survivor.Chs = chs;
 				this.RemoveClusters(array, true);
 			}
 		}
@@ -1060,15 +1060,15 @@ namespace CybeNix.GUI.UserControls
 			bool flag = selectedRows.Length > 1;
 			if (flag)
 			{
-				UserCluster firstSecondCluster = this.GetClusterFromName((string)selectedRows[selectedRows.Length - 1].Cells["nameColumn"].Value);
-				ChCoord[] chs = firstSecondCluster.Chs;
+				UserCluster survivor = this.GetClusterFromName((string)selectedRows[selectedRows.Length - 1].Cells["nameColumn"].Value);
+				ChCoord[] chs = survivor.Chs;
 				UserCluster[] array = new UserCluster[selectedRows.Length - 1];
 				for (int i = 0; i < selectedRows.Length - 1; i++)
 				{
 					array[i] = this.GetClusterFromName((string)selectedRows[i].Cells["nameColumn"].Value);
 					chs = chs.Intersect(array[i].Chs).ToArray<ChCoord>();
 				}
-				firstSecondCluster.Chs = chs;
+				survivor.Chs = chs;
 				this.RemoveClusters(array, true);
 			}
 		}
@@ -1082,15 +1082,15 @@ namespace CybeNix.GUI.UserControls
 			bool flag = selectedRows.Length > 1;
 			if (flag)
 			{
-				UserCluster firstSecondCluster = this.GetClusterFromName((string)selectedRows[selectedRows.Length - 1].Cells["nameColumn"].Value);
-				ChCoord[] chs = firstSecondCluster.Chs;
+				UserCluster survivor = this.GetClusterFromName((string)selectedRows[selectedRows.Length - 1].Cells["nameColumn"].Value);
+				ChCoord[] chs = survivor.Chs;
 				UserCluster[] array = new UserCluster[selectedRows.Length - 1];
 				for (int i = 0; i < selectedRows.Length - 1; i++)
 				{
 					array[i] = this.GetClusterFromName((string)selectedRows[i].Cells["nameColumn"].Value);
 					chs = chs.Except(array[i].Chs).ToArray<ChCoord>();
 				}
-				firstSecondCluster.Chs = chs;
+				survivor.Chs = chs;
 				this.RemoveClusters(array, true);
 			}
 		}
@@ -1100,10 +1100,10 @@ namespace CybeNix.GUI.UserControls
 			bool flag = selectedRows.Length > 1;
 			if (flag)
 			{
-				UserCluster firstSecondCluster = this.GetClusterFromName((string)selectedRows[selectedRows.Length - 1].Cells["nameColumn"].Value);
-				ChCoord[] chs = firstSecondCluster.Chs;
+				UserCluster survivor = this.GetClusterFromName((string)selectedRows[selectedRows.Length - 1].Cells["nameColumn"].Value);
+				ChCoord[] chs = survivor.Chs;
 				UserCluster[] array = new UserCluster[selectedRows.Length - 1];
-				ChCoord[] array2 = firstSecondCluster.Chs;
+				ChCoord[] array2 = survivor.Chs;
 				for (int i = 0; i < selectedRows.Length - 1; i++)
 				{
 					array[i] = this.GetClusterFromName((string)selectedRows[i].Cells["nameColumn"].Value);
@@ -1113,7 +1113,7 @@ namespace CybeNix.GUI.UserControls
 				// Exclusion keeps channels in any selected cluster minus those in all of them.
 				// Example: A {1,2,3}, B {2,3,4}, C {3,5} gives union {1,2,3,4,5}, common {3},
 				// result {1,2,4,5}.
-				firstSecondCluster.Chs = chs.Except(array2).ToArray<ChCoord>();
+				survivor.Chs = chs.Except(array2).ToArray<ChCoord>();
 				this.RemoveClusters(array, true);
 			}
 		}
@@ -1301,7 +1301,7 @@ namespace CybeNix.GUI.UserControls
 			this.newListToolStripButton.Size = new Size(23, 22);
 			this.newListToolStripButton.Text = "toolStripButton1";
 			this.newListToolStripButton.ToolTipText = "Create a new cluster";
-			this.newListToolStripButton.Click += new EventHandler(this.NewListToolStripMenuItem_Click);
+			this.newListToolStripButton.Click += new EventHandler(this.newListToolStripButton_Click);
 			this.addSelToListToolStripButton.DisplayStyle = ToolStripItemDisplayStyle.Image;
 			this.addSelToListToolStripButton.Image = global::CybeNix.Properties.Resources.fwv;
 			this.addSelToListToolStripButton.ImageTransparentColor = Color.Magenta;
@@ -1377,7 +1377,7 @@ namespace CybeNix.GUI.UserControls
 			this.newListToolStripMenuItem.Name = "newListToolStripMenuItem";
 			this.newListToolStripMenuItem.Size = new Size(208, 22);
 			this.newListToolStripMenuItem.Text = "New Cluster...";
-			this.newListToolStripMenuItem.Click += new EventHandler(this.newListToolStripButton_Click);
+			this.newListToolStripMenuItem.Click += new EventHandler(this.newListToolStripMenuItem_Click);
 			this.duplicateListToolStripMenuItem.Name = "duplicateListToolStripMenuItem";
 			this.duplicateListToolStripMenuItem.Size = new Size(208, 22);
 			this.duplicateListToolStripMenuItem.Text = "Duplicate Selected Cluster(s)...";

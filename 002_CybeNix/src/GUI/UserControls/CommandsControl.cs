@@ -678,7 +678,7 @@ namespace CybeNix.GUI.UserControls
 		/// <summary>
 		/// Gets the index of the first context menu item that is disabled (i.e. the one with Enabled=false), or 0 if there is none
 		/// </summary>
-		int GetContextMenuFirstEnabledItem(ContextMenuStrip contextMenu)
+		int GetContextMenuFirstDisabledItem(ContextMenuStrip contextMenu)
 		{
 			// 0 is returned both when item 0 is disabled and when no item is.
 			int firstIndex = 0;

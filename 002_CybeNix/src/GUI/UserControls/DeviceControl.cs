@@ -257,7 +257,7 @@ namespace CybeNix.GUI.UserControls
         /// </summary>
         public bool suspendLayout = false;
         private int stepLevel = 1;
-        private Timer timerModified = new Timer();
+        private Timer keyPollTimer = new Timer();
 
         /// <summary>
         /// This needs a non-null device, since its MeaRecInfo is read. Exceptions are logged and
@@ -270,8 +270,8 @@ namespace CybeNix.GUI.UserControls
             {
                 // Every 50 ms tick polls the key states, so a held arrow key acts about 20 times a
                 // second.
-                timerModified.Tick += (_, __) => OnTimer();
-                timerModified.Interval = 50;
+                keyPollTimer.Tick += (_, __) => OnTimer();
+                keyPollTimer.Interval = 50;
                 this.uniqueDevice = uniqueDevice;
                 this.device = device;
                 this.meaResults = new MeaResults();
@@ -297,8 +297,8 @@ namespace CybeNix.GUI.UserControls
             InitializeComponent();
             try
             {
-                timerModified.Tick += (_, __) => OnTimer();
-                timerModified.Interval = 50;
+                keyPollTimer.Tick += (_, __) => OnTimer();
+                keyPollTimer.Interval = 50;
 
                 this.uniqueDevice = uniqueDevice;
                 this.device = device;
@@ -800,14 +800,14 @@ namespace CybeNix.GUI.UserControls
                     this.recRepControl.RawDataLoader.ClearBuffer();
                 }
                 // Stops the key polling so held arrows no longer act on the hidden replayer.
-                this.timerModified.Enabled = false;
+                this.keyPollTimer.Enabled = false;
             }
             UpdateCommands();
         }
 
         private void analysisTabControl_Leave(object sender, EventArgs e)
         {
-            this.timerModified.Enabled = false;
+            this.keyPollTimer.Enabled = false;
         }
 
         public Dictionary<CommandsControl.Capabilities, bool> DetermineCapabilitiesForCommandsControl()
@@ -863,9 +863,6 @@ namespace CybeNix.GUI.UserControls
             float refrPer = 1000f / refPeriod * 1.05f;
             int refrPerInFrames = (int)Converters.MsToFrames((double)refrPer, this.meaRecInfo.SamplingRate);
 
-            ChCoord[] keys = new ChCoord[this.meaResults.ArtifactTrains.Keys.Count];
-            this.meaResults.ArtifactTrains.Keys.CopyTo(keys, 0);
-
             foreach (ChCoord chCoord in this.meaResults.ArtifactTrains.Keys)
             {
 
@@ -909,26 +906,26 @@ namespace CybeNix.GUI.UserControls
         }
 
         /// <summary>
-        /// Selects (comparator true) or deselects the rows of the given channels. When selecting,
+        /// Selects (selected true) or deselects the rows of the given channels. When selecting,
         /// the grid scrolls to each selected row in turn, ending at the last one. dt.Rows.Contains
         /// needs a primary key on dt.
         /// </summary>
-        private void SelectRowsInDataGridView(DataGridView dataGridView, DataTable dt, ChCoord[] chCoords, bool comparator)
+        private void SelectRowsInDataGridView(DataGridView dataGridView, DataTable dt, ChCoord[] chCoords, bool selected)
         {
             //selecting items that have to be selcted
             for (int ch = 0; ch < chCoords.Length; ch++) // all spiking channels...
             {
 
-                bool selected = dt.Rows.Contains(chCoords[ch]); // not necessary, but avoid an exception when calling DataGridViewRow.Selected property if row does not exist
+                bool rowExists = dt.Rows.Contains(chCoords[ch]); // not necessary, but avoid an exception when calling DataGridViewRow.Selected property if row does not exist
 
-                if (selected)
+                if (rowExists)
                 {
                     for (int rowIndex = 0; rowIndex < dataGridView.Rows.Count; rowIndex++)
                     {
                         if ((ChCoord)dataGridView.Rows[rowIndex].Cells[0].Value == chCoords[ch])
                         {
-                            dataGridView.Rows[rowIndex].Selected = comparator; // selecting or deselecting
-                            if (comparator)
+                            dataGridView.Rows[rowIndex].Selected = selected; // selecting or deselecting
+                            if (selected)
                                 dataGridView.FirstDisplayedScrollingRowIndex = rowIndex;
                             break;
                         }
@@ -1007,7 +1004,7 @@ namespace CybeNix.GUI.UserControls
             // Space, not Shift, acts as the modifier: with it held the stream moves by the larger
             // step and speed steps grow by 5.
             KeyState spaceKey = Keyboard.GetKeyState(Keys.Space);
-            bool shiftKeyHeld = spaceKey.IsPressed;
+            bool spaceKeyHeld = spaceKey.IsPressed;
 
             KeyState keyStateRight = Keyboard.GetKeyState(Keys.Right);
 
@@ -1025,7 +1022,7 @@ namespace CybeNix.GUI.UserControls
                 if (right && !left)
                 {
                  
-                    if (shiftKeyHeld)
+                    if (spaceKeyHeld)
                     {
                         recRepControl.MoveStream(false, true);
                     }
@@ -1036,7 +1033,7 @@ namespace CybeNix.GUI.UserControls
                 }
                 else if (left && !right)
                 {
-                    if (shiftKeyHeld)
+                    if (spaceKeyHeld)
                     {
                         recRepControl.MoveStream(true, true);
                     }
@@ -1052,7 +1049,7 @@ namespace CybeNix.GUI.UserControls
             // to 1.
             if (up && !down) {
                 recRepControl.IncreaseSpeed(stepLevel);
-                if (shiftKeyHeld)
+                if (spaceKeyHeld)
                     this.stepLevel = stepLevel +5;
                 else
                     this.stepLevel = stepLevel +1;
@@ -1061,7 +1058,7 @@ namespace CybeNix.GUI.UserControls
             {
                 recRepControl.DecreaseSpeed(stepLevel);
 
-                if (shiftKeyHeld)
+                if (spaceKeyHeld)
                     this.stepLevel = stepLevel + 5;
                 else
                     this.stepLevel = stepLevel + 1;
@@ -1085,7 +1082,7 @@ namespace CybeNix.GUI.UserControls
                 if (keyData != Keys.Right && keyData != Keys.Left && keyData != Keys.Up && keyData != Keys.Down)
                     return base.ProcessCmdKey(ref msg, keyData);
 
-                this.timerModified.Enabled = true;
+                this.keyPollTimer.Enabled = true;
                 return true;
             }
             return base.ProcessCmdKey(ref msg, keyData);

@@ -212,9 +212,7 @@ namespace CybeNix.GUI.UserControls
             for (int i = 0; i < deviceControls.Count; i++)
             {
                 DeviceControl devCtl = deviceControls[i];
-                AnalysisPage tempPage = analysisPage;
-
-                devCtl.RegisterPageForUpdate(tempPage);
+                devCtl.RegisterPageForUpdate(analysisPage);
             }
         }
 
@@ -342,14 +340,14 @@ namespace CybeNix.GUI.UserControls
         }
 
         /// <summary>
-        /// Every device gets the same style array.
+        /// Every device gets the same channel coordinate types.
         /// </summary>
-        internal void SetChannelCoords(Common.ChCoordsTypes[] newStyles)
+        internal void SetChannelCoords(Common.ChCoordsTypes[] chCoordsTypes)
         {
             if (singleDevice)
             {
                 DeviceControl devCtl = (DeviceControl)this.Controls["deviceControl"];
-                devCtl.UpdateChCoordsAndTabs(newStyles);
+                devCtl.UpdateChCoordsAndTabs(chCoordsTypes);
             }
             else
             {
@@ -357,7 +355,7 @@ namespace CybeNix.GUI.UserControls
                 foreach (TabPage p in tabControl.TabPages)
                 {
                     devCtl = (DeviceControl)p.Controls["deviceControl"];
-                    devCtl.UpdateChCoordsAndTabs(newStyles);
+                    devCtl.UpdateChCoordsAndTabs(chCoordsTypes);
                 }
             }
         }

@@ -30,8 +30,8 @@ namespace CybeNix.GUI.UserControls
         {
             this.maxYLabel = new System.Windows.Forms.Label();
             this.maxYNumericUpDown = new System.Windows.Forms.NumericUpDown();
-            this.refArtAcceptBtn = new System.Windows.Forms.Button();
-            this.refArtDenyBtn = new System.Windows.Forms.Button();
+            this.clearRefArtButton = new System.Windows.Forms.Button();
+            this.storeRefArtButton = new System.Windows.Forms.Button();
             this.tetanusFreqLabel = new System.Windows.Forms.Label();
             this.tetanusFreqNumericUpDown = new System.Windows.Forms.NumericUpDown();
             this.tetanusCheckBox = new System.Windows.Forms.CheckBox();
@@ -87,31 +87,31 @@ namespace CybeNix.GUI.UserControls
             0,
             65536});
             // 
-            // refArtAcceptBtn
+            // clearRefArtButton
             // 
-            this.refArtAcceptBtn.FlatAppearance.BorderColor = System.Drawing.Color.White;
-            this.refArtAcceptBtn.FlatAppearance.MouseDownBackColor = System.Drawing.Color.Gray;
-            this.refArtAcceptBtn.FlatAppearance.MouseOverBackColor = System.Drawing.Color.White;
-            this.refArtAcceptBtn.FlatStyle = System.Windows.Forms.FlatStyle.Popup;
-            this.refArtAcceptBtn.Location = new System.Drawing.Point(87, 201);
-            this.refArtAcceptBtn.Name = "clearRefArtButton";
-            this.refArtAcceptBtn.Size = new System.Drawing.Size(75, 21);
-            this.refArtAcceptBtn.TabIndex = 52;
-            this.refArtAcceptBtn.Text = "Clear RAs";
-            this.refArtAcceptBtn.UseVisualStyleBackColor = true;
+            this.clearRefArtButton.FlatAppearance.BorderColor = System.Drawing.Color.White;
+            this.clearRefArtButton.FlatAppearance.MouseDownBackColor = System.Drawing.Color.Gray;
+            this.clearRefArtButton.FlatAppearance.MouseOverBackColor = System.Drawing.Color.White;
+            this.clearRefArtButton.FlatStyle = System.Windows.Forms.FlatStyle.Popup;
+            this.clearRefArtButton.Location = new System.Drawing.Point(87, 201);
+            this.clearRefArtButton.Name = "clearRefArtButton";
+            this.clearRefArtButton.Size = new System.Drawing.Size(75, 21);
+            this.clearRefArtButton.TabIndex = 52;
+            this.clearRefArtButton.Text = "Clear RAs";
+            this.clearRefArtButton.UseVisualStyleBackColor = true;
             // 
-            // refArtDenyBtn
+            // storeRefArtButton
             // 
-            this.refArtDenyBtn.FlatAppearance.BorderColor = System.Drawing.Color.White;
-            this.refArtDenyBtn.FlatAppearance.MouseDownBackColor = System.Drawing.Color.Gray;
-            this.refArtDenyBtn.FlatAppearance.MouseOverBackColor = System.Drawing.Color.White;
-            this.refArtDenyBtn.FlatStyle = System.Windows.Forms.FlatStyle.Popup;
-            this.refArtDenyBtn.Location = new System.Drawing.Point(6, 201);
-            this.refArtDenyBtn.Name = "storeRefArtButton";
-            this.refArtDenyBtn.Size = new System.Drawing.Size(75, 21);
-            this.refArtDenyBtn.TabIndex = 51;
-            this.refArtDenyBtn.Text = "Store RAs";
-            this.refArtDenyBtn.UseVisualStyleBackColor = true;
+            this.storeRefArtButton.FlatAppearance.BorderColor = System.Drawing.Color.White;
+            this.storeRefArtButton.FlatAppearance.MouseDownBackColor = System.Drawing.Color.Gray;
+            this.storeRefArtButton.FlatAppearance.MouseOverBackColor = System.Drawing.Color.White;
+            this.storeRefArtButton.FlatStyle = System.Windows.Forms.FlatStyle.Popup;
+            this.storeRefArtButton.Location = new System.Drawing.Point(6, 201);
+            this.storeRefArtButton.Name = "storeRefArtButton";
+            this.storeRefArtButton.Size = new System.Drawing.Size(75, 21);
+            this.storeRefArtButton.TabIndex = 51;
+            this.storeRefArtButton.Text = "Store RAs";
+            this.storeRefArtButton.UseVisualStyleBackColor = true;
             // 
             // tetanusFreqLabel
             // 
@@ -253,8 +253,8 @@ namespace CybeNix.GUI.UserControls
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.Controls.Add(this.maxYLabel);
             this.Controls.Add(this.maxYNumericUpDown);
-            this.Controls.Add(this.refArtAcceptBtn);
-            this.Controls.Add(this.refArtDenyBtn);
+            this.Controls.Add(this.clearRefArtButton);
+            this.Controls.Add(this.storeRefArtButton);
             this.Controls.Add(this.tetanusFreqLabel);
             this.Controls.Add(this.tetanusFreqNumericUpDown);
             this.Controls.Add(this.tetanusCheckBox);
@@ -282,8 +282,8 @@ namespace CybeNix.GUI.UserControls
 
         private System.Windows.Forms.Label maxYLabel;
         private System.Windows.Forms.NumericUpDown maxYNumericUpDown;
-        private System.Windows.Forms.Button refArtAcceptBtn;
-        private System.Windows.Forms.Button refArtDenyBtn;
+        private System.Windows.Forms.Button clearRefArtButton;
+        private System.Windows.Forms.Button storeRefArtButton;
         private System.Windows.Forms.Label tetanusFreqLabel;
         private System.Windows.Forms.NumericUpDown tetanusFreqNumericUpDown;
         private System.Windows.Forms.CheckBox tetanusCheckBox;

@@ -92,13 +92,13 @@ namespace CybeNix.GUI.UserControls
             {
                 this.tetanusFreqLabel.Enabled = true;
                 this.tetanusFreqNumericUpDown.Enabled = true;
-                this.refArtDenyBtn.Enabled = true;
+                this.storeRefArtButton.Enabled = true;
             }
             else
             {
                 this.tetanusFreqLabel.Enabled = false;
                 this.tetanusFreqNumericUpDown.Enabled = false;
-                this.refArtDenyBtn.Enabled = false;
+                this.storeRefArtButton.Enabled = false;
             }
         }
 
@@ -109,13 +109,13 @@ namespace CybeNix.GUI.UserControls
             UserSettings.Instance.psaSettings.tetanusFrequency = (byte)this.tetanusFreqNumericUpDown.Value;
         }
 
-        void refArtDenyBtn_Click(object sender, EventArgs e)
+        void storeRefArtButton_Click(object sender, EventArgs e)
         {
         }
 
-        void refArtAcceptBtn_Click(object sender, EventArgs e)
+        void clearRefArtButton_Click(object sender, EventArgs e)
         {
-            this.refArtAcceptBtn.Enabled = false;
+            this.clearRefArtButton.Enabled = false;
         }
     }
 }

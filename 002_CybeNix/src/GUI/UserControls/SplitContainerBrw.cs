@@ -283,7 +283,6 @@ namespace CybeNix.GUI.UserControls
             }
             else
             {
-                Color colAux = hoverOnP1 ? Color.Black : arrowColor;
                 if (hoverOnP1)
                     using (SolidBrush b = new SolidBrush(Color.LightGray)) g.FillRectangle(b, rectP1);
                 using (Pen p = new Pen(arrowColor)) g.DrawRectangle(p, rectP1);
@@ -297,7 +296,6 @@ namespace CybeNix.GUI.UserControls
                 else
                     using (SolidBrush b = new SolidBrush(arrowColor)) g.FillPolygon(b, dn_left);
                 
-                colAux = hoverOnP2 ? Color.Black : arrowColor;
                 g.ResetTransform();
                 if (hoverOnP2)
                     using (SolidBrush b = new SolidBrush(Color.LightGray)) g.FillRectangle(b, rectP2);

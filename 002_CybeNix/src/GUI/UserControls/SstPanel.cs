@@ -116,8 +116,7 @@ namespace CybeNix.GUI.UserControls
 		/// </summary>
 		void OnLookForComboBoxSelectedIndexChanged( object sender, EventArgs e )
         {
-            var temp = UserSettings.Instance.sstSettings;
-            temp.spikeStatType = (SpikeStatType)this.lookForComboBox.SelectedIndex;
+            UserSettings.Instance.sstSettings.spikeStatType = (SpikeStatType)this.lookForComboBox.SelectedIndex;
             this.UpdateControls();
             (this.Parent as SettingsControl).OnSettingsChanged(sender, UserSettings.Instance.sstSettings);
         }
