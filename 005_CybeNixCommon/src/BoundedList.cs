@@ -14,7 +14,7 @@ namespace CybeNix.Common
         /// <summary>
         /// Is the stored list empty
         /// </summary>
-        public bool IsEmpty { get { return getList.Count == 0; } }
+        public bool IsEmpty { get { return list.Count == 0; } }
         #endregion
 
         // Bounds of the list
@@ -24,7 +24,7 @@ namespace CybeNix.Common
         /// </summary>
         private T upperBound;
         // the actual list
-        private List<T> getList;
+        private List<T> list;
 
         #region Constructors
         /// <summary>
@@ -38,7 +38,7 @@ namespace CybeNix.Common
             // is stored until SetBounds or SetUpperBound widens the range.
             lowerBound = default(T);
             upperBound = default(T);
-            getList = new List<T>();
+            list = new List<T>();
         }
         #endregion
 
@@ -58,7 +58,7 @@ namespace CybeNix.Common
             // Equal to the upper bound counts as outside, matching the exclusive upper bound.
             if (val.CompareTo(upperBound) >= 0)
                 return;
-            getList.Add(val);
+            list.Add(val);
         }
 
         /// <summary>
@@ -75,7 +75,7 @@ namespace CybeNix.Common
             // ascending; for unsorted input an out-of-range middle element would slip through
             // AddRange.
             if (vals[0].CompareTo(lowerBound) >= 0 && vals[vals.Length - 1].CompareTo(upperBound) < 0)
-                getList.AddRange(vals);
+                list.AddRange(vals);
             else
             {
                 // Fallback filters element by element, so only in-range values are appended.
@@ -96,7 +96,7 @@ namespace CybeNix.Common
                 return;
             // Same first/last shortcut as the array overload; it relies on vals being sorted.
             if (vals[0].CompareTo(lowerBound) >= 0 && vals[vals.Count - 1].CompareTo(upperBound) < 0)
-                getList.AddRange(vals);
+                list.AddRange(vals);
             else
             {
                 // Element-by-element fallback drops values outside [lowerBound, upperBound).
@@ -120,10 +120,10 @@ namespace CybeNix.Common
                 // Values at or above the exclusive upper bound are discarded.
                 if (val.CompareTo(upperBound) < 0)
                 {
-                    getList.Add(val);
+                    list.Add(val);
                     // Sorting after each single add costs O(n log n) per element; prefer the list
                     // overload for many values.
-                    getList.Sort();
+                    list.Sort();
                 }
             }
         }
@@ -152,7 +152,7 @@ namespace CybeNix.Common
             vals.Sort();
             AddUnsafe(vals);
             // Re-sort because the new values may interleave with the ones already stored.
-            getList.Sort();
+            list.Sort();
         }
         #endregion
 
@@ -181,7 +181,7 @@ namespace CybeNix.Common
             
             // Example: list {1,3,5,7}, range [3,7) gives lowIndex 1, highIndex 2, so 2 elements
             // {3,5}.
-            return getList.GetRange(lowIndex, highIndex - lowIndex + 1).ToArray();
+            return list.GetRange(lowIndex, highIndex - lowIndex + 1).ToArray();
         }
 
         /// <summary>
@@ -220,10 +220,10 @@ namespace CybeNix.Common
             {
                 // low is above the high bounds -> just wipe everything
                 upperBound = lowerBound;
-                getList.Clear();
+                list.Clear();
                 return;
             }
-            else if (getList.Count == 0)
+            else if (list.Count == 0)
             {
                 // it's empty -> nothing to do
                 return;
@@ -231,15 +231,15 @@ namespace CybeNix.Common
             
             // Relies on the list being sorted; elements before index are all below the new lower
             // bound.
-            int index = getList.IndexOfFirstAbove(lowerBound);
+            int index = list.IndexOfFirstAbove(lowerBound);
             if(index == -1)
             {
                 // -1 is treated as "no element qualifies", so the whole list is dropped.
-                getList.Clear();
+                list.Clear();
                 return;
             }
             // Removes the prefix below the new lower bound, keeping order intact.
-            getList.RemoveRange(0, index);
+            list.RemoveRange(0, index);
         }
 
         /// <summary>
@@ -256,10 +256,10 @@ namespace CybeNix.Common
             {
                 // upper is below the low bounds -> just wipe everything
                 lowerBound = upperBound;
-                getList.Clear();
+                list.Clear();
                 return;
             }
-            else if (getList.Count == 0)
+            else if (list.Count == 0)
             {
                 // it's empty -> nothing to do
                 return;
@@ -267,14 +267,14 @@ namespace CybeNix.Common
 
             // Relies on sorted order: everything from index onward is treated as outside the new
             // exclusive upper bound.
-            int index = getList.IndexOfFirstAbove(upperBound);
+            int index = list.IndexOfFirstAbove(upperBound);
             if (index == -1)
             {
                 // -1 is treated as "every element fits", so nothing is removed.
                 return;
             }
             // Drops the tail from index to the end.
-            getList.RemoveRange(index, getList.Count - index);
+            list.RemoveRange(index, list.Count - index);
         }
 
         /// <summary>
@@ -283,16 +283,16 @@ namespace CybeNix.Common
         /// </summary>
         private int IndexOfFirstUpperEqualOrGreater(T a)
         {
-            int count = getList.Count;
+            int count = list.Count;
             if (count == 0)
                 return -1;
             // Quick exit: if the largest element is below a, no element can qualify.
-            if (getList[getList.Count - 1].CompareTo(a) < 0)
+            if (list[list.Count - 1].CompareTo(a) < 0)
                 return -1;
 
             // Search for first element 'candidate': candidate >= a
-            for (int i = 0; i < getList.Count; i++)
-                if (getList[i].CompareTo(a) >= 0)
+            for (int i = 0; i < list.Count; i++)
+                if (list[i].CompareTo(a) >= 0)
                     return i;
             // Nothing found
             return -1;
@@ -304,15 +304,15 @@ namespace CybeNix.Common
         /// </summary>
         private int IndexOfLastLowerThan(T a)
         {
-            int count = getList.Count;
+            int count = list.Count;
             if (count == 0)
                 return -1;
             // Quick exit: if the smallest element is already >= a, no element qualifies.
-            if (getList[0].CompareTo(a) >= 0)
+            if (list[0].CompareTo(a) >= 0)
                 return -1;
 
-            for (int i = getList.Count - 1; i >= 0; i--)
-            if (getList[i].CompareTo(a) < 0)
+            for (int i = list.Count - 1; i >= 0; i--)
+            if (list[i].CompareTo(a) < 0)
                 return i;
             return -1;
         }

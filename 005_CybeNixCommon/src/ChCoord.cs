@@ -60,7 +60,7 @@ namespace CybeNix.Common
 
         public override int GetHashCode()
         {
-            return this.row * (int)17 + this.col;
+            return this.row * 17 + this.col;
         }
 
         public override string ToString()

@@ -202,14 +202,12 @@ namespace CybeNix.Common
 
             IEnumerator first = current.GetEnumerator();
             IEnumerator second = other.GetEnumerator();
-            int count = 0;
             while (first.MoveNext())
             {
                 if (!second.MoveNext()) break;
                 // Order matters. Elements are compared pairwise in enumeration order with
                 // object.Equals.
                 if (!Equals(first.Current, second.Current)) return false;
-                count++;
             }
             return true;
         }
@@ -362,13 +360,13 @@ namespace CybeNix.Common
             // An empty rectangle array gives MeaRectangle.Empty.
             if (rects.Length == 0) return MeaRectangle.Empty;
 
-            int minRow = rects.Min(a => a.LeftCol);
-            int minCol = rects.Min(a => a.TopRow);
-            int maxRow = rects.Max(a => a.RightCol);
-            int maxCol = rects.Max(a => a.BottomRow);
+            int minCol = rects.Min(a => a.LeftCol);
+            int minRow = rects.Min(a => a.TopRow);
+            int maxCol = rects.Max(a => a.RightCol);
+            int maxRow = rects.Max(a => a.BottomRow);
 
             // The result spans the outermost edges of all input rectangles.
-            return new MeaRectangle(minRow, minCol, maxRow - minRow + 1, maxCol - minCol + 1);
+            return new MeaRectangle(minCol, minRow, maxCol - minCol + 1, maxRow - minRow + 1);
         }
 
         public static bool IsSurrounding(this MeaRectangle _meaRect, MeaRectangle meaRect)

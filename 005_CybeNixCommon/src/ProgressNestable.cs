@@ -140,7 +140,7 @@ namespace CybeNix.Common
             }
             // Example: share 25 gives shareNext 0.25, so a later Report(100) becomes 25 plus
             // shareBase.
-            shareNext = GenericMathProvider.Divide((object)share, (object)100d);
+            shareNext = GenericMathProvider.Divide(share, 100d);
         }
         /// <summary>
         /// Clears the shares set with <see cref="SetNextShare(int)"/>.

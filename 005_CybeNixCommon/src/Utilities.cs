@@ -218,14 +218,12 @@ namespace CybeNix.Common
 					// sbyte, ushort, ulong) fall through every cast and compare as false. obj2 is
 					// assumed to share obj1's underlying type; if it differs, the cast on obj2
 					// throws and the next attempt runs.
-					int temp = (int)obj1;
 					isEnumEquals = (((int)obj1 == (int)obj2));
 				}
 				catch (InvalidCastException)
 				{
 					try
 					{
-						short temp = (short)obj1;
 						isEnumEquals = (((short)obj1 == (short)obj2));
 					}
 					catch (InvalidCastException)
@@ -233,7 +231,6 @@ namespace CybeNix.Common
 						
 						try
 						{
-							byte temp = (byte)obj1;
 							isEnumEquals = (((byte)obj1 == (byte)obj2));
 						}
 						catch (InvalidCastException)
@@ -392,7 +389,7 @@ namespace CybeNix.Common
 				long total = 0;
 				// Sums the element counts of all inner arrays as a long, so the total cannot
 				// overflow int. A null inner array throws.
-				for (int i = 0; i < data.Length; i++) total = total + ((Array)data[i]).LongLength;
+				for (int i = 0; i < data.Length; i++) total = total + data[i].LongLength;
 				return total;
 			}
 			#endregion
@@ -945,7 +942,7 @@ namespace CybeNix.Common
 				return convertedValues;
 			}
 
-			public static void SplitMilliseconds(double millisecondsInput, out int hours, out int minutes, out int secconds, out int millieconds)
+			public static void SplitMilliseconds(double millisecondsInput, out int hours, out int minutes, out int seconds, out int milliseconds)
 			{
 				// Hours, minutes and seconds are each removed in turn, and the remainder is
 				// truncated to whole milliseconds. For example, 3723500 ms gives 1 h, 2 min, 3 s
@@ -954,9 +951,9 @@ namespace CybeNix.Common
 				millisecondsInput = millisecondsInput - (hours * (1000 * 60 * 60));
 				minutes = (int)Math.Floor(millisecondsInput / (1000 * 60));
 				millisecondsInput -= minutes * (1000 * 60);
-				secconds = (int)Math.Floor(millisecondsInput / (1000));
-				millisecondsInput -= secconds * (1000);
-				millieconds = (int)(millisecondsInput);
+				seconds = (int)Math.Floor(millisecondsInput / (1000));
+				millisecondsInput -= seconds * (1000);
+				milliseconds = (int)(millisecondsInput);
 			}
 			#endregion
 
@@ -1253,37 +1250,37 @@ namespace CybeNix.Common
 			{
 				// it searches for common elements between the two arrays and then it excludes them from the first one
 
-				int template = 0;
+				int found = 0;
 				// constructs number of elements in a chCoords
 				int counter = 0;
 				// to be used as an array counter
 
-				int[] commonIndices = new int[minuendChCoords.Length];
+				int[] remainingIndices = new int[minuendChCoords.Length];
 
 
 				ChCoord[] newArray;
 
 				for (int i = 0; i < minuendChCoords.Length; i++)
 				{
-					template = 0;
+					found = 0;
 
 					for (int j = 0; j < subtrahendChCoords.Length; j++)
 					{
 						if (subtrahendChCoords[j] == minuendChCoords[i])
 						{
-							template = 1;
+							found = 1;
 							break;
 
 						}
 					}
-					if (template != 1)
-						commonIndices[counter++] = i;
+					if (found != 1)
+						remainingIndices[counter++] = i;
 				}
 
 				newArray = new ChCoord[counter];
 
 				for (int i = 0; i < counter; i++)
-					newArray[i] = minuendChCoords[commonIndices[i]];
+					newArray[i] = minuendChCoords[remainingIndices[i]];
 
 				return newArray;
 			}
@@ -1295,7 +1292,7 @@ namespace CybeNix.Common
 				int counter = 0;
 				// to be used as an array counter
 
-				int[] commonIndices = new int[minuendChCoords.Length];
+				int[] remainingIndices = new int[minuendChCoords.Length];
 
 				int sameElementsCounter = 0;
 				int[] eqIndices = new int[minuendChCoords.Length];
@@ -1316,7 +1313,7 @@ namespace CybeNix.Common
 					}
 
 					if (!match)
-						commonIndices[counter++] = i;
+						remainingIndices[counter++] = i;
 					else
 						eqIndices[sameElementsCounter++] = i;
 				}
@@ -1326,7 +1323,7 @@ namespace CybeNix.Common
 				crossingChCoords = new ChCoord[sameElementsCounter];
 
 				for (int i = 0; i < counter; i++)
-					newArray[i] = minuendChCoords[commonIndices[i]];
+					newArray[i] = minuendChCoords[remainingIndices[i]];
 				for (int i = 0; i < sameElementsCounter; i++)
 					crossingChCoords[i] = minuendChCoords[eqIndices[i]];
 

@@ -135,8 +135,8 @@ namespace CybeNix.Configurations
                 // This is the same value the OnDeserializing hook in RecRepSettings supplies.
                 recRepSettings.closedLoopNBuffers = 50;
 
-                graphsSettings.maxNoOfRawTraces = (short)64;
-                graphsSettings.maxNoOfPlots = (short)64;
+                graphsSettings.maxNoOfRawTraces = 64;
+                graphsSettings.maxNoOfPlots = 64;
 
                 graphsSettings.rawTracesColor  = System.Drawing.Color.Blue;
                 graphsSettings.rawTracesWidth  = 1.0f;

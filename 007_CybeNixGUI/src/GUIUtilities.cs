@@ -336,7 +336,6 @@ namespace CybeNix.GUI
             var colorsArray = typeof(Color).GetProperties();
             for (int i = 0; i < colorsArray.Length; i++)
             {
-                var colorName = colorsArray[i].Name;
                 // Only properties of type Color are kept. Instance members such as R or IsEmpty
                 // are also returned by GetProperties and are skipped here.
                 var colorFlag = colorsArray[i].PropertyType.FullName == "System.Drawing.Color";
@@ -377,7 +376,6 @@ namespace CybeNix.GUI
                 var colorsArray = typeof(Color).GetProperties();
                 for (int i = 0; i < colorsArray.Length; i++)
                 {
-                    var colorName = colorsArray[i].Name;
                     var colorFlag = colorsArray[i].PropertyType.FullName == "System.Drawing.Color";
 
                     if (!colorFlag)

@@ -26,7 +26,7 @@ namespace CybeNix.GUI.Forms
         string subject;
         Bitmap screenshot;
         Exception exception;
-        ContinuationMode continaitonMode;
+        ContinuationMode continuationMode;
 
         public ExceptionMessageForm(string shownMessageHeading, string shownMessageBody, string mailSubject, Exception ex, Bitmap screenshot, ContinuationMode continuationMode)
             : base(shownMessageHeading, shownMessageBody)
@@ -40,7 +40,7 @@ namespace CybeNix.GUI.Forms
             // The screenshot option is offered only when a bitmap was supplied, since SendReport
             // saves it without a null check.
             chkIncludeScreenshot.Visible = screenshot != null;
-            this.continaitonMode = continuationMode;
+            this.continuationMode = continuationMode;
 
             // A mode outside these three leaves the caption, icon and buttons at whatever the base
             // form set.
@@ -140,7 +140,7 @@ namespace CybeNix.GUI.Forms
             Action abortHandler = () =>
             {
                 base.btnFirst_Click(sender, e);
-                if (continaitonMode == ContinuationMode.Abort) {
+                if (continuationMode == ContinuationMode.Abort) {
                     // Exit code -1 ends the process right away, so anything after the base click
                     // handler does not run.
                     Environment.Exit(-1);

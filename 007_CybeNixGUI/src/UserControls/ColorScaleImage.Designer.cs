@@ -29,7 +29,7 @@ namespace CybeNix.GUI.UserControls
         {
             this.components = new System.ComponentModel.Container();
             this.changeColorScaleContextMenuStrip = new System.Windows.Forms.ContextMenuStrip(this.components);
-            this.towerExp = new System.Windows.Forms.ToolStripMenuItem();
+            this.changeScaleToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.expScaleToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.txtExpScaleValue = new System.Windows.Forms.ToolStripTextBox();
             this.colorScaleToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -47,7 +47,7 @@ namespace CybeNix.GUI.UserControls
             // changeColorScaleContextMenuStrip
             // 
             this.changeColorScaleContextMenuStrip.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.towerExp,
+            this.changeScaleToolStripMenuItem,
             this.expScaleToolStripMenuItem,
             this.colorScaleToolStripMenuItem});
             this.changeColorScaleContextMenuStrip.Name = "changeColorScaleContextMenuStrip";
@@ -56,12 +56,12 @@ namespace CybeNix.GUI.UserControls
             this.changeColorScaleContextMenuStrip.MouseEnter += new System.EventHandler(this.changeColorScaleContextMenuStrip_MouseEnter);
             this.changeColorScaleContextMenuStrip.MouseLeave += new System.EventHandler(this.ColorScaleRepresenter_MouseLeave);
             // 
-            // towerExp
+            // changeScaleToolStripMenuItem
             // 
-            this.towerExp.Name = "changeScaleToolStripMenuItem";
-            this.towerExp.Size = new System.Drawing.Size(235, 30);
-            this.towerExp.Text = "Exp scale";
-            this.towerExp.Click += new System.EventHandler(this.expScaleToolStripMenuItem_Click);
+            this.changeScaleToolStripMenuItem.Name = "changeScaleToolStripMenuItem";
+            this.changeScaleToolStripMenuItem.Size = new System.Drawing.Size(235, 30);
+            this.changeScaleToolStripMenuItem.Text = "Exp scale";
+            this.changeScaleToolStripMenuItem.Click += new System.EventHandler(this.expScaleToolStripMenuItem_Click);
             // 
             // expScaleToolStripMenuItem
             // 
@@ -184,7 +184,7 @@ namespace CybeNix.GUI.UserControls
         private System.Windows.Forms.ToolStripMenuItem blueandred2;
         private System.Windows.Forms.ToolStripMenuItem redandyellow;
         private System.Windows.Forms.ToolStripMenuItem greenandred;
-        private System.Windows.Forms.ToolStripMenuItem towerExp;
+        private System.Windows.Forms.ToolStripMenuItem changeScaleToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem user;
     }
 }

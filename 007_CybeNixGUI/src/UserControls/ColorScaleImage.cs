@@ -47,7 +47,7 @@ namespace CybeNix.GUI.UserControls
         /// <summary>
         /// Exp Scale Factor
         /// </summary>
-        private double _expScaleFactor = 25;
+        private double _expScaleFactor = DEFAULT_EXP_FACTOR;
 
         /// <summary>
         /// Minimum Scale Limit;
@@ -107,7 +107,7 @@ namespace CybeNix.GUI.UserControls
             set
             {
                 _isExpScale = value;
-                towerExp.Checked = value;
+                changeScaleToolStripMenuItem.Checked = value;
             }
         }
 
@@ -716,7 +716,7 @@ namespace CybeNix.GUI.UserControls
         /// </summary>
         private void changeColorScaleContextMenuStrip_Opening(object sender, CancelEventArgs e)
         {
-            expScaleToolStripMenuItem.Enabled = towerExp.Checked;
+            expScaleToolStripMenuItem.Enabled = changeScaleToolStripMenuItem.Checked;
             txtExpScaleValue.Text = _expScaleFactor.ToString();
         }
 
@@ -780,8 +780,8 @@ namespace CybeNix.GUI.UserControls
 
                     if (_expScaleFactor > MAX_EXP_FACTOR)
                         _expScaleFactor = MAX_EXP_FACTOR;
-                    else if (_expScaleFactor < 1)
-                        _expScaleFactor = 1;
+                    else if (_expScaleFactor < MIN_EXP_FACTOR)
+                        _expScaleFactor = MIN_EXP_FACTOR;
 
                     // update user settings
                     UserSettings.Instance.rrdSettings.colorExpFactor = _expScaleFactor;
@@ -852,15 +852,15 @@ namespace CybeNix.GUI.UserControls
         /// </summary>
         private void expScaleToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            if (!towerExp.Checked)
+            if (!changeScaleToolStripMenuItem.Checked)
             {
 
-                towerExp.Checked = true;
+                changeScaleToolStripMenuItem.Checked = true;
                 _isExpScale = true;
             }
             else
             {
-                towerExp.Checked = false;
+                changeScaleToolStripMenuItem.Checked = false;
                 _isExpScale = false;
             }
 
@@ -902,8 +902,8 @@ namespace CybeNix.GUI.UserControls
 
             if (value > MAX_EXP_FACTOR)
                 txtExpScaleValue.Text = MAX_EXP_FACTOR.ToString();
-            else if (value < 1)
-                txtExpScaleValue.Text = 1.ToString();
+            else if (value < MIN_EXP_FACTOR)
+                txtExpScaleValue.Text = MIN_EXP_FACTOR.ToString();
 
             _expScaleFactor = int.Parse(txtExpScaleValue.Text);
 
