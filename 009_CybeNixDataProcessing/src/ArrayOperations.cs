@@ -34,8 +34,8 @@ namespace CybeNix.DataProcessing
 
          String aType = minuend.GetType().GetElementType().Name;
          // The result keeps the input element type, so no widening takes place.
-         Type widerType = minuend.GetType().GetElementType();
-         Array result = Array.CreateInstance(widerType, minuend.LongLength);
+         Type elementType = minuend.GetType().GetElementType();
+         Array result = Array.CreateInstance(elementType, minuend.LongLength);
          switch (aType)
          {
             // Narrow types are computed as int and cast back, so results wrap: for byte, 3 - 5

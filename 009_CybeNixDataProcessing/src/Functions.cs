@@ -2159,11 +2159,11 @@ namespace CybeNix.DataProcessing
         /// <returns>A 1D array of the calculated histogram</returns>
         public static double[] Histogram(int[] data, int minVal, int maxVal, int binSize, bool normalized, out int count)
         {
-            int tmpMizer;
+            int remainder;
             int tmpVal = maxVal - minVal;
             // The quotient is the number of full bins and the remainder is the leftover span. With
             // minVal 0, maxVal 23 and binSize 5, this gives 4 bins and a remainder of 3.
-            int maxBinIdx = Math.DivRem(tmpVal, binSize, out tmpMizer);
+            int maxBinIdx = Math.DivRem(tmpVal, binSize, out remainder);
             maxVal = minVal + maxBinIdx * binSize;
             double[] hist = new double[maxBinIdx];
 
@@ -2208,7 +2208,6 @@ namespace CybeNix.DataProcessing
             // Truncation gives the number of full bins. Range 0 to 2.3 with binSize 0.5 gives 4
             // bins and a leftover of 0.3.
             int maxBinIdx = (int)((maxVal - minVal) / binSize);
-            double tmpVal = maxVal - minVal - (binSize * maxBinIdx);
             maxVal = minVal + (maxBinIdx * binSize);
             double[] hist = new double[maxBinIdx];
 
@@ -2255,7 +2254,6 @@ namespace CybeNix.DataProcessing
             // The bin count and the cut are computed in the same way as in the 1D double overload.
             // All rows of the jagged array share one histogram and one count.
             int maxBinIdx = (int)((maxVal - minVal) / binSize);
-            double tmpVal = maxVal - minVal - (binSize * maxBinIdx);
             maxVal = minVal + (maxBinIdx * binSize);
             double[] hist = new double[maxBinIdx];
 
@@ -2316,7 +2314,6 @@ namespace CybeNix.DataProcessing
             // Bins are anchored at 0 in the offset-shifted space, not at minVal. maxVal is
             // recomputed as a width from zero, and the counter amount starts at 0.
             int maxBinIdx = (int)((maxVal - minVal) / binSize);
-            double tmpVal = maxVal - minVal - (binSize * maxBinIdx);
             maxVal = maxBinIdx * binSize;
             double[] hist = new double[maxBinIdx];
 
@@ -3000,9 +2997,8 @@ namespace CybeNix.DataProcessing
         {
             if (data.Length == 0)
                 return 0;
-            double[] tmpData = data;
-            // tmpData refers to the same array as data, so the sort reorders the caller's array.
-            Array.Sort(tmpData); 
+            // The sort reorders the caller's array.
+            Array.Sort(data); 
             int len = data.Length;
             int halfLen = len / 2;
             // For even lengths, the two middle values are averaged: {1,2,3,4} gives 2.5. For odd

@@ -200,22 +200,20 @@ namespace CybeNix.DataProcessing
                 refractoryPeriod = ConstAlgorithms.SpikeDetDefault.REFRACTORY_PERIOD;
                 ptsdOvershoot = ConstAlgorithms.SpikeDetDefault.PTSD_OVERSHOOT;
                 isNoiseUpdated = ConstAlgorithms.SpikeDetDefault.IS_ACCURATE;
-                // The QBD defaults are literals here, while every other default comes from
-                // ConstAlgorithms.SpikeDetDefault.
-                qbdThreshold = 9f;
-                qbdMinAvgAmp = 5f;
-                qbdMaxLenght = 1.5f;
-                qbdMinLenght = 0.4f;
-                qbdRepolarizationThreshold = 0f;
+                qbdThreshold = ConstAlgorithms.SpikeDetDefault.OLIVER_THR;
+                qbdMinAvgAmp = ConstAlgorithms.SpikeDetDefault.OLIVER_MIN_AVG_AMP;
+                qbdMaxLenght = ConstAlgorithms.SpikeDetDefault.OLIVER_MAX_LENGHT;
+                qbdMinLenght = ConstAlgorithms.SpikeDetDefault.OLIVER_MIN_LENGHT;
+                qbdRepolarizationThreshold = ConstAlgorithms.SpikeDetDefault.OLIVER_REP_THR;
             }
 
             /// <summary>
             /// The parameter is true for the offline default and false for the online default. Only
             /// the algorithm differs from the parameterless constructor.
             /// </summary>
-            private Parameters(bool a) : this()
+            private Parameters(bool offline) : this()
             {
-                algorithm = (SpikeDetectionAlgorithm)(a
+                algorithm = (SpikeDetectionAlgorithm)(offline
                                 ? ConstAlgorithms.SpikeDetDefault.DEFAULT_ALGORITHM_OFFLINE
                                 : ConstAlgorithms.SpikeDetDefault.DEFAULT_ALGORITHM_ONLINE);
             }

@@ -59,13 +59,13 @@ namespace CybeNix.Devices
 
         public static ChIdx FromApsCh(ChCoord ch) // convenience method
         {
-            return new ChIdx(ch.Row, ch.Col, 64);
+            return new ChIdx(ch.Row, ch.Col, ApsMeaChipInfo.NCOLS);
         }
 
         public static ChIdx FromApsStimCh(ChCoord ch) // convenience method
         {
             // With 4 columns, row 2, col 3 packs to (1 << 2) | 2 = 6.
-            return new ChIdx(ch.Row, ch.Col, 4);
+            return new ChIdx(ch.Row, ch.Col, ApsMeaChipInfo.NSTIM_COLS);
         }
 
         public static ChCoord ToCh(ChIdx chIdx, Int32 nCols) // convenience method
@@ -78,12 +78,12 @@ namespace CybeNix.Devices
 
         public static ChCoord ToApsCh(ChIdx chIdx)
         {
-            return ToCh(chIdx, 64);
+            return ToCh(chIdx, ApsMeaChipInfo.NCOLS);
         }
 
         public static ChCoord ToApsStimCh(ChIdx chIdx)
         {
-            return ToCh(chIdx, 4);
+            return ToCh(chIdx, ApsMeaChipInfo.NSTIM_COLS);
         }
 
         public byte ToByte()

@@ -37,15 +37,13 @@ namespace CybeNix.Devices
             };
 
             {
-                byte[] newVal = val;
-
                 // Bytes 0-1 hold the generation and bytes 2-5 the serial number, each in the
                 // machine's byte order. FromBinary reads back the same layout.
-                Array.Copy(BitConverter.GetBytes(generation), 0, newVal, 0, 2);
+                Array.Copy(BitConverter.GetBytes(generation), 0, val, 0, 2);
 
-                Array.Copy(BitConverter.GetBytes(sn), 0, newVal, 2, 4);
+                Array.Copy(BitConverter.GetBytes(sn), 0, val, 2, 4);
 
-                return newVal;
+                return val;
             }
         }
 
@@ -62,7 +60,7 @@ namespace CybeNix.Devices
         {
             // Example: gen 2, SN 100 gives 134. Pairs can collide, such as gen 1, SN 0 and gen 0,
             // SN 17, which both give 17; Equals tells them apart.
-            return (int)sn + 17*(int)generation;
+            return sn + 17*generation;
         }
 
         public override string ToString()
@@ -74,13 +72,11 @@ namespace CybeNix.Devices
                 ," - SN: "
                 ,0
             };
-            object[] newVal = val;
-
-            newVal[1] = generation;
-            newVal[3] = sn;
+            val[1] = generation;
+            val[3] = sn;
 
             // Gives, for example, "Gen: 2 - SN: 100".
-            return string.Concat(newVal);
+            return string.Concat(val);
         }
 
         // static methods /////////////////////////////////////////////////////////

@@ -14,19 +14,19 @@ namespace CybeNix.DataProcessing.Scheduling
       {
          get
          {
-            bool isDataSendingOff;
+            bool isDataSendingOn;
             bool lockTaken = false;
             try
             {
                Monitor.Enter(syncRoot, ref lockTaken);
                // Sending is on only while a protocol is attached and not cancelled.
-               isDataSendingOff = dtProtocol!=null && !dtProtocol.Cancel.IsCancellationRequested;
+               isDataSendingOn = dtProtocol!=null && !dtProtocol.Cancel.IsCancellationRequested;
             }
             finally
             {
                if (lockTaken) Monitor.Exit(syncRoot);
             }
-            return isDataSendingOff;
+            return isDataSendingOn;
          }
       }
 

@@ -527,9 +527,9 @@ namespace CybeNix.DataProcessing.Scheduling
                 // Raise a flag to avoid awaiting signals
                 off = true;
                 // Unlock time constraints suspending requests
-                foreach (var timeConstraint in timeConstraints.Keys)
-                    if (startRequests.ContainsKey(timeConstraint) && startRequests[timeConstraint])
-                        timeConstraints[timeConstraint].Removal();
+                foreach (var worker in timeConstraints.Keys)
+                    if (startRequests.ContainsKey(worker) && startRequests[worker])
+                        timeConstraints[worker].Removal();
             }
         }
 

@@ -955,7 +955,7 @@ namespace CybeNix.DataStorage
             devResults[fileInfo.deviceIndex] = new MeaResults();
 
             // This function calls next level function which actually checks the beginning of subDataElements
-            ReadDeviceDE((Int16)fileInfo.deviceIndex);
+            ReadDeviceDE(fileInfo.deviceIndex);
 
 
             //  Check if the position matches the end of the device DataElement
@@ -968,45 +968,45 @@ namespace CybeNix.DataStorage
 
         private void ReadDeviceDE(Int16 meaDevNo)
         {
-            BxrTag plotSettingsSDETag = new BxrTag(fileReader.ReadBytes(32));
+            BxrTag sdeTag = new BxrTag(fileReader.ReadBytes(32));
 
             // Sub-element types are all positive and the device type is -1. Reaching the next
             // device tag therefore ends this loop.
-            while (plotSettingsSDETag.BxrDE > 0)
+            while (sdeTag.BxrDE > 0)
             {
-                switch (plotSettingsSDETag.BxrDE)
+                switch (sdeTag.BxrDE)
                 {
                     case BxrDataElements.BxrRecInfoSDE:
-                        ReadMeaRecInfo(meaDevNo, plotSettingsSDETag);
+                        ReadMeaRecInfo(meaDevNo, sdeTag);
                         break;
 
                     case BxrDataElements.BxrParamsSDE:
-                        ReadProcessingParams(meaDevNo, plotSettingsSDETag);
+                        ReadProcessingParams(meaDevNo, sdeTag);
                         break;
 
                     case BxrDataElements.BxrNoiseInfoSDE:
-                        ReadSignalStdAndMean(meaDevNo, plotSettingsSDETag);
+                        ReadSignalStdAndMean(meaDevNo, sdeTag);
                         break;
 
                     case BxrDataElements.BxrArtifactDataSDE:
-                        ReadArtifactData(meaDevNo, plotSettingsSDETag);
+                        ReadArtifactData(meaDevNo, sdeTag);
 
                         break;
                     case BxrDataElements.BxrSpikeDataSDE:
-                        ReadSpikeData(meaDevNo, plotSettingsSDETag);
+                        ReadSpikeData(meaDevNo, sdeTag);
                         break;
 
                     case BxrDataElements.BxrBurstDataSDE:
-                        ReadBurstData(meaDevNo, plotSettingsSDETag);
+                        ReadBurstData(meaDevNo, sdeTag);
                         break;
 
                     case BxrDataElements.BxrWaveletDataSDE:
-                        ReadWaveletData(meaDevNo, plotSettingsSDETag);
+                        ReadWaveletData(meaDevNo, sdeTag);
                         break;
 
 
                     case BxrDataElements.BxrUserDataSDE:
-                        ReadUserCluster(meaDevNo, plotSettingsSDETag);
+                        ReadUserCluster(meaDevNo, sdeTag);
                         break;
 
                     default:
@@ -1017,7 +1017,7 @@ namespace CybeNix.DataStorage
                 //  Check if this is the last DataElement in the stream
 
                 if (fileReader.PeekChar() != -1)
-                    plotSettingsSDETag = new BxrTag(fileReader.ReadBytes(32));
+                    sdeTag = new BxrTag(fileReader.ReadBytes(32));
                 else
                 {
                     // PeekChar returns -1 only at end of stream. The flag then stops the loop in
@@ -1872,8 +1872,7 @@ namespace CybeNix.DataStorage
         /// </summary>
         private void ReparseVersion(Int16 meaDevNo, Int16 oldVersion, Int16 futureVersion)
         {
-            DialogResult result =
-                MessageBox.Show("The BXR-file being loaded is of an old version \nand will be updated to the current one.",
+            MessageBox.Show("The BXR-file being loaded is of an old version \nand will be updated to the current one.",
                 "Conversion Needed", MessageBoxButtons.OK, MessageBoxIcon.Information);
 
             switch (oldVersion)

@@ -277,7 +277,7 @@ namespace CybeNix.DataStorage
 				// Unlike the reading constructors, both coefficients are further divided by 400.
 				// The header still stores the unscaled minimum and maximum.
 				this.aConvLSB = this.FileHeader.invertedSignal * (this.FileHeader.maximumVoltage - this.FileHeader.minimumVoltage) / this.iSignalLevels / 400d;
-				this.aConvOffset = ((this.FileHeader.invertedSignal) * (double)this.FileHeader.minimumVoltage / 400d);
+				this.aConvOffset = ((this.FileHeader.invertedSignal) * this.FileHeader.minimumVoltage / 400d);
 			}
 		}
 		# endregion
@@ -543,7 +543,7 @@ namespace CybeNix.DataStorage
 			else
 			{
 				// Files before 2.10 store no bit depth; 12 bits is assumed.
-				fileHeader.bitDepth = (int)12; // baseUnitBitDepth (12)
+				fileHeader.bitDepth = 12; // baseUnitBitDepth (12)
 			}
 
 
@@ -561,9 +561,8 @@ namespace CybeNix.DataStorage
 		{
 			BrwFileLevel0Footer fileFooter = new BrwFileLevel0Footer();
 
-			BrwFileLevel0Footer footerTemp = fileFooter; 
 			Cluster[] clusters = new Cluster[0];
-			footerTemp.clusters = clusters;
+			fileFooter.clusters = clusters;
 
 			// Opens the given file at dataOffset + data length, which is its footer offset. The
 			// stream is closed again before returning.
@@ -601,9 +600,8 @@ namespace CybeNix.DataStorage
 
 		private static void ReadFooter(BinaryReader file, ref BrwFileLevel0Footer footer)
 		{
-			BrwFileLevel0Footer temp = footer;
 			// Multi-source flag.
-			temp.IsMultiSource = file.ReadBoolean();
+			footer.IsMultiSource = file.ReadBoolean();
 
 			// Length of the source label.
 			int length = file.ReadInt32();
@@ -826,9 +824,8 @@ namespace CybeNix.DataStorage
 
 		private void WriteFooter(BinaryWriter fileWriter)
 		{
-			BinaryWriter temp = fileWriter;
 			bool isMultiSource = this.FileFooter.IsMultiSource;
-			temp.Write(isMultiSource);
+			fileWriter.Write(isMultiSource);
 			WriteString(fileWriter, this.FileFooter.SourceLabel);
 			fileWriter.Write(this.FileFooter.PartNumber);
 		}
@@ -1698,8 +1695,7 @@ namespace CybeNix.DataStorage
 		private void GetRawAnalogDataOfDevice(short* buffer, double[][] ret, int firstFrame, int nFrames, short stride, ChCoord[] chCoords, int[] positionsChCoords)
 		{
 			int nChannels = chCoords.Length;
-			const int chNotSkippedCode = 1;
-			if (nChannels == chNotSkippedCode)
+			if (nChannels == 1)
 			{
 				short* readBuffer = buffer + positionsChCoords[0];
 
@@ -2243,7 +2239,7 @@ namespace CybeNix.DataStorage
 
 						Array.Copy(this.binaryReader.ReadBytes(inSide), byteTemp2, inSide);
 
-						int reminder = (int)(count - inSide);
+						int reminder = count - inSide;
 
 						while (reminder > 0)
 						{

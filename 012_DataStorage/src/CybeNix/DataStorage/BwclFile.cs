@@ -75,7 +75,6 @@ namespace CybeNix.DataStorage
             // that case, so both sides stay in step.
             if (clusters.Length > 0)
             {
-                Enum.GetName(typeof(ClusterType), clusters[0].ClusterType);
                 sw.WriteLine("List Type = " + Enum.GetName(typeof(ClusterType), clusters[0].ClusterType));
                 sw.WriteLine();
                 for (int i = 0; i < clusters.Length; i++)

@@ -215,8 +215,8 @@ namespace CybeNix.DataStorage
             // A negative or oversized length read from damaged data makes ReadChars fail or stop
             // at the end of the stream.
             int txtLen = br.ReadInt32();
-            char[] xx = br.ReadChars(txtLen);
-            return new string(xx);
+            char[] chars = br.ReadChars(txtLen);
+            return new string(chars);
         }
 
         public static string ReadText(char[] chars)

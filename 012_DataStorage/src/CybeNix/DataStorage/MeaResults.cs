@@ -779,7 +779,7 @@ namespace CybeNix.DataStorage
                 {
                     // Each Actual is boxed as a double, so ArrayList.Sort compares values of one
                     // type. Timestamps from all channels are mixed and then ordered together.
-                    int idx = artTS.Add((double)artTrain[i][j].Actual);
+                    artTS.Add((double)artTrain[i][j].Actual);
                 }
             }
             artTS.Sort();
@@ -1562,7 +1562,7 @@ namespace CybeNix.DataStorage
         {
             // The loaded object is returned as a separate instance. Callers must use the returned
             // value rather than this one.
-            return (MeaResults)base.DeSerializeObjectFromFile(binPath);
+            return base.DeSerializeObjectFromFile(binPath);
         }
 
         /// <summary>
