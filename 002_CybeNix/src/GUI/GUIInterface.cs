@@ -10,7 +10,7 @@ namespace CybeNix.GUI
     /// </summary>
     static class GraphItemChecks
     {
-        public static bool IsItemTypeOne(GraphObj item)
+        public static bool IsSpikeEvents(GraphObj item)
         {
             // The is test guards the unboxing cast, so a null Tag or one of another type returns
             // false instead of throwing InvalidCastException. A null item still throws.
@@ -19,35 +19,35 @@ namespace CybeNix.GUI
             return false;
         }
 
-        public static bool IsItemTypeTwo(GraphObj item)
+        public static bool IsBurstEvents(GraphObj item)
         {
             if (item.Tag is GraphItemTypes && (GraphItemTypes)item.Tag == GraphItemTypes.BurstEvents)
                 return true;
             return false;
         }
 
-        public static bool IsItemTypeThree(GraphObj item)
+        public static bool IsNetBurstEvents(GraphObj item)
         {
             if (item.Tag is GraphItemTypes && (GraphItemTypes)item.Tag == GraphItemTypes.NetBurstEvents)
                 return true;
             return false;
         }
 
-        public static bool IsItemTypeZero(GraphObj item)
+        public static bool IsArtifactEvents(GraphObj item)
         {
             if (item.Tag is GraphItemTypes && (GraphItemTypes)item.Tag == GraphItemTypes.ArtifactEvents)
                 return true;
             return false;
         }
 
-        public static bool IsItemTypeFour(GraphObj item)
+        public static bool IsRasterChLabel(GraphObj item)
         {
             if (item.Tag is GraphItemTypes && (GraphItemTypes)item.Tag == GraphItemTypes.RasterChLabel)
                 return true;
             return false;
         }
 
-        public static bool IsItemTypeFive(GraphObj item)
+        public static bool IsRasterChRowLabel(GraphObj item)
         {
             // Row and column titles carry an object[] whose first element is their type.
             if (item.Tag is object[] && ((object[])item.Tag)[0] is GraphItemTypes && (GraphItemTypes)((object[])item.Tag)[0] == GraphItemTypes.RasterChRowLabel)
@@ -55,7 +55,7 @@ namespace CybeNix.GUI
             return false;
         }
 
-        public static bool IsItemTypeSix(GraphObj item)
+        public static bool IsRasterTics(GraphObj item)
         {
             if (item.Tag is GraphItemTypes && (GraphItemTypes)item.Tag == GraphItemTypes.RasterTics)
                 return true;

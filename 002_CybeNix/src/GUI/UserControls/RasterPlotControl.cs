@@ -880,9 +880,9 @@ namespace CybeNix.GUI.UserControls
 				// stay as they were.
 				System.Collections.Generic.List<ZedGraph.GraphObj> eventLabesList			= graphObjListEnumerable as System.Collections.Generic.List<ZedGraph.GraphObj>;
 
-				System.Collections.Generic.List<ZedGraph.GraphObj> rowcolLabelsList			= eventLabesList.FindAll( GraphItemChecks.IsItemTypeFive );
-				System.Collections.Generic.List<ZedGraph.GraphObj> rowcolLinesList			= eventLabesList.FindAll( GraphItemChecks.IsItemTypeSix );
-				System.Collections.Generic.List<ZedGraph.GraphObj> channelLabelsList			= eventLabesList.FindAll( GraphItemChecks.IsItemTypeFour );
+				System.Collections.Generic.List<ZedGraph.GraphObj> rowcolLabelsList			= eventLabesList.FindAll( GraphItemChecks.IsRasterChRowLabel );
+				System.Collections.Generic.List<ZedGraph.GraphObj> rowcolLinesList			= eventLabesList.FindAll( GraphItemChecks.IsRasterTics );
+				System.Collections.Generic.List<ZedGraph.GraphObj> channelLabelsList			= eventLabesList.FindAll( GraphItemChecks.IsRasterChLabel );
 
 				// The chart height can change with the zoom, so the fitting thresholds are
 				// measured again before use.
