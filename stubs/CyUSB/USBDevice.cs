@@ -1,5 +1,5 @@
 // Stand-in for the CyUSB library of Cypress (not served by any registry): only the members that
-// 001_BioCAMUSB calls.
+// BioCAMUSB calls.
 using System;
 
 namespace CyUSB

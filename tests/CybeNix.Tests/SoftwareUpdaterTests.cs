@@ -39,7 +39,7 @@ namespace CybeNix.Tests
             listener.Stop();
             string exe = Path.Combine(root, "SoftwareUpdater.exe");
             File.Copy(Path.Combine(Path.GetDirectoryName(typeof(SoftwareUpdaterTests).Assembly.Location), "SoftwareUpdater.exe"), exe);
-            XDocument settings = XDocument.Load(Path.Combine(repo, "018_SoftwareUpdater", "App.config"));
+            XDocument settings = XDocument.Load(Path.Combine(repo, "SoftwareUpdater", "App.config"));
             settings.Descendants("setting").Single(s => (string)s.Attribute("name") == "UpdateServiceUrl")
                 .Element("value").Value = "http://127.0.0.1:" + port + "/";
             settings.Save(exe + ".config");
