@@ -40,8 +40,6 @@ namespace CybeNix.GUI
             // Picks a dim color that contrasts with the owner: white over a dark back color and
             // black over a light one.
             ownerDimForm.BackColor = owner.BackColor.GetBrightness() < 0.5 ? Color.White : Color.Black;
-            FormClosedEventHandler closedHandler = (s, args) => ownerDimForm.Close();
-            form.FormClosed += closedHandler;
             // Keeps the dim layer hidden whenever the dialog itself is hidden.
             EventHandler visibleHandler = (s, args) => ownerDimForm.Visible = form.Visible;
             form.VisibleChanged += visibleHandler;
@@ -54,8 +52,8 @@ namespace CybeNix.GUI
             }
             finally
             {
-                form.FormClosed -= closedHandler;
                 form.VisibleChanged -= visibleHandler;
+                // Closes the dim form however the dialog ended, also when it was only hidden.
                 ownerDimForm.Close();
             }
         }
