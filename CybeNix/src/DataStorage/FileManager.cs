@@ -256,7 +256,6 @@ namespace CybeNix.DataStorage
 
                 _nStoredFrames = 0;
                 _nFinishedFrames = 0;
-                _finished = false;
 
                 _fileInfo = new FileInfo(_recInfo.SourceFilePaths[0]);
                 _driveInfo = new DriveInfo(_recInfo.SourceFilePaths[0]);
