@@ -51,10 +51,12 @@ namespace CybeNix.Tests
         [Fact]
         public void BatchAnalysis_WritesAResultsFileBesideEachRecordingWithItsSpikes()
         {
-            int[][] spikeFrames = { new[] { 2000, 5000, 8000 }, new[] { 1500, 3500, 5500, 7500 } };
-            string[] sources = { Path.Combine(dir, "a.brw"), Path.Combine(dir, "b.brw") };
+            int[][] spikeFrames = { new[] { 4000 }, new[] { 2000, 5000, 8000 }, new[] { 1500, 3500, 5500, 7500 } };
+            string[] sources = { Path.Combine(dir, "x.brw"), Path.Combine(dir, "a.brw"), Path.Combine(dir, "b.brw") };
             for (int i = 0; i < sources.Length; i++)
                 WriteRecording(sources[i], spikeFrames[i]);
+            // The results of x cannot be written: a folder stands in their place.
+            Directory.CreateDirectory(Path.Combine(dir, "x.bxr"));
 
             // Through Invoke alone: the fixture's Run lets the window process what is queued,
             // which could run the batch's end (and its modal message box) inside it.
@@ -88,7 +90,7 @@ namespace CybeNix.Tests
                 window.Form.Invoke(new MethodInvoker(delegate { closed = form.IsDisposed; }));
             Assert.True(closed);
 
-            for (int i = 0; i < sources.Length; i++)
+            for (int i = 1; i < sources.Length; i++)
             {
                 BxrFile bxr = new BxrFile(Path.ChangeExtension(sources[i], ".bxr"));
                 Assert.Equal(ProcessResult.Successful, bxr.ReadExperimentResults());

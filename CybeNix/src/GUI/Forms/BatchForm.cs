@@ -778,6 +778,7 @@ namespace CybeNix.GUI.Forms
                         BWMessageIcon.FatalError);
 
                 saveResult(threadIndex, ProcessResult.UnableToAccomplish);
+                return;
             }
 
             // Handeling the result
