@@ -33,14 +33,10 @@ internal class ClampedNumericUpDown : NumericUpDown
                 }
                 else
                 {
-                    // Out-of-range input takes the nearest limit, e.g. 150 with Maximum 100
-                    // becomes 100.
-                    if (n < Minimum)
-                    {
-                        Text = Minimum.ToString();
-                        Value = Minimum;
-                    }
-                    else if (n > Maximum)
+                    // Input above Maximum takes it, e.g. 150 with Maximum 100 becomes 100. Input
+                    // below Minimum may be the first digits of a valid number, so it stays as
+                    // typed and takes Minimum only when the entry is validated.
+                    if (n > Maximum)
                     {
                         Text = Maximum.ToString();
                         Value = Maximum;

@@ -138,5 +138,32 @@ namespace CybeNix.Tests
                 instanceField.SetValue(null, null);
             }
         }
+
+        [Fact]
+        public void ClampedNumericUpDown_TypedDigitsBelowTheMinimumStay_UntilValidated()
+        {
+            window.Run(delegate
+            {
+                // As the noise evaluation's bin size box, typed into.
+                NumericUpDown box = (NumericUpDown)Activator.CreateInstance(typeof(MainForm).Assembly.GetType("ClampedNumericUpDown"), true);
+                box.Minimum = 10;
+                box.Maximum = 100;
+                TextBox text = box.Controls.OfType<TextBox>().Single();
+                Action<string> type = s =>
+                {
+                    typeof(UpDownBase).GetProperty("UserEdit", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(box, true);
+                    text.Text = s;
+                };
+                type("5");
+                Assert.Equal("5", box.Text);
+                type("50");
+                Assert.Equal(50, box.Value);
+                type("500");
+                Assert.Equal(100, box.Value);
+                type("5");
+                typeof(NumericUpDown).GetMethod("ValidateEditText", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, null);
+                Assert.Equal(10, box.Value);
+            });
+        }
     }
 }
