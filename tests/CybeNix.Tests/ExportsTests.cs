@@ -195,6 +195,10 @@ namespace CybeNix.Tests
                 AssertExportButtonShown(form);
             }));
             Export(form);
+            // The NEX waveforms and time stamps of the interval, with no progress to report to.
+            form.NexExportWaveformsAsync(new[] { Chs[0] }, null, CancellationToken.None, null).Wait();
+            Assert.NotEmpty(Directory.GetFiles(dir, "*.nex"));
+            Assert.Single(form.ReadSpikesTimestampsAsync(new[] { Chs[0] }, interval, CancellationToken.None, null).Result);
 
             Dictionary<string, Tuple<int[], double[]>> timeStamps = ReadMat(Path.Combine(dir, "rec_SpkTs.mat"));
             Dictionary<string, Tuple<int[], double[]>> waveforms = ReadMat(Path.Combine(dir, "rec_SpkWf.mat"));

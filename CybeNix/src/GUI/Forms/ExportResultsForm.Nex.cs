@@ -113,7 +113,7 @@ namespace CybeNix.GUI.Forms {
 						};
 						fd.WriteDataToFile(path);
 
-						progress.Report((j + 1) / (double)chs.Length);
+						progress?.Report((j + 1) / (double)chs.Length);
 					}
 				}
 
@@ -142,8 +142,7 @@ namespace CybeNix.GUI.Forms {
 					};
 
 					events.Add(eventVariable);
-					// progresses is reported to unconditionally, so callers must pass one.
-					progresses.Report((j + 1) / (double)chs.Length);
+					progresses?.Report((j + 1) / (double)chs.Length);
 				}
 				return events;
 			});
@@ -199,7 +198,7 @@ namespace CybeNix.GUI.Forms {
 					});
 
 					waveforms.Add(waveform);
-					progresses.Report((i + 1) / (double)chs.Length);
+					progresses?.Report((i + 1) / (double)chs.Length);
 				}
 				return waveforms;
 			});
