@@ -18,8 +18,9 @@ internal static class GenericMathExtensions
     /// <returns></returns>
     public static T1 Add<T1>(this T1 _value, T1 value) where T1 : struct
     {
-        // T1 must be a type that GenericMathProvider supports.
-        return GenericMathProvider.Add(_value, value);
+        // T1 must be a type that GenericMathProvider supports. The result is cast back, as byte
+        // and short arithmetic gives int.
+        return (T1)GenericMathProvider.Add(_value, value);
     }
 
     /// <summary>
@@ -31,7 +32,7 @@ internal static class GenericMathExtensions
     /// <returns></returns>
     public static T1 Subtract<T1>(this T1 _value, T1 value) where T1 : struct
     {
-        return GenericMathProvider.Subtract(_value, value);
+        return (T1)GenericMathProvider.Subtract(_value, value);
     }
 
     /// <summary>
@@ -43,7 +44,7 @@ internal static class GenericMathExtensions
     /// <returns></returns>
     public static T Multiply<T>(this T _value, T value) where T : struct
     {
-        return GenericMathProvider.Multiply(_value, value);
+        return (T)GenericMathProvider.Multiply(_value, value);
     }
 
     /// <summary>
@@ -57,7 +58,7 @@ internal static class GenericMathExtensions
     {
         // Integer types follow the integer division rules of GenericMathProvider, including any
         // divide-by-zero behaviour.
-        return GenericMathProvider.Divide(_value, value);
+        return (T1)GenericMathProvider.Divide(_value, value);
     }
 
     /// <summary>

@@ -358,9 +358,8 @@ namespace CybeNix.Common
 			  while (enumCurrent.MoveNext() && enumOther.MoveNext())
 			  {
 				 
-				 // Value types compare by Equals. Reference types compare by reference identity,
-				 // because the != operator is applied to object, so equal strings held in
-				 // different instances count as different. A null element in current throws here.
+				 // Value types and reference types alike compare by Equals, so equal strings held in
+				 // different instances count as equal. A null element in current throws here.
 				 if (enumCurrent.Current.GetType().IsValueType)
 				 {                    
 						if (!enumCurrent.Current.Equals(enumOther.Current))
@@ -368,7 +367,7 @@ namespace CybeNix.Common
 				 }
 				 else
 				 {
-					if (enumCurrent.Current != enumOther.Current)
+					if (!enumCurrent.Current.Equals(enumOther.Current))
 						   return false;
 				 }
 				 

@@ -50,6 +50,26 @@ namespace CybeNix.Tests
         }
 
         [Fact]
+        public void GenericMath_OnNarrowTypes_GivesTheirType()
+        {
+            // The progress arithmetic's extensions, internal to CybeNixCommon.
+            Type math = typeof(ChCoord).Assembly.GetType("GenericMathExtensions");
+            Func<string, Type, object[], object> call = (name, type, args) => math.GetMethod(name).MakeGenericMethod(type).Invoke(null, args);
+            Assert.Equal((byte)7, call("Add", typeof(byte), new object[] { (byte)3, (byte)4 }));
+            Assert.Equal((short)-6, call("Multiply", typeof(short), new object[] { (short)3, (short)-2 }));
+            Assert.Equal(0.75, call("Divide", typeof(double), new object[] { 1.5, 2.0 }));
+        }
+
+        [Fact]
+        public void Collections_AreEqualByTheirElementsInOrder()
+        {
+            string a = new string('a', 2), b = new string('a', 2);
+            Assert.True(Common.Utilities.ManageLists.AreCollectionsEqual(new[] { a, "b" }, new[] { b, "b" }));
+            Assert.False(Common.Utilities.ManageLists.AreCollectionsEqual(new[] { a, "b" }, new[] { "b", b }));
+            Assert.True(Common.Utilities.ManageLists.AreCollectionsEqual(new[] { 1, 2 }, new[] { 1, 2 }));
+        }
+
+        [Fact]
         public void TimeIntervals_AreEqualByBoundsAndSortByBegin()
         {
             var intervals = new List<TimeInterval> { new TimeInterval(50, 60), new TimeInterval(0, 10), new TimeInterval(0, 5) };
