@@ -22,6 +22,7 @@ namespace CybeNix.GUI
         private static ImageAttributes m_ToDarkerImageAttributes;
 
         private static Color[] m_OrderedSystemColors;
+        private static Tuple<int, bool, bool> m_OrderedSystemColorsArgs;
 
         #endregion
 
@@ -367,9 +368,11 @@ namespace CybeNix.GUI
         public static Color[] RetrieveOrderedSystemColors(int limit, bool darker, bool excludeGrays)
         {
             // The filtered and sorted list is built on the first call and stored in
-            // m_OrderedSystemColors. Later calls return that stored array.
-            if (m_OrderedSystemColors == null)
+            // m_OrderedSystemColors. Later calls with the same arguments return that stored array.
+            var args = Tuple.Create(limit, darker, excludeGrays);
+            if (m_OrderedSystemColors == null || !args.Equals(m_OrderedSystemColorsArgs))
             {
+                m_OrderedSystemColorsArgs = args;
                 List<Color> colorList = new List<Color>();
 
                 //Retrieve an array of all the predefined colors in the Color class
