@@ -240,6 +240,21 @@ namespace CybeNix.Tests
         }
 
         [Fact]
+        public void Protocol_AReceiverRemovedWhileTheSenderWaitsForIt_ReleasesTheSender()
+        {
+            var protocol = new DataTransferProtocol<byte>(CancellationToken.None, true, 4);
+            var receiver = new LastChunkReceiver();
+            protocol.AddTarget(receiver);
+            // The first send goes at once; the next waits for the receiver's read.
+            protocol.RequestToSend();
+            var sender = new Thread(protocol.RequestToSend) { IsBackground = true };
+            sender.Start();
+            Assert.False(sender.Join(200));
+            protocol.RemoveTarget(receiver);
+            Assert.True(sender.Join(5000));
+        }
+
+        [Fact]
         public void MeaAcqMask_TakesTheMaskedSectionsOfEachFrame()
         {
             // Frames of four 16-bit channels; the mask keeps channels 1 and 3.

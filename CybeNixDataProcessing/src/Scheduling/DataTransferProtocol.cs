@@ -90,8 +90,9 @@ namespace CybeNix.DataProcessing.Scheduling
             {
                 if (UseInternalSync && receiveSignals.ContainsKey(dataReceiver))
                 {
-                    // Sets the receive event before dropping it, so a receiver blocked in
-                    // RequestToReceive is released rather than left waiting.
+                    // Sets both events before dropping them, so neither a receiver blocked in
+                    // RequestToReceive nor a sender waiting for this receiver stays blocked.
+                    sendSignals[dataReceiver].Set();
                     receiveSignals[dataReceiver].Set();
                     sendSignals.Remove(dataReceiver);
                     receiveSignals.Remove(dataReceiver);
@@ -129,14 +130,22 @@ namespace CybeNix.DataProcessing.Scheduling
         public void RequestToSend()
         {
             if (!cancel.IsCancellationRequested && UseInternalSync)
-                WaitHandle.WaitAll(sendSignals.Values.ToArray());
+            {
+                // The events are taken under the lock, and waited for outside it.
+                AutoResetEvent[] signals;
+                lock (resourceLock)
+                    signals = sendSignals.Values.ToArray();
+                WaitHandle.WaitAll(signals);
+            }
         }
 
         public void SignalSendingCompletion()
         {
             if (!cancel.IsCancellationRequested && UseInternalSync)
             {
-                var signals = receiveSignals.Values.ToArray();
+                AutoResetEvent[] signals;
+                lock (resourceLock)
+                    signals = receiveSignals.Values.ToArray();
                 for (int i = 0; i < signals.Length; i++)
                     signals[i].Set();
             }
@@ -147,13 +156,19 @@ namespace CybeNix.DataProcessing.Scheduling
             // Throws KeyNotFoundException if the receiver was never added or has already been
             // removed.
             if (!cancel.IsCancellationRequested && UseInternalSync)
-                receiveSignals[dataReceiver].WaitOne();
+            {
+                AutoResetEvent signal;
+                lock (resourceLock)
+                    signal = receiveSignals[dataReceiver];
+                signal.WaitOne();
+            }
         }
 
         public void SignalReceivingCompletion(DataReceiver<T> dataReceiver)
         {
             if (!cancel.IsCancellationRequested && UseInternalSync)
-                sendSignals[dataReceiver].Set();
+                lock (resourceLock)
+                    sendSignals[dataReceiver].Set();
         }
 
     }
