@@ -89,9 +89,8 @@ namespace CybeNix.Devices
         public MeaChip(bool[][] physicalLayout, MeaSystem meaSystem, ChLabelingConventions chLC, Cluster[] clusters) :
             this(physicalLayout)
         {
-            // The chLC argument is accepted but never stored, so the labeling stays Matrix, as
-            // set by the chained constructor.
             this.meaSystem = meaSystem;
+            this.chLC = chLC;
             this.clusters = clusters;
         }
         
@@ -106,8 +105,8 @@ namespace CybeNix.Devices
         public MeaChip(int nRows, int nCols, MeaSystem meaSystem, ChLabelingConventions chLC, Cluster[] clusters) : 
             this(nRows, nCols)
         {
-            // chLC is ignored here as well; only meaSystem and clusters replace the defaults.
             this.meaSystem = meaSystem;
+            this.chLC = chLC;
             this.clusters = clusters;
         }
 

@@ -21,5 +21,16 @@ namespace CybeNix.Tests
             Assert.Equal(new ChCoord(2, 2), chip.TagToCh(chip.ChToTag(new ChCoord(2, 2))));
             Assert.Throws<KeyNotFoundException>(() => chip.ChToTag(new ChCoord(1, 2)));
         }
+
+        [Fact]
+        public void MeaChip_KeepsTheLabelingConventionItIsMadeWith()
+        {
+            // As a chip of another provider is read from a file.
+            var read = new MeaChip(new[] { new[] { true, true } }, MeaSystem.Unknown, ChLabelingConventions.MultiChannelSystems, new Cluster[0]);
+            Assert.Equal(ChLabelingConventions.MultiChannelSystems, read.ChLabelingConvention);
+            Assert.Equal(Common.Utilities.ManageChCoords.GetChannelLabel(ChLabelingConventions.MultiChannelSystems, 0, 1), read.LayoutChLabels[0][1]);
+            var grid = new MeaChip(2, 2, MeaSystem.Unknown, ChLabelingConventions.None, new Cluster[0]);
+            Assert.Equal(ChLabelingConventions.None, grid.ChLabelingConvention);
+        }
     }
 }
