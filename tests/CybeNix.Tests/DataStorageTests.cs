@@ -73,6 +73,7 @@ namespace CybeNix.Tests
             {
                 MeaRecInfo info = file.GetMeaRecInfo(0);
                 Assert.Equal(5, file.GetRecNFrames(0));
+                Assert.Equal(2, file.GetNBytesPerChSample(0));
                 Assert.Equal(10000d, info.SamplingRate);
                 Assert.Equal(Chs, file.GetRecChs(0, StreamType.Raw));
                 Assert.Equal(Chs, info.RawRecChs);
@@ -254,6 +255,13 @@ namespace CybeNix.Tests
                 Assert.Equal(new short[] { 4095 - 2, 4095 - 3, 4095 - 4, 4095 - 5 }, digital[0]);
                 Assert.Equal("split", file.ExpNotes["Name"]);
             }
+
+            // A copy of a part under another name holds the same part number, which is read once.
+            File.Copy(part1, Path.Combine(dir, "exp.part01.brw"));
+            var opening = System.Threading.Tasks.Task.Run(() => IOUtilities.LoadBrwSourceMeaDataFile(part1));
+            Assert.True(opening.Wait(10000));
+            using (ISrcMeaFile file = opening.Result)
+                Assert.Equal(new[] { part0, part1 }, file.DataFilePaths);
         }
 
         [Fact]
@@ -306,6 +314,11 @@ namespace CybeNix.Tests
             Assert.Equal(new[] { Chs[0], Chs[1] }, readInfo.SpikeRecChs);
             Assert.Equal(7.5f, readInfo.SpikeDetParams.StdDevFactor);
             Assert.Equal(5000, readInfo.MsToFrames(500));
+
+            // A file cut short is a failure, not fewer results.
+            using (FileStream fs = new FileStream(path, FileMode.Open))
+                fs.SetLength(fs.Length - 10);
+            Assert.Equal(ProcessResult.UnableToAccomplish, new BxrFile(path).ReadExperimentResults());
         }
 
         [Fact]

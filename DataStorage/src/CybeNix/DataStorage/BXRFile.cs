@@ -385,9 +385,10 @@ namespace CybeNix.DataStorage
                 for (fileInfo.deviceIndex = 0; fileInfo.deviceIndex < fileInfo.noOfDevices; fileInfo.deviceIndex++)
                     WriteDeviceData(fileInfo.deviceIndex, writer);
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                AppMessagesManager.Instance.AddException(e);
+                // The failure goes on to the caller; StartSaving logs and reports it.
+                throw;
             }
             finally
             {
@@ -909,14 +910,15 @@ namespace CybeNix.DataStorage
 
             try
             {
-                // An EndOfStreamException ends the loop without marking failure. ReadCount also
-                // throws this exception when a count is implausible.
+                // The loop ends at the end of the last element. An EndOfStreamException, from a
+                // truncated file or from ReadCount on an implausible count, is a failure.
                 while (!isLastDataElementRead)
                     ReadDeviceData();
             }
-            catch (EndOfStreamException)
+            catch (EndOfStreamException e)
             {
-                // the data has been read from the file correctly at this moment
+                AppMessagesManager.Instance.AddException(e);
+                processResult = ProcessResult.UnableToAccomplish;
             }
             catch (Exception e)
             {

@@ -373,8 +373,9 @@ namespace CybeNix.DataStorage
 					{
 						GetHeaderFooter(fileNamesInSameDirectory[i], out h, out f);
 						// Parts are matched by the label stored in the footer, not only by file
-						// name, so a renamed file from another recording is left out.
-						if (h.version >= 220 && f.SourceLabel == experiment)		// just to be sure... this avoid user changing name file
+						// name, so a renamed file from another recording is left out, and so is a
+						// second file of a part already found.
+						if (h.version >= 220 && f.SourceLabel == experiment && !partIndices.Contains(f.PartNumber))		// just to be sure... this avoid user changing name file
 						{
 							fileNames.Add(fileNamesInSameDirectory[i]);
 							partIndices.Add(f.PartNumber);
@@ -1182,7 +1183,7 @@ namespace CybeNix.DataStorage
 		{
 			lock (mFileLocker)
 			{
-				return (short)(this.FileHeader.numberOfBitsPerSample / 2);
+				return (short)(this.FileHeader.numberOfBitsPerSample / 8);
 			}
 		}
 
