@@ -453,14 +453,16 @@ namespace CybeNix.DataProcessing
 
             cycleState.channelStartFrom = new int[onlynoisy.Length];
 
-            // In Offline mode the existing mean and std arrays are left as they are.
-            if (noiseEvaluation != NoiseEvaluation.Disabled)
+            // With noise disabled the existing mean and std arrays are left as they are; with none
+            // yet, as at an acquisition's start, they are made and hold zeros.
+            if (noiseEvaluation != NoiseEvaluation.Disabled || cycleState.channelMeans == null)
             {
                 cycleState.channelStdDevs = new double[onlynoisy.Length];
                 cycleState.channelMeans = new double[onlynoisy.Length];
             }
 
             cycleState.channelSpikeTimes = new List<long>[onlynoisy.Length];
+            cycleState.channelRawRanges = new SparseRangeArray<short>[onlynoisy.Length];
             for (int i = 0; i < onlynoisy.Length; i++)
             {
                 if (noiseEvaluation != NoiseEvaluation.Disabled && spikeDetSettings.Params.Algorithm != SpikeDetectionAlgorithm.Qbd)
@@ -470,6 +472,7 @@ namespace CybeNix.DataProcessing
                 }
 
                 cycleState.channelSpikeTimes[i] = new List<long>();
+                cycleState.channelRawRanges[i] = new SparseRangeArray<short>();
             }
         }
 
@@ -580,9 +583,10 @@ namespace CybeNix.DataProcessing
             {
                 this.cancelToken = cancel;
 
-                // During acquisition the channel set is cleared, so analysis waits until noise
-                // values define it again.
-                if (isAcquisition)
+                // During acquisition with online noise the channel set is cleared, so analysis
+                // waits until noise values define it again. Manual and disabled noise keep the set
+                // SetNoiseEvaluation made.
+                if (isAcquisition && noiseEvaluation == NoiseEvaluation.Auto)
                     cycleState.channels = null;
 
                 // resetting global buffer pointer
@@ -952,8 +956,8 @@ namespace CybeNix.DataProcessing
                     onlineNoise = new OnlineNoiseState();
                 remainder = 0;
 
-                // swdt algorithm settings
-                Cycler swdtCojump = null;
+                // swdt algorithm settings; any other algorithm reads whole cycles
+                Cycler swdtCojump = new Cycler(new int[] { nFramesPerCycle });
                 int nFramesBuffered;
                 if (spikeDetSettings.Params.Algorithm == SpikeDetectionAlgorithm.Swdt)
                 {
