@@ -67,8 +67,9 @@ namespace CybeNix.GUI.Forms
             ComboBoxExtensions.SetDataSourceToEnumValues(roi4RecTypeComboBox, typeof(RecMode));
 
             var bioCam = AcqController.BioCam;
-            // Debug builds keep the analog I/O panel even without support. The form is shortened
-            // by the panel's height when the panel is hidden.
+            // Debug builds keep the analog I/O panel even without support or a camera, which then
+            // counts as supporting none of its functions. The form is shortened by the panel's
+            // height when the panel is hidden.
             if ((bioCam == null || !bioCam.DoesSupportFunc(BioCamFunc.AnalogIO)) && !BWApp.IsDebugVersion)
             {
                 analogIOSettingsPanel.Visible = false;
@@ -79,7 +80,7 @@ namespace CybeNix.GUI.Forms
                 var excludedModes = new List<object>();
                 // RawTrigger is offered only when the camera supports it. DigitalOutputDev is left
                 // out of release builds.
-                if (bioCam.DoesSupportFunc(BioCamFunc.AnalogIOWithSimpleAnalogInput))
+                if (bioCam != null && bioCam.DoesSupportFunc(BioCamFunc.AnalogIOWithSimpleAnalogInput))
                 {
                     if (BWApp.IsReleaseVersion)
                         excludedModes.Add(AnalogIOMode.ChannelOutput);
@@ -92,7 +93,7 @@ namespace CybeNix.GUI.Forms
                 }
                 ComboBoxExtensions.SetDataSourceToEnumValues(analogIOModeComboBox, typeof(AnalogIOMode), excludedModes.ToArray());
 
-                if (!bioCam.DoesSupportFunc(BioCamFunc.AnalogIOWithDedicatedSysChannelOutput))
+                if (bioCam == null || !bioCam.DoesSupportFunc(BioCamFunc.AnalogIOWithDedicatedSysChannelOutput))
                     analogIOChannelOutputPanel.Visible = false;
             }
 
@@ -492,7 +493,11 @@ namespace CybeNix.GUI.Forms
             }
 
             var name = SelectedName;
-            var settings = GetAcqSettings();
+            // A copy, so the name and color below leave a stored preset that matches the form as
+            // it is.
+            var current = GetAcqSettings();
+            var settings = current.DeepClone();
+            settings.SetNoiseEvaluation(current.NoiseEvaluation, current.ManualNoiseValues);
             settings.Name = name;
             settings.Color = colorPictureBox.BackColor;
 
@@ -1278,9 +1283,9 @@ namespace CybeNix.GUI.Forms
             
             if (rois.Length != 0)
             {
-                // The frame rate is computed only in a 64-bit process. Otherwise the rate box and
-                // the high-pass limit keep their earlier values.
-                if (Environment.Is64BitProcess)
+                // The frame rate is computed only in a 64-bit process with a camera. Otherwise the
+                // rate box and the high-pass limit keep their earlier values.
+                if (Environment.Is64BitProcess && AcqController.BioCam != null)
                 {
                     var acqSettings = new AcqSettings();
                     var calibrInterval = (CalibrationInterval)calibrationComboBox.SelectedValue;
