@@ -965,15 +965,13 @@ namespace CybeNix.Acquisition
         /// </summary>
         protected Int16 AcqCallback(ref LnrdBufferReadyStruct br, IntPtr par)
         {
-            // The driver sets Overflow to -1 when no board buffer was lost. Any other value means
-            // frames were dropped because no board buffer was free.
-            const int noOverflowCode = -1;
-
             // After a loss the capture is set up again and restarted instead of DMA-ing this
             // buffer. The host is told through OnDataAcquisitionLoss, and the current buffer is
             // dropped. The restart sets acqFirstCycle again, so the first DMA failure after it is
             // ignored too.
-            if (br.Overflow != noOverflowCode)
+            // Overflow counts the board buffers that could not be filled because none was free, so
+            // frames were dropped only when it is above zero.
+            if (br.Overflow > 0)
             {
                 OnDataAcquisitionLoss(EventArgs.Empty);
 
