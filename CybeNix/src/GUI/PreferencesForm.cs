@@ -39,8 +39,8 @@ namespace CybeNix.GUI
     #endregion
     #region Fields
     /// <summary>
-    /// Created on first use of Instance and never replaced, because FormClosing turns every close
-    /// into a hide.
+    /// Created on first use of Instance and never replaced, because FormClosing turns a close by
+    /// the user into a hide.
     /// </summary>
     private static PreferencesForm _instance = null;
     private const string Backspace = "\b";
@@ -2915,9 +2915,11 @@ namespace CybeNix.GUI
 
     private void PropertiesForm_FormClosing(object sender, FormClosingEventArgs e)
     {
+      // An exit, a shutdown or the owner closing goes on.
+      if (e.CloseReason != CloseReason.UserClosing)
+        return;
       Hide();
-      // Every close request, whatever its reason, becomes a hide, keeping the single instance
-      // alive for Instance.
+      // A close by the user becomes a hide, keeping the single instance alive for Instance.
       e.Cancel = true;
     }
 
