@@ -360,16 +360,8 @@ namespace CybeNix.Common
 				 
 				 // Value types and reference types alike compare by Equals, so equal strings held in
 				 // different instances count as equal. A null element in current throws here.
-				 if (enumCurrent.Current.GetType().IsValueType)
-				 {                    
-						if (!enumCurrent.Current.Equals(enumOther.Current))
-						   return false;
-				 }
-				 else
-				 {
-					if (!enumCurrent.Current.Equals(enumOther.Current))
-						   return false;
-				 }
+				 if (!enumCurrent.Current.Equals(enumOther.Current))
+					   return false;
 				 
 			  }
 			  return true;
