@@ -252,6 +252,8 @@ namespace CybeNix.Tests
             Assert.False(sender.Join(200));
             protocol.RemoveTarget(receiver);
             Assert.True(sender.Join(5000));
+            // With no receiver left, a send goes at once.
+            protocol.RequestToSend();
         }
 
         [Fact]

@@ -125,7 +125,8 @@ namespace CybeNix.DataProcessing.Scheduling
 
         /// <summary>
         /// Blocks until every receiver has signalled completion of its last read. The events are
-        /// auto-reset, so each wait consumes that receiver's signal.
+        /// auto-reset, so each wait consumes that receiver's signal. With no receiver it returns
+        /// at once.
         /// </summary>
         public void RequestToSend()
         {
@@ -135,7 +136,8 @@ namespace CybeNix.DataProcessing.Scheduling
                 AutoResetEvent[] signals;
                 lock (resourceLock)
                     signals = sendSignals.Values.ToArray();
-                WaitHandle.WaitAll(signals);
+                if (signals.Length > 0)
+                    WaitHandle.WaitAll(signals);
             }
         }
 
