@@ -2000,9 +2000,9 @@ namespace CybeNix.DataProcessing
             // 10, this is 2 intervals and a leftover of 5.
             long numberOfIntervals = Math.DivRem(end - begin, length, out overflow);
 
-            // Without a minimum length the leftover always adds one more interval, even when the
-            // leftover is 0. With a minimum of 6, the leftover of 5 is dropped.
-            if (minLenght.Length == 0 || overflow >= minLenght[0])
+            // Without a minimum length any leftover adds one more interval; a leftover of 0 adds
+            // none. With a minimum of 6, the leftover of 5 is dropped.
+            if (overflow > 0 && (minLenght.Length == 0 || overflow >= minLenght[0]))
                 numberOfIntervals++;
 
             TimeInterval[] intervals = new TimeInterval[numberOfIntervals];
@@ -2012,8 +2012,7 @@ namespace CybeNix.DataProcessing
                 intervals[i] = new TimeInterval(begin + i * length, begin + i * length + length);
             }
 
-            // The last interval is clipped to end. In the example, [20, 30) becomes [20, 25). With
-            // a leftover of 0 and no minimum, the extra interval becomes [end, end).
+            // The last interval is clipped to end. In the example, [20, 30) becomes [20, 25).
             if (numberOfIntervals > 0 && intervals[numberOfIntervals - 1].End > end)
             {
                 intervals[numberOfIntervals - 1].End = end;
@@ -2041,7 +2040,7 @@ namespace CybeNix.DataProcessing
             // remainder in the long overload.
             double atFront = end - (begin + numberOfIntervals * length);
 
-            if (minLenght.Length == 0 || atFront >= minLenght[0])
+            if (atFront > 0 && (minLenght.Length == 0 || atFront >= minLenght[0]))
                 numberOfIntervals++;
 
             Interval[] intervals = new Interval[numberOfIntervals];

@@ -64,6 +64,9 @@ namespace CybeNix.Tests
             TimeInterval[] chunks = Functions.GenerateIntervals(0L, 25L, 10L);
             Assert.Equal(new[] { new TimeInterval(0, 10), new TimeInterval(10, 20), new TimeInterval(20, 25) }, chunks);
             Assert.Equal(2, Functions.GenerateIntervals(0L, 25L, 10L, 6L).Length);
+            // A range of whole lengths has no empty interval after them.
+            Assert.Equal(new[] { new TimeInterval(0, 10), new TimeInterval(10, 20) }, Functions.GenerateIntervals(0L, 20L, 10L));
+            Assert.Equal(2, Functions.GenerateIntervals(0d, 20d, 10d).Length);
         }
 
         [Fact]
