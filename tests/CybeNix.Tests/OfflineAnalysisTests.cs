@@ -9,6 +9,7 @@ using System.Threading;
 using System.Windows.Forms;
 using CybeNix.Common;
 using CybeNix.Configurations;
+using CybeNix.DataProcessing;
 using CybeNix.DataStorage;
 using CybeNix.Devices;
 using CybeNix.GUI.Forms;
@@ -141,6 +142,34 @@ namespace CybeNix.Tests
                 foreach (ChCoord ch in results.SpikeTrains.Keys)
                     Assert.Equal(expected[ch], results.GetSpikesTimeStamps(ch));
             });
+        }
+
+        /// <summary>
+        /// A detection cancelled before its first cycle still finishes, with an empty train per
+        /// channel (it threw and never raised SpikeDetectionFinished).
+        /// </summary>
+        [Fact]
+        public void SpikeDetection_CancelledBeforeItsFirstCycle_FinishesWithEmptyTrains()
+        {
+            string brw = Path.Combine(dir, "rec.brw");
+            WriteRecording(brw);
+            using (ISrcMeaFile file = IOUtilities.LoadBrwSourceMeaDataFile(brw))
+            {
+                // As ProcessingManager runs it, with the noise of every channel given.
+                var cancelled = new CancellationToken(true);
+                var device = new Device(0, file);
+                device.MountBuffer(new Queues.MultiCBufferSlim<short>(30720, Queues.Mode.BlockingAll, Chs.Length));
+                device.StartFillingBuffer(Chs, 0, NFrames, cancelled);
+                var noise = Chs.ToDictionary(ch => ch, ch => new[] { 5f, 2048f });
+                var spikes = new Dictionary<ChCoord, Spike[]>();
+                var analyzer = new SignalAnalyzer(device, new SpikeDetSettings { Chs = Chs }, ref noise, ref spikes, 10000);
+                bool finished = false;
+                analyzer.SpikeDetectionFinished += delegate { finished = true; };
+                analyzer.StartDetectingSpikes(4096, cancelled);
+                Assert.True(finished);
+                Assert.Equal(Chs, spikes.Keys);
+                Assert.All(spikes.Values, Assert.Empty);
+            }
         }
 
         static T Field<T>(object owner, string name)

@@ -837,17 +837,17 @@ namespace CybeNix.DataProcessing
 
         /// <summary>
         /// Fills the caller's spikeTrains, then empties each buffer but keeps it for a later run.
-        /// PostSpikingRecording must have run at least once so that spikeBuffer exists.
+        /// When no cycle ran (spikeBuffer was never made), each channel gets an empty train.
         /// </summary>
         void PostSpikingRecordingFinish()
         {
             // assing rasters
             for (int i = 0; i < cycleState.channels.Length; i++)
             {
-                spikeTrains[cycleState.channels[i]] = spikeBuffer[cycleState.channelTags[i]].ToArray();
+                spikeTrains[cycleState.channels[i]] = spikeBuffer == null ? new Spike[0] : spikeBuffer[cycleState.channelTags[i]].ToArray();
 
                 // reset for possible upcoming analysis
-                spikeBuffer[cycleState.channelTags[i]].Clear();
+                spikeBuffer?[cycleState.channelTags[i]].Clear();
             }
         }
 
