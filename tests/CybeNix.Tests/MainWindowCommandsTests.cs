@@ -165,5 +165,23 @@ namespace CybeNix.Tests
                 Assert.Equal(10, box.Value);
             });
         }
+
+        [Fact]
+        public void ColorScaleImage_GivenNoGradient_PaintsTheDefaultOne()
+        {
+            window.Run(delegate
+            {
+                Func<ColorGradient, int> corner = gradient =>
+                {
+                    using (var scale = new CybeNix.GUI.UserControls.ColorScaleImage { Size = new System.Drawing.Size(10, 40), ColorGradient = gradient })
+                    using (var bitmap = new System.Drawing.Bitmap(10, 40))
+                    {
+                        scale.DrawToBitmap(bitmap, new System.Drawing.Rectangle(0, 0, 10, 40));
+                        return bitmap.GetPixel(9, 0).ToArgb();
+                    }
+                };
+                Assert.Equal(corner(ColorGradient.DefaultGradient), corner(null));
+            });
+        }
     }
 }

@@ -139,11 +139,11 @@ namespace CybeNix.GUI.UserControls
         public CybeNix.Common.ColorGradient ColorGradient
         {
             get { return _colorGradient; }
-            // A null gradient is stored without updating the scale or the menu. Otherwise the
-            // scale is derived from the gradient, and the change is saved and announced.
+            // A null gradient stands for the default one. The scale is derived from the
+            // gradient, and the change is saved and announced.
             set
             {
-                _colorGradient = value;
+                _colorGradient = value ?? CybeNix.Common.ColorGradient.DefaultGradient;
                 if (_colorGradient != null)
                 {
                     _colorScale = _colorGradient.ToColorScale();
