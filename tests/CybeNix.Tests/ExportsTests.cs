@@ -240,6 +240,25 @@ namespace CybeNix.Tests
             }));
         }
 
+        /// <summary>
+        /// Cancels its source at the second report, which an export makes after its first block.
+        /// </summary>
+        class CancelAtSecondReport : IProgressNestable<double>
+        {
+            public readonly CancellationTokenSource Source = new CancellationTokenSource();
+            int reports;
+
+            public void Report(double value)
+            {
+                if (++reports == 2)
+                    Source.Cancel();
+            }
+
+            public IProgressNestable<double> GetNested(double factor) => this;
+            public void ResetSharing() { }
+            public void SetNextShare(int share) { }
+        }
+
         [Fact]
         public void ExportRawData_AnIntervalOfSomeChannels_ToBrwThatOpensAndToMat()
         {
@@ -255,6 +274,12 @@ namespace CybeNix.Tests
                 form = new ExportRawDataForm(deviceControl.MeaResults, deviceControl.MeaRecInfo, deviceControl.Device);
                 form.Show(window.Form);
                 Field<ComboBox>(form, "formatComboBox").SelectedIndex = (int)ExportRawDataFormat.Brw;
+                // A tag goes in at the caret stored in the naming box, kept within a shorter
+                // naming picked after it was stored.
+                Field<ComboBox>(form, "fileNamingComboBox").Tag = new[] { 12, 0 };
+                Field<ComboBox>(form, "fileNamingComboBox").Text = "copy";
+                typeof(ExportRawDataForm).GetMethod("touchFileNaming", Private).Invoke(form, new object[] { "Date" });
+                Assert.Equal("copy<Date>", Field<ComboBox>(form, "fileNamingComboBox").Text);
                 Field<ComboBox>(form, "fileNamingComboBox").Text = "copy";
                 Field<TextBox>(form, "destinationFolderPathTextBox").Text = dir;
                 typeof(ExportRawDataForm).GetField("rChCoords", Private).SetValue(form, chs);
@@ -270,6 +295,12 @@ namespace CybeNix.Tests
                 Field<CheckBox>(form, "groupDataCheckBox").Checked = true;
             }));
             Export(form);
+            // A grouped .mat export cancelled after its first block closes the file it began.
+            var cancelling = new CancelAtSecondReport();
+            var cancelled = Assert.Throws<TargetInvocationException>(() => typeof(ExportRawDataForm).GetMethod("writingToMat", Private)
+                .Invoke(form, new object[] { deviceControl.Device, chs, Path.Combine(dir, "cut.mat"), interval, cancelling.Source.Token, cancelling }));
+            Assert.IsType<OperationCanceledException>(cancelled.InnerException);
+            Assert.Equal(new double[] { interval.Begin }, ReadMat(Path.Combine(dir, "cut.mat"))["StartFrame"].Item2);
 
             window.Form.Invoke(new MethodInvoker(delegate
             {

@@ -482,8 +482,11 @@ namespace CybeNix.GUI.Forms
 			// Until the user has clicked or typed in the box, there is no stored position and
 			// nothing is inserted.
 			if(fileNamingComboBox.Tag != null) {
-				text = text.Remove(((int[])fileNamingComboBox.Tag)[0], ((int[])fileNamingComboBox.Tag)[1]);
-				text = text.Insert(((int[])fileNamingComboBox.Tag)[0], "<" + IOUtilities.CleanString(itemText, "(", ")", true) + ">");
+				// A position stored before a shorter naming was picked from the list is kept
+				// within the text.
+				int start = Math.Min(((int[])fileNamingComboBox.Tag)[0], text.Length);
+				text = text.Remove(start, Math.Min(((int[])fileNamingComboBox.Tag)[1], text.Length - start));
+				text = text.Insert(start, "<" + IOUtilities.CleanString(itemText, "(", ")", true) + ">");
 				fileNamingComboBox.Text = text;
 			}
 		}
@@ -801,7 +804,8 @@ namespace CybeNix.GUI.Forms
 
 				long exportedSamples = 0;
 				while(to - exportedSamples > 0) {
-					cancellationToken.ThrowIfCancellationRequested();
+					// A cancelled export closes the file with the frames written so far.
+					if(cancellationToken.IsCancellationRequested) { brwFile.FinishWriting(); cancellationToken.ThrowIfCancellationRequested(); }
 					// The cast is in range because blockLen never exceeds bufferLength.
 					int blockLen = to - exportedSamples > bufferLength ? bufferLength : (int)(to - exportedSamples);
 					byte[] data = device.GetRawNextDigitalDataBytes(selectedChsCoords, blockLen);
@@ -969,7 +973,8 @@ namespace CybeNix.GUI.Forms
 						analogChs[i] = new MLDouble("Ch" + chsCoords[i].ToString("_", "00"), data[i], 1);
 						results.Add(analogChs[i]);
 					}
-					cancellationToken.ThrowIfCancellationRequested();
+					// A cancelled export closes the file it has begun.
+					if(cancellationToken.IsCancellationRequested) { matOutput?.EndWrite(resultsDescription); cancellationToken.ThrowIfCancellationRequested(); }
 					// Progress is reported halfway through each block before writing and at its
 					// end after writing.
 					if(progress != null)
@@ -987,7 +992,7 @@ namespace CybeNix.GUI.Forms
 					else {
 						matOutput.AppendData(results);
 					}
-					cancellationToken.ThrowIfCancellationRequested();
+					if(cancellationToken.IsCancellationRequested) { matOutput?.EndWrite(resultsDescription); cancellationToken.ThrowIfCancellationRequested(); }
 					if(progress != null)
 						progress.Report((exportedSamples + blockLen) / (double)to);
 					exportedSamples += blockLen;
@@ -1005,7 +1010,7 @@ namespace CybeNix.GUI.Forms
 						digitalChs[i] = new MLInt16("Ch" + chsCoords[i].ToString("_", "00"), data[i], 1);
 						results.Add(digitalChs[i]);
 					}
-					cancellationToken.ThrowIfCancellationRequested();
+					if(cancellationToken.IsCancellationRequested) { matOutput?.EndWrite(resultsDescription); cancellationToken.ThrowIfCancellationRequested(); }
 					if(progress != null)
 						progress.Report((exportedSamples + blockLen * 0.5) / to);
 					if(exportedSamples == 0) { //if any writing has not been made
@@ -1018,7 +1023,7 @@ namespace CybeNix.GUI.Forms
 					else {
 						matOutput.AppendData(results);
 					}
-					cancellationToken.ThrowIfCancellationRequested();
+					if(cancellationToken.IsCancellationRequested) { matOutput?.EndWrite(resultsDescription); cancellationToken.ThrowIfCancellationRequested(); }
 					if(progress != null)
 						progress.Report((exportedSamples + blockLen) / (double)to);
 					exportedSamples += blockLen;
@@ -1057,7 +1062,8 @@ namespace CybeNix.GUI.Forms
 						MLDouble current = new MLDouble("Ch" + chsCoords[i].ToString("_", "00"), data[i], 1);
 						results[i].Add(current);
 					}
-					cancellationToken.ThrowIfCancellationRequested();
+					// A cancelled export closes the files it has begun.
+					if(cancellationToken.IsCancellationRequested) { foreach(MatFileBuilder item in matOutputs) item?.EndWrite(resultsDescription); cancellationToken.ThrowIfCancellationRequested(); }
 					if(progress != null)
 						progress.Report((exportedSamples + blockLen * 0.5) / to);
 					if(exportedSamples == 0) { //if any writing has not been made
@@ -1073,7 +1079,7 @@ namespace CybeNix.GUI.Forms
 							matOutputs[i].AppendData(results[i]);
 						}
 					}
-					cancellationToken.ThrowIfCancellationRequested();
+					if(cancellationToken.IsCancellationRequested) { foreach(MatFileBuilder item in matOutputs) item?.EndWrite(resultsDescription); cancellationToken.ThrowIfCancellationRequested(); }
 					if(progress != null)
 						progress.Report((exportedSamples + blockLen) / (double)to);
 					exportedSamples += blockLen;
@@ -1090,7 +1096,7 @@ namespace CybeNix.GUI.Forms
 						MLInt16 current = new MLInt16("Ch" + chsCoords[i].ToString("_", "00"), data[i], 1);
 						results[i].Add(current);
 					}
-					cancellationToken.ThrowIfCancellationRequested();
+					if(cancellationToken.IsCancellationRequested) { foreach(MatFileBuilder item in matOutputs) item?.EndWrite(resultsDescription); cancellationToken.ThrowIfCancellationRequested(); }
 					if(progress != null)
 						progress.Report((exportedSamples + blockLen * 0.5) / to);
 					if(exportedSamples == 0) { //if any writing has not been made
@@ -1105,7 +1111,7 @@ namespace CybeNix.GUI.Forms
 							matOutputs[i].AppendData(results[i]);
 						}
 					}
-					cancellationToken.ThrowIfCancellationRequested();
+					if(cancellationToken.IsCancellationRequested) { foreach(MatFileBuilder item in matOutputs) item?.EndWrite(resultsDescription); cancellationToken.ThrowIfCancellationRequested(); }
 					if(progress != null)
 						progress.Report((exportedSamples + blockLen) / (double)to);
 					exportedSamples += blockLen;
