@@ -158,12 +158,13 @@ namespace CybeNix.GUI.Forms
         public bool OnlyOnTheFlyParams
         {
             get { return !recSettingsGroupBox.Enabled; }
-            // Disables both the recording and noise groups. The getter reads only the recording
-            // group.
+            // Disables the recording group and the noise controls. The noise group itself stays
+            // as it is, since its Enabled tells GetAcqSettings whether noise evaluation is on.
             set
             {
                 recSettingsGroupBox.Enabled = !value;
-            		noiseEvalGroupBox.Enabled = !value;
+            		noiseAutoEvalRadioButton.Enabled = noiseManualEvalRadioButton.Enabled = !value;
+            		noiseAdjustButton.Enabled = !value && noiseManualEvalRadioButton.Checked;
             }
         }
 
