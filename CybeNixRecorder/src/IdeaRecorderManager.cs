@@ -1514,9 +1514,9 @@ namespace CybeNixRecorder
         {
             ideaErrorCode = IdeaErrorCode.NO_ERROR;
 
-            // true selects CMD_FPGA_SET_DATA_NORMAL_MODE and false selects
-            // CMD_FPGA_SET_DATA_RAW_MODE. Callers rely on this mapping as written.
-            int command = enabled ? (int)Command.CMD_FPGA_SET_DATA_NORMAL_MODE : (int)Command.CMD_FPGA_SET_DATA_RAW_MODE;
+            // true selects CMD_FPGA_SET_DATA_RAW_MODE and false selects
+            // CMD_FPGA_SET_DATA_NORMAL_MODE.
+            int command = enabled ? (int)Command.CMD_FPGA_SET_DATA_RAW_MODE : (int)Command.CMD_FPGA_SET_DATA_NORMAL_MODE;
 
             if (!SendFPGAMessageAndWaitForExecution((sbyte)command, 0, 0, 0))
             {
