@@ -273,6 +273,9 @@ namespace CybeNix.Tests
             info.NRecFrames = 50000;
             SpikeDetSettings.Parameters spikeParams = new SpikeDetSettings.Parameters { StdDevFactor = 7.5f };
             info.SetSpikeStream(new[] { Chs[0], Chs[1] }, spikeParams);
+            // A stream that another writer stores (an aggregated one) comes first in the list.
+            ((List<MeaStream>)typeof(MeaRecInfo).GetField("streams", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(info))
+                .Insert(0, new MeaStream(StreamType.Aggregated, new[] { Chs[2] }));
 
             MeaResults results = new MeaResults();
             results.SpikeTrains = new Dictionary<ChCoord, Spike[]>

@@ -1094,11 +1094,15 @@ namespace CybeNix.DataStorage
                                 this.devInfo[meaDevNo].SetRawStream(DataStorageSupport.ReadChCoords(reader));
                                 break;
                             case StreamType.Aggregated:
+                                // The writer stores a channel list for every stream; it is read
+                                // past here, as these streams are not kept.
+                                DataStorageSupport.ReadChCoords(reader);
                                 break;
                             case StreamType.Spikes:
                                 this.devInfo[meaDevNo].SetSpikeStream(DataStorageSupport.ReadChCoords(reader), DataStorageSupport.ReadSpikeDetParamsFromBxr(bxrSDE.Version, reader));
                                 break;
                             case StreamType.ArtifactRemoved:
+                                DataStorageSupport.ReadChCoords(reader);
                                 break;
                         }
                     }
