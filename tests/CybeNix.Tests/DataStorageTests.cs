@@ -153,6 +153,8 @@ namespace CybeNix.Tests
             Assert.Equal(new[] { StreamType.Raw }, info.RecStreamTypes);
             Assert.Equal(Chs, info.AllRecChs);
             WriteBrw(Path.Combine(dir, "raw.brw"), info, notes, Frames(2, 0));
+            // A file that cannot be created is an error for the caller.
+            Assert.Throws<DirectoryNotFoundException>(() => new BrwFileLevel0(Path.Combine(dir, "none", "raw.brw"), info, notes));
 
             info.OnRecordingStreamsEnabledState(RecMode.Spk);
             Assert.False(info.IsRecRawStream);

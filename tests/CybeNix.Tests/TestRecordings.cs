@@ -30,12 +30,14 @@ namespace CybeNix.Tests
         /// </summary>
         public static void Write(string path, MeaRecInfo info, ExpNotes notes, short[] samples, int nFrames)
         {
-            BrwFileLevel0 file = new BrwFileLevel0(path, info, notes);
-            file.InitWriting();
-            byte[] data = new byte[samples.Length * 2];
-            Buffer.BlockCopy(samples, 0, data, 0, data.Length);
-            file.WriteRawData(0, data, nFrames);
-            file.FinishWriting();
+            using (BrwFileLevel0 file = new BrwFileLevel0(path, info, notes))
+            {
+                file.InitWriting();
+                byte[] data = new byte[samples.Length * 2];
+                Buffer.BlockCopy(samples, 0, data, 0, data.Length);
+                file.WriteRawData(0, data, nFrames);
+                file.FinishWriting();
+            }
         }
 
         /// <summary>

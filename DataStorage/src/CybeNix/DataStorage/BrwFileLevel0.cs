@@ -224,8 +224,9 @@ namespace CybeNix.DataStorage
 				}
 				catch (Exception)
 				{
+					// The caller learns that the file cannot be written.
 					bIsOpenForWriting = false;
-					return;
+					throw;
 				}
 
 				//  Too many recording streams and/or devices?
@@ -718,6 +719,9 @@ namespace CybeNix.DataStorage
 						{
 							FileHandler.fileAccessNative.Write(sampleData, (i * toBeInvoked), toBeInvoked);
 						}
+						// Then the bytes left after the whole 16 MB slices.
+						if (totalBytes > numInvokes * toBeInvoked)
+							FileHandler.fileAccessNative.Write(sampleData, numInvokes * toBeInvoked, totalBytes - numInvokes * toBeInvoked);
 
 						this.FileHeader.numberOfRecordedFrames += numberOfFrames;
 					}
@@ -2135,16 +2139,17 @@ namespace CybeNix.DataStorage
 			{
 				// Resets currentFile to 0, so a later read must start with SeekData rather than
 				// continue from the last part.
+				// A file opened for writing has no reader.
 				if (this.isMultiSources)
 				{
-					this.binaryReader.Close();
-					this.fileStream.Close();
+					this.binaryReader?.Close();
+					this.fileStream?.Close();
 					this.currentFile = 0;
 				}
 				else
 				{
-					this.binaryReader.Close();
-					this.fileStream.Close();
+					this.binaryReader?.Close();
+					this.fileStream?.Close();
 					this.currentFile = 0;
 				}
 			}
