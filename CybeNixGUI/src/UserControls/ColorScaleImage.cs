@@ -144,11 +144,8 @@ namespace CybeNix.GUI.UserControls
             set
             {
                 _colorGradient = value ?? CybeNix.Common.ColorGradient.DefaultGradient;
-                if (_colorGradient != null)
-                {
-                    _colorScale = _colorGradient.ToColorScale();
-                    ToggleRadioButtons();
-                }
+                _colorScale = _colorGradient.ToColorScale();
+                ToggleRadioButtons();
             }
         }
 
