@@ -725,8 +725,13 @@ namespace Queues
         private T[] GetValues(long startingDataNumber, int nValues, out bool valuesOver, params int[] msTimeout)
         {
             // Numbers older than the oldest value held for any consumer have been overwritten or
-            // freed.
-            if (startingDataNumber < _lastEnqueuedDataNumber + 1 - _count)
+            // freed. The last number and the count are read under the lock, since a producer moves
+            // them together and a read between the two would find data removed.
+            long oldestDataNumber;
+            rwls.EnterReadLock();
+            try { oldestDataNumber = _lastEnqueuedDataNumber + 1 - _count; }
+            finally { rwls.ExitReadLock(); }
+            if (startingDataNumber < oldestDataNumber)
                 throw new QueueRemovedDataRequestException();
             try
             {

@@ -666,10 +666,19 @@ namespace Queues {
             }
         }
 
+        // The oldest stored data number. The last number and the count are read under the lock,
+        // since a producer moves them together and a read between the two would find data removed.
+        private long OldestDataNumber {
+            get {
+                rwls.EnterReadLock();
+                try { return _lastEnqueuedDataNumber + 1 - _count; } finally { rwls.ExitReadLock(); }
+            }
+        }
+
         private T[][] GetValues(long startingDataNumber, int nValues, out bool valuesOver, params int[] msTimeout) {
             // Data numbers below the oldest stored value have already been given up by every
             // consumer, or overwritten, and can't be read.
-            if (startingDataNumber < _lastEnqueuedDataNumber + 1 - _count) throw new QueueRemovedDataRequestException();
+            if (startingDataNumber < OldestDataNumber) throw new QueueRemovedDataRequestException();
             try {
                 valuesOver = false;
                 // Fully available data is returned at once, with no wait and no check of the mode.
@@ -698,7 +707,7 @@ namespace Queues {
             } catch (Exception e) { throw e; }
         }
         private T[][] GetValues(long startingDataNumber, int nValues, int[] queueIndexes, out bool valuesOver, params int[] msTimeout) {
-            if (startingDataNumber < _lastEnqueuedDataNumber + 1 - _count) throw new QueueRemovedDataRequestException();
+            if (startingDataNumber < OldestDataNumber) throw new QueueRemovedDataRequestException();
             try {
                 valuesOver = false;
                 if (startingDataNumber + nValues - 1 <= _lastEnqueuedDataNumber) return GetValuesCB(startingDataNumber, nValues, queueIndexes);
@@ -721,7 +730,7 @@ namespace Queues {
         }
 
         private T[] GetValuesMux(long startingDataNumber, int nValues, out bool valuesOver, params int[] msTimeout) {
-            if (startingDataNumber < _lastEnqueuedDataNumber + 1 - _count) throw new QueueRemovedDataRequestException();
+            if (startingDataNumber < OldestDataNumber) throw new QueueRemovedDataRequestException();
             try {
                 valuesOver = false;
                 if (startingDataNumber + nValues - 1 <= _lastEnqueuedDataNumber) return GetValuesMuxCB(startingDataNumber, nValues);
@@ -743,7 +752,7 @@ namespace Queues {
             } catch (Exception e) { throw e; }
         }
         private T[] GetValuesMux(long startingDataNumber, int nValues, int[] queueIndexes, out bool valuesOver, params int[] msTimeout) {
-            if (startingDataNumber < _lastEnqueuedDataNumber + 1 - _count) throw new QueueRemovedDataRequestException();
+            if (startingDataNumber < OldestDataNumber) throw new QueueRemovedDataRequestException();
             try {
                 valuesOver = false;
                 if (startingDataNumber + nValues - 1 <= _lastEnqueuedDataNumber) return GetValuesMuxCB(startingDataNumber, nValues, queueIndexes);
